@@ -1,0 +1,29 @@
+using System.Windows.Controls;
+using System.Windows;
+using Build.Common.PropertyClasses;
+using Build.Common.Enums;
+
+namespace Build.Resources
+{
+    public class LoadedAssayTemplateSelector : DataTemplateSelector
+    {
+        public HierarchicalDataTemplate LoadedAssayTemplateNewAssay { get; set; }
+        public HierarchicalDataTemplate LoadedAssayTemplateAssays { get; set; }
+
+        /// <summary>
+        /// Only the AssayNewAssayButton placeholder gets the new-assay template. Every other assay
+        /// type shares one template, and a non-Assay item returns null.
+        /// </summary>
+        public override DataTemplate SelectTemplate(object item, DependencyObject container)
+        {
+            Assay assay = item as Assay;
+            if (assay == null)
+                return null;
+
+            if (assay.Type == FileType.AssayNewAssayButton)
+                return this.LoadedAssayTemplateNewAssay;
+
+            return this.LoadedAssayTemplateAssays;
+        }
+    }
+}

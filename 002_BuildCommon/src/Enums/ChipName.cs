@@ -1,0 +1,20 @@
+namespace Build.Common.Enums
+{
+    /// <summary>
+    /// Implicit numbering applies here too: a new chip model goes at the end so existing numeric
+    /// values keep their meaning.
+    /// </summary>
+    public enum ChipName
+    {
+        MPC48,
+        MPC96,
+        MPC481,
+        MPC482,
+        MPC2482,
+        MPC961,
+        MPC962,
+        MPC2962,
+        ENZ541,
+        ENZ801
+    }
+}

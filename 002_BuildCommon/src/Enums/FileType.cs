@@ -1,0 +1,21 @@
+namespace Build.Common.Enums
+{
+    /// <summary>
+    /// UnknownFile is first and so takes value 0, which is also what default(FileType) yields.
+    /// </summary>
+    public enum FileType
+    {
+        UnknownFile,
+        SizingFile,
+        ThermalMeltingFile,
+        TitrationFile,
+        KineticFile,
+        KineticSizingFile,
+        PassivationFile,
+        ChannelFile,
+        VentFile,
+        WashFile,
+        AddAssayFile,
+        RegenerationFile
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+
+namespace Build.Common.Enums
+{
+    /// <summary>
+    /// None is value 0, so a default VialType reads as no vial.
+    /// </summary>
+    public enum VialType
+    {
+        None,
+        Buffer,
+        Analyte,
+        Regeneration,
+        Ligand,
+        Waste,
+        H2O,
+        Passivation,
+        Other,
+        Dna
+    }
+}

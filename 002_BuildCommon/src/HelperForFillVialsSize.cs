@@ -1,0 +1,238 @@
+using System;
+using System.Linq;
+using Build.Common.PropertyClasses;
+using Build.Common.PropertyClasses.Project;
+using Build.Common.PropertyClasses.Project.Size;
+
+namespace Build.Common
+{
+    /// <summary>
+    /// Keeps a size assay's sample list and the assay's vial list in step when samples are added or
+    /// the reagent kit changes.
+    /// </summary>
+    public static class HelperForFillVialsSize
+    {
+        /// <summary>
+        /// Adds one sample for the chosen chip and kit, then appends a matching ligand vial to the
+        /// assay. The sample number is incremented first, so the new sample and its vial share the
+        /// new number; the first sample added gets number 1 if counting starts at 0.
+        /// </summary>
+        public static void AddSampleSize(Assay selectedAssay, SizeAssay selectedSizeAssay, bool isAutosampler48, ProjectContainer projectSelection)
+        {
+            selectedSizeAssay.SelectedSampleNumber += 1;
+
+            // if MP48chip
+            if (projectSelection.SelectedChip == "MPC-48-1" || projectSelection.SelectedChip == "MPC-48-2" || projectSelection.SelectedChip == "MPC2-48-2")
+            {
+                if (selectedSizeAssay.SelectedKit == "NTA")
+                {
+                    selectedSizeAssay.SamplesInSize.Add(new SampleSize
+                    {
+                        Sample = "His-tagged protein",
+                        Concentration = "100",
+                        SampleNr = selectedSizeAssay.SelectedSampleNumber,
+                        ShowLigandTooltip = false
+                    });
+                }
+                else
+                {
+                    selectedSizeAssay.SamplesInSize.Add(new SampleSize
+                    {
+                        Sample = "Conjugate cNL",
+                        Concentration = "500",
+                        SampleNr = selectedSizeAssay.SelectedSampleNumber,
+                        ShowLigandTooltip = true
+                    });
+                }
+            }
+            else
+            {
+                if (selectedSizeAssay.SelectedKit == "NTA")
+                {
+                    selectedSizeAssay.SamplesInSize.Add(new SampleSize
+                    {
+                        Sample = "His-tagged protein",
+                        Concentration = "50",
+                        SampleNr = selectedSizeAssay.SelectedSampleNumber,
+                        ShowLigandTooltip = false
+                    });
+                }
+                else
+                {
+                    selectedSizeAssay.SamplesInSize.Add(new SampleSize
+                    {
+                        Sample = "Conjugate cNL",
+                        Concentration = "50",
+                        SampleNr = selectedSizeAssay.SelectedSampleNumber,
+                        ShowLigandTooltip = true
+                    });
+                }
+            }
+
+            // The vial concentration is the sample's value times 1e-9 in scientific notation. For
+            // example, "500" becomes "5.00E-07" and "50" becomes "5.00E-08". Both volumes include
+            // the fixed dead volume of 15: for NTA, 95 + 15 = 110, and otherwise 25 + 15 = 40.
+            var vialParameterItem = new VialParametersItem(selectedSizeAssay)
+            {
+                Concentration = (Convert.ToDouble(selectedSizeAssay.SamplesInSize.Last().Concentration) * 1e-9).ToString("0.00E+00"),
+                SelectedType = Enums.VialType.Ligand,
+                Sample = selectedSizeAssay.SamplesInSize.Last().Sample,
+                Aos = "0.0E+00",
+                Volume = selectedSizeAssay.SelectedKit == "NTA" ? "110" : "40",
+                VolumeWithoutDeadVolume = selectedSizeAssay.SelectedKit == "NTA" ? "95" : "25",
+                DeadVolume = "15",
+                DeleteActive = false,
+                Mass = "0.0E+00",
+                Time = "0",
+                Vial = isAutosampler48 ? "small" : "",
+                Inset = isAutosampler48 ? "small" : "",
+                SampleNr = selectedSizeAssay.SelectedSampleNumber,
+                ShowLigandTooltip = selectedSizeAssay.SelectedKit == "Covalent"
+            };
+            selectedAssay.VialParameters.Add(vialParameterItem);
+    
+        }
+
+        /// <summary>
+        /// Switches the vial list and the sample list between the Covalent and NTA kits. Any other
+        /// kit value changes nothing except the final volume update.
+        /// </summary>
+        public static void UpdateVialsAfterSelectedKitChanged(Assay selectedAssay, SizeAssay selectedSizeAssay, bool isAutosampler48, ProjectContainer selectedProject)
+        {
+            var viallist = selectedAssay.VialParameters;
+            if (selectedSizeAssay.SelectedKit == "Covalent")
+            {
+                // Removing a missing item passes null to Remove and leaves the list unchanged, so
+                // this step also works when the EDTA and Loading vials are absent.
+                viallist.Remove(viallist.FirstOrDefault(x => x.Sample == "EDTA"));
+                viallist.Remove(viallist.FirstOrDefault(x => x.Sample == "Loading"));
+
+                if (viallist.Any())
+                {
+                    // The first vial is taken to be the kit reagent vial; with EDTA and Loading
+                    // gone, sample vials start at index 1.
+                    viallist.First().Sample = "cNL A and B";
+                    viallist.First().Concentration = "5.00E-07";
+                }
+              
+                // if MP48chip
+                for (int i = 0; i < selectedSizeAssay.SamplesInSize.Count; i++)
+                {
+                    if (selectedProject.SelectedChip == "MPC-48-1" || selectedProject.SelectedChip == "MPC-48-2" || selectedProject.SelectedChip == "MPC2-48-2")
+                    {
+                        selectedSizeAssay.SamplesInSize[i].Concentration = "500";
+                        // The index assumes sample i sits at vial 1 + i. If the sample and vial
+                        // lists differ in length, this throws.
+                        selectedSizeAssay.VialParameters[1 + i].Concentration = "5.00E-7";
+                    }
+                    else
+                    {
+                        selectedSizeAssay.SamplesInSize[i].Concentration = "50";
+                        selectedSizeAssay.VialParameters[1 + i].Concentration = "5.00E-8";
+                    }
+
+                    // Sample name from "His-tagged protein" back to "Conjugate cNL"
+                    if (selectedSizeAssay.SamplesInSize[i].Sample == "His-tagged protein")
+                    {
+                        selectedSizeAssay.SamplesInSize[i].Sample = "Conjugate cNL";
+                        selectedSizeAssay.VialParameters[1 + i].Sample = "Conjugate cNL";
+                    }
+                    selectedSizeAssay.SamplesInSize[i].ShowLigandTooltip = true;
+                    selectedSizeAssay.VialParameters[1 + i].ShowLigandTooltip = true;
+                }
+            }
+            else if (selectedSizeAssay.SelectedKit == "NTA")
+            {
+                // EDTA and Loading are inserted straight after the reagent vial, so sample vials
+                // start at index 3 for NTA. Calling this twice for NTA inserts them again. Their
+                // volume scales with the sample count: with 4 samples, 4 * 50 + 250 = 450.
+                viallist.Insert(1,new VialParametersItem(selectedSizeAssay)
+                {
+                    Concentration = "",
+                    SelectedType = Build.Common.Enums.VialType.Other,
+                    Sample = "EDTA",
+                    Aos = "",
+                    Mass = "",
+                    Time = "0",
+                    Volume = ((selectedSizeAssay.SelectedSampleNumber*50) + 250).ToString(),
+                    DeleteActive = false,
+                    IsUsed = false,
+                    Vial = "small",
+                    Inset = "no",
+                    IsSampleNameReadOnly = true
+                });
+
+                viallist.Insert(2, new VialParametersItem(selectedSizeAssay)
+                {
+                    Concentration = "",
+                    SelectedType = Build.Common.Enums.VialType.Other,
+                    Sample = "Loading",
+                    Aos = "",
+                    Mass = "",
+                    Time = "0",
+                    Volume = ((selectedSizeAssay.SelectedSampleNumber*50) + 250).ToString(),
+                    DeleteActive = false,
+                    IsUsed = false,
+                    Vial = "small",
+                    Inset = "no",
+                    IsSampleNameReadOnly = true
+                });
+                
+                // The list is never empty here, because two items were just inserted.
+                if (viallist.Any())
+                {
+                    viallist.First().Sample = "cNL A and B-NTA";
+                    viallist.First().Concentration = "2.00E-07";
+                }
+
+                // if MP48chip
+                for (var i = 0; i < selectedSizeAssay.SamplesInSize.Count; i++)
+                {
+                    if (selectedProject.SelectedChip == "MPC-48-1" || selectedProject.SelectedChip == "MPC-48-2" || selectedProject.SelectedChip == "MPC2-48-2")
+                    {
+                        selectedSizeAssay.SamplesInSize[i].Concentration = "100";
+                        selectedSizeAssay.VialParameters[3+i].Concentration = "1.00E-07";
+                    }
+                    else
+                    {
+                        selectedSizeAssay.SamplesInSize[i].Concentration = "50";
+                        selectedSizeAssay.VialParameters[3+i].Concentration = "5.00E-8";
+                    }
+                   
+                    // Sample name from "Conjugate cNL" to "His-tagged protein"
+                    if (selectedSizeAssay.SamplesInSize[i].Sample == "Conjugate cNL")
+                    {
+                        selectedSizeAssay.SamplesInSize[i].Sample = "His-tagged protein";
+                        selectedSizeAssay.VialParameters[3 + i].Sample = "His-tagged protein";
+                    }
+                    selectedSizeAssay.SamplesInSize[i].ShowLigandTooltip = false;
+                    selectedSizeAssay.VialParameters[3 + i].ShowLigandTooltip = false;
+                }
+            }
+            // Runs for either kit so that sample vial volumes match the kit that is now selected.
+            UpdateVolumesOfSamples(selectedSizeAssay,isAutosampler48);
+            }
+
+        /// <summary>
+        /// Sets sampler-dependent vial size, total volume and dead volume on every vial whose name
+        /// matches a sample name. Reagent vials are left untouched unless their name matches a
+        /// sample.
+        /// </summary>
+        public static void UpdateVolumesOfSamples(SizeAssay selectedSizeAssay, bool isAutosampler48)
+        {
+            var vialsWithSampleNames = selectedSizeAssay.VialParameters.Where(x => selectedSizeAssay.SamplesInSize.Any(y => y.Sample == x.Sample));
+
+            foreach (var vialsWithSampleName in vialsWithSampleNames)
+            {
+                vialsWithSampleName.Vial = isAutosampler48 ? "small" : "";
+                vialsWithSampleName.Inset = isAutosampler48 ? "small" : "";
+                // Total volume equals the volume without dead volume plus the dead volume. With
+                // the 48 sampler, 25 + 5 = 30 or 95 + 5 = 100; otherwise 25 + 10 = 35 or 95 + 10 =
+                // 105.
+                vialsWithSampleName.Volume = selectedSizeAssay.SelectedKit != "NTA" ? (isAutosampler48 ? "30" : "35") : (isAutosampler48 ? "100" : "105");
+                vialsWithSampleName.VolumeWithoutDeadVolume = selectedSizeAssay.SelectedKit != "NTA" ? "25" : "95";
+                vialsWithSampleName.DeadVolume = isAutosampler48 ? "5" : "10";
+            }
+        }
+    }
+}

@@ -1,0 +1,100 @@
+using Build.Common.Enums;
+using Build.Common.Helpers;
+using Build.Common.PropertyClasses;
+using Build.Common.PropertyClasses.Project;
+using Build.Common.PropertyClasses.Project.KineticSizing;
+using Build.Common.PropertyClasses.Project.TemperatureConcentration;
+using Build.Common.PropertyClasses.Project.Titration;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Build.ViewModel.Commands
+{
+    /// <summary>
+    /// Undoable edit of an assay's primary binding constants; Execute applies the new list and
+    /// UnExecute the old one through the same path.
+    /// </summary>
+    class ChangeAffinityValueCommand : ICommandRedoUndo
+    {
+
+        private ProjectContainer _project;
+        private Assay _assay;
+        private List<double> _value;
+        private List<double> _oldvalue;
+        private string _property;
+        private string _valueType;
+
+        public ChangeAffinityValueCommand(ProjectContainer project, Assay assay, string property, List<double> value, string valueType, List<double> oldValue)
+        {
+            _project = project;
+            _assay = assay;
+            _value = value;
+            _property = property;
+            _valueType = valueType;
+            _oldvalue = oldValue;
+        }
+
+        public void Execute(object parameter)
+        {
+            GetValue(_value);
+        }
+
+        public void UnExecute(object parameter)
+        {
+            GetValue(_oldvalue);
+        }
+  
+        public List<string> GetValues(object parameter)
+        {
+            return null;
+        }
+
+        private void GetValue(List<double> value)
+        {
+            if (_assay != null)
+            {
+                // The assay is looked up again by name on every run, so undo and redo act on the
+                // project's current instance even if the stored reference was replaced. If no
+                // assay has that name, nothing changes and nothing is selected.
+                _assay = _project.AssayCollection.FirstOrDefault(x => x.Name == _assay.Name);
+
+                if (_assay != null)
+                {
+                    if (_assay.GetType() == typeof(KineticSizingAssay))
+                    {
+                        // First throws if the kinetic collection has no assay with this name, even
+                        // though the general collection does.
+                        KineticSizingAssay selectedKineticAssay = _project.KineticSizingAssayCollection.First(x => x.Name == _assay.Name);
+                        // The list must hold at least three values in the order Kd, Kon, Koff, for
+                        // example {1e-9, 1e5, 1e-4}. A shorter list throws before anything is
+                        // refreshed.
+                        selectedKineticAssay.Kd = value[0];
+                        selectedKineticAssay.Kon = value[1];
+                        selectedKineticAssay.Koff = value[2];
+                        Build.Common.HelperForUndoRedo.CheckIfDefinedProteinForKinetics(selectedKineticAssay);
+                        MainViewModel.VMProject.CmdUpdatePlotAndAutosamplerKinetics.Execute(selectedKineticAssay);
+                        // This flag is set only after the plot and schedule refresh, so that
+                        // refresh runs before the assay is marked as showing its primary
+                        // interaction.
+                        selectedKineticAssay.IsPrimaryInteraction = true;
+                    }
+                    else if (_assay.GetType() == typeof(TitrationAssay))
+                    {
+                        TitrationAssay selectedKineticAssay = _project.TitrationAssayCollection.First(x => x.Name == _assay.Name);
+                        selectedKineticAssay.Kd = value[0];
+                        selectedKineticAssay.Kon = value[1];
+                        selectedKineticAssay.Koff = value[2];
+                        Build.Common.HelperForUndoRedo.CheckIfDefinedProteinForTitration(selectedKineticAssay);
+                        MainViewModel.VMProject.CmdUpdatePlotAndAutosamplerTitration.Execute(selectedKineticAssay);
+                    }
+
+                    // The assay is selected only after its values are written, so the properties
+                    // tab opens on the updated constants.
+                    _project.SelectedAssay = _assay;
+                    _project.SelectedAssay.SelectedMainTab = "Properties";
+                }
+            }
+        }
+
+    }
+}

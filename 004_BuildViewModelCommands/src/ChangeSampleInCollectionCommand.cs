@@ -1,0 +1,201 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Build.Common.PropertyClasses;
+using Build.Common.PropertyClasses.Project;
+using Build.Common.PropertyClasses.Project.Kinetic;
+using Build.Common.PropertyClasses.Project.KineticSizing;
+using Build.Common.PropertyClasses.Project.Kinetic.Res1.Water;
+using Build.Common.PropertyClasses.Project.Kinetic.Res1.Solution;
+using Build.Common.PropertyClasses.Project.Kinetic.Res2.Solution;
+using Build.Common.PropertyClasses.Project.Kinetic.Syr1.Buffer;
+using Build.Common.PropertyClasses.Project.Kinetic.Syr1.Ligands;
+using Build.Common.PropertyClasses.Project.Kinetic.Syr2.Buffer;
+using Build.Common.PropertyClasses.Project.Kinetic.Syr2.Ligands;
+using Build.Common.PropertyClasses.Project.Kinetic.Well.Regeneration;
+using Build.Common.PropertyClasses.Project.Kinetic.Well.Wash1;
+using Build.Common.PropertyClasses.Project.Kinetic.Well.Wash2;
+using Build.Common.PropertyClasses.Project.Kinetic.Well.Wash3;
+using Build.Common.PropertyClasses.Project.Kinetic.Well.Wash4;
+using Build.Common.PropertyClasses.Project.Kinetic.Well.Wash5;
+using Build.Common.Constants;
+using Build.Common.PropertyClasses.Project.Plot;
+using Build.Common.PropertyClasses.Project.Titration;
+using Build.Common.PropertyClasses.Project.Size;
+using Build.Common.PropertyClasses.Project.SpotSearch;
+using Build.Common.PropertyClasses.Project.Temperature;
+
+namespace Build.ViewModel.Commands
+{
+    //========================S ChangeSampleInCollectionCommand S====
+    /// <summary>
+    /// DeleteSample or AddSample.
+    /// </summary>
+    class ChangeSampleInCollectionCommand : ICommandRedoUndo
+    {
+        #region Private fields
+        /// <summary>
+        /// Samples are kept by position: _index must point at the same slot on undo as on redo.
+        /// </summary>
+        Build.Common.PropertyClasses.Project.ProjectContainer _project;
+        Build.Common.PropertyClasses.Project.Size.SampleSize _value;
+        Build.Common.PropertyClasses.Project.Size.SampleSize _oldvalue;
+        string _property;
+        Build.Common.PropertyClasses.Assay _assay;
+        int _index;
+        #endregion
+
+        #region Constructor
+        public ChangeSampleInCollectionCommand(Build.Common.PropertyClasses.Project.ProjectContainer project, string property, Build.Common.PropertyClasses.Project.Size.SampleSize value, Build.Common.PropertyClasses.Assay assay, int index, Build.Common.PropertyClasses.Project.Size.SampleSize oldValue)
+        {
+            this._project = project;
+            this._value = value;
+            this._property = property;            
+            this._assay = assay;
+            this._index = index;
+            this._oldvalue = oldValue;
+        }
+        #endregion Constructor
+
+        #region ICommandRedoUndo 
+
+        public void Execute(object parameter)
+        {
+            GetValue(this._value);            
+        }
+
+        public void UnExecute(object parameter)
+        {
+            GetValue(this._oldvalue);
+        }
+
+        public List<String> GetValues(object parameter)
+        {
+            return null;
+        }
+        #endregion ICommandRedoUndo
+
+        #region Private methods
+        /// <summary>
+        /// The held assay is looked up again by Name each time, since the instance in the
+        /// collection may have been replaced since the step was recorded.
+        /// </summary>
+        private void GetValue(Build.Common.PropertyClasses.Project.Size.SampleSize value)
+        {
+            if (_assay != null)
+            {
+                _assay = _project.AssayCollection.FirstOrDefault(x => x.Name == _assay.Name);
+                if (_assay != null)
+                {
+                    // Only size and temperature assays carry sample lists here; other assay types
+                    // are just reselected.
+                    if (_assay.GetType() == typeof(SizeAssay))
+                    {
+                        SizeAssay assay = null;
+                        if (this._project.SizeAssayCollection.Any(x => x.Name == _assay.Name))
+                            assay = this._project.SizeAssayCollection.First(x => x.Name == _assay.Name);
+                        if (assay != null)
+                        {
+                            var list = assay as SizeAssay;
+                            if (list != null)
+                            {
+                                if (this._property == "DeleteSample" && (value == null))
+                                {
+                                    // SamplesInSize and SampleList are removed at the same index,
+                                    // so both must hold an entry at _index or RemoveAt throws.
+                                    list.SamplesInSize.RemoveAt(_index);
+                                    list.SampleList.RemoveAt(_index);
+                                    // Numbers are reassigned from 1 after a removal. Removing the
+                                    // second of samples 1,2,3 leaves 1,2.
+                                    for (int i = 0; i < list.SamplesInSize.Count; i++)
+                                    {
+                                        list.SamplesInSize[i].SampleNr = i + 1;
+                                    }
+                                    list.SelectedSampleNumber--;                                    
+                                }
+                                else if (this._property == "DeleteSample" && (value != null))
+                                {
+                                    // Reinsertion adds only to SamplesInSize and leaves SampleNr
+                                    // alone; the restored object keeps the number it had.
+                                    list.SamplesInSize.Insert(_index, value);                                    
+                                    list.SelectedSampleNumber++;
+                                }
+                                else if (this._property == "AddSample" && (value != null))
+                                {
+                                    list.SamplesInSize.Insert(_index, value);                                    
+                                    list.SelectedSampleNumber++;
+                                }
+                                else if (this._property == "AddSample" && (value == null))
+                                {
+                                    list.SamplesInSize.RemoveAt(_index);
+                                    list.SampleList.RemoveAt(_index);
+                                    for (int i = 0; i < list.SamplesInSize.Count; i++)
+                                    {
+                                        list.SamplesInSize[i].SampleNr = i + 1;
+                                    }
+                                    list.SelectedSampleNumber--;
+                                }
+                                // The refresh runs after every branch so the plot and autosampler
+                                // view show the changed count.
+                                MainViewModel.VMProject.CmdUpdatePlotAndAutosamplerSize.Execute(list);
+                            }
+                        }
+                    }
+                    else if (_assay.GetType() == typeof(TemperatureAssay))
+                    {
+                        TemperatureAssay assay = null;
+                        if (this._project.TemperatureAssayCollection.Any(x => x.Name == _assay.Name))
+                            assay = this._project.TemperatureAssayCollection.First(x => x.Name == _assay.Name);
+                        if (assay != null)
+                        {
+                            var list = assay as TemperatureAssay;
+                            if (list != null)
+                            {
+                                if (this._property == "DeleteSample" && (value == null))
+                                {
+                                    list.SamplesInTemperature.RemoveAt(_index);
+                                    list.SampleList.RemoveAt(_index);
+                                    for (int i = 0; i < list.SamplesInTemperature.Count; i++)
+                                    {
+                                        list.SamplesInTemperature[i].SampleNr = i + 1;
+                                    }
+                                    list.SelectedSampleNumber--;
+                                }
+                                else if (this._property == "DeleteSample" && (value != null))
+                                {
+                                    // Unlike the other branches, this reinsertion leaves
+                                    // SelectedSampleNumber unchanged.
+                                    list.SamplesInTemperature.Insert(_index, value);
+                                }
+                                else if (this._property == "AddSample" && (value != null))
+                                {
+                                    list.SamplesInTemperature.Insert(_index, value);
+                                    list.SelectedSampleNumber++;
+                                }
+                                else if (this._property == "AddSample" && (value == null))
+                                {
+                                    list.SamplesInTemperature.RemoveAt(_index);
+                                    list.SampleList.RemoveAt(_index);
+                                    for (int i = 0; i < list.SamplesInTemperature.Count; i++)
+                                    {
+                                        list.SamplesInTemperature[i].SampleNr = i + 1;
+                                    }
+                                    list.SelectedSampleNumber--;
+                                }
+                                MainViewModel.VMProject.CmdUpdatePlotAndAutosamplerSize.Execute(list);
+                            }
+                        }
+                    }
+                    // Reselection happens even when no sample branch ran, so undo or redo always
+                    // brings the assay into view on its Properties tab.
+                    _project.SelectedAssay = _assay;
+                    _project.SelectedAssay.SelectedMainTab = "Properties";
+                }
+            }
+            // Total time is recomputed even when no assay was found.
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
+        }
+        #endregion Private methods
+    }
+    // EndOf-- ChangeSampleInCollectionCommand S========
+}

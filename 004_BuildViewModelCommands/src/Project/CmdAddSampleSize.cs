@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Windows.Input;
+using Build.Common.Enums;
+using Build.Common.PropertyClasses;
+using Build.Common.PropertyClasses.Project.Size;
+using Build.Common.PropertyClasses.Project.ScriptClasses.Parameters;
+using Build.Common.PropertyClasses.Project.SampleClasses;
+
+namespace Build.ViewModel.Commands.Project
+{
+    /// <summary>
+    /// Adds a sample to a sizing assay. The default ligand, concentration in nM and tooltip depend
+    /// on the selected chip and on whether the His-tag Capture kit is chosen.
+    /// </summary>
+    public class CmdAddSampleSize : ICommand
+    {
+        #region Methods
+
+        #region ICommand Members
+
+        public bool CanExecute(object parameter)
+        {
+            Assay assay = parameter as Assay;
+            if (assay == null) { return false; }
+            if (assay.Type != FileType.SizingResult) { return false; }
+            return true;
+        }
+
+        public void Execute(object parameter)
+        {
+            Assay selectedAssay = parameter as Assay;
+
+            // First throws if no sizing assay has the selected assay's name; CanExecute checks
+            // only the file type.
+            SizeAssay sizeassy = MainViewModel.VMProject.ProjectSelection.SizeAssayCollection.First(x => x.Name == selectedAssay.Name);
+            // The counter goes up before the chip check, so a chip that matches no branch still
+            // advances it without adding a row.
+            sizeassy.SelectedSampleNumber++;
+
+            if ((MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateCoupling16Plus ||
+                MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateLNTA16 ||
+                MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateCoupling4Plus) &&
+                (sizeassy.SelectedKit == "His-tag Capture"))
+            {
+                // With the His-tag Capture kit the sample is always a His-tagged protein at 100,
+                // whatever the chip's default ligand.
+                sizeassy.SamplesInSize.Add(new SampleSize { Sample = "His-tagged protein", ConcentrationEdit = "100", Concentration = "100", SampleNr = sizeassy.SelectedSampleNumber, ShowLigandTooltip = false });
+
+            }
+            else if ((MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateCoupling16Plus ||
+                MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateLNTA16 ||
+                MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateCoupling4Plus) &&
+                (sizeassy.SelectedKit != "His-tag Capture"))
+            {
+                // 16- and 4-channel plate chips default to 500 with the chip ligand; the 48 family
+                // below defaults to 50.
+                sizeassy.SamplesInSize.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand, ConcentrationEdit = "500", Concentration = "500", SampleNr = sizeassy.SelectedSampleNumber, ShowLigandTooltip = true });
+
+            }
+            else if ((MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.LNTA4Plus ||
+                MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateCoupling48 ||
+                MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateLNTA48) &&
+                (sizeassy.SelectedKit == "His-tag Capture"))
+            {
+                sizeassy.SamplesInSize.Add(new SampleSize { Sample = "His-tagged protein", ConcentrationEdit = "100", Concentration = "100", SampleNr = sizeassy.SelectedSampleNumber, ShowLigandTooltip = false });
+
+            }
+            else if ((MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.LNTA4Plus ||
+                MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateCoupling48 ||
+                MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateLNTA48) &&
+                (sizeassy.SelectedKit != "His-tag Capture"))
+            {
+                sizeassy.SamplesInSize.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand, ConcentrationEdit = "50", Concentration = "50", SampleNr = sizeassy.SelectedSampleNumber, ShowLigandTooltip = true });
+
+            }
+            else if (MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateCapture88)
+            {
+                sizeassy.SamplesInSize.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand, ConcentrationEdit = "200", Concentration = "200", SampleNr = sizeassy.SelectedSampleNumber, ShowLigandTooltip = true });
+
+            }
+            else if (MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.SA4Plus)
+            {
+                sizeassy.SamplesInSize.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand, ConcentrationEdit = "500", Concentration = "500", SampleNr = sizeassy.SelectedSampleNumber, ShowLigandTooltip = true });
+
+            }
+
+
+
+            // Uses the last row of SamplesInSize. If no branch added one, this repeats the
+            // previous row, and on an empty list Last throws.
+            ObservableCollection<AssaySample> SampleCollection = selectedAssay.SampleList;
+            AssaySample sampleToInsert = new AssaySample()
+            {
+                Name = sizeassy.SamplesInSize.Last().Sample,
+                Sample = new List<Ingredient>() { new Ingredient() { Concentration = Convert.ToDouble(sizeassy.SamplesInSize.Last().ConcentrationEdit) * 1E-9 /*Assay Concentration, not final Sample Concentration (1:1 coupling)*/, MolecularWeight = 20.0 } },
+                Solution = GlobalParameters.RunningBuffer,
+                SourceAssay = selectedAssay,
+                Type = sizeassy.SelectedKit == "His-tag Capture" ? DefinedParameters.SampleTypeList[7] : DefinedParameters.SampleTypeList[3]
+            };
+            SampleCollection.Add(sampleToInsert);
+        }
+
+        public event EventHandler CanExecuteChanged;
+
+        #endregion
+
+        #endregion
+    }
+}

@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Windows.Input;
+using Build.Common.Enums;
+using Build.Common.PropertyClasses;
+using Build.Common.PropertyClasses.Project.Size;
+using Build.Common.PropertyClasses.Project.Temperature;
+using Build.Common.PropertyClasses.Project.ScriptClasses.Parameters;
+using Build.Common.PropertyClasses.Project.SampleClasses;
+
+
+namespace Build.ViewModel.Commands.Project
+{
+    /// <summary>
+    /// Adds a sample to a temperature assay with a chip-dependent default concentration in nM. On a
+    /// 48-position autosampler it also resizes the entry of type Id 8.
+    /// </summary>
+    public class CmdAddSampleTemperature : ICommand
+    {
+
+        #region Methods
+
+        #region ICommand Members
+
+        public bool CanExecute(object parameter)
+        {
+            Assay assay = parameter as Assay;
+            if (assay == null) { return false; }
+            if (assay.Type != FileType.Temperature) { return false; }
+            return true;
+        }
+
+        public void Execute(object parameter)
+        {
+            Assay selectedAssay = parameter as Assay;
+
+            // First throws if no temperature assay has the selected name.
+            TemperatureAssay tempassay = MainViewModel.VMProject.ProjectSelection.TemperatureAssayCollection.First(x => x.Name == selectedAssay.Name);
+            tempassay.SelectedSampleNumber++;
+
+            if ((MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateCoupling16Plus ||
+                MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateLNTA16 ||
+                MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateCoupling4Plus))
+            {
+                tempassay.SamplesInTemperature.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand, ConcentrationEdit = "500", Concentration = "500", SampleNr = tempassay.SelectedSampleNumber });
+            }
+            else if ((MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.LNTA4Plus ||
+                MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateCoupling48 ||
+                MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateLNTA48))
+            {
+                tempassay.SamplesInTemperature.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand, ConcentrationEdit = "50", Concentration = "50", SampleNr = tempassay.SelectedSampleNumber });
+            }
+            else if (MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateCapture88)
+            {
+                tempassay.SamplesInTemperature.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand, ConcentrationEdit = "200", Concentration = "200", SampleNr = tempassay.SelectedSampleNumber });
+            }
+            else if (MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.SA4Plus)
+            {
+                // SA4Plus defaults to 100 here, while the sizing command uses 500 for this chip.
+                tempassay.SamplesInTemperature.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand, ConcentrationEdit = "100", Concentration = "100", SampleNr = tempassay.SelectedSampleNumber });
+            }
+
+            ObservableCollection<AssaySample> SampleCollection = selectedAssay.SampleList;
+            AssaySample sampleToInsert = new AssaySample()
+            {
+                Name = tempassay.SamplesInTemperature.Last().Sample,
+                Sample = new List<Ingredient>() { new Ingredient() { Concentration = Convert.ToDouble(tempassay.SamplesInTemperature.Last().ConcentrationEdit) * 1E-9, MolecularWeight = 20.0 } },
+                Solution = GlobalParameters.RunningBuffer,
+                SourceAssay = selectedAssay,
+                Type = DefinedParameters.SampleTypeList[3]
+            };
+            SampleCollection.Add(sampleToInsert);
+
+            if (MainViewModel.VMProject.ProjectSelection.IsAutosampler48)
+            {
+                // 150 is reserved per sample: 3 samples give 450 injected. Up to 1265 a dead
+                // volume of 15 is added (450 becomes 465); above it 1500 is added, so 9 samples
+                // give 1350 + 1500 = 2850.
+                int vol = tempassay.SelectedSampleNumber * 150;
+                int actualvol = vol;
+                int DeadVolume = 15;
+                if (vol <= 1265)
+                {
+                    actualvol = vol + 15;
+                    DeadVolume = 15;
+                }
+                else if (vol > 1265)
+                {
+                    actualvol = vol + 1500;
+                    DeadVolume = 1500;
+                }
+                // First throws unless the list already holds a sample with type Id 8.
+                selectedAssay.SampleList.First(x => x.Type.Id == 8).Volume = actualvol;
+                selectedAssay.SampleList.First(x => x.Type.Id == 8).InjectionVolume = vol;
+                selectedAssay.SampleList.First(x => x.Type.Id == 8).DeadVolume = DeadVolume;
+            }
+        }
+
+        public event EventHandler CanExecuteChanged;
+
+        #endregion
+
+        #endregion
+    }
+
+}

@@ -1,0 +1,114 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Windows;
+using System.Windows.Input;
+using Build.Common.FileAccess;
+using Build.Common.PropertyClasses;
+using Build.Common.PropertyClasses.Project;
+using System.IO;
+using System.Threading.Tasks;
+using Build.Common.PropertyClasses.Project.Passivation;
+using Build.Common.PropertyClasses.Project.Channel;
+using Build.Common.Enums;
+
+namespace Build.ViewModel.Commands.Project
+{
+    /// <summary>
+    /// Creates a new empty project in this window if none is loaded, otherwise in a new instance of
+    /// the program.
+    /// </summary>
+    public class CmdNewProject : ICommand
+    {
+        private readonly IFileSystem _fileSystem;
+
+        public bool CanExecute(object parameter)
+        {
+            return true;
+        }
+
+        public CmdNewProject(IFileSystem fileSystem)
+        {
+            _fileSystem = fileSystem;
+        }
+
+        public void Execute(object parameter)
+        {
+            if (Directory.Exists(MainViewModel.VMSettings.FileSaveOptions.SavingFolder) == false)
+            {
+                MainViewModel.VMSettings.FileSaveOptions.SavingFolder = @"C:\";
+            }
+            if (MainViewModel.VMProject.LoadedProjects.Count == 0)
+            {
+                MainViewModel.VMVisualStates.VisualStates.IsBusy = true;
+                var project = new ProjectContainer();
+                // The name lookup runs off the UI thread. The autosampler, DRX2 and plate settings
+                // are copied from the current selection before the new project replaces it.
+                var task = Task.Factory.StartNew(() =>
+                {
+                    var newProjectName =
+                        HelperForOpenSave.GetNewProjectName(_fileSystem, MainViewModel.VMSettings.FileSaveOptions.SavingFolder);
+                    project = GetEmptyProject(newProjectName);
+                    
+                    project.IsAutosampler48 = MainViewModel.VMProject.ProjectSelection.IsAutosampler48;
+                    project.IsDRX2 = MainViewModel.VMProject.ProjectSelection.IsDRX2;
+                    project.Selected96Plate = MainViewModel.VMProject.ProjectSelection.Selected96Plate;
+                    MainViewModel.VMProject.ProjectSelection = project;
+                    MainViewModel.VMProject.LoadedProjects.Add(project);
+                    project.AssayCollection.Clear();
+                    project.KineticSizingAssayCollection.Clear();
+                    project.SizeAssayCollection.Clear();
+                    project.TitrationAssayCollection.Clear();
+                    project.TemperatureAssayCollection.Clear();
+                    project.VentAssayCollection.Clear();
+                    project.PassivationAssayCollection.Clear();
+                    project.ChannelAssayCollection.Clear();
+                    MainViewModel.VMVisualStates.VisualStates.IsBusy = false;
+                });
+                // Navigation and loading of default assays must run on the UI thread, and only
+                // after the task succeeds. If the task faults, IsBusy is never reset.
+                task.ContinueWith((antecedent) =>
+                {
+                    MainViewModel.VMNavigation.CmdNavigate.Execute("/Pages/NewProjectScreen.xaml");
+                    // The defaults are a common entry, a non-deletable Channel 1, and Passivation.
+                    MainViewModel.VMProject.CmdLoadAssay.Execute(new Assay { Name = "Common", Type = FileType.Unselected });
+                    MainViewModel.VMProject.CmdLoadAssay.Execute(new ChannelAssay { Name = "Channel 1", Type = FileType.Channel, ChannelNr = 1, IsChannel1 = true, IsChannel2 = false, IsChannel3 = false, IsChannel4 = false, IsDeleteable = false });
+                    MainViewModel.VMProject.CmdLoadAssay.Execute(new PassivationAssay { Name = "Passivation", Type = FileType.Passivation });
+                    // First throws if no channel assay was loaded.
+                    project.SelectedAssay = MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.Channel);
+                }, System.Threading.CancellationToken.None, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.FromCurrentSynchronizationContext());
+            }
+            else
+            {
+                Process newMyBuildDevice = new Process();
+                ProcessStartInfo startNewMyBuildDevice = new ProcessStartInfo();
+                startNewMyBuildDevice.WindowStyle = ProcessWindowStyle.Hidden;
+                startNewMyBuildDevice.FileName = (AppDomain.CurrentDomain.BaseDirectory) + "Build.exe";
+                // The argument order is new, IsAutosampler48, plate name with spaces removed,
+                // IsDRX2. The new process must parse them in that order, and Selected96Plate must
+                // not be null.
+                startNewMyBuildDevice.Arguments = "new " + MainViewModel.VMProject.ProjectSelection.IsAutosampler48 + " " +
+                    MainViewModel.VMProject.ProjectSelection.Selected96Plate.Replace(" ", "") + " " +
+                    MainViewModel.VMProject.ProjectSelection.IsDRX2;
+                newMyBuildDevice.StartInfo = startNewMyBuildDevice;
+                newMyBuildDevice.Start();
+            }
+        }
+
+        /// <summary>
+        /// Returns an unsaved project with the given name, stamped with the current time.
+        /// </summary>
+        public ProjectContainer GetEmptyProject(string parameter)
+        {
+            var projectContainer = new ProjectContainer()
+            {
+                ProjectName = parameter,
+                CreationDate = DateTime.Now,
+                IsProjectSaved = false
+            };
+            return projectContainer;
+        }
+
+        public event EventHandler CanExecuteChanged;
+    }
+}

@@ -1,0 +1,66 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Input;
+using Build.Common;
+using Build.Common.Enums;
+using Build.Common.PropertyClasses;
+using Build.Common.PropertyClasses.Project;
+using Build.Common.PropertyClasses.Project.SampleClasses;
+using Build.Common.PropertyClasses.Project.Vent;
+
+namespace Build.ViewModel.Commands.Project
+{
+    /// <summary>
+    /// Sets the vent step's run time and, for a surface reset, makes sure the size assay carries a
+    /// regeneration vial.
+    /// </summary>
+    public class CmdUpdatePlotAndAutosamplerVent : ICommand
+    {
+        #region Implementation of ICommand
+
+        public event EventHandler CanExecuteChanged;
+
+        public bool CanExecute(object parameter)
+        {
+            return true;
+        }
+
+        public void Execute(object parameter)
+        {
+            // Fails on a non-Assay parameter; an unknown name returns before anything is changed.
+            VentAssay assay = MainViewModel.VMProject.ProjectSelection.VentAssayCollection.FirstOrDefault(x => x.Name == (parameter as Assay).Name);
+            if (assay == null) return;
+            // A surface reset takes ten minutes, otherwise two.
+            MainViewModel.VMProject.ProjectSelection.SelectedAssay.RunTime = assay.IsResetSurface ? "0:10" : "0:02";
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
+            MainViewModel.VMProject.ProjectSelection.SelectedAssay.SampleList.Clear();
+            if (assay.IsResetSurface)
+            {
+                AssaySample regenerationSolution = GetRegenerationVialItem(
+                MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.Size));
+                // Sample type id 1 marks a regeneration vial, so the vial is added only when none
+                // is there yet, keeping one at most; First throws if the project holds no size
+                // assay.
+                if (MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.Size).SampleList.All(x => x.Type.Id != 1))
+                {
+                    MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.Size).SampleList.Add(regenerationSolution);
+
+                }
+            }
+        }
+
+        /// <summary>
+        /// Builds a regeneration vial that points back to the given assay.
+        /// </summary>
+        private static AssaySample GetRegenerationVialItem(Assay commonAssay)
+        {
+            AssaySample assaySample = new AssaySample() { Type = DefinedParameters.SampleTypeList[1], Name = "Regeneration solution", SourceAssay = commonAssay };
+           
+                return assaySample;
+           
+        }
+
+        #endregion
+    }
+}
