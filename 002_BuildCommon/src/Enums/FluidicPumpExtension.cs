@@ -50,7 +50,7 @@ namespace Build.Common.Enums
             }
         }
 
-        public static FluidicPump GetFluidicPumpFromShortName(string shortName)
+        public static FluidicPump GetFluidicPumpFromShortName(this string shortName)
         {
             foreach (var fluidicPump in (FluidicPump[])System.Enum.GetValues(typeof(FluidicPump)))
             {

@@ -9,7 +9,7 @@ namespace Build.Common.MathExtensions
         /// Math.Round(), but ignores leading zeros and fractional decimal places.
         /// At least one significant number will be maintained.
         /// </summary>
-        public static double Round(double value, int significantFigures = 1)
+        public static double Round(this double value, int significantFigures = 1)
         {
             if (significantFigures < 1)
             {

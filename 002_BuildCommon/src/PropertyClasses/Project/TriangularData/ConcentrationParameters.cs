@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Documents;
 using System.Windows.Media.Animation;
-using Build.Common.Simulation.EquationSystems;
 using System.Linq;
 
 namespace Build.Common.PropertyClasses.Project.TriangularData

@@ -1,4 +1,3 @@
-using Build.Common.Simulation.EquationSystems;
 using System;
 
 namespace Build.Common.PropertyClasses.Project.TriangularData

@@ -1,0 +1,59 @@
+using System.IO;
+using Build.Common.FileAccess;
+using Build.Common.PropertyClasses.Project.TriangularData;
+using Build.Common.PropertyClasses.Project.ValueWithUnitData;
+using Xunit;
+
+namespace Build.Tests
+{
+    public class CommonBasicsTests
+    {
+        [Fact]
+        public void NewProjectNameFollowsTheHighestNumberInTheFolder()
+        {
+            var folder = TestFolders.NewEmptyFolder();
+            Assert.Equal("new assay 1", HelperForOpenSave.GetNewProjectName(new FileSystem(), folder));
+
+            File.WriteAllText(Path.Combine(folder, "new assay 3.dbb"), "");
+            File.WriteAllText(Path.Combine(folder, "new assay 7.DBB"), "");
+            File.WriteAllText(Path.Combine(folder, "new assay 9.txt"), "");
+            Assert.Equal("new assay 8", HelperForOpenSave.GetNewProjectName(new FileSystem(), folder));
+        }
+
+        [Fact]
+        public void ValuesWithUnitAreStoredInTheStandardUnitAndShownWithTheBestPrefix()
+        {
+            var volume = new VolumeData { VolumeWithUnit = "2 ml" };
+            Assert.Equal(2000, volume.Volume, 6);
+            Assert.Equal("2 ml", volume.VolumeWithUnit);
+
+            var concentration = new ConcentrationData { ConcentrationWithUnit = "50" };
+            Assert.Equal(50, concentration.Concentration, 6);
+            concentration.ConcentrationWithUnit = "20 nM";
+            Assert.Equal(2e-8, concentration.Concentration, 15);
+
+            // An exponent beyond the allowed range leaves the value as it was.
+            concentration.ConcentrationWithUnit = "5e3 M";
+            Assert.Equal(2e-8, concentration.Concentration, 15);
+
+            var time = new TimeData { TimeWithUnit = "2 min" };
+            Assert.Equal("2 min", time.TimeWithUnit);
+        }
+
+        [Fact]
+        public void KineticsParametersKeepTheirLimitsAndComputeTheThirdValue()
+        {
+            var parameters = new KineticsParameters();
+            parameters.SetLimitsOnRate(1e3, 1e7);
+            parameters.OnRate = 1e9;
+            Assert.Equal(1e7, parameters.OnRate);
+
+            parameters.OnRate = 1e6;
+            parameters.OffRate = 1e-3;
+            Assert.Equal(1e-9, parameters.DissociationConstant, 15);
+
+            parameters.ThrowExceptionUponLimitViolation = true;
+            Assert.Throws<System.ComponentModel.DataAnnotations.ValidationException>(() => parameters.OnRate = 1);
+        }
+    }
+}
