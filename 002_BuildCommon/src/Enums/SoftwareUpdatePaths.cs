@@ -1,4 +1,4 @@
-using AlnoviaSoftwareUpdate;
+using DbsSoftwareUpdate;
 
 namespace Build.Common.Enums
 {

@@ -1,8 +1,6 @@
 namespace Build.Common.PropertyClasses.Project.Kinetic
 {
-    using FirstFloor.ModernUI.Presentation;
     using PropertyClasses.Project.ScriptClasses.Assays;
-    using PropertyClasses.Project.Assays.Sandwich;
     using PropertyClasses.Project.ConcentrationRangeGeneration;
     using PropertyClasses.Project.Simulations;
     using PropertyClasses.Project.ValueWithUnitData;
@@ -20,7 +18,6 @@ namespace Build.Common.PropertyClasses.Project.Kinetic
     using Enums;
     using SampleClasses;
     using TriangularData;
-    using Helper;
     using Path = System.IO.Path;
 
     [Serializable]

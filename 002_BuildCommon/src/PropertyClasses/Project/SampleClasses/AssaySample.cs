@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using Build.Common.PropertyClasses.Project.HelperClasses;
 using Build.Common.PropertyClasses.Project.ScriptClasses.Parameters;
 
 namespace Build.Common.PropertyClasses.Project.SampleClasses

@@ -1,5 +1,4 @@
 using Build.Common.Enums;
-using Build.Common.PropertyClasses.Misc;
 using Build.Common.PropertyClasses.Project.SampleClasses;
 using Build.Common.PropertyClasses.Project.ScriptClasses.Assays;
 using Build.Common.PropertyClasses.Project.ScriptClasses.Parameters;
@@ -7,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using WpfApp1;
 
 namespace Build.Common.PropertyClasses.Project.Size
 {

@@ -15,7 +15,6 @@ using Build.Common.PropertyClasses.Project.ScriptClasses.Parameters;
 using Build.Common.PropertyClasses.Project.Simulations;
 using Build.Common.PropertyClasses.Project.TriangularData;
 using Build.Common.PropertyClasses.Project.ValueWithUnitData;
-using Build.Common.Utils;
 
 namespace Build.Common.PropertyClasses.Project.Titration
 {

@@ -6,15 +6,6 @@ using System.Linq;
 using System.Xml.Linq;
 using Build.Common.PropertyClasses.Project.SampleClasses;
 using Build.Common.PropertyClasses.Project.ScriptClasses.Bricks;
-using Build.Common.ViewClasses.UserControls.BuildingBlocks;
-using TS.Devices.SPR.MachineHandling.Enums;
-using TS.Devices.SPR.MachineHandling.ScriptItems;
-using NotifyPropertyChangedInfrastructure;
-using Build.Common.Converters;
-using Build.Common.ErrorDescriptions;
-using Build.Common.Exceptions;
-using Build.Common.Helpers;
-using Build.Common.Resources.Language;
 
 namespace Build.Common.PropertyClasses.Project.ScriptClasses.Blocks
 {

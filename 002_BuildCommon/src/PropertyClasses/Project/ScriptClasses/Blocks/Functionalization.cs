@@ -1,5 +1,3 @@
-using Build.Common.Analysis;
-using Build.Common.Devices;
 using Build.Common.PropertyClasses.Project.SampleClasses;
 using Build.Common.PropertyClasses.Project.ScriptClasses.Bricks;
 using Build.Common.PropertyClasses.Project.ScriptClasses.Parameters;
@@ -23,7 +21,7 @@ namespace Build.Common.PropertyClasses.Project.ScriptClasses.Blocks
 
         private SamplePickup samplePickup;
         private NeedleCleaning needleCleaning;
-        private Regeneration regeneration;
+        private Bricks.Regeneration regeneration;
         private ChannelCleaning channelCleaning;
 
         /// <summary>
@@ -167,7 +165,7 @@ namespace Build.Common.PropertyClasses.Project.ScriptClasses.Blocks
                 Dispense = 1000,
                 WithAir = true
             };
-            regeneration = new Regeneration();
+            regeneration = new Bricks.Regeneration();
         }
 
         /// <summary>

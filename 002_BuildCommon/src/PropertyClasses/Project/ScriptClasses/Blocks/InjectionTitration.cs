@@ -1,5 +1,3 @@
-using Build.Common.Analysis;
-using Build.Common.Devices;
 using Build.Common.PropertyClasses.Project.SampleClasses;
 using Build.Common.PropertyClasses.Project.ScriptClasses.Bricks;
 using Build.Common.PropertyClasses.Project.ScriptClasses.Parameters;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using Build.Common.BuildScript;
 using Build.Common.PropertyClasses.Project.ScriptClasses.Bricks;
 using Build.Common.PropertyClasses.Project.ScriptClasses.Parameters;
 using Build.Common.PropertyClasses.Project.SampleClasses;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Build.Common.BuildScript;
 using Build.Common.PropertyClasses.Project.SampleClasses;
 using Build.Common.PropertyClasses.Project.ScriptClasses.Bricks;
 using Build.Common.PropertyClasses.Project.ScriptClasses.Parameters;

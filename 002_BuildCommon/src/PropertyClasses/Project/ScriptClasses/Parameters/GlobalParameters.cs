@@ -4,11 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Build.Common.Device;
 using Build.Common.Enums;
-using Build.Common.Instrument;
-using Build.Common.PropertyClasses.Device;
 using Build.Common.PropertyClasses.Project.SampleClasses;
-using Build.Common.PropertyClasses.Project.ScriptClasses.ScriptCommand;
-using Build.ToBeReviewedAndOrTransplanted;
 
 namespace Build.Common.PropertyClasses.Project.ScriptClasses.Parameters
 {

@@ -1,7 +1,5 @@
 using System;
 using Build.Common.Device;
-using Build.Common.PropertyClasses.Device;
-using Build.Interface;
 using DbsSoftwareUpdate;
 using Delimon.Win32.IO;
 

@@ -1,0 +1,485 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Runtime.Serialization.Formatters.Binary;
+using Build.Common.Enums;
+using Build.Common.PropertyClasses.Project;
+using Build.Common.PropertyClasses.Project.SampleClasses;
+using Build.Common.PropertyClasses.Project.ScriptClasses.Blocks;
+using Build.Common.PropertyClasses.Project.ScriptClasses.Parameters;
+
+namespace Build.Common.PropertyClasses
+{
+    /// <summary>
+    /// The base of every assay of a project and the item of the assay trees. Marked serializable
+    /// because assays are deep-copied with a BinaryFormatter round trip; the project it belongs to
+    /// is not part of that copy.
+    /// </summary>
+    [Serializable]
+    public class Assay : INotifyPropertyChanged
+    {
+        private string _name;
+        private FileType _type;
+        private string _path;
+        private ObservableCollection<Assay> _subItems;
+        [NonSerialized]
+        private ProjectContainer _project;
+        protected SwitchBuildScriptBlock _scriptClass;
+        private string _runTime;
+        private bool _isDeleteable;
+        private bool _canBeRemoved;
+        private bool _isDefaultAssay;
+        private string _key;
+        private int _channelNr;
+        private bool _isChannel1;
+        private bool _isChannel2;
+        private bool _isChannel3;
+        private bool _isChannel4;
+        private ObservableCollection<AssaySample> _sampleList;
+        private ObservableCollection<VialParametersItem> _vialParameters;
+        private VialParametersItem _selectedVialParameters;
+        private string _selectedMainTab;
+        private string _timeTotal;
+        private string _aosTotal;
+        private string _massTotal;
+        private int[] _electrode1;
+        private int[] _electrode2;
+        private int[] _electrode3;
+        private int[] _electrode4;
+        private int[] _electrode5;
+        private int[] _electrode6;
+        private List<int[]> _electrodeNr;
+
+        public Assay()
+        {
+            _name = "";
+            _path = "";
+            _subItems = new ObservableCollection<Assay>();
+            _runTime = "0:00";
+            // Assays can be deleted and removed unless their creator says otherwise.
+            _isDeleteable = true;
+            _canBeRemoved = true;
+            _key = Guid.NewGuid().ToString();
+            _sampleList = new ObservableCollection<AssaySample>();
+            _vialParameters = new ObservableCollection<VialParametersItem>();
+            _selectedMainTab = MainTabs.Properties;
+            _timeTotal = "0";
+            _aosTotal = "0";
+            _massTotal = "0";
+            _electrode1 = new int[2];
+            _electrode2 = new int[2];
+            _electrode3 = new int[2];
+            _electrode4 = new int[2];
+            _electrode5 = new int[2];
+            _electrode6 = new int[2];
+            _electrodeNr = new List<int[]>();
+        }
+
+        public string Name
+        {
+            get { return _name; }
+            set
+            {
+                if (value != _name)
+                {
+                    _name = value;
+                    OnPropertyChanged("Name");
+                }
+            }
+        }
+
+        public FileType Type
+        {
+            get { return _type; }
+            set
+            {
+                if (value != _type)
+                {
+                    _type = value;
+                    OnPropertyChanged("Type");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The file or folder of a tree item; empty for an assay that was never saved.
+        /// </summary>
+        public string Path
+        {
+            get { return _path; }
+            set
+            {
+                if (value != _path)
+                {
+                    _path = value;
+                    OnPropertyChanged("Path");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The children of a folder item of the assay trees.
+        /// </summary>
+        public ObservableCollection<Assay> SubItems
+        {
+            get { return _subItems; }
+            set
+            {
+                if (value != _subItems)
+                {
+                    _subItems = value;
+                    OnPropertyChanged("SubItems");
+                }
+            }
+        }
+
+        public ProjectContainer Project
+        {
+            get { return _project; }
+            set
+            {
+                if (value != _project)
+                {
+                    _project = value;
+                    OnPropertyChanged("Project");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The script block that the instrument runs for this assay.
+        /// </summary>
+        public SwitchBuildScriptBlock ScriptClass
+        {
+            get { return _scriptClass; }
+            set
+            {
+                if (value != _scriptClass)
+                {
+                    _scriptClass = value;
+                    OnPropertyChanged("ScriptClass");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The run time as "h:mm".
+        /// </summary>
+        public string RunTime
+        {
+            get { return _runTime; }
+            set
+            {
+                if (value != _runTime)
+                {
+                    _runTime = value;
+                    OnPropertyChanged("RunTime");
+                }
+            }
+        }
+
+        public bool IsDeleteable
+        {
+            get { return _isDeleteable; }
+            set
+            {
+                if (value != _isDeleteable)
+                {
+                    _isDeleteable = value;
+                    OnPropertyChanged("IsDeleteable");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Whether the tree item may be removed from its tree.
+        /// </summary>
+        public bool CanBeRemoved
+        {
+            get { return _canBeRemoved; }
+            set
+            {
+                if (value != _canBeRemoved)
+                {
+                    _canBeRemoved = value;
+                    OnPropertyChanged("CanBeRemoved");
+                }
+            }
+        }
+
+        public bool IsDefaultAssay
+        {
+            get { return _isDefaultAssay; }
+            set
+            {
+                if (value != _isDefaultAssay)
+                {
+                    _isDefaultAssay = value;
+                    OnPropertyChanged("IsDefaultAssay");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Identifies the assay within its project; a new assay gets a new key.
+        /// </summary>
+        public string Key
+        {
+            get { return _key; }
+            set
+            {
+                if (value != _key)
+                {
+                    _key = value;
+                    OnPropertyChanged("Key");
+                }
+            }
+        }
+
+        public int ChannelNr
+        {
+            get { return _channelNr; }
+            set
+            {
+                if (value != _channelNr)
+                {
+                    _channelNr = value;
+                    OnPropertyChanged("ChannelNr");
+                }
+            }
+        }
+
+        public bool IsChannel1
+        {
+            get { return _isChannel1; }
+            set
+            {
+                if (value != _isChannel1)
+                {
+                    _isChannel1 = value;
+                    OnPropertyChanged("IsChannel1");
+                }
+            }
+        }
+
+        public bool IsChannel2
+        {
+            get { return _isChannel2; }
+            set
+            {
+                if (value != _isChannel2)
+                {
+                    _isChannel2 = value;
+                    OnPropertyChanged("IsChannel2");
+                }
+            }
+        }
+
+        public bool IsChannel3
+        {
+            get { return _isChannel3; }
+            set
+            {
+                if (value != _isChannel3)
+                {
+                    _isChannel3 = value;
+                    OnPropertyChanged("IsChannel3");
+                }
+            }
+        }
+
+        public bool IsChannel4
+        {
+            get { return _isChannel4; }
+            set
+            {
+                if (value != _isChannel4)
+                {
+                    _isChannel4 = value;
+                    OnPropertyChanged("IsChannel4");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The samples of the assay.
+        /// </summary>
+        public ObservableCollection<AssaySample> SampleList
+        {
+            get { return _sampleList; }
+            set
+            {
+                if (value != _sampleList)
+                {
+                    _sampleList = value;
+                    OnPropertyChanged("SampleList");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The vials that the assay uses in the autosampler.
+        /// </summary>
+        public ObservableCollection<VialParametersItem> VialParameters
+        {
+            get { return _vialParameters; }
+            set
+            {
+                if (value != _vialParameters)
+                {
+                    _vialParameters = value;
+                    OnPropertyChanged("VialParameters");
+                }
+            }
+        }
+
+        public VialParametersItem SelectedVialParameters
+        {
+            get { return _selectedVialParameters; }
+            set
+            {
+                if (value != _selectedVialParameters)
+                {
+                    _selectedVialParameters = value;
+                    OnPropertyChanged("SelectedVialParameters");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The tab shown for the assay, one of MainTabs.
+        /// </summary>
+        public string SelectedMainTab
+        {
+            get { return _selectedMainTab; }
+            set
+            {
+                if (value != _selectedMainTab)
+                {
+                    _selectedMainTab = value;
+                    OnPropertyChanged("SelectedMainTab");
+                }
+            }
+        }
+
+        public string TimeTotal
+        {
+            get { return _timeTotal; }
+            set
+            {
+                if (value != _timeTotal)
+                {
+                    _timeTotal = value;
+                    OnPropertyChanged("TimeTotal");
+                }
+            }
+        }
+
+        public string AosTotal
+        {
+            get { return _aosTotal; }
+            set
+            {
+                if (value != _aosTotal)
+                {
+                    _aosTotal = value;
+                    OnPropertyChanged("AosTotal");
+                }
+            }
+        }
+
+        public string MassTotal
+        {
+            get { return _massTotal; }
+            set
+            {
+                if (value != _massTotal)
+                {
+                    _massTotal = value;
+                    OnPropertyChanged("MassTotal");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Each electrode is a pair {electrode number, 0}; an unused electrode is {0, 0}.
+        /// </summary>
+        public int[] Electrode1
+        {
+            get { return _electrode1; }
+            set { _electrode1 = value; OnPropertyChanged("Electrode1"); }
+        }
+
+        public int[] Electrode2
+        {
+            get { return _electrode2; }
+            set { _electrode2 = value; OnPropertyChanged("Electrode2"); }
+        }
+
+        public int[] Electrode3
+        {
+            get { return _electrode3; }
+            set { _electrode3 = value; OnPropertyChanged("Electrode3"); }
+        }
+
+        public int[] Electrode4
+        {
+            get { return _electrode4; }
+            set { _electrode4 = value; OnPropertyChanged("Electrode4"); }
+        }
+
+        public int[] Electrode5
+        {
+            get { return _electrode5; }
+            set { _electrode5 = value; OnPropertyChanged("Electrode5"); }
+        }
+
+        public int[] Electrode6
+        {
+            get { return _electrode6; }
+            set { _electrode6 = value; OnPropertyChanged("Electrode6"); }
+        }
+
+        /// <summary>
+        /// The electrodes in use, in the order Electrode1 to Electrode6.
+        /// </summary>
+        public List<int[]> ElectrodeNr
+        {
+            get { return _electrodeNr; }
+            set { _electrodeNr = value; OnPropertyChanged("ElectrodeNr"); }
+        }
+
+        /// <summary>
+        /// The settings of the project that the scripts are built with.
+        /// </summary>
+        protected static ProjectSettings MyProjectSettings
+        {
+            get { return GlobalParameters.MyProjectSettings; }
+        }
+
+        /// <summary>
+        /// A deep copy of the parameters, so that the assay's changes leave the global ones as
+        /// they are.
+        /// </summary>
+        protected static TrmParameters GetTrmParameterCopy(TrmParameters parameters, bool isReference)
+        {
+            return GlobalParameters.GetTrmParameterCopy(parameters, isReference);
+        }
+
+        public override string ToString()
+        {
+            return Name;
+        }
+
+        [field: NonSerialized]
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+    }
+}
