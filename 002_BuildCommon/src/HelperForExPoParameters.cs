@@ -1,3 +1,4 @@
+using Build.Common.Enums;
 using Build.Common.PropertyClasses.Project.KineticSizing;
 using Build.Common.PropertyClasses.Project.Temperature;
 using Build.Common.PropertyClasses.Project.Titration;
@@ -15,10 +16,8 @@ namespace Build.Common
         /// <param name="assay">Kinetic Assay</param>
         public static void SetExPoParametersForKinetics(KineticSizingAssay assay)
         {
-            // Any measurement other than exactly "Dynamic Mode" falls to the LED branch, including
-            // null or a differently cased name, because the comparison is ordinal and
-            // case-sensitive.
-            if (assay.SelectedMeasurement == "Dynamic Mode")
+            // Any measurement other than the dynamic mode falls to the LED branch.
+            if (assay.SelectedMeasurement.ToUiString() == "Dynamic Mode")
             {
                 assay.AssocExPoValue = "1.8";
                 assay.AssocExPoUnit = "Mcps";
@@ -62,7 +61,7 @@ namespace Build.Common
         {
             // Titration sets only the stop-flow pattern. Other excitation values on the assay are
             // left unchanged.
-            if (assay.SelectedMeasurement == "Dynamic Mode")
+            if (assay.SelectedMeasurement.ToUiString() == "Dynamic Mode")
             {
                 assay.StopFlowExPoValue = "1.8";
                 assay.StopFlowExPoUnit = "Mcps";
@@ -89,7 +88,7 @@ namespace Build.Common
         {
             // This follows the same rules as kinetics, with the melting pattern taking the place
             // of association and dissociation.
-            if (assay.SelectedMeasurement == "Dynamic Mode")
+            if (assay.SelectedMeasurement.ToUiString() == "Dynamic Mode")
             {
                 assay.MeltingExPoValue = "1.8";
                 assay.MeltingExPoUnit = "Mcps";

@@ -11,6 +11,12 @@ namespace Build.Common.Enums
         Sizing,
         Melting,
         PolymeraseActivity,
-        ConformationalChange
+        ConformationalChange,
+        // The kinetics assay compares these with the sample type ids of
+        // DefinedParameters.SampleTypeList, so they carry those ids.
+        Ligand = 3,
+        Analyte = 5,
+        Buffer = 6,
+        Capture = 7
     }
 }

@@ -15,6 +15,7 @@ namespace Build.Common.Enums
         MPC962,
         MPC2962,
         ENZ541,
-        ENZ801
+        ENZ801,
+        DefaultChip
     }
 }

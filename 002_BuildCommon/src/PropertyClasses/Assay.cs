@@ -8,6 +8,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using Build.Common.Enums;
 using Build.Common.PropertyClasses.Project;
 using Build.Common.PropertyClasses.Project.SampleClasses;
+using Build.Common.PropertyClasses.Project.ValueWithUnitData;
 using Build.Common.PropertyClasses.Project.ScriptClasses.Blocks;
 using Build.Common.PropertyClasses.Project.ScriptClasses.Parameters;
 
@@ -21,6 +22,8 @@ namespace Build.Common.PropertyClasses
     [Serializable]
     public class Assay : INotifyPropertyChanged
     {
+        public const double ONE_DALTON_IN_KILODALTON = 0.001;
+
         private string _name;
         private FileType _type;
         private string _path;
@@ -52,6 +55,25 @@ namespace Build.Common.PropertyClasses
         private int[] _electrode5;
         private int[] _electrode6;
         private List<int[]> _electrodeNr;
+        private string _selectedKit;
+        private MeasurementMode _selectedMeasurement;
+        private string _selectedTab;
+        private double _selectedConcentrationLigand;
+        private double _molecularWeightLigand;
+        private double _molecularWeightAnalyte;
+        private string _ligandSampleName;
+        private string _analyteSampleName;
+        private ObservableCollection<ConcentrationData> _concentrationLigandCollection;
+        private ObservableCollection<AssaySample> _vialParametersForLegend;
+        private int _samplesCount;
+        private bool _showLegend;
+        private string _deadVolume;
+        private string _molecularWeight;
+        private string _volumeTotal;
+        private string _volumeTotalWithoutDeadVolume;
+        private string _timeTotalAssociation;
+        private string _timeTotalDissociation;
+        private string _selectedPumpRate;
 
         public Assay()
         {
@@ -76,6 +98,19 @@ namespace Build.Common.PropertyClasses
             _electrode5 = new int[2];
             _electrode6 = new int[2];
             _electrodeNr = new List<int[]>();
+            _selectedKit = "";
+            _selectedTab = "";
+            _ligandSampleName = "";
+            _analyteSampleName = "";
+            _concentrationLigandCollection = new ObservableCollection<ConcentrationData>();
+            _vialParametersForLegend = new ObservableCollection<AssaySample>();
+            _deadVolume = "0";
+            _molecularWeight = "0";
+            _volumeTotal = "0";
+            _volumeTotalWithoutDeadVolume = "0";
+            _timeTotalAssociation = "0";
+            _timeTotalDissociation = "0";
+            _selectedPumpRate = "0";
         }
 
         public string Name
@@ -452,6 +487,253 @@ namespace Build.Common.PropertyClasses
             set { _electrodeNr = value; OnPropertyChanged("ElectrodeNr"); }
         }
 
+        public string SelectedKit
+        {
+            get { return _selectedKit; }
+            set
+            {
+                if (value != _selectedKit)
+                {
+                    _selectedKit = value;
+                    OnPropertyChanged("SelectedKit");
+                }
+            }
+        }
+
+        public MeasurementMode SelectedMeasurement
+        {
+            get { return _selectedMeasurement; }
+            set
+            {
+                if (value != _selectedMeasurement)
+                {
+                    _selectedMeasurement = value;
+                    OnPropertyChanged("SelectedMeasurement");
+                }
+            }
+        }
+
+        public string SelectedTab
+        {
+            get { return _selectedTab; }
+            set
+            {
+                if (value != _selectedTab)
+                {
+                    _selectedTab = value;
+                    OnPropertyChanged("SelectedTab");
+                }
+            }
+        }
+
+        public double SelectedConcentrationLigand
+        {
+            get { return _selectedConcentrationLigand; }
+            set
+            {
+                if (value != _selectedConcentrationLigand)
+                {
+                    _selectedConcentrationLigand = value;
+                    OnPropertyChanged("SelectedConcentrationLigand");
+                }
+            }
+        }
+
+        public double MolecularWeightLigand
+        {
+            get { return _molecularWeightLigand; }
+            set
+            {
+                if (value != _molecularWeightLigand)
+                {
+                    _molecularWeightLigand = value;
+                    OnPropertyChanged("MolecularWeightLigand");
+                }
+            }
+        }
+
+        public double MolecularWeightAnalyte
+        {
+            get { return _molecularWeightAnalyte; }
+            set
+            {
+                if (value != _molecularWeightAnalyte)
+                {
+                    _molecularWeightAnalyte = value;
+                    OnPropertyChanged("MolecularWeightAnalyte");
+                }
+            }
+        }
+
+        public string LigandSampleName
+        {
+            get { return _ligandSampleName; }
+            set
+            {
+                if (value != _ligandSampleName)
+                {
+                    _ligandSampleName = value;
+                    OnPropertyChanged("LigandSampleName");
+                }
+            }
+        }
+
+        public string AnalyteSampleName
+        {
+            get { return _analyteSampleName; }
+            set
+            {
+                if (value != _analyteSampleName)
+                {
+                    _analyteSampleName = value;
+                    OnPropertyChanged("AnalyteSampleName");
+                }
+            }
+        }
+
+        public ObservableCollection<ConcentrationData> ConcentrationLigandCollection
+        {
+            get { return _concentrationLigandCollection; }
+            set
+            {
+                if (value != _concentrationLigandCollection)
+                {
+                    _concentrationLigandCollection = value;
+                    OnPropertyChanged("ConcentrationLigandCollection");
+                }
+            }
+        }
+
+        public ObservableCollection<AssaySample> VialParametersForLegend
+        {
+            get { return _vialParametersForLegend; }
+            set
+            {
+                if (value != _vialParametersForLegend)
+                {
+                    _vialParametersForLegend = value;
+                    OnPropertyChanged("VialParametersForLegend");
+                }
+            }
+        }
+
+        public int SamplesCount
+        {
+            get { return _samplesCount; }
+            set
+            {
+                if (value != _samplesCount)
+                {
+                    _samplesCount = value;
+                    OnPropertyChanged("SamplesCount");
+                }
+            }
+        }
+
+        public bool ShowLegend
+        {
+            get { return _showLegend; }
+            set
+            {
+                if (value != _showLegend)
+                {
+                    _showLegend = value;
+                    OnPropertyChanged("ShowLegend");
+                }
+            }
+        }
+
+        public string DeadVolume
+        {
+            get { return _deadVolume; }
+            set
+            {
+                if (value != _deadVolume)
+                {
+                    _deadVolume = value;
+                    OnPropertyChanged("DeadVolume");
+                }
+            }
+        }
+
+        public string MolecularWeight
+        {
+            get { return _molecularWeight; }
+            set
+            {
+                if (value != _molecularWeight)
+                {
+                    _molecularWeight = value;
+                    OnPropertyChanged("MolecularWeight");
+                }
+            }
+        }
+
+        public string VolumeTotal
+        {
+            get { return _volumeTotal; }
+            set
+            {
+                if (value != _volumeTotal)
+                {
+                    _volumeTotal = value;
+                    OnPropertyChanged("VolumeTotal");
+                }
+            }
+        }
+
+        public string VolumeTotalWithoutDeadVolume
+        {
+            get { return _volumeTotalWithoutDeadVolume; }
+            set
+            {
+                if (value != _volumeTotalWithoutDeadVolume)
+                {
+                    _volumeTotalWithoutDeadVolume = value;
+                    OnPropertyChanged("VolumeTotalWithoutDeadVolume");
+                }
+            }
+        }
+
+        public string TimeTotalAssociation
+        {
+            get { return _timeTotalAssociation; }
+            set
+            {
+                if (value != _timeTotalAssociation)
+                {
+                    _timeTotalAssociation = value;
+                    OnPropertyChanged("TimeTotalAssociation");
+                }
+            }
+        }
+
+        public string TimeTotalDissociation
+        {
+            get { return _timeTotalDissociation; }
+            set
+            {
+                if (value != _timeTotalDissociation)
+                {
+                    _timeTotalDissociation = value;
+                    OnPropertyChanged("TimeTotalDissociation");
+                }
+            }
+        }
+
+        public string SelectedPumpRate
+        {
+            get { return _selectedPumpRate; }
+            set
+            {
+                if (value != _selectedPumpRate)
+                {
+                    _selectedPumpRate = value;
+                    OnPropertyChanged("SelectedPumpRate");
+                }
+            }
+        }
+
         /// <summary>
         /// The settings of the project that the scripts are built with.
         /// </summary>
@@ -467,6 +749,18 @@ namespace Build.Common.PropertyClasses
         protected static TrmParameters GetTrmParameterCopy(TrmParameters parameters, bool isReference)
         {
             return GlobalParameters.GetTrmParameterCopy(parameters, isReference);
+        }
+
+        /// <summary>
+        /// Works out a project's total time from the scripts of its assays. The XML worker, which
+        /// writes the scripts, hands its calculation in here; until it has, the time stays as it
+        /// is.
+        /// </summary>
+        public static Func<List<Assay>, ProjectContainer, string> NewTotalTimeCalculation;
+
+        protected static string GetNewTotalTime(List<Assay> assays, ProjectContainer project)
+        {
+            return NewTotalTimeCalculation != null ? NewTotalTimeCalculation(assays, project) : project.NewTotalTime;
         }
 
         public override string ToString()

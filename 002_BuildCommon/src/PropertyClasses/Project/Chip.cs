@@ -21,7 +21,7 @@ namespace Build.Common.PropertyClasses.Project
         private string _cControl;
         private bool _sizing;
         private List<string> _concentrationList;
-        private List<string> _hybridizationList;
+        private List<int> _hybridizationList;
         private ObservableCollection<LigandType> _ligandTypeList;
 
         public Chip()
@@ -33,7 +33,7 @@ namespace Build.Common.PropertyClasses.Project
             _cControl = "";
             // HybridizationList runs parallel to ConcentrationList.
             _concentrationList = new List<string>();
-            _hybridizationList = new List<string>();
+            _hybridizationList = new List<int>();
             _ligandTypeList = new ObservableCollection<LigandType>();
         }
 
@@ -141,7 +141,7 @@ namespace Build.Common.PropertyClasses.Project
             }
         }
 
-        public List<string> HybridizationList
+        public List<int> HybridizationList
         {
             get { return _hybridizationList; }
             set

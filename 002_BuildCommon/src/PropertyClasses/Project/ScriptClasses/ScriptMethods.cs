@@ -73,7 +73,7 @@ namespace Build.Common.PropertyClasses.Project.ScriptClasses
         /// Same as GetLoopParametersAsXElement but with an added assay_type child. The loop count
         /// is fixed at "1".
         /// </summary>
-        public static XElement GetAssayLoopParametersAsXElement(bool childOnly, bool itemFolded, string assayType)
+        public static XElement GetAssayLoopParametersAsXElement(bool childOnly, bool itemFolded, string assayType = "")
         {
             return new XElement("loop_parameters",
                 new XElement("Loop_parameter", "1"),
@@ -173,7 +173,7 @@ namespace Build.Common.PropertyClasses.Project.ScriptClasses
         /// XElement formats a double with XmlConvert, which is culture-independent. So 1.5 is
         /// written as "1.5" on every machine.
         /// </summary>
-        public static XElement GetWaitParametersAsXElement(double wait, bool childOnly)
+        public static XElement GetWaitParametersAsXElement(double wait, bool childOnly = true)
         {
             return new XElement("wait_parameters",
                 new XElement("wait_parameter", wait),
@@ -343,7 +343,7 @@ namespace Build.Common.PropertyClasses.Project.ScriptClasses
         /// Each sample's container position is converted to an index by an Autosampler set up for
         /// the chosen tray type.
         /// </summary>
-        public static XElement GetAutoSampleParamsAsXElement(bool isWithWellPlate, List<AssaySample> sampleList, bool autosamplerOrder, bool conditionalSample)                   
+        public static XElement GetAutoSampleParamsAsXElement(bool isWithWellPlate, List<AssaySample> sampleList, bool autosamplerOrder, bool conditionalSample = false)                   
         {
             var element = new XElement("autosampler_parameters");
             element.Add(GetTrayTypeAsXElement(isWithWellPlate),
@@ -377,7 +377,7 @@ namespace Build.Common.PropertyClasses.Project.ScriptClasses
         /// Single-position variant that takes the position key directly instead of from a sample
         /// container. Unlike the list variant, it lets the caller choose item_folded.
         /// </summary>
-        public static XElement GetAutoSampleParamsAsXElement(bool isWithWellPlate, string key, bool itemFolded, bool autosamplerOrder, bool conditionalSample)
+        public static XElement GetAutoSampleParamsAsXElement(bool isWithWellPlate, string key, bool itemFolded, bool autosamplerOrder, bool conditionalSample = false)
         {
             return new XElement("autosampler_parameters",
                 GetTrayTypeAsXElement(isWithWellPlate),
@@ -411,7 +411,7 @@ namespace Build.Common.PropertyClasses.Project.ScriptClasses
         /// The same flowRate is written for both pickup and dispense, so both directions always use
         /// one rate. The step is always marked child-only.
         /// </summary>
-        public static XElement GetFluidicParamsAsXElement(string flowRate, string volume, bool preCleanDeadVol, bool separateWAirBubble, bool speedPumpToArea, string type, string from, string to, bool continuePumping, string position, bool goToVol, string pumpType)
+        public static XElement GetFluidicParamsAsXElement(string flowRate, string volume, bool preCleanDeadVol, bool separateWAirBubble, bool speedPumpToArea, string type, string from, string to, bool continuePumping, string position, bool goToVol = false, string pumpType = "Syringe")
         {
             return new XElement("fluidic_parameters",
                 new XElement("Autofluidics_pickup_flow_ulmin", flowRate),

@@ -21,7 +21,7 @@ namespace Build.Common.PropertyClasses.Project.ScriptClasses.Blocks
         /// </summary>
         /// <param name="targetLigand"></param>
         /// <param name="controlLigand"></param>
-        public void AddNewLigand(AssaySample targetLigand, AssaySample controlLigand)
+        public void AddNewLigand(AssaySample targetLigand, AssaySample controlLigand = null)
         {
             // Without CanChangeLigand this method does nothing; each non-null ligand is appended
             // independently, so a null target still lets the control be added.

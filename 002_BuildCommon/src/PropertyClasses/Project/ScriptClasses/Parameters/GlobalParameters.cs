@@ -346,7 +346,7 @@ namespace Build.Common.PropertyClasses.Project.ScriptClasses.Parameters
         /// <summary>
         /// 실제 TRM element에 들어갈 파라미터, 참조군 파라미터 설정하는 함수
         /// </summary>
-        public static TrmParameters GetTrmParameterCopy(TrmParameters trmParameters, bool isReference)
+        public static TrmParameters GetTrmParameterCopy(TrmParameters trmParameters, bool isReference = false)
         {
             // 항상 예외없이 있는 항목만 새로 내부에서 생성해주고, 나머지는 기존의 것을 복사. 어차피 KM Measurement에 정의된 항목만 뽑으니 별일 없다
             var useDna1 = MyProjectSettings.SelectGreenLedMode.Contains("Ref") ? "100" : "0";
