@@ -80,13 +80,16 @@ namespace Build.Common
 
         public static void SaveParamInConfigFile(string param, string value)
         {
-            // Throws if the file is missing or not well-formed XML; nothing here catches it.
-            var doc = XDocument.Load(GetConfigFilePath());
+            // A missing file is made with an empty root element, so the first saved parameter
+            // starts it; a file that is not well-formed XML throws, and nothing here catches it.
+            var configFilePath = GetConfigFilePath();
+            var doc = File.Exists(configFilePath) ? XDocument.Load(configFilePath) : new XDocument(new XElement("Configuration"));
+            Directory.CreateDirectory(Path.GetDirectoryName(configFilePath));
 
             // Writes under the first top-level element, adding the child element if it is absent
             // and replacing its value if present.
             doc.Elements().ToList()[0].SetElementValue(param, value);
-            doc.Save(GetConfigFilePath());
+            doc.Save(configFilePath);
         }
 
         #endregion

@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using Build.Common;
+using Build.Common.PropertyClasses;
+using Build.Common.PropertyClasses.Project;
+using Xunit;
+
+namespace Build.Tests
+{
+    public class CommonHelpersTests
+    {
+        [Fact]
+        public void ConfigurationParametersAreSavedAndReadBackStartingWithoutAFile()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", TestFolders.NewEmptyFolder());
+            Assert.False(File.Exists(HelperForConfigFile.GetConfigFilePath()));
+            Assert.Equal("", HelperForConfigFile.GetParamFromConfig("Theme"));
+
+            HelperForConfigFile.SaveParamInConfigFile("Theme", "dark");
+            HelperForConfigFile.SaveParamInConfigFile("SavingPath", "/data");
+            HelperForConfigFile.SaveParamInConfigFile("Theme", "light");
+
+            Assert.Equal("light", HelperForConfigFile.GetParamFromConfig("Theme"));
+            Assert.Equal("/data", HelperForConfigFile.GetParamFromConfig("SavingPath"));
+            Assert.Equal("", HelperForConfigFile.GetParamFromConfig("Color"));
+        }
+
+        [Fact]
+        public void RunTimesAreShownAsHoursAndMinutes()
+        {
+            Assert.Equal("1:02", HelperForRunTime.SecondsToHoursMins(3719.6));
+            Assert.Equal("1:01", HelperForRunTime.SecondsToHoursMins(3689));
+            Assert.Equal("1:02", HelperForRunTime.SecondsToHoursMinsWithRoundedMin(3690));
+            Assert.Equal("1:01", HelperForRunTime.SecondsToHoursMinsWithRoundedMin(3689));
+            Assert.Equal("25:00", HelperForRunTime.MinutesToHoursMins(1499.6));
+        }
+
+        [Fact]
+        public void KineticSizingVialsTakeMolarConcentrationsAndTheCaptureLigand()
+        {
+            Assert.Equal("5.00E-09", HelperForFillVialsKineticSizing.ConvertNanoMolarToMolar("5"));
+            Assert.Equal("0", HelperForFillVialsKineticSizing.ConvertNanoMolarToMolar(null));
+
+            var chip = new Chip { DefaultLigand = "cNL-A-Conjugate" };
+            var assay = new Assay { SelectedKit = "Capture: His-tag", LigandSampleName = "old" };
+            HelperForFillVialsKineticSizing.SetLigandForHisTag(assay, chip);
+            Assert.Equal("cNL-A-NTA", assay.LigandSampleName);
+
+            assay.SelectedKit = "Covalent";
+            HelperForFillVialsKineticSizing.SetLigandForHisTag(assay, chip);
+            Assert.Equal("cNL-A-NTA", assay.LigandSampleName);
+        }
+    }
+}
