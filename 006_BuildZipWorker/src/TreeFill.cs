@@ -1,10 +1,12 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Xml;
+using System.Xml.Linq;
 using Build.Common.Enums;
 using Build.Common.FileAccess;
 using Build.Common.PropertyClasses;
-using Build.Common.Trace;
-using Build.Common.Xml;
+using Build.Common.PropertyClasses.Project;
 using Build.ZipWorker.Interfaces;
 
 namespace Build.ZipWorker
@@ -12,17 +14,23 @@ namespace Build.ZipWorker
     public class TreeFill : ITreeFill
     {
         private readonly IFileSystem _fileSystem;
+        private readonly Func<string, ProjectContainer, Assay> _readAssay;
 
-        public TreeFill(IFileSystem fileSystem)
+        /// <summary>
+        /// readAssay reads a whole saved assay file (the XML reader, which this project cannot
+        /// reference); without it a tree item holds only the name and type read from the file.
+        /// </summary>
+        public TreeFill(IFileSystem fileSystem, Func<string, ProjectContainer, Assay> readAssay = null)
         {
             _fileSystem = fileSystem;
+            _readAssay = readAssay;
         }
 
         public Assay GetTeeItemInfoFromDirectory(string path)
         {
             var treeItem = new Assay
             {
-                Name = path.Substring(path.LastIndexOf(@"\")).TrimStart(new[] { '\\' }),
+                Name = System.IO.Path.GetFileName(path),
                 Type = FileType.Folder,
                 Path = path,
             };
@@ -37,21 +45,74 @@ namespace Build.ZipWorker
             return treeItem;
         }
 
-        public Assay GetTreeItemInfoFromXmlFile(string path)
+        /// <summary>
+        /// Returns null for a file that is not a saved assay, so the tree leaves it out.
+        /// </summary>
+        public Assay GetTreeItemInfoFromXmlFile(string path, ProjectContainer project = null)
         {
-            var treeItem = new Assay();
+            Assay treeItem;
+            if (_readAssay != null)
+            {
+                treeItem = _readAssay(path, project);
+            }
+            else
+            {
+                var name = GetFileName(path);
+                if (name == null)
+                {
+                    return null;
+                }
+                treeItem = new Assay
+                {
+                    Name = name,
+                    Type = GetFileType(path),
+                    Project = project,
+                };
+            }
 
+            if (treeItem != null)
+            {
+                treeItem.Path = path;
+            }
             return treeItem;
         }
 
+        /// <summary>
+        /// The type written in the file; UnknownFile when it is missing or not a FileType.
+        /// </summary>
         public FileType GetFileType(string filePath)
         {
-            return FileType.Other;
+            FileType type;
+            var typeElement = ReadAssayElement(filePath, "Type");
+            if (typeElement != null && Enum.TryParse(typeElement, out type))
+            {
+                return type;
+            }
+            return FileType.UnknownFile;
         }
 
+        /// <summary>
+        /// The assay name written in the file, which stays the assay's name when the file itself is
+        /// renamed; null when the file holds no assay.
+        /// </summary>
         public string GetFileName(string filePath)
         {
-            return "test";
+            return ReadAssayElement(filePath, "Name");
+        }
+
+        private string ReadAssayElement(string filePath, string elementName)
+        {
+            // A saved assay file holds the assay element as its root, with the Name and Type
+            // elements (XmlConstants.Name and XmlConstants.Type of the XML worker) beneath it.
+            try
+            {
+                var element = XDocument.Load(filePath).Root.Element(elementName);
+                return element == null ? null : element.Value;
+            }
+            catch (XmlException)
+            {
+                return null;
+            }
         }
 
 

@@ -10,6 +10,6 @@ namespace Build.ZipWorker.Interfaces
       /// </summary>
       Assay GetTeeItemInfoFromDirectory(string path);
 
-      Assay GetTreeItemInfoFromXmlFile(string path, ProjectContainer project);
+      Assay GetTreeItemInfoFromXmlFile(string path, ProjectContainer project = null);
   }
 }
