@@ -30,7 +30,7 @@ namespace Build.ZipWorker
         {
             var treeItem = new Assay
             {
-                Name = System.IO.Path.GetFileName(path),
+                Name = Path.GetFileName(path),
                 Type = FileType.Folder,
                 Path = path,
             };
@@ -92,8 +92,7 @@ namespace Build.ZipWorker
         }
 
         /// <summary>
-        /// The assay name written in the file, which stays the assay's name when the file itself is
-        /// renamed; null when the file holds no assay.
+        /// The assay name written in the file; null when the file holds no assay.
         /// </summary>
         public string GetFileName(string filePath)
         {

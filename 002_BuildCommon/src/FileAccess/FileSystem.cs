@@ -24,8 +24,11 @@ namespace Build.Common.FileAccess
 
         public FileStream FileCreate(string path)
         {
-            // Forward slashes are converted because paths may be written with '/'.
-            return System.IO.File.Create(path.Replace('/', '\\'));
+            // Forward slashes are converted because paths may be written with '/'. The folder is
+            // made first, as the recent projects file's folder may not exist yet.
+            var correctedPath = path.Replace('/', '\\');
+            Directory.CreateDirectory(Path.GetDirectoryName(correctedPath));
+            return System.IO.File.Create(correctedPath);
         }
 
         public bool DirectoryExist(string path)
