@@ -6,8 +6,8 @@ namespace Build.Common.PropertyClasses.Project.SampleClasses
 {
     /// <summary>
     /// The autosampler of the instrument: the 48-vial tray ("A1" to "F10") or, with a wellplate,
-    /// the 96-well plate ("a1" to "h12") with its large vials ("a13" to "f13"). It places the
-    /// samples of a project into containers and numbers the positions for the script.
+    /// the 96-well plate ("a1" to "h12") with its large vials ("a13" to "c15", "d15" to "f15"). It
+    /// places the samples of a project into containers and numbers the positions for the script.
     /// </summary>
     [Serializable]
     public class Autosampler
@@ -42,7 +42,7 @@ namespace Build.Common.PropertyClasses.Project.SampleClasses
                     for (int column = 13; column <= 15; column++)
                         positions.Add(row.ToString() + column);
                 foreach (var row in "def")
-                    positions.Add(row + "13");
+                    positions.Add(row + "15");
             }
             else
             {
