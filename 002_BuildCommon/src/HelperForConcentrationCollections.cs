@@ -119,6 +119,14 @@ public static class HelperForConcentrationCollections
 
 
     /// <summary>
+    /// Same as above, taking the concentration from the row's edited value.
+    /// </summary>
+    public static void UpdateConcentrationForSizing(ConcentrationData concentration, SampleSize sampleSize, ProjectContainer project, bool withWarning)
+    {
+        UpdateConcentrationForSizing(concentration.Concentration, sampleSize, project, withWarning);
+    }
+
+    /// <summary>
     /// Snaps a sizing sample's concentration to the levels allowed for the selected chip. For the
     /// MPC481 group and ENZ801 the levels are 100, 200 and 500 nM. For the MPC961 group they are
     /// 50, 100 and 200 nM, or 100, 200 and 500 nM when the kit is exactly "Capture: His-tag". A

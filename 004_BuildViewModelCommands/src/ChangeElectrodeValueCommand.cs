@@ -1,11 +1,8 @@
 using Build.Common.Enums;
-using Build.Common.Helpers;
 using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project;
-using Build.Common.PropertyClasses.Project.ConcentrationAnalysis;
 using Build.Common.PropertyClasses.Project.KineticSizing;
 using Build.Common.PropertyClasses.Project.Temperature;
-using Build.Common.PropertyClasses.Project.TemperatureConcentration;
 using Build.Common.PropertyClasses.Project.Titration;
 using System.Collections.Generic;
 using System.Linq;

@@ -5,24 +5,8 @@ using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project;
 using Build.Common.PropertyClasses.Project.Kinetic;
 using Build.Common.PropertyClasses.Project.KineticSizing;
-using Build.Common.PropertyClasses.Project.Kinetic.Res1.Water;
-using Build.Common.PropertyClasses.Project.Kinetic.Res1.Solution;
-using Build.Common.PropertyClasses.Project.Kinetic.Res2.Solution;
-using Build.Common.PropertyClasses.Project.Kinetic.Syr1.Buffer;
-using Build.Common.PropertyClasses.Project.Kinetic.Syr1.Ligands;
-using Build.Common.PropertyClasses.Project.Kinetic.Syr2.Buffer;
-using Build.Common.PropertyClasses.Project.Kinetic.Syr2.Ligands;
-using Build.Common.PropertyClasses.Project.Kinetic.Well.Regeneration;
-using Build.Common.PropertyClasses.Project.Kinetic.Well.Wash1;
-using Build.Common.PropertyClasses.Project.Kinetic.Well.Wash2;
-using Build.Common.PropertyClasses.Project.Kinetic.Well.Wash3;
-using Build.Common.PropertyClasses.Project.Kinetic.Well.Wash4;
-using Build.Common.PropertyClasses.Project.Kinetic.Well.Wash5;
-using Build.Common.Constants;
-using Build.Common.PropertyClasses.Project.Plot;
 using Build.Common.PropertyClasses.Project.Titration;
 using Build.Common.PropertyClasses.Project.Size;
-using Build.Common.PropertyClasses.Project.SpotSearch;
 using Build.Common.PropertyClasses.Project.Temperature;
 
 namespace Build.ViewModel.Commands

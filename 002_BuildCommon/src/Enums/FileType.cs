@@ -16,6 +16,7 @@ namespace Build.Common.Enums
         VentFile,
         WashFile,
         AddAssayFile,
-        RegenerationFile
+        RegenerationFile,
+        KdOnOff
     }
 }

@@ -2,7 +2,6 @@ using Build.Common.Enums;
 using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project;
 using Build.Common.PropertyClasses.Project.Channel;
-using Build.Common.PropertyClasses.Project.Chips;
 using Build.Common.PropertyClasses.Project.KineticSizing;
 using Build.Common.PropertyClasses.Project.Passivation;
 using Build.Common.PropertyClasses.Project.Regeneration;

@@ -1,7 +1,6 @@
 namespace Build.ViewModel.Commands.Project
 {
     using Build.Common.Enums;
-    using Build.ViewModel.BuildMVVM;
     using System;
     using System.Collections.Generic;
     using System.Globalization;

@@ -17,7 +17,6 @@ using Build.Common.Enums;
 using System.Collections.ObjectModel;
 using Build.Common;
 using Build.Common.PropertyClasses;
-using Build.DataAccessLayer.Interfaces;
 
 namespace Build.ViewModel.Commands.Project
 {

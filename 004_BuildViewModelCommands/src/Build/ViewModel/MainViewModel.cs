@@ -1,15 +1,10 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Build.Common.FileAccess;
-using Build.Common.MessageBox;
 using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project;
-using Build.DataAccessLayer.Common.PropertyClasses;
-using Build.DataAccessLayer.nAChR;
-using Build.DataAccessLayer.NR;
 using Build.ViewModel.Commands.Assays;
 using Build.ViewModel.Commands.Project;
-using Build.XMLWorker.Reader;
 using ModernDialog = FirstFloor.ModernUI.Windows.Controls.ModernDialog;
 using Build.ViewModel.ViewModels;
 

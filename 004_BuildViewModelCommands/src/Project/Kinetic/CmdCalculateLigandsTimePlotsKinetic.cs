@@ -21,7 +21,7 @@ namespace Build.ViewModel.Commands.Project.Kinetic
 
         public bool CanExecute(object parameter)
         {
-            return parameter is Assay assay && assay.Type == FileType.KineticScript;
+            return parameter is Assay assay && assay.Type == FileType.KineticFile;
         }
 
         public void Execute(object parameter)
@@ -144,7 +144,7 @@ namespace Build.ViewModel.Commands.Project.Kinetic
                       !kineticAssay.IsPrimaryKinetic)//If the concentration is 0, the sample type is Remaining buffer
                     {
                         var sample = AssaySample.CreateAssaySample(kineticAssay.AnalyteSampleName,
-                          0, kineticAssay.MolecularWeightAnalyte, (int)SampleType.RemainingBuffer,
+                          0, kineticAssay.MolecularWeightAnalyte, (int)AssayType.Buffer,
                           kineticAssay);
 
                         sample.ColorForOverlay = kineticAssay.KineticSimulationList[i].ColorDisplay.ToString();
@@ -160,7 +160,7 @@ namespace Build.ViewModel.Commands.Project.Kinetic
                         if (kineticAssay.SelectedKit.ToLower().Contains("capture"))
                         {
                             var sample = AssaySample.CreateAssaySample(kineticAssay.AnalyteSampleName,
-                              kineticAssay.KineticSimulationList[i].Concentration, kineticAssay.MolecularWeightAnalyte, (int)SampleType.AnalyteAssociationRegenerationInjection,
+                              kineticAssay.KineticSimulationList[i].Concentration, kineticAssay.MolecularWeightAnalyte, (int)AssayType.Capture,
                               kineticAssay);
                             sample.ColorForOverlay = kineticAssay.KineticSimulationList[i].ColorDisplay.ToString();
                             kineticAssay.SampleList.Add(sample);
@@ -168,7 +168,7 @@ namespace Build.ViewModel.Commands.Project.Kinetic
                         else
                         {
                             var sample = AssaySample.CreateAssaySample(kineticAssay.AnalyteSampleName,
-                              kineticAssay.KineticSimulationList[i].Concentration, kineticAssay.MolecularWeightAnalyte, (int)SampleType.AssociationInjection,
+                              kineticAssay.KineticSimulationList[i].Concentration, kineticAssay.MolecularWeightAnalyte, (int)AssayType.Analyte,
                               kineticAssay);//They are AssociationInjection
                             sample.ColorForOverlay = kineticAssay.KineticSimulationList[i].ColorDisplay.ToString();
                             kineticAssay.SampleList.Add(sample);
@@ -177,7 +177,7 @@ namespace Build.ViewModel.Commands.Project.Kinetic
                     else //Secondary Kinetic
                     {
                         var sample = AssaySample.CreateAssaySample(kineticAssay.AnalyteSampleName,
-                          kineticAssay.KineticSimulationList[i].Concentration, kineticAssay.MolecularWeightAnalyte, (int)SampleType.AssociationInjection,
+                          kineticAssay.KineticSimulationList[i].Concentration, kineticAssay.MolecularWeightAnalyte, (int)AssayType.Analyte,
                           kineticAssay);//They are AssociationInjection
                         sample.ColorForOverlay = kineticAssay.KineticSimulationList[i].ColorDisplay.ToString();
                         kineticAssay.SampleList.Add(sample);

@@ -1,8 +1,6 @@
 using System;
 using System.Windows.Input;
 using Build.Common.Enums;
-using Build.Common.Extensions;
-using Build.Common.PropertyClasses.Project.Charge;
 using Build.ViewModel;
 
 namespace Build.ViewModel.Commands.Project.KineticSizing

@@ -6,7 +6,6 @@ using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project;
 using Build.Common.PropertyClasses.Project.KineticSizing;
 using Build.Common.PropertyClasses.Project.SampleClasses;
-using Build.XMLWorker.Reader;
 
 namespace Build.ViewModel.Commands.Project.KineticSizing
 {

@@ -5,13 +5,8 @@ using System.Linq;
 using System.Windows.Input;
 using Build.Common;
 using Build.Common.Enums;
-using Build.Common.Extensions;
-using Build.Common.HelperClasses;
 using Build.Common.PropertyClasses;
-using Build.Common.PropertyClasses.Project.Charge;
-using Build.Common.PropertyClasses.Project.Charge.DcProtein;
 using Build.Common.PropertyClasses.Project.Titration;
-using Build.Common.UserControls;
 using Build.ViewModel;
 
 namespace Build.ViewModel.Commands.Project.Titration

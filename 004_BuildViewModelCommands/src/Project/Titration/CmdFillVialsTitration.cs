@@ -13,7 +13,6 @@ using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project;
 using Build.Common.PropertyClasses.Project.KineticSizing;
 using Build.Common.PropertyClasses.Project.Titration;
-using Build.DataAccessLayer.Writing.Titration;
 
 namespace Build.ViewModel.Commands.Project.Titration
 {

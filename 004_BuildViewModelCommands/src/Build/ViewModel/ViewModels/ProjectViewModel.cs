@@ -3,28 +3,19 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using Build.Common.FileAccess;
-using Build.Common.MessageBox;
 using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project;
-using Build.Common.UndoRedo;
 using Build.ViewModel.Commands;
 using Build.ViewModel.Commands.Assays;
 using Build.ViewModel.Commands.Project;
 using Build.ViewModel.Commands.Project.KineticSizing;
 using Build.ViewModel.Commands.Project.Titration;
-using Build.XMLWorker.Reader;
 using Build.XMLWorker.Writer;
 using Build.ZipWorker;
 using ModernDialog = FirstFloor.ModernUI.Windows.Controls.ModernDialog;
-using Build.Common.GeneralSettings;
-using Build.DataAccessLayer.Common.Exceptions;
-using Build.DataAccessLayer.Common.PropertyClasses;
-using Build.Common.ExceptionObject;
 using Build.ViewModel.Commands.Project;
 using System.Windows.Documents;
-using ExceptionManager = Build.Common.ExceptionManager.ExceptionManager;
 using Build.Common;
-using Build.ViewModel.Commands.SettingsCommand;
 using System.Windows;
 
 
