@@ -3,13 +3,18 @@ using System.ComponentModel;
 namespace Build.Common.PropertyClasses.Settings
 {
     /// <summary>
-    /// Where projects are kept: SavingFolder is the folder from the settings file, ProjectPath
-    /// the folder the current project was last saved to or opened from.
+    /// Where projects are saved: the saving folder from the settings, and the folder of the
+    /// project last opened or saved, which a save writes the project's .dbb into.
     /// </summary>
     public class FileSaveOptions : INotifyPropertyChanged
     {
         private string _savingFolder;
         private string _projectPath;
+
+        public FileSaveOptions()
+        {
+            _savingFolder = "";
+        }
 
         public string SavingFolder
         {
@@ -24,6 +29,9 @@ namespace Build.Common.PropertyClasses.Settings
             }
         }
 
+        /// <summary>
+        /// Null until a project is opened or saved somewhere.
+        /// </summary>
         public string ProjectPath
         {
             get { return _projectPath; }

@@ -8,6 +8,7 @@ using Build.Common.PropertyClasses.Project;
 using Build.ViewModel.Commands;
 using Build.ViewModel.Commands.Assays;
 using Build.ViewModel.Commands.Project;
+using Build.ViewModel.Commands.Project.Kinetic;
 using Build.ViewModel.Commands.Project.KineticSizing;
 using Build.ViewModel.Commands.Project.Titration;
 using Build.XMLWorker.Writer;
@@ -81,6 +82,15 @@ namespace Build.ViewModel.ViewModels
         private readonly ICommand _cmdCopyAssay;
         private readonly ICommand _cmdPasteAssay;
 
+        private readonly ICommand _cmdGetTotalTime;
+        private readonly ICommand _cmdUpdatePlotAndAutosamplerKinetics;
+        private readonly ICommand _cmdUpdatePlotAndAutosamplerTitration;
+        private readonly ICommand _cmdUpdatePlotAndAutosamplerSize;
+        private readonly ICommand _cmdUpdatePlotAndAutosamplerVent;
+        private readonly ICommand _cmdFillVialsSize;
+        private readonly ICommand _cmdAddSampleSize;
+        private readonly ICommand _cmdAddSampleTemperature;
+
         #endregion Commands
 
         #region Members
@@ -116,6 +126,8 @@ namespace Build.ViewModel.ViewModels
         //Used to select an item in the assaysview
         private Assay _selectedAssayElement;
         private Assay _selectedToolElement;
+        //Undo and redo history of the changes made on the pages
+        private readonly UnDoRedo _unDoObject = new UnDoRedo();
 
 
         #endregion
@@ -159,10 +171,12 @@ namespace Build.ViewModel.ViewModels
             _cmdDeleteStandardAssay = new CmdDeleteStandardAssay();
             _cmdSaveAssay = new CmdSaveAssay();
 
+            _cmdCalculateLigandsTimePlots = new CmdCalculateLigandsTimePlotsKinetic();
             _cmdCalculateLigandsTimePlotsSizing = new CmdCalculateLigandsTimePlotsSizing();
             _cmdRecalculateAffinityConstatsAndTimePlots = new CmdRecalculateAffinityConstatsAndTimePlots();
             _cmdRecalculateSliderValues = new CmdRecalculateSliderValues();
             _cmdCalculateLigandsConcentrationPlots = new CmdCalculateLigandsConcentrationPlots();
+            _cmdFillVialsKinetics = new CmdFillVialsKinetic();
             _cmdFillVialsKineticSizing = new CmdFillVialsKineticSizing();
 
             _cmdFillVialsTitration = new CmdFillVialsTitration();
@@ -178,6 +192,15 @@ namespace Build.ViewModel.ViewModels
             _cmdIsSerialDilutionActive = new CmdIsSerialDilutionActive();
             _cmdCopyAssay = new CmdCopyAssay();
             _cmdPasteAssay = new CmdPasteAssay();
+
+            _cmdGetTotalTime = new CmdGetTotalTime();
+            _cmdUpdatePlotAndAutosamplerKinetics = new CmdUpdatePlotAndAutosamplerKinetics();
+            _cmdUpdatePlotAndAutosamplerTitration = new CmdUpdatePlotAndAutosamplerTitration();
+            _cmdUpdatePlotAndAutosamplerSize = new CmdUpdatePlotAndAutosamplerSize();
+            _cmdUpdatePlotAndAutosamplerVent = new CmdUpdatePlotAndAutosamplerVent();
+            _cmdFillVialsSize = new CmdFillVialsSize();
+            _cmdAddSampleSize = new CmdAddSampleSize();
+            _cmdAddSampleTemperature = new CmdAddSampleTemperature();
 
             // These go through the setters, but nothing can subscribe to PropertyChanged before
             // the constructor returns, so no notification goes out here.
@@ -320,7 +343,7 @@ namespace Build.ViewModel.ViewModels
             get { return _cmdIsSerialDilutionActive; }
         }
 
-        public ICommand CmdFillVialsKinetics
+        public ICommand CmdFillVialsKinetic
         {
             get { return _cmdFillVialsKinetics; }
         }
@@ -335,7 +358,7 @@ namespace Build.ViewModel.ViewModels
             get { return _cmdFillVialsTitration; }
         }
 
-        public ICommand CmdCalculateLigandsTimePlots
+        public ICommand CmdCalculateLigandsTimePlotsKinetic
         {
             get { return _cmdCalculateLigandsTimePlots; }
         }
@@ -492,6 +515,51 @@ namespace Build.ViewModel.ViewModels
         public ICommand CmdCreateNewAssay
         {
             get { return _cmdCreateNewAssay; }
+        }
+
+        public ICommand CmdGetTotalTime
+        {
+            get { return _cmdGetTotalTime; }
+        }
+
+        public ICommand CmdUpdatePlotAndAutosamplerKinetics
+        {
+            get { return _cmdUpdatePlotAndAutosamplerKinetics; }
+        }
+
+        public ICommand CmdUpdatePlotAndAutosamplerTitration
+        {
+            get { return _cmdUpdatePlotAndAutosamplerTitration; }
+        }
+
+        public ICommand CmdUpdatePlotAndAutosamplerSize
+        {
+            get { return _cmdUpdatePlotAndAutosamplerSize; }
+        }
+
+        public ICommand CmdUpdatePlotAndAutosamplerVent
+        {
+            get { return _cmdUpdatePlotAndAutosamplerVent; }
+        }
+
+        public ICommand CmdFillVialsSize
+        {
+            get { return _cmdFillVialsSize; }
+        }
+
+        public ICommand CmdAddSampleSize
+        {
+            get { return _cmdAddSampleSize; }
+        }
+
+        public ICommand CmdAddSampleTemperature
+        {
+            get { return _cmdAddSampleTemperature; }
+        }
+
+        public UnDoRedo UnDoObject
+        {
+            get { return _unDoObject; }
         }
         #endregion Properties
 

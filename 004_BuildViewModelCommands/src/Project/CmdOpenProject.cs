@@ -1,0 +1,85 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Input;
+using System.Xml.Linq;
+using Build.Common.Messaging;
+using Build.Common.PropertyClasses.Project;
+using Build.XMLWorker.Reader;
+using Build.ZipWorker;
+using Microsoft.Win32;
+
+namespace Build.ViewModel.Commands.Project
+{
+    /// <summary>
+    /// Opens a project (.dbb): the path given, or the one picked in a file dialog when none is
+    /// given. The project is read from the archive's XML, added to the loaded projects, selected,
+    /// written to the recent projects and shown on the project screen.
+    /// </summary>
+    public class CmdOpenProject : ICommand
+    {
+        private readonly ProjectContainer _projectSelection;
+        private readonly DbsWorker _dbsWorker;
+
+        public CmdOpenProject(ProjectContainer projectSelection, DbsWorker dbsWorker)
+        {
+            _projectSelection = projectSelection;
+            _dbsWorker = dbsWorker;
+        }
+
+        public bool CanExecute(object parameter)
+        {
+            return true;
+        }
+
+        public void Execute(object parameter)
+        {
+            var path = parameter as string;
+            if (string.IsNullOrEmpty(path))
+            {
+                var dlg = new OpenFileDialog
+                {
+                    DefaultExt = ".dbb",
+                    Filter = "Contoso projects|*.dbb",
+                    InitialDirectory = MainViewModel.VMSettings.FileSaveOptions.SavingFolder
+                };
+                // Cancelling the dialog opens nothing.
+                if (dlg.ShowDialog() != true)
+                    return;
+                path = dlg.FileName;
+            }
+
+            ProjectContainer project;
+            try
+            {
+                // Open leaves the stream at its end, so it is rewound before reading.
+                using (MemoryStream projectStream = DbsWorker.Open(path))
+                {
+                    projectStream.Seek(0, SeekOrigin.Begin);
+                    project = XMLReader.GetProjectFromXElement(XElement.Load(projectStream));
+                }
+            }
+            catch (Exception exception)
+            {
+                // A missing or unreadable file is reported and the loaded projects stay as they
+                // are.
+                MessageHandling.SystemMessage = exception.Message;
+                return;
+            }
+
+            project.ProjectName = Path.GetFileNameWithoutExtension(path);
+            project.IsProjectSaved = true;
+            MainViewModel.VMSettings.FileSaveOptions.ProjectPath = Path.GetDirectoryName(path);
+            MainViewModel.VMProject.LoadedProjects.Add(project);
+            MainViewModel.VMProject.ProjectSelection = project;
+            if (project.AssayCollection.Any())
+            {
+                project.SelectedAssay = project.AssayCollection.First();
+            }
+            _dbsWorker.WritePathToRecentProjectsFile(path);
+            MainViewModel.VMNavigation.CmdNavigate.Execute("/Pages/NewProjectScreen.xaml");
+        }
+
+        public event EventHandler CanExecuteChanged;
+    }
+}
