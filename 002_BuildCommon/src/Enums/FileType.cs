@@ -17,6 +17,10 @@ namespace Build.Common.Enums
         WashFile,
         AddAssayFile,
         RegenerationFile,
+<<<<<<< HEAD
         Folder
+=======
+        KdOnOff
+>>>>>>> g
     }
 }
