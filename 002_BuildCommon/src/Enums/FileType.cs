@@ -17,10 +17,7 @@ namespace Build.Common.Enums
         WashFile,
         AddAssayFile,
         RegenerationFile,
-<<<<<<< HEAD
-        Folder
-=======
+        Folder,
         KdOnOff
->>>>>>> g
     }
 }
