@@ -7,22 +7,31 @@ using Xunit;
 
 namespace Build.Tests
 {
+    [Collection("LocalApplicationData")]
     public class CommonHelpersTests
     {
         [Fact]
         public void ConfigurationParametersAreSavedAndReadBackStartingWithoutAFile()
         {
+            var oldDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", TestFolders.NewEmptyFolder());
-            Assert.False(File.Exists(HelperForConfigFile.GetConfigFilePath()));
-            Assert.Equal("", HelperForConfigFile.GetParamFromConfig("Theme"));
+            try
+            {
+                Assert.False(File.Exists(HelperForConfigFile.GetConfigFilePath()));
+                Assert.Equal("", HelperForConfigFile.GetParamFromConfig("Theme"));
 
-            HelperForConfigFile.SaveParamInConfigFile("Theme", "dark");
-            HelperForConfigFile.SaveParamInConfigFile("SavingPath", "/data");
-            HelperForConfigFile.SaveParamInConfigFile("Theme", "light");
+                HelperForConfigFile.SaveParamInConfigFile("Theme", "dark");
+                HelperForConfigFile.SaveParamInConfigFile("SavingPath", "/data");
+                HelperForConfigFile.SaveParamInConfigFile("Theme", "light");
 
-            Assert.Equal("light", HelperForConfigFile.GetParamFromConfig("Theme"));
-            Assert.Equal("/data", HelperForConfigFile.GetParamFromConfig("SavingPath"));
-            Assert.Equal("", HelperForConfigFile.GetParamFromConfig("Color"));
+                Assert.Equal("light", HelperForConfigFile.GetParamFromConfig("Theme"));
+                Assert.Equal("/data", HelperForConfigFile.GetParamFromConfig("SavingPath"));
+                Assert.Equal("", HelperForConfigFile.GetParamFromConfig("Color"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", oldDataHome);
+            }
         }
 
         [Fact]

@@ -12,6 +12,7 @@ namespace Build.Tests
 {
     // The view models that ProjectViewModel and MainViewModel hold are not in the build yet (see
     // 004's NotYetInBuild); these drive what is, as the pages do.
+    [Collection("LocalApplicationData")]
     public class ViewModelTests
     {
         [Fact]

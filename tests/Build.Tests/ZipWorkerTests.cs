@@ -13,13 +13,6 @@ using Xunit;
 
 namespace Build.Tests
 {
-    // The recent-projects test points the local application data folder elsewhere for the whole
-    // process, so nothing runs beside this class.
-    [CollectionDefinition("LocalApplicationData", DisableParallelization = true)]
-    public class LocalApplicationDataCollection
-    {
-    }
-
     [Collection("LocalApplicationData")]
     public class ZipWorkerTests
     {
