@@ -16,6 +16,14 @@ namespace Build.Common.Enums
         VentFile,
         WashFile,
         AddAssayFile,
-        RegenerationFile
+        RegenerationFile,
+        KineticAssay,
+        KineticSizingAssay,
+        PassivationAssay,
+        SizeAssay,
+        TemperatureAssay,
+        TitrationAssay,
+        VentAssay,
+        ChannelAssay
     }
 }

@@ -11,12 +11,10 @@ using Build.Common.PropertyClasses.Project.Temperature;
 using Build.Common.PropertyClasses.Project.Titration;
 using Build.Common.PropertyClasses.Project.Vent;
 using Build.Common.PropertyClasses.Project.ScriptClasses;
-using Build.Common.PropertyClasses.Project.ScriptClasses.Blocks;
 using Build.Common.PropertyClasses.Project.ScriptClasses.Parameters;
 using Build.Common.PropertyClasses.Project.ScriptClasses.Tools;
 using Build.Common.PropertyClasses.Project.SampleClasses;
 using FirstFloor.ModernUI.Windows.Controls;
-using Ionic.Zip;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -211,9 +209,9 @@ namespace Build.XMLWorker.Writer
 						// num is a running total, so after channels of 100 s and 200 s it holds
 						// 300.
 						num += channelAssay.TotalTime;
-						// This appends to the string rather than summing; the text is replaced by
-						// the formatted total at the end of the method.
-						project.NewTotalTime += num;
+						// The running total in seconds; the text is replaced by the formatted
+						// total at the end of the method.
+						project.NewTotalTime = num.ToString();
 					}
 					channelAssay = (ChannelAssay)assay;
 					channel = (Channel)channelAssay.ScriptClass;
@@ -232,7 +230,7 @@ namespace Build.XMLWorker.Writer
 			{
 				xElement.Add(channel.CreateScript());
 				num += channelAssay.TotalTime;
-				project.NewTotalTime += num;
+				project.NewTotalTime = num.ToString();
 			}
 			project.NewTotalTime = HelperForRunTime.SecondsToHoursMinsWithRoundedMin(num);
 			return xElement;
