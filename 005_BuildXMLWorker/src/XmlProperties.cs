@@ -21,7 +21,14 @@ namespace Build.XMLWorker
         {
             XmlConstants.ProjectName, XmlConstants.CreationDate, XmlConstants.IsAutosampler48, XmlConstants.Selected96Plate,
             XmlConstants.IsDRX2, XmlConstants.SelectedThiol, XmlConstants.SelectGreenLedMode, XmlConstants.SelectRedLedMode,
-            XmlConstants.SelectedAutosamplerView, XmlConstants.TotalTime, XmlConstants.TotalTimeSwitchControl,
+            XmlConstants.SelectedAutosamplerView, XmlConstants.TotalTime, XmlConstants.TotalTimeSwitchControl
+        };
+
+        /// <summary>
+        /// The chip and the buffer, which the reader chooses by these from the project's lists.
+        /// </summary>
+        internal static readonly string[] ProjectChoices =
+        {
             XmlConstants.SelectedChip + "=SelectedChip.SelectedChipName", XmlConstants.SelectedBufferName + "=SelectedBuffer.Name",
             XmlConstants.SelectedBufferType + "=SelectedBuffer.Type"
         };

@@ -46,7 +46,7 @@ namespace Build.XMLWorker.Writer
 
         public static XElement GetProjectAsXElement(ProjectContainer project)
         {
-            XElement element = XmlProperties.Write(XmlConstants.Project, project, XmlProperties.Project);
+            XElement element = XmlProperties.Write(XmlConstants.Project, project, XmlProperties.Project.Concat(XmlProperties.ProjectChoices));
             element.Add(new XElement(XmlConstants.AssayCollection, project.AssayCollection.Select(GetAssayAsXElement)));
             element.Add(GetVialsAsXElement(XmlConstants.AutoSampler, project.VialsData));
             element.Add(GetVialsAsXElement(XmlConstants.AutoSampler96, project.VialsData96));

@@ -1,0 +1,175 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Media;
+using System.Xml.Linq;
+using Build.Common.PropertyClasses;
+using Build.Common.PropertyClasses.Project;
+using Build.Common.PropertyClasses.Project.Channel;
+using Build.Common.PropertyClasses.Project.Kinetic;
+using Build.Common.PropertyClasses.Project.KineticSizing;
+using Build.Common.PropertyClasses.Project.Passivation;
+using Build.Common.PropertyClasses.Project.Regeneration;
+using Build.Common.PropertyClasses.Project.Size;
+using Build.Common.PropertyClasses.Project.Temperature;
+using Build.Common.PropertyClasses.Project.Titration;
+using Build.Common.PropertyClasses.Project.Vent;
+using Build.Common.PropertyClasses.Project.Wash;
+
+namespace Build.XMLWorker.Reader
+{
+    /// <summary>
+    /// Reads back what XMLWriter and AssayXmlWriter write: a project from its XML or .dbb, and a
+    /// saved single assay. An element that is missing leaves the default of the new object.
+    /// </summary>
+    public static class XMLReader
+    {
+        /// <summary>
+        /// The assay classes by element name, each with the properties it holds beyond those of
+        /// every assay.
+        /// </summary>
+        private static readonly Dictionary<string, Tuple<Func<ProjectContainer, Assay>, string[]>> AssayClasses =
+            new Dictionary<string, Tuple<Func<ProjectContainer, Assay>, string[]>>
+            {
+                { "KineticAssay", Tuple.Create<Func<ProjectContainer, Assay>, string[]>(p => new KineticAssay(p), XmlProperties.KineticAssay) },
+                { "KineticSizingAssay", Tuple.Create<Func<ProjectContainer, Assay>, string[]>(p => new KineticSizingAssay(p), XmlProperties.KineticSizingAssay) },
+                { "SizeAssay", Tuple.Create<Func<ProjectContainer, Assay>, string[]>(p => new SizeAssay(p), XmlProperties.SizeAssay) },
+                { "TemperatureAssay", Tuple.Create<Func<ProjectContainer, Assay>, string[]>(p => new TemperatureAssay(p), XmlProperties.TemperatureAssay) },
+                { "TitrationAssay", Tuple.Create<Func<ProjectContainer, Assay>, string[]>(p => new TitrationAssay(p), XmlProperties.TitrationAssay) },
+                { "PassivationAssay", Tuple.Create<Func<ProjectContainer, Assay>, string[]>(p => new PassivationAssay(p), XmlProperties.PassivationAssay) },
+                { "VentAssay", Tuple.Create<Func<ProjectContainer, Assay>, string[]>(p => new VentAssay(p), XmlProperties.VentAssay) },
+                { "WashAssay", Tuple.Create<Func<ProjectContainer, Assay>, string[]>(p => new WashAssay { Project = p }, XmlProperties.WashAssay) },
+                { "RegenerationAssay", Tuple.Create<Func<ProjectContainer, Assay>, string[]>(p => new RegenerationAssay(p), XmlProperties.RegenerationAssay) },
+                { "ChannelAssay", Tuple.Create<Func<ProjectContainer, Assay>, string[]>(p => new ChannelAssay { Project = p }, new string[0]) },
+                { XmlConstants.Assay, Tuple.Create<Func<ProjectContainer, Assay>, string[]>(p => new Assay { Project = p }, new string[0]) }
+            };
+
+        /// <summary>
+        /// Opens a .dbb through DbsWorker and reads the project XML inside it.
+        /// </summary>
+        public static ProjectContainer ReadProject(string projectFilePath)
+        {
+            MemoryStream projectStream = Build.ZipWorker.DbsWorker.Open(projectFilePath);
+            projectStream.Seek(0, SeekOrigin.Begin);
+            return GetProjectFromXElement(XDocument.Load(projectStream).Root);
+        }
+
+        /// <summary>
+        /// A new project from GetProjectContainer with the written settings; the chip and the
+        /// buffer are chosen from its lists by name. AssayCollection gets every assay in order, and
+        /// each typed collection the assays of its class.
+        /// </summary>
+        public static ProjectContainer GetProjectFromXElement(XElement element)
+        {
+            ProjectContainer project = ProjectContainer.GetProjectContainer();
+            XmlProperties.Read(element, project, XmlProperties.Project);
+            project.SelectedChip = project.ChipCollection.FirstOrDefault(x => x.SelectedChipName.ToString() == (string)element.Element(XmlConstants.SelectedChip)) ?? project.SelectedChip;
+            project.SelectedBuffer = project.BufferCollection.FirstOrDefault(x => x.Name == (string)element.Element(XmlConstants.SelectedBufferName)
+                && x.Type == (string)element.Element(XmlConstants.SelectedBufferType)) ?? project.SelectedBuffer;
+            project.SelectedChipOld = project.SelectedChip;
+            project.SelectedBufferOld = project.SelectedBuffer;
+
+            project.AssayCollection.Clear();
+            project.KineticAssayCollection.Clear();
+            project.KineticSizingAssayCollection.Clear();
+            project.SizeAssayCollection.Clear();
+            project.TitrationAssayCollection.Clear();
+            project.TemperatureAssayCollection.Clear();
+            project.VentAssayCollection.Clear();
+            project.PassivationAssayCollection.Clear();
+            project.ChannelAssayCollection.Clear();
+            project.WashAssayCollection.Clear();
+            foreach (Assay assay in element.Element(XmlConstants.AssayCollection).Elements().Select(x => GetAssayFromXElement(x, project)))
+            {
+                project.AssayCollection.Add(assay);
+                AddToTypedCollection(project, assay);
+            }
+            ReadVials(element.Element(XmlConstants.AutoSampler), project.VialsData);
+            ReadVials(element.Element(XmlConstants.AutoSampler96), project.VialsData96);
+            return project;
+        }
+
+        /// <summary>
+        /// Reads an assay saved by AssayXmlWriter.CreateNewAssayElement; project may be null.
+        /// </summary>
+        public static Assay ReadAssay(string assayFilePath, ProjectContainer project)
+        {
+            return GetAssayFromXElement(XDocument.Load(assayFilePath).Root, project);
+        }
+
+        public static Assay GetAssayFromXElement(XElement element, ProjectContainer project)
+        {
+            Tuple<Func<ProjectContainer, Assay>, string[]> assayClass = AssayClasses[element.Name.LocalName];
+            Assay assay = assayClass.Item1(project);
+            XmlProperties.Read(element, assay, XmlProperties.Assay.Concat(assayClass.Item2));
+            ReadAssayParts(element, assay, project);
+            return assay;
+        }
+
+        /// <summary>
+        /// The vials, the samples of sizing and melting, and a secondary kinetic assay, which
+        /// kinetic and kinetic sizing assays both name SecondaryKineticAssay.
+        /// </summary>
+        private static void ReadAssayParts(XElement element, Assay assay, ProjectContainer project)
+        {
+            assay.VialParameters.Clear();
+            foreach (XElement vialElement in element.Element(XmlConstants.VialParameters).Elements())
+            {
+                var vial = new VialParametersItem(assay);
+                XmlProperties.Read(vialElement, vial, XmlProperties.VialParametersItem);
+                assay.VialParameters.Add(vial);
+            }
+            XElement samples = element.Element(XmlConstants.SizeSamples) ?? element.Element(XmlConstants.MeltingSamples);
+            if (samples != null)
+            {
+                var sampleList = (IList<SampleSize>)assay.GetType()
+                    .GetProperty(samples.Name == XmlConstants.SizeSamples ? "SamplesInSize" : "SamplesInTemperature").GetValue(assay);
+                sampleList.Clear();
+                foreach (XElement sampleElement in samples.Elements())
+                {
+                    var sample = new SampleSize();
+                    XmlProperties.Read(sampleElement, sample, XmlProperties.SampleSize);
+                    sampleList.Add(sample);
+                }
+            }
+            XElement secondary = element.Element(XmlConstants.SecondaryKinetic);
+            if (secondary != null)
+            {
+                assay.GetType().GetProperty("SecondaryKineticAssay").SetValue(assay, GetAssayFromXElement(secondary.Elements().First(), project));
+            }
+        }
+
+        private static void AddToTypedCollection(ProjectContainer project, Assay assay)
+        {
+            if (assay is KineticAssay) project.KineticAssayCollection.Add((KineticAssay)assay);
+            else if (assay is KineticSizingAssay) project.KineticSizingAssayCollection.Add((KineticSizingAssay)assay);
+            else if (assay is SizeAssay) project.SizeAssayCollection.Add((SizeAssay)assay);
+            else if (assay is TitrationAssay) project.TitrationAssayCollection.Add((TitrationAssay)assay);
+            else if (assay is TemperatureAssay) project.TemperatureAssayCollection.Add((TemperatureAssay)assay);
+            else if (assay is VentAssay) project.VentAssayCollection.Add((VentAssay)assay);
+            else if (assay is PassivationAssay) project.PassivationAssayCollection.Add((PassivationAssay)assay);
+            else if (assay is ChannelAssay) project.ChannelAssayCollection.Add((ChannelAssay)assay);
+            else if (assay is WashAssay) project.WashAssayCollection.Add((WashAssay)assay);
+        }
+
+        /// <summary>
+        /// Fills the places that the new project already has; a place it lacks is left out.
+        /// </summary>
+        private static void ReadVials(XElement element, Dictionary<string, VialData> vials)
+        {
+            var brushConverter = new BrushConverter();
+            foreach (XElement vialElement in element.Elements())
+            {
+                VialData vial;
+                if (vials.TryGetValue((string)vialElement.Element(XmlConstants.Name), out vial))
+                {
+                    XmlProperties.Read(vialElement, vial, XmlProperties.VialData);
+                    vial.Color = (Brush)brushConverter.ConvertFromString((string)vialElement.Element(XmlConstants.Color));
+                    vial.BorderColor = (Brush)brushConverter.ConvertFromString((string)vialElement.Element(XmlConstants.BorderColor));
+                    XmlProperties.Read(vialElement.Element(XmlConstants.ParametersList), vial.ParametersList, XmlProperties.VialParametersItem);
+                }
+            }
+        }
+    }
+}

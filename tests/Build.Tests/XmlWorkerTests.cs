@@ -1,0 +1,57 @@
+using System.IO;
+using System.Xml.Linq;
+using Build.Common.Enums;
+using Build.Common.PropertyClasses.Project.Passivation;
+using Build.Common.PropertyClasses.Project.Vent;
+using Build.XMLWorker.Reader;
+using Build.XMLWorker.Writer;
+using Xunit;
+
+namespace Build.Tests
+{
+    /// <summary>
+    /// Only the passivation and vent assays load under Mono: ProjectContainer and the other assay
+    /// classes hold WPF types (GridUnitType, KineticSizingAssay fields, VialData brushes).
+    /// </summary>
+    public class XmlWorkerTests
+    {
+        [Fact]
+        public void SavedPassivationAssayReadsBackWithItsParameters()
+        {
+            var path = Path.Combine(TestFolders.NewEmptyFolder(), "My passivation.xml");
+            var assay = new PassivationAssay
+            {
+                Name = "My passivation", Type = FileType.PassivationAssay, WithStatus = false, IsPassivationXXL = false,
+                ChannelNr = 2, IsChannel2 = true, RunTime = "0:15", Electrode3 = new[] { 3, 0 }
+            };
+            // Saved as AssayXmlWriter.CreateNewAssayElement saves it; that method itself casts to
+            // the assay classes that do not load under Mono.
+            new XDocument(XMLWriter.GetPassivationAssayAsXElement(assay)).Save(path);
+
+            var read = (PassivationAssay)XMLReader.ReadAssay(path, null);
+
+            Assert.Equal("My passivation", read.Name);
+            Assert.Equal(FileType.PassivationAssay, read.Type);
+            Assert.Equal(assay.Key, read.Key);
+            Assert.False(read.WithStatus);
+            Assert.False(read.IsPassivationXXL);
+            Assert.Equal(2, read.ChannelNr);
+            Assert.True(read.IsChannel2);
+            Assert.Equal("0:15", read.RunTime);
+            Assert.Equal(new[] { 3, 0 }, read.Electrode3);
+        }
+
+        [Fact]
+        public void VentAssayElementReadsBackAsAVentAssay()
+        {
+            var assay = new VentAssay { Name = "Standby", Type = FileType.VentAssay, IsPassivateSurface = true, IsResetSurface = true };
+
+            var read = XMLReader.GetAssayFromXElement(XMLWriter.GetVentAssayAsXElement(assay), null);
+
+            var vent = Assert.IsType<VentAssay>(read);
+            Assert.True(vent.IsPassivateSurface);
+            Assert.True(vent.IsResetSurface);
+            Assert.Equal("Standby", vent.Name);
+        }
+    }
+}
