@@ -18,6 +18,14 @@ namespace Build.Common.Enums
         AddAssayFile,
         RegenerationFile,
         Folder,
-        KdOnOff
+        KdOnOff,
+        KineticAssay,
+        KineticSizingAssay,
+        PassivationAssay,
+        SizeAssay,
+        TemperatureAssay,
+        TitrationAssay,
+        VentAssay,
+        ChannelAssay
     }
 }
