@@ -167,8 +167,7 @@ namespace Build
                 {
                     const string messageBoxText = "Do you want to save the assay before closing?";
                     const string caption = "Close Assay";
-                    const string nonExistentMessageBoxType = "SaveDontSaveCancel";
-                    switch (ModernDialog.ShowMessage(messageBoxText, caption, nonExistentMessageBoxType))
+                    switch (ModernDialog.ShowMessage(messageBoxText, caption, MessageBoxButton.YesNoCancel))
                     {
                         case MessageBoxResult.Yes:
                             // When the project is already saved, this close is cancelled and

@@ -73,11 +73,6 @@ namespace FirstFloor.ModernUI.Windows.Controls
 
         private static MessageBoxButton ParseButton(string button)
         {
-            // MainWindow's close prompt names "SaveDontSaveCancel" and reads Save, Don't Save and
-            // Cancel as Yes, No and Cancel.
-            if (button == "SaveDontSaveCancel")
-                return MessageBoxButton.YesNoCancel;
-
             return (MessageBoxButton)Enum.Parse(typeof(MessageBoxButton), button, true);
         }
 

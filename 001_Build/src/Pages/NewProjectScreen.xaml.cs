@@ -1,0 +1,62 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using Build.Common.PropertyClasses;
+using Build.ViewModel;
+
+namespace Build.Pages
+{
+    /// <summary>
+    /// The project screen: the assay trees, the assays of the selected project and the page of
+    /// the selected assay.
+    /// </summary>
+    public partial class NewProjectScreen : UserControl
+    {
+        public NewProjectScreen()
+        {
+            InitializeComponent();
+            ShowAssayPage(MainViewModel.VMProject.ProjectSelection?.SelectedAssay);
+        }
+
+        private void NewAssayButton_OnClick(object sender, RoutedEventArgs e)
+        {
+            var button = (Button)sender;
+            button.ContextMenu.PlacementTarget = button;
+            button.ContextMenu.IsOpen = true;
+        }
+
+        /// <summary>
+        /// A double click on an item of the trees loads that assay (or tool) into the project.
+        /// </summary>
+        private void AssaysTree_OnMouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            var assay = (e.OriginalSource as FrameworkElement)?.DataContext as Assay;
+            if (assay != null && MainViewModel.VMProject.CmdLoadAssay.CanExecute(assay))
+            {
+                MainViewModel.VMProject.CmdLoadAssay.Execute(assay);
+            }
+        }
+
+        private void LoadedAssaysListBox_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ShowAssayPage(MainViewModel.VMProject.ProjectSelection?.SelectedAssay);
+        }
+
+        /// <summary>
+        /// Shows the page that edits the selected assay, chosen by its type.
+        /// </summary>
+        private void ShowAssayPage(Assay assay)
+        {
+            AssayPageContent.Content = assay == null ? null : GetAssayPage(assay);
+        }
+
+        private static UserControl GetAssayPage(Assay assay)
+        {
+            switch (assay.Type)
+            {
+                default:
+                    return null;
+            }
+        }
+    }
+}
