@@ -2,6 +2,7 @@ using Build.Common.Enums;
 using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project;
 using Build.Common.PropertyClasses.Project.KineticSizing;
+using Build.Common.PropertyClasses.Project.Kinetics;
 using Build.Common.PropertyClasses.Project.Titration;
 using System.Collections.Generic;
 using System.Linq;

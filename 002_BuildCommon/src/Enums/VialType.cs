@@ -16,6 +16,10 @@ namespace Build.Common.Enums
         H2O,
         Passivation,
         Other,
-        Dna
+        Dna,
+        Enzyme,
+        Library,
+        Dummy,
+        ProteinH
     }
 }

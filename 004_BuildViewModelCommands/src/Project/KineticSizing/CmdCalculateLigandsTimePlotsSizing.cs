@@ -2,6 +2,7 @@ using Build.Common;
 using Build.Common.Enums;
 using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project.KineticSizing;
+using Build.Common.PropertyClasses.Project.Kinetics;
 
 using System;
 using System.Collections.Generic;
@@ -29,7 +30,7 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                 return false;
             }
 
-            if (assay.Type != FileType.KineticData)
+            if (assay.Type != FileType.KineticSizingAssay)
             {
                 return false;
             }
@@ -46,7 +47,7 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                 return;
             }
 
-            if (assay.Type != FileType.KineticData)
+            if (assay.Type != FileType.KineticSizingAssay)
             {
                 return;
             }

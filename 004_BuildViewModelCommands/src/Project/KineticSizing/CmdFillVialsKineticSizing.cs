@@ -25,7 +25,7 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
             var selectedAssay = parameter as Assay;
             if (selectedAssay == null)
                 return false;
-            if (selectedAssay.Type != FileType.KinSizing)
+            if (selectedAssay.Type != FileType.KineticSizingAssay)
                 return false;
             return true;
         }
@@ -41,7 +41,7 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
             var selectedAssay = parameter as Assay;
             if (selectedAssay == null)
                 return;
-            if (selectedAssay.Type != FileType.KinSizing)
+            if (selectedAssay.Type != FileType.KineticSizingAssay)
                 return;
 
             var kineticSizingAssay = MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection.FirstOrDefault(x => x.Name == selectedAssay.Name);
@@ -61,7 +61,7 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                 if (kineticNext != null && kineticNext.IsRegenerate && kineticNext.SelectedKit == "Sandwich assay")
                 {
                     isNextKineticAndSandwich = true;
-                    samplesCount = kineticNext.VialParameters.Count(x => x.SelectedType == VialType.Unknown || x.SelectedType == VialType.Buffer);
+                    samplesCount = kineticNext.VialParameters.Count(x => x.SelectedType == VialType.Analyte || x.SelectedType == VialType.Buffer);
                 }
             }
 
@@ -300,7 +300,7 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                     {
                         Concentration = c[i].ToString("0.00E+00", CultureInfo.InvariantCulture),
                         ConcentrationAnalyte = c[i].ToString("0.00E+00", CultureInfo.InvariantCulture),
-                        SelectedType = VialType.Unknown,
+                        SelectedType = VialType.Analyte,
                         Sample = kineticSizingAssay.AnalyteSampleName,
                         Aos = "0.0E+00",
                         Mass = "0.0E+00",
@@ -734,11 +734,11 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
             if (vialList.Count > (kineticSizingAssay.IsSizing ? 2 : 1) && ((Assay)kineticSizingAssay).DeadVolume != "0")
             {
                 double timeAssociationDouble;
-                if (double.TryParse(vialList.Where(x => x.SelectedType == VialType.Unknown).Last().TimeAssociation, out timeAssociationDouble))
+                if (double.TryParse(vialList.Where(x => x.SelectedType == VialType.Analyte).Last().TimeAssociation, out timeAssociationDouble))
                 {
                     kineticSizingAssay.TimeAssociation = Math.Round(timeAssociationDouble, 2).ToString("0.##", CultureInfo.InvariantCulture);
                 }
-                kineticSizingAssay.TimeDissociation = vialList.Where(x => x.SelectedType == VialType.Unknown).Last().TimeDissociation;
+                kineticSizingAssay.TimeDissociation = vialList.Where(x => x.SelectedType == VialType.Analyte).Last().TimeDissociation;
                 kineticSizingAssay.DissociationVolume = (Convert.ToDouble(kineticSizingAssay.TimeDissociation) * Convert.ToDouble(kineticSizingAssay.DissociationFlow)).ToString();
 
                 kineticSizingAssay.ManualVolume = ((Assay)kineticSizingAssay).VolumeTotal;
@@ -774,7 +774,7 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                 case VialType.Buffer:
                     color = Color.FromRgb(243, 117, 03);
                     break;
-                case VialType.Unknown:
+                case VialType.Analyte:
                     color = Color.FromRgb(215, 55, 60);
                     break;
                 case VialType.Ligand:

@@ -2,6 +2,7 @@ namespace Build.Common.PropertyClasses.Project.KineticSizing
 {
 	using Build.Common.Enums;
 	using Build.Common.PropertyClasses.Project.ConcentrationRangeGeneration;
+	using Build.Common.PropertyClasses.Project.Kinetics;
 	using Build.Common.PropertyClasses.Project.Simulations;
 	using Build.Common.PropertyClasses.Project.TriangularData;
 	using Build.Common.PropertyClasses.Project.ValueWithUnitData;
@@ -398,6 +399,17 @@ namespace Build.Common.PropertyClasses.Project.KineticSizing
 		private int _interactionIndex;
 
 		private FluidicPump _selectedFluidicPump;
+
+		private int _kdRank;
+		private int _konRank;
+		private int _koffRank;
+		private bool _checkRecalculateAffinity;
+		private bool _isLimit;
+		private int _concentrationSpacing;
+		private ObservableCollection<LigandsTimePlot> _ligantsTimePlotList;
+		private string _manualVolume;
+		private string _manualVolumeWithoutDeadVolume;
+		private string _manualDeadVolume;
 
 		#endregion members
 
@@ -1618,6 +1630,266 @@ namespace Build.Common.PropertyClasses.Project.KineticSizing
 		/// </summary>
 		public bool Busy { get; set; }
 
+		public double Kd
+		{
+			get { return AssayKineticsParameters.DissociationConstant; }
+			set { AssayKineticsParameters.DissociationConstant = value; }
+		}
+
+		public double Kon
+		{
+			get { return AssayKineticsParameters.OnRate; }
+			set { AssayKineticsParameters.OnRate = value; }
+		}
+
+		public double Koff
+		{
+			get { return AssayKineticsParameters.OffRate; }
+			set { AssayKineticsParameters.OffRate = value; }
+		}
+
+		/// <summary>
+		/// Rank 1 marks the affinity constant the user set last, rank 2 the one to recalculate and
+		/// rank 3 the one left as it is.
+		/// </summary>
+		public int KdRank
+		{
+			get { return _kdRank; }
+			set
+			{
+				if( value != _kdRank )
+				{
+					_kdRank = value;
+					OnPropertyChanged( "KdRank" );
+				}
+			}
+		}
+
+		public int KonRank
+		{
+			get { return _konRank; }
+			set
+			{
+				if( value != _konRank )
+				{
+					_konRank = value;
+					OnPropertyChanged( "KonRank" );
+				}
+			}
+		}
+
+		public int KoffRank
+		{
+			get { return _koffRank; }
+			set
+			{
+				if( value != _koffRank )
+				{
+					_koffRank = value;
+					OnPropertyChanged( "KoffRank" );
+				}
+			}
+		}
+
+		/// <summary>
+		/// False while the recalculation command writes the constants back, so that the slider
+		/// handlers do not start another recalculation.
+		/// </summary>
+		public bool CheckRecalculateAffinity
+		{
+			get { return _checkRecalculateAffinity; }
+			set
+			{
+				if( value != _checkRecalculateAffinity )
+				{
+					_checkRecalculateAffinity = value;
+					OnPropertyChanged( "CheckRecalculateAffinity" );
+				}
+			}
+		}
+
+		/// <summary>
+		/// Set when a limit of the affinity constants forced the ranks to change.
+		/// </summary>
+		public bool IsLimit
+		{
+			get { return _isLimit; }
+			set
+			{
+				if( value != _isLimit )
+				{
+					_isLimit = value;
+					OnPropertyChanged( "IsLimit" );
+				}
+			}
+		}
+
+		public int ConcentrationSpacing
+		{
+			get { return _concentrationSpacing; }
+			set
+			{
+				if( value != _concentrationSpacing )
+				{
+					_concentrationSpacing = value;
+					OnPropertyChanged( "ConcentrationSpacing" );
+				}
+			}
+		}
+
+		public ObservableCollection<LigandsTimePlot> LigantsTimePlotList
+		{
+			get { return _ligantsTimePlotList; }
+			set
+			{
+				if( value != _ligantsTimePlotList )
+				{
+					_ligantsTimePlotList = value;
+					OnPropertyChanged( "LigantsTimePlotList" );
+				}
+			}
+		}
+
+		/// <summary>
+		/// The concentration series as text in 0.0E+00 form; they read and write the concentration parameters.
+		/// </summary>
+		public string Clow
+		{
+			get { return AssayConcentrationParameters.ConcentrationLowest.ToString( "0.0E+00", CultureInfo.InvariantCulture ); }
+			set
+			{
+				double clow;
+				if( double.TryParse( value, NumberStyles.Float, CultureInfo.InvariantCulture, out clow ) )
+				{
+					AssayConcentrationParameters.ConcentrationLowest = clow;
+				}
+			}
+		}
+
+		public string Chigh
+		{
+			get { return AssayConcentrationParameters.ConcentrationHighest.ToString( "0.0E+00", CultureInfo.InvariantCulture ); }
+			set
+			{
+				double chigh;
+				if( double.TryParse( value, NumberStyles.Float, CultureInfo.InvariantCulture, out chigh ) )
+				{
+					AssayConcentrationParameters.ConcentrationHighest = chigh;
+				}
+			}
+		}
+
+		public string ConcFactor
+		{
+			get { return AssayConcentrationParameters.ConcentrationSplittingFactor.ToString(); }
+			set
+			{
+				double concFactor;
+				if( double.TryParse( value, out concFactor ) )
+				{
+					AssayConcentrationParameters.ConcentrationSplittingFactor = concFactor;
+				}
+			}
+		}
+
+		public string ConcNumber
+		{
+			get { return AssayConcentrationParameters.ConcentrationsCount.ToString( CultureInfo.InvariantCulture ); }
+			set
+			{
+				int concNumber;
+				if( int.TryParse( value, out concNumber ) )
+				{
+					AssayConcentrationParameters.ConcentrationsCount = concNumber;
+				}
+			}
+		}
+
+		/// <summary>
+		/// The association and dissociation steps as text, times in minutes; they read and write the fluidic parameters.
+		/// </summary>
+		public string TimeAssociation
+		{
+			get { return AssociationFluidicParameters.Time.ToString( CultureInfo.InvariantCulture ); }
+			set
+			{
+				double time;
+				if( double.TryParse( value, NumberStyles.Float, CultureInfo.InvariantCulture, out time ) )
+				{
+					AssociationFluidicParameters.Time = time;
+				}
+			}
+		}
+
+		public string TimeDissociation
+		{
+			get { return DissociationFluidicParameters.Time.ToString( CultureInfo.InvariantCulture ); }
+			set
+			{
+				double time;
+				if( double.TryParse( value, NumberStyles.Float, CultureInfo.InvariantCulture, out time ) )
+				{
+					DissociationFluidicParameters.Time = time;
+				}
+			}
+		}
+
+		public string DissociationVolume
+		{
+			get { return DissociationFluidicParameters.Volume.ToString( CultureInfo.InvariantCulture ); }
+			set
+			{
+				double volume;
+				if( double.TryParse( value, NumberStyles.Float, CultureInfo.InvariantCulture, out volume ) )
+				{
+					DissociationFluidicParameters.Volume = volume;
+				}
+			}
+		}
+
+		/// <summary>
+		/// The analyte volumes the user sets for manual vial filling: with the dead volume, without
+		/// it, and the dead volume itself.
+		/// </summary>
+		public string ManualVolume
+		{
+			get { return _manualVolume; }
+			set
+			{
+				if( value != _manualVolume )
+				{
+					_manualVolume = value;
+					OnPropertyChanged( "ManualVolume" );
+				}
+			}
+		}
+
+		public string ManualVolumeWithoutDeadVolume
+		{
+			get { return _manualVolumeWithoutDeadVolume; }
+			set
+			{
+				if( value != _manualVolumeWithoutDeadVolume )
+				{
+					_manualVolumeWithoutDeadVolume = value;
+					OnPropertyChanged( "ManualVolumeWithoutDeadVolume" );
+				}
+			}
+		}
+
+		public string ManualDeadVolume
+		{
+			get { return _manualDeadVolume; }
+			set
+			{
+				if( value != _manualDeadVolume )
+				{
+					_manualDeadVolume = value;
+					OnPropertyChanged( "ManualDeadVolume" );
+				}
+			}
+		}
+
 		#endregion properties
 
 		#region constructors
@@ -1650,6 +1922,18 @@ namespace Build.Common.PropertyClasses.Project.KineticSizing
 
 			_isDissRateOpened = false;
 			_interactionIndex = 0;
+
+			// Kon is set last and Koff is recalculated, as in the kinetic parameters.
+			_konRank = 1;
+			_koffRank = 2;
+			_kdRank = 3;
+			_checkRecalculateAffinity = true;
+			_isLimit = false;
+			_concentrationSpacing = 4;
+			_ligantsTimePlotList = new ObservableCollection<LigandsTimePlot>();
+			_manualVolume = "0";
+			_manualVolumeWithoutDeadVolume = "0";
+			_manualDeadVolume = "0";
 
 			_assocConcOrderCollection = new ObservableCollection<string>() { "Ascending", "Descending" };
 			_selectedAssocConcOrder = "Ascending";
@@ -2658,6 +2942,11 @@ namespace Build.Common.PropertyClasses.Project.KineticSizing
 				|| e.PropertyName == "OnRate"
 				|| e.PropertyName == "OffRate" )
 			{
+				if( sender == AssayKineticsParameters )
+				{
+					OnPropertyChanged( e.PropertyName == "DissociationConstant" ? "Kd" : e.PropertyName == "OnRate" ? "Kon" : "Koff" );
+				}
+
 				UpdateEverything();
 			}
 		}
