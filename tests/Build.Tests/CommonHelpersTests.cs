@@ -49,6 +49,7 @@ namespace Build.Tests
         {
             Assert.Equal("5.00E-09", HelperForFillVialsKineticSizing.ConvertNanoMolarToMolar("5"));
             Assert.Equal("0", HelperForFillVialsKineticSizing.ConvertNanoMolarToMolar(null));
+            Assert.Equal("2.00E-07", HelperForFillVialsKineticSizing.ConvertNanoMolarToMolar(200.0));
 
             var chip = new Chip { DefaultLigand = "cNL-A-Conjugate" };
             var assay = new Assay { SelectedKit = "Capture: His-tag", LigandSampleName = "old" };

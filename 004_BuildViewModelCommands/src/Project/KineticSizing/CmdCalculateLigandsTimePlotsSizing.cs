@@ -366,31 +366,31 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                 LigandsTimePlot ligandsTimePlot = new LigandsTimePlot();
 
                 ligandsTimePlot.Concentration = concentrationsList[iConcentrationCounter].ToString("0.0E+00", CultureInfo.InvariantCulture);
-                ligandsTimePlot.ColorForOverlay = ColorsPaletteForOverlay.GetColor(iConcentrationCounter);
+                ligandsTimePlot.ColorForOverlay = ColorsPaletteForOverlay.GetColor(iConcentrationCounter).ToString();
 
                 // AssociationDissociation selects which phase is coloured. 0 colours association
                 // and greys dissociation, 1 colours both, and any other value greys association.
                 if (kineticAssay.AssociationDissociation == 0)
                 {
-                    ligandsTimePlot.ColorForOverlayAss = ColorsPaletteForOverlay.GetColor(iConcentrationCounter);
+                    ligandsTimePlot.ColorForOverlayAss = ColorsPaletteForOverlay.GetColor(iConcentrationCounter).ToString();
                     ligandsTimePlot.ColorForOverlayDis = System.Windows.Media.Color.FromRgb(160, 160, 160).ToString();
                 }
                 else if (kineticAssay.AssociationDissociation == 1)
                 {
-                    ligandsTimePlot.ColorForOverlayAss = ColorsPaletteForOverlay.GetColor(iConcentrationCounter);
-                    ligandsTimePlot.ColorForOverlayDis = ColorsPaletteForOverlay.GetColor(iConcentrationCounter);
+                    ligandsTimePlot.ColorForOverlayAss = ColorsPaletteForOverlay.GetColor(iConcentrationCounter).ToString();
+                    ligandsTimePlot.ColorForOverlayDis = ColorsPaletteForOverlay.GetColor(iConcentrationCounter).ToString();
                 }
                 else
                 {
                     ligandsTimePlot.ColorForOverlayAss = System.Windows.Media.Color.FromRgb(160, 160, 160).ToString();
-                    ligandsTimePlot.ColorForOverlayDis = ColorsPaletteForOverlay.GetColor(iConcentrationCounter);
+                    ligandsTimePlot.ColorForOverlayDis = ColorsPaletteForOverlay.GetColor(iConcentrationCounter).ToString();
                 }
 
                 // The zero-concentration buffer trace keeps a coloured association and a grey
                 // dissociation when buffer is added only for association.
                 if (concentrationsList[iConcentrationCounter] == 0 && kineticAssay.AddExtraBufferAssociation && !kineticAssay.AddExtraBufferDissociation)
                 {
-                    ligandsTimePlot.ColorForOverlayAss = ColorsPaletteForOverlay.GetColor(iConcentrationCounter);
+                    ligandsTimePlot.ColorForOverlayAss = ColorsPaletteForOverlay.GetColor(iConcentrationCounter).ToString();
                     ligandsTimePlot.ColorForOverlayDis = System.Windows.Media.Color.FromRgb(160, 160, 160).ToString();
                 }
 

@@ -748,10 +748,8 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
             }
             // The legend shows the analyte vials, plus buffer vials when the extra buffer vial is
             // on.
-            if (!kineticSizingAssay.AddExtraBufferAssociation)
-                selectedAssay.VialParametersForLegend = new ObservableCollection<VialParametersItem>(selectedAssay.VialParameters.Where(x => x.Sample == selectedAssay.AnalyteSampleName));
-            else
-                selectedAssay.VialParametersForLegend = new ObservableCollection<VialParametersItem>(selectedAssay.VialParameters.Where(x => x.Sample == selectedAssay.AnalyteSampleName || x.SelectedType == VialType.Buffer));
+            kineticSizingAssay.UpdateLegend();
+            selectedAssay.VialParametersForLegend = kineticSizingAssay.VialParametersForLegend;
             selectedAssay.ShowLegend = true;
 
 

@@ -41,7 +41,7 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
             }
             HelperForConcentrationCollections.UpdateConcentrationForKinetics(
                 MainViewModel.VMProject.ProjectSelection,
-                primaryAssay.SelectedConcentrationLigandEdit, false
+                primaryAssay.SelectedConcentrationLigandEdit.Concentration, false
                 );
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
 

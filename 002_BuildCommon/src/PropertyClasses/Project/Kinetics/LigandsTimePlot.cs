@@ -16,6 +16,7 @@ namespace Build.Common.PropertyClasses.Project.Kinetics
             _colorForOverlayAss = System.Windows.Media.Color.FromRgb(000, 000, 000).ToString();
             _ligantsTimeListDis = new ObservableCollection<LigantsTimeItem>();
             _colorForOverlayDis = System.Windows.Media.Color.FromRgb(000, 000, 000).ToString();
+            _colorForOverlay = System.Windows.Media.Color.FromRgb(000, 000, 000).ToString();
             // Concentration is held as text, so a value is not checked to be numeric when it is
             // set.
             _concentration = "0";
@@ -87,6 +88,20 @@ namespace Build.Common.PropertyClasses.Project.Kinetics
                 if (_colorForOverlayDis != value)
                 {
                     _colorForOverlayDis = value;
+                    OnPropertyChanged();
+                }
+            }
+        }
+
+        private string _colorForOverlay;
+        public string ColorForOverlay
+        {
+            get { return _colorForOverlay; }
+            set
+            {
+                if (_colorForOverlay != value)
+                {
+                    _colorForOverlay = value;
                     OnPropertyChanged();
                 }
             }
