@@ -107,26 +107,26 @@ namespace Build
             container.ChannelAssayCollection.Clear();
 
             //add the setup assay and the passivation assay as an object
-            Assay setupAssay = new Assay { Name = "Common", Type = FileType.Assay18K };
+            Assay setupAssay = new Assay { Name = "Common", Type = FileType.Common };
             // The load order Common, Channel 1, Passivation is also the order the assays are
             // listed in.
             MainViewModel.VMProject.CmdLoadAssay.Execute(setupAssay);
 
             // Channel 1 is created with IsDeleteable false, so a new project always keeps this
             // channel assay.
-            ChannelAssay channelAssay = new ChannelAssay() { Name = "Channel 1", Type = FileType.ChannelAssay, ChannelNr = 1, IsChannel1 = true, IsChannel2 = false, IsChannel3 = false, IsChannel4 = false, IsDeleteable = false };
+            ChannelAssay channelAssay = new ChannelAssay() { Name = "Channel 1", Type = FileType.ChannelFile, ChannelNr = 1, IsChannel1 = true, IsChannel2 = false, IsChannel3 = false, IsChannel4 = false, IsDeleteable = false };
             MainViewModel.VMProject.CmdLoadAssay.Execute(channelAssay);
 
-            PassivationAssay passivation = new PassivationAssay(container) { Name = "Passivation", Type = FileType.PassivationAssay };
+            PassivationAssay passivation = new PassivationAssay(container) { Name = "Passivation", Type = FileType.PassivationFile };
             MainViewModel.VMProject.CmdLoadAssay.Execute(passivation);
 
             // First throws InvalidOperationException if no ChannelAssay ended up in the
             // collection.
-            MainViewModel.VMProject.ProjectSelection.SelectedAssay = MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.ChannelAssay);
-            // The placeholder with type AssayNewAssayButton is added last and after the selection.
+            MainViewModel.VMProject.ProjectSelection.SelectedAssay = MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.ChannelFile);
+            // The placeholder with type AddAssayFile is added last and after the selection.
             // It stays the final entry, is never the selected assay, and
             // LoadedAssayTemplateSelector renders it with the new-assay template.
-            MainViewModel.VMProject.ProjectSelection.AssayCollection.Add(new Assay() {Name = "", Type = FileType.AssayNewAssayButton});
+            MainViewModel.VMProject.ProjectSelection.AssayCollection.Add(new Assay() {Name = "", Type = FileType.AddAssayFile});
             MainViewModel.VMNavigation.CmdNavigate.Execute("/Pages/NewProjectScreen.xaml");
         }
 

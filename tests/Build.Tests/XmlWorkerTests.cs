@@ -21,7 +21,7 @@ namespace Build.Tests
             var path = Path.Combine(TestFolders.NewEmptyFolder(), "My passivation.xml");
             var assay = new PassivationAssay
             {
-                Name = "My passivation", Type = FileType.PassivationAssay, WithStatus = false, IsPassivationXXL = false,
+                Name = "My passivation", Type = FileType.PassivationFile, WithStatus = false, IsPassivationXXL = false,
                 ChannelNr = 2, IsChannel2 = true, RunTime = "0:15", Electrode3 = new[] { 3, 0 }
             };
             // Saved as AssayXmlWriter.CreateNewAssayElement saves it; that method itself casts to
@@ -31,7 +31,7 @@ namespace Build.Tests
             var read = (PassivationAssay)XMLReader.ReadAssay(path, null);
 
             Assert.Equal("My passivation", read.Name);
-            Assert.Equal(FileType.PassivationAssay, read.Type);
+            Assert.Equal(FileType.PassivationFile, read.Type);
             Assert.Equal(assay.Key, read.Key);
             Assert.False(read.WithStatus);
             Assert.False(read.IsPassivationXXL);
@@ -44,7 +44,7 @@ namespace Build.Tests
         [Fact]
         public void VentAssayElementReadsBackAsAVentAssay()
         {
-            var assay = new VentAssay { Name = "Standby", Type = FileType.VentAssay, IsPassivateSurface = true, IsResetSurface = true };
+            var assay = new VentAssay { Name = "Standby", Type = FileType.VentFile, IsPassivateSurface = true, IsResetSurface = true };
 
             var read = XMLReader.GetAssayFromXElement(XMLWriter.GetVentAssayAsXElement(assay), null);
 

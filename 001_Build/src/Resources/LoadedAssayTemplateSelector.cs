@@ -11,7 +11,7 @@ namespace Build.Resources
         public HierarchicalDataTemplate LoadedAssayTemplateAssays { get; set; }
 
         /// <summary>
-        /// Only the AssayNewAssayButton placeholder gets the new-assay template. Every other assay
+        /// Only the AddAssayFile placeholder gets the new-assay template. Every other assay
         /// type shares one template, and a non-Assay item returns null.
         /// </summary>
         public override DataTemplate SelectTemplate(object item, DependencyObject container)
@@ -20,7 +20,7 @@ namespace Build.Resources
             if (assay == null)
                 return null;
 
-            if (assay.Type == FileType.AssayNewAssayButton)
+            if (assay.Type == FileType.AddAssayFile)
                 return this.LoadedAssayTemplateNewAssay;
 
             return this.LoadedAssayTemplateAssays;

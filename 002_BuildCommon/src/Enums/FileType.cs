@@ -26,6 +26,7 @@ namespace Build.Common.Enums
         TemperatureAssay,
         TitrationAssay,
         VentAssay,
-        ChannelAssay
+        ChannelAssay,
+        Common
     }
 }

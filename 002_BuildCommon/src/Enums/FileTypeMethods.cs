@@ -32,6 +32,8 @@ namespace Build.Common.Enums
                     return FileType.WashFile;
                 case "RegenerationFile":
                     return FileType.RegenerationFile;
+                case "Common":
+                    return FileType.Common;
                 default:
                     return FileType.UnknownFile;
             }

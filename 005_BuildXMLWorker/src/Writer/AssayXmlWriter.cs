@@ -40,25 +40,25 @@ namespace Build.XMLWorker.Writer
 			XElement xElement = null;
 			switch (itemToSave.Type)
 			{
-				case FileType.KineticAssay:
+				case FileType.KineticFile:
 					xElement = XMLWriter.GetKineticAssayAsXElement((KineticAssay)itemToSave, false);
 					break;
-				case FileType.KineticSizingAssay:
+				case FileType.KineticSizingFile:
 					xElement = XMLWriter.GetKineticSizingAssayAsXElement((KineticSizingAssay)itemToSave, false);
 					break;
-				case FileType.PassivationAssay:
+				case FileType.PassivationFile:
 					xElement = XMLWriter.GetPassivationAssayAsXElement((PassivationAssay)itemToSave);
 					break;
-				case FileType.SizeAssay:
+				case FileType.SizingFile:
 					xElement = XMLWriter.GetSizeAssayAsXElement((SizeAssay)itemToSave);
 					break;
-				case FileType.TemperatureAssay:
+				case FileType.ThermalMeltingFile:
 					xElement = XMLWriter.GetTemperatureAssayAsXElement((TemperatureAssay)itemToSave);
 					break;
-				case FileType.TitrationAssay:
+				case FileType.TitrationFile:
 					xElement = XMLWriter.GetTitrationAssayAsXElement((TitrationAssay)itemToSave);
 					break;
-				case FileType.VentAssay:
+				case FileType.VentFile:
 					xElement = XMLWriter.GetVentAssayAsXElement((VentAssay)itemToSave);
 					break;
 			}
@@ -174,7 +174,7 @@ namespace Build.XMLWorker.Writer
 		{
 			foreach (Assay item in assays)
 			{
-				if (item.Type == FileType.ChannelAssay)
+				if (item.Type == FileType.ChannelFile)
 				{
 					((Channel)((ChannelAssay)item).ScriptClass).AssaysAndToolsList.Clear();
 				}
@@ -197,11 +197,11 @@ namespace Build.XMLWorker.Writer
 			ScriptMethods.NodeNumber = 0;
 			// Throws if the list holds no channel assay. Assays placed before the first channel
 			// assay are attached to that first channel.
-			ChannelAssay channelAssay = (ChannelAssay)assays.First((Assay x) => x.Type == FileType.ChannelAssay);
+			ChannelAssay channelAssay = (ChannelAssay)assays.First((Assay x) => x.Type == FileType.ChannelFile);
 			Channel channel = (Channel)channelAssay.ScriptClass;
 			foreach (Assay assay in assays)
 			{
-				if (assay.Type == FileType.ChannelAssay)
+				if (assay.Type == FileType.ChannelFile)
 				{
 					if (channel.AssaysAndToolsList.Any())
 					{
@@ -252,11 +252,11 @@ namespace Build.XMLWorker.Writer
 			project.AllSamples = new List<AssaySample>();
 			ClearListWithAssaysAndToolsFromEachChannel(assays);
 			InitializationGlobalParameters(project);
-			ChannelAssay channelAssay = (ChannelAssay)assays.First((Assay x) => x.Type == FileType.ChannelAssay);
+			ChannelAssay channelAssay = (ChannelAssay)assays.First((Assay x) => x.Type == FileType.ChannelFile);
 			Channel channel = (Channel)channelAssay.ScriptClass;
 			foreach (Assay assay in assays)
 			{
-				if (assay.Type == FileType.ChannelAssay)
+				if (assay.Type == FileType.ChannelFile)
 				{
 					if (channel.AssaysAndToolsList.Any())
 					{
