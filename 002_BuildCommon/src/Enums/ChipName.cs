@@ -16,6 +16,23 @@ namespace Build.Common.Enums
         MPC2962,
         ENZ541,
         ENZ801,
-        DefaultChip
+        DefaultChip,
+        Trans1,
+        Trans2,
+        Single1,
+        UmpBfH1,
+        UmpBfH2,
+        UmpLsH0,
+        PlateCoupling16Plus,
+        PlateLNTA16,
+        PlateCoupling4Plus,
+        LNTA4Plus,
+        PlateCoupling48,
+        PlateLNTA48,
+        PlateCapture88,
+        SA4Plus,
+        NiNtaChip,
+        LnlbChipCovalent,
+        FippChipCovalent
     }
 }

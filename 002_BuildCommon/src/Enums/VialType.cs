@@ -16,6 +16,14 @@ namespace Build.Common.Enums
         H2O,
         Passivation,
         Other,
-        Dna
+        Dna,
+        DefaultRegeneration,
+        Reagent,
+        BIOSENSORVIAL,
+        Standard,
+        Injection,
+        Dilution,
+        Wash,
+        User
     }
 }
