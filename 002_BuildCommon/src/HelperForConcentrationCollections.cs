@@ -7,6 +7,7 @@ using Build.Common.PropertyClasses.Project;
 using Build.Common.PropertyClasses.Project.Kinetic;
 using Build.Common.PropertyClasses.Project.KineticSizing;
 using Build.Common.PropertyClasses.Project.SampleClasses;
+using Build.Common.PropertyClasses.Project.ScriptClasses.Parameters;
 using Build.Common.PropertyClasses.Project.Size;
 using Build.Common.PropertyClasses.Project.Temperature;
 using Build.Common.PropertyClasses.Project.Titration;
@@ -789,6 +790,11 @@ public static class HelperForConcentrationCollections
     /// kit, other than custom ones, are skipped, because their levels come from the kit. A chip
     /// outside the listed groups changes nothing.
     /// </summary>
+    public static void UpdateConcentrationCollections(ProjectContainer projectSelection)
+    {
+        UpdateConcentrationCollections(projectSelection, GlobalParameters.RunningBuffer);
+    }
+
     public static void UpdateConcentrationCollections(ProjectContainer projectSelection, Solution runningBuffer)
     {
         // Kinetic

@@ -1,7 +1,12 @@
 namespace Build.Common
 {
     using System;
+    using System.Collections.Generic;
     using System.Globalization;
+    using Build.Common.PropertyClasses.Project;
+    using Build.Common.PropertyClasses.Project.Size;
+    using Build.Common.PropertyClasses.Project.Temperature;
+    using Build.Common.PropertyClasses.Project.Titration;
 
     public static class HelperForRunTime
     {
@@ -47,5 +52,45 @@ namespace Build.Common
         }
 
         #endregion
+
+        /// <summary>
+        /// Sums the "h:mm" run times of the assays; an assay without one counts as zero.
+        /// </summary>
+        public static string GetTotalTime(IEnumerable<Build.Common.PropertyClasses.Assay> assays)
+        {
+            double totalMinutes = 0;
+            foreach (var assay in assays)
+            {
+                string[] parts = (assay.RunTime ?? "").Split(':');
+                double hours, minutes;
+                if (parts.Length == 2 && double.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out hours)
+                    && double.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out minutes))
+                {
+                    totalMinutes += hours * 60 + minutes;
+                }
+            }
+            return MinutesToHoursMins(totalMinutes);
+        }
+
+        /// <summary>
+        /// The assay's script is brought up to date and its time consumption becomes the run time.
+        /// </summary>
+        public static void GetRunTimeTitration(Build.Common.PropertyClasses.Assay selectedAssay, TitrationAssay assay, Chip chip, ProjectContainer project)
+        {
+            assay.SetSampleConsumptionValues();
+            assay.RunTime = SecondsToHoursMins(assay.ScriptClass.TimeConsumption);
+        }
+
+        public static void GetRunTimeTemperature(TemperatureAssay assay, Chip chip, ProjectContainer project)
+        {
+            assay.SetSampleConsumptionValues();
+            assay.RunTime = SecondsToHoursMins(assay.ScriptClass.TimeConsumption);
+        }
+
+        public static void GetRunTimeSize(SizeAssay assay, Chip chip, ProjectContainer project)
+        {
+            assay.SetSampleConsumptionValues();
+            assay.RunTime = SecondsToHoursMins(assay.ScriptClass.TimeConsumption);
+        }
     }
 }

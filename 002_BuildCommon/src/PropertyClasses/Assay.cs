@@ -775,5 +775,48 @@ namespace Build.Common.PropertyClasses
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
+
+        private bool _isSaveable;
+        private string _selectedFps;
+        private bool _isFps;
+
+        public bool IsSaveable
+        {
+            get { return _isSaveable; }
+            set
+            {
+                if (value != _isSaveable)
+                {
+                    _isSaveable = value;
+                    OnPropertyChanged("IsSaveable");
+                }
+            }
+        }
+
+        public string SelectedFPS
+        {
+            get { return _selectedFps; }
+            set
+            {
+                if (value != _selectedFps)
+                {
+                    _selectedFps = value;
+                    OnPropertyChanged("SelectedFPS");
+                }
+            }
+        }
+
+        public bool IsFps
+        {
+            get { return _isFps; }
+            set
+            {
+                if (value != _isFps)
+                {
+                    _isFps = value;
+                    OnPropertyChanged("IsFps");
+                }
+            }
+        }
     }
 }

@@ -185,5 +185,11 @@ namespace Build.Common.PropertyClasses.Project.Size
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
+
+        public string MolecularWeight
+        {
+            get { return MolecularWeightSample.ToString(System.Globalization.CultureInfo.InvariantCulture); }
+            set { MolecularWeightSample = double.Parse(value, System.Globalization.CultureInfo.InvariantCulture); }
+        }
     }
 }

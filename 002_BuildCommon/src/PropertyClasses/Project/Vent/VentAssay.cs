@@ -139,5 +139,11 @@ namespace Build.Common.PropertyClasses.Project.Vent
         return clone;
       }
     }
+
+    public bool IsRegeneration
+    {
+      get { return IsResetSurface; }
+      set { IsResetSurface = value; }
+    }
   }
 }

@@ -142,5 +142,10 @@ namespace Build.Common.PropertyClasses.Project.Wash
         return clone;
       }
     }
+
+    public string SolutionName
+    {
+      get { return SampleList.Any() ? SampleList.First().Name : SolutionCollection.FirstOrDefault(); }
+    }
   }
 }
