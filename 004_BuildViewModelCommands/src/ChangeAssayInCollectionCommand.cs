@@ -13,7 +13,7 @@ namespace Build.ViewModel.Commands
         #region Private fields
         Build.Common.PropertyClasses.Project.ProjectContainer _project;
         /// <summary>
-        /// An assay with FileType.Designer_File is identified by Key, any other by Name, both when
+        /// An assay with FileType.ChannelFile is identified by Key, any other by Name, both when
         /// checking for presence and when deleting.
         /// </summary>
         Build.Common.PropertyClasses.Assay _value;
@@ -62,7 +62,7 @@ namespace Build.ViewModel.Commands
         {
             if (this._property == "DeleteAssay" && (value == null))
             {
-                if (this._oldvalue.Type != Common.Enums.FileType.Designer_File)
+                if (this._oldvalue.Type != Common.Enums.FileType.ChannelFile)
                 {
                     if (this._project.AssayCollection.Any(x => x.Name == _oldvalue.Name))
                     {
@@ -81,7 +81,7 @@ namespace Build.ViewModel.Commands
             }
             else if (this._property == "DeleteAssay" && (value != null))
             {
-                if (value.Type != Common.Enums.FileType.Designer_File)
+                if (value.Type != Common.Enums.FileType.ChannelFile)
                 {
                     if (this._project.AssayCollection.All(x => x.Name != value.Name))
                     {
@@ -103,7 +103,7 @@ namespace Build.ViewModel.Commands
             }
             else if (this._property == "AddAssay" && (value != null))
             {
-                if (value.Type != Common.Enums.FileType.Designer_File)
+                if (value.Type != Common.Enums.FileType.ChannelFile)
                 {
                     if (this._project.AssayCollection.All(x => x.Name != value.Name))
                     {
@@ -123,7 +123,7 @@ namespace Build.ViewModel.Commands
             else if (this._property == "AddAssay" && value == null)
             {
                 // The assay to remove is read from _value, the one this step added.
-                if (_value.Type != Common.Enums.FileType.Designer_File)
+                if (_value.Type != Common.Enums.FileType.ChannelFile)
                 {
                     if (this._project.AssayCollection.Any(x => x.Name == _value.Name))
                     {

@@ -72,7 +72,7 @@ namespace Build.ViewModel.Commands
             {
                 if (_oldvalue != null && _oldvalue.Count == 2)
                 {
-                    if(_oldvalue[0].Type == Common.Enums.FileType.Designer_File && _oldvalue[1].Type == Common.Enums.FileType.Liquigent_api_Project_File)
+                    if(_oldvalue[0].Type == Common.Enums.FileType.ChannelFile && _oldvalue[1].Type == Common.Enums.FileType.PassivationFile)
                     {                        
                         // The designer file is matched by Key, the project file by Name, so each
                         // half is deleted only if still present and deleting twice has no effect.
@@ -93,7 +93,7 @@ namespace Build.ViewModel.Commands
             {
                 if (value.Count == 2)
                 {
-                    if (value[0].Type == Common.Enums.FileType.Designer_File && value[1].Type == Common.Enums.FileType.Liquigent_api_Project_File)
+                    if (value[0].Type == Common.Enums.FileType.ChannelFile && value[1].Type == Common.Enums.FileType.PassivationFile)
                     {
 
                         // Each half is loaded only when absent, so a repeated redo adds no
@@ -120,7 +120,7 @@ namespace Build.ViewModel.Commands
             {
                 if (value.Count == 2)
                 {
-                    if (value[0].Type == Common.Enums.FileType.Designer_File && value[1].Type == Common.Enums.FileType.Liquigent_api_Project_File)
+                    if (value[0].Type == Common.Enums.FileType.ChannelFile && value[1].Type == Common.Enums.FileType.PassivationFile)
                     {
                         if (this._project.AssayCollection.All(x => x.Key != value[0].Key))
                         {
@@ -141,7 +141,7 @@ namespace Build.ViewModel.Commands
                 // once added.
                 if ((_value != null) && _value.Count == 2)
                 {
-                    if (_value[0].Type == Common.Enums.FileType.Designer_File && _value[1].Type == Common.Enums.FileType.Liquigent_api_Project_File)
+                    if (_value[0].Type == Common.Enums.FileType.ChannelFile && _value[1].Type == Common.Enums.FileType.PassivationFile)
                     {
                         if (this._project.AssayCollection.Any(x => x.Key == _value[0].Key))
                         {

@@ -440,11 +440,11 @@ namespace Build.ViewModel.Commands
                 }
 
                 // Update the detail view if a scouting exists
-                if (_project.AssayCollection.Any(x => x.Type == FileType.Scouting))
+                if (_project.AssayCollection.Any(x => x.Type == FileType.ChannelFile))
                 {
                     // Project-level changes move the detail view to the first scouting assay when
                     // there is one.
-                    _project.SelectedAssay = _project.AssayCollection.First(x => x.Type == FileType.Scouting);
+                    _project.SelectedAssay = _project.AssayCollection.First(x => x.Type == FileType.ChannelFile);
                     _project.SelectedAssay.SelectedMainTab = "Properties";
                 }
             }

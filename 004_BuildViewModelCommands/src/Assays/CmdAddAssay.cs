@@ -96,7 +96,7 @@ namespace Build.ViewModel.Commands.Assays
             // Taken before loading, this is the index of the entry that is currently last; with an
             // empty list it is -1.
             int oldSelectedIndex = project.AssayCollection.Count - 1;
-            MainViewModel.VMProject.CmdLoadAssay.Execute(new RegenerationAssay { Name = "Reset", Type = FileType.Regenerate });
+            MainViewModel.VMProject.CmdLoadAssay.Execute(new RegenerationAssay { Name = "Reset", Type = FileType.RegenerationFile });
             // Moves the former last entry to the end, leaving the new assay directly above it.
             // Example: with 4 entries, index 3 goes to 4 and the new one stays at 3.
             project.AssayCollection.Move(oldSelectedIndex, project.AssayCollection.Count - 1); // Pla vervolgens den nyoprettede assay i bunden
@@ -105,7 +105,7 @@ namespace Build.ViewModel.Commands.Assays
         private void AddNewChannelTool(ProjectContainer project)
         {
             int oldSelectedIndex = project.AssayCollection.Count - 1;
-            MainViewModel.VMProject.CmdLoadAssay.Execute(new ChannelAssay { Name = "Channel 1", Type = FileType.Prime });
+            MainViewModel.VMProject.CmdLoadAssay.Execute(new ChannelAssay { Name = "Channel 1", Type = FileType.ChannelFile });
 
             // Pla vervolgens den nyoprettede assay i bunden
             project.AssayCollection.Move(oldSelectedIndex, project.AssayCollection.Count - 1);
@@ -114,7 +114,7 @@ namespace Build.ViewModel.Commands.Assays
         private void AddStandbyTool(ProjectContainer project)
         {
             int oldSelectedIndex = project.AssayCollection.Count - 1;
-            MainViewModel.VMProject.CmdLoadAssay.Execute(new VentAssay { Name = "Standby", Type = FileType.Vent });
+            MainViewModel.VMProject.CmdLoadAssay.Execute(new VentAssay { Name = "Standby", Type = FileType.VentFile });
 
             // Pla vervolgens den nyoprettede assay i bunden
             project.AssayCollection.Move(oldSelectedIndex, project.AssayCollection.Count - 1);
@@ -123,7 +123,7 @@ namespace Build.ViewModel.Commands.Assays
         private void AddMeltingAssay(ProjectContainer project)
         {
             int oldSelectedIndex = project.AssayCollection.Count - 1;
-            MainViewModel.VMProject.CmdLoadAssay.Execute(new TemperatureAssay { Name = "Melting", Type = FileType.Temperature, TimeTotal = "0", AosTotal = "0", MassTotal = "0", IsDefaultAssay = true });
+            MainViewModel.VMProject.CmdLoadAssay.Execute(new TemperatureAssay { Name = "Melting", Type = FileType.ThermalMeltingFile, TimeTotal = "0", AosTotal = "0", MassTotal = "0", IsDefaultAssay = true });
 
             // Pla vervolgens den nyoprettede assay i bunden
             project.AssayCollection.Move(oldSelectedIndex, project.AssayCollection.Count - 1);
@@ -132,7 +132,7 @@ namespace Build.ViewModel.Commands.Assays
         private void AddTitrationAssay(ProjectContainer project)
         {
             int oldSelectedIndex = project.AssayCollection.Count - 1;
-            MainViewModel.VMProject.CmdLoadAssay.Execute(new TitrationAssay { Name = "Titration", Type = FileType.Titration, TimeTotal = "0", AosTotal = "0", MassTotal = "0", IsDefaultAssay = true });
+            MainViewModel.VMProject.CmdLoadAssay.Execute(new TitrationAssay { Name = "Titration", Type = FileType.TitrationFile, TimeTotal = "0", AosTotal = "0", MassTotal = "0", IsDefaultAssay = true });
 
             // Pla vervolgens den nyoprettede assay i bunden
             project.AssayCollection.Move(oldSelectedIndex, project.AssayCollection.Count - 1);
@@ -141,7 +141,7 @@ namespace Build.ViewModel.Commands.Assays
         private void AddWashTool(ProjectContainer project)
         {
             int oldSelectedIndex = project.AssayCollection.Count - 1;
-            MainViewModel.VMProject.CmdLoadAssay.Execute(new WashAssay { Name = "Wash", Type = FileType.Wash});
+            MainViewModel.VMProject.CmdLoadAssay.Execute(new WashAssay { Name = "Wash", Type = FileType.WashFile});
 
             // Pla vervolgens den nyoprettede assay i bunden
             project.AssayCollection.Move(oldSelectedIndex, project.AssayCollection.Count - 1);
@@ -153,7 +153,7 @@ namespace Build.ViewModel.Commands.Assays
             int oldSelectedIndex = project.AssayCollection.Count - 1;
             // Electrode3 starts as {3, 0}; the other five electrodes start at {0, 0}.
             SizeAssay assay = new SizeAssay{
-                Name = "Sizing", Type = FileType.Size, TimeTotal = "0", AosTotal = "0", MassTotal = "0", Electrode1 = new int[] { 0, 0},
+                Name = "Sizing", Type = FileType.SizingFile, TimeTotal = "0", AosTotal = "0", MassTotal = "0", Electrode1 = new int[] { 0, 0},
                 Electrode2 = new int[] { 0, 0}, Electrode3 = new int[] { 3, 0}, Electrode4 = new int[] {0,0}, Electrode5 = new int[] {0,0}, Electrode6 = new int[] {0,0},
                 IsDefaultAssay = true};
             
@@ -191,7 +191,7 @@ namespace Build.ViewModel.Commands.Assays
         private void AddKineticsAssay(ProjectContainer project)
         {
             int oldSelectedIndex = project.AssayCollection.Count - 1;
-            MainViewModel.VMProject.CmdLoadAssay.Execute(new KineticSizingAssay { Name = "Kinetics", Type = FileType.KineticSizing, TimeTotal = "0", AosTotal = "0", MassTotal = "0", IsDefaultAssay = true });
+            MainViewModel.VMProject.CmdLoadAssay.Execute(new KineticSizingAssay { Name = "Kinetics", Type = FileType.KineticSizingFile, TimeTotal = "0", AosTotal = "0", MassTotal = "0", IsDefaultAssay = true });
 
             // Pla vervolgens den nyoprettede assay i bunden
             project.AssayCollection.Move(oldSelectedIndex, project.AssayCollection.Count - 1);
@@ -201,7 +201,7 @@ namespace Build.ViewModel.Commands.Assays
         private void AddPassivationTool(ProjectContainer project)
         {
             int oldSelectedIndex = project.AssayCollection.Count - 1;
-            MainViewModel.VMProject.CmdLoadAssay.Execute(new PassivationAssay { Name = "Passivation", Type = FileType.Passivation});
+            MainViewModel.VMProject.CmdLoadAssay.Execute(new PassivationAssay { Name = "Passivation", Type = FileType.PassivationFile});
 
             // Pla vervolgens den nyoprettede assay i bunden
             project.AssayCollection.Move(oldSelectedIndex, project.AssayCollection.Count - 1);

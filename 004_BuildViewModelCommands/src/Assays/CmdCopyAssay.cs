@@ -29,7 +29,7 @@ namespace Build.ViewModel.Commands.Assays
 			if (a != null)
 				switch (a.Type)
 				{
-					case Build.Common.Enums.FileType.ChannelAssay:
+					case Build.Common.Enums.FileType.ChannelFile:
 						// The assay is cloned rather than shared, so renaming the copy leaves the
 						// selected assay's name unchanged.
 						MainViewModel.VMProject.ProjectSelection.CopiedChannelAssay = (Build.Common.PropertyClasses.Project.Channel.ChannelAssay)((Build.Common.PropertyClasses.Project.Channel.ChannelAssay)a).Clone();
@@ -37,31 +37,31 @@ namespace Build.ViewModel.Commands.Assays
 						// becoming a numbered variant when "A" is already taken.
 						MainViewModel.VMProject.ProjectSelection.CopiedChannelAssay.Name = HelperForAssayName.GenerateNameNumberIfAlreadyExists(a.Name);
 						break;
-					case Build.Common.Enums.FileType.KineticSizeAssay:
+					case Build.Common.Enums.FileType.KineticSizingFile:
 						MainViewModel.VMProject.ProjectSelection.CopiedKineticSizingAssay = (Build.Common.PropertyClasses.Project.KineticSizing.KineticSizingAssay)((Build.Common.PropertyClasses.Project.KineticSizing.KineticSizingAssay)a).Clone();
 						MainViewModel.VMProject.ProjectSelection.CopiedKineticSizingAssay.Name = HelperForAssayName.GenerateNameNumberIfAlreadyExists(a.Name);
 						break;
-					case Build.Common.Enums.FileType.TitrationAssay:
-						MainViewModel.VMProject.ProjectSelection.CopiedTitrationAssay = (Build.Common.PropertyClasses.Project.Titration.TitrationAssay)((Build.Common.PropertyClasses.Project.Titration.TitrationAssay)a).Clone();
+					case Build.Common.Enums.FileType.TitrationFile:
+						MainViewModel.VMProject.ProjectSelection.CopiedTitrationAssay = (Build.Common.PropertyClasses.Project.Titration.TitrationAssay)((Build.Common.PropertyClasses.Project.Titration.TitrationAssay)a).Clone(false);
 						MainViewModel.VMProject.ProjectSelection.CopiedTitrationAssay.Name = HelperForAssayName.GenerateNameNumberIfAlreadyExists(a.Name);
 						break;
-					case Build.Common.Enums.FileType.TemperatureAssay:
+					case Build.Common.Enums.FileType.ThermalMeltingFile:
 						MainViewModel.VMProject.ProjectSelection.CopiedTemperatureAssay = (Build.Common.PropertyClasses.Project.Temperature.TemperatureAssay)((Build.Common.PropertyClasses.Project.Temperature.TemperatureAssay)a).Clone();
 						MainViewModel.VMProject.ProjectSelection.CopiedTemperatureAssay.Name = HelperForAssayName.GenerateNameNumberIfAlreadyExists(a.Name);
 						break;
-					case Build.Common.Enums.FileType.SizeAssay:
+					case Build.Common.Enums.FileType.SizingFile:
 						MainViewModel.VMProject.ProjectSelection.CopiedSizeAssay = (Build.Common.PropertyClasses.Project.Size.SizeAssay)((Build.Common.PropertyClasses.Project.Size.SizeAssay)a).Clone();
 						MainViewModel.VMProject.ProjectSelection.CopiedSizeAssay.Name = HelperForAssayName.GenerateNameNumberIfAlreadyExists(a.Name);
 						break;
-					case Build.Common.Enums.FileType.PassivationAssay:
+					case Build.Common.Enums.FileType.PassivationFile:
 						MainViewModel.VMProject.ProjectSelection.CopiedPassivationAssay = (Build.Common.PropertyClasses.Project.Passivation.PassivationAssay)((Build.Common.PropertyClasses.Project.Passivation.PassivationAssay)a).Clone();
 						MainViewModel.VMProject.ProjectSelection.CopiedPassivationAssay.Name = HelperForAssayName.GenerateNameNumberIfAlreadyExists(a.Name);
 						break;
-					case Build.Common.Enums.FileType.VentAssay:
+					case Build.Common.Enums.FileType.VentFile:
 						MainViewModel.VMProject.ProjectSelection.CopiedVentAssay = (Build.Common.PropertyClasses.Project.Vent.VentAssay)((Build.Common.PropertyClasses.Project.Vent.VentAssay)a).Clone();
 						MainViewModel.VMProject.ProjectSelection.CopiedVentAssay.Name = HelperForAssayName.GenerateNameNumberIfAlreadyExists(a.Name);
 						break;
-					case Build.Common.Enums.FileType.WashAssay:
+					case Build.Common.Enums.FileType.WashFile:
 						MainViewModel.VMProject.ProjectSelection.CopiedWashAssay = (Build.Common.PropertyClasses.Project.Wash.WashAssay)((Build.Common.PropertyClasses.Project.Wash.WashAssay)a).Clone();
 						MainViewModel.VMProject.ProjectSelection.CopiedWashAssay.Name = HelperForAssayName.GenerateNameNumberIfAlreadyExists(a.Name);
 						break;

@@ -46,7 +46,7 @@ namespace Build.ViewModel.Commands.Assays
                 Build.Common.Enums.FileType asstype = sequenceItem.Type;
 				switch (asstype)
 				{
-					case Build.Common.Enums.FileType.ChannelAssay:
+					case Build.Common.Enums.FileType.ChannelFile:
 						foreach (var channelAssay in MainViewModel.VMProject.ProjectSelection.ChannelAssayCollection)
 						{
 							if (sequenceItem.Name == channelAssay.Name)
@@ -59,7 +59,7 @@ namespace Build.ViewModel.Commands.Assays
 							}
 						}
 						break;
-                    case Build.Common.Enums.FileType.KineticSizeAssay:
+                    case Build.Common.Enums.FileType.KineticSizingFile:
 						foreach (var kineticAssay in MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection)
 						{
 							if (sequenceItem.Name == kineticAssay.Name)
@@ -70,7 +70,7 @@ namespace Build.ViewModel.Commands.Assays
 							}
 						}
 						break;
-					case Build.Common.Enums.FileType.TitrationAssay:
+					case Build.Common.Enums.FileType.TitrationFile:
 						foreach (var titrationAssay in MainViewModel.VMProject.ProjectSelection.TitrationAssayCollection)
 						{
 							if (sequenceItem.Name == titrationAssay.Name)
@@ -81,7 +81,7 @@ namespace Build.ViewModel.Commands.Assays
 							}
 						}
 						break;
-					case Build.Common.Enums.FileType.TemperatureAssay:
+					case Build.Common.Enums.FileType.ThermalMeltingFile:
 						foreach (var temperatureAssay in MainViewModel.VMProject.ProjectSelection.TemperatureAssayCollection)
 						{
 							if (sequenceItem.Name == temperatureAssay.Name)
@@ -92,7 +92,7 @@ namespace Build.ViewModel.Commands.Assays
 							}
 						}
 						break;
-					case Build.Common.Enums.FileType.PassivationAssay:
+					case Build.Common.Enums.FileType.PassivationFile:
 						foreach (var passivationAssay in MainViewModel.VMProject.ProjectSelection.PassivationAssayCollection)
 						{
 							if (sequenceItem.Name == passivationAssay.Name)
@@ -103,7 +103,7 @@ namespace Build.ViewModel.Commands.Assays
 							}
 						}
 						break;
-					case Build.Common.Enums.FileType.SizeAssay:
+					case Build.Common.Enums.FileType.SizingFile:
 						foreach (var sizeAssay in MainViewModel.VMProject.ProjectSelection.SizeAssayCollection)
 						{
 							if (sequenceItem.Name == sizeAssay.Name)
@@ -114,7 +114,7 @@ namespace Build.ViewModel.Commands.Assays
 							}
 						}
 						break;
-					case Build.Common.Enums.FileType.VentAssay:
+					case Build.Common.Enums.FileType.VentFile:
 						foreach (var ventAssay in MainViewModel.VMProject.ProjectSelection.VentAssayCollection)
 						{
 							if (sequenceItem.Name == ventAssay.Name)
@@ -125,7 +125,7 @@ namespace Build.ViewModel.Commands.Assays
 							}
 						}
 						break;
-					case Build.Common.Enums.FileType.WashAssay:
+					case Build.Common.Enums.FileType.WashFile:
 						foreach (var washAssay in MainViewModel.VMProject.ProjectSelection.WashAssayCollection)
 						{
 							if (sequenceItem.Name == washAssay.Name)
@@ -192,7 +192,7 @@ namespace Build.ViewModel.Commands.Assays
 			// A cancelled dialog gives an empty file name, and in that case nothing is written.
 			if (Path.GetFileNameWithoutExtension(folder) != string.Empty)
 			{
-				AssayXMLWriter.CreateNewAssaysXML(_assays, MainViewModel.VMProject.ProjectSelection, folder);
+				AssayXmlWriter.CreateScriptForSwitchControl(_assays, MainViewModel.VMProject.ProjectSelection, folder);
 				MainViewModel.VMProject.ProjectSelection.NewAssayCreated = true;
 				if (MainViewModel.VMProject.ProjectSelection.ProjectName != "")
 				{

@@ -28,7 +28,7 @@ namespace Build.ViewModel.Commands.Assays
         {
             // Nothing happens with no selection, for a Capture assay, or for a Prime assay that is
             // not deleteable.
-            if (MainViewModel.VMProject.ProjectSelection.SelectedAssay == null || MainViewModel.VMProject.ProjectSelection.SelectedAssay.Type == FileType.Capture || (MainViewModel.VMProject.ProjectSelection.SelectedAssay.Type == FileType.Prime && !MainViewModel.VMProject.ProjectSelection.SelectedAssay.IsDeleteable))
+            if (MainViewModel.VMProject.ProjectSelection.SelectedAssay == null || MainViewModel.VMProject.ProjectSelection.SelectedAssay.Type == FileType.Common || (MainViewModel.VMProject.ProjectSelection.SelectedAssay.Type == FileType.ChannelFile && !MainViewModel.VMProject.ProjectSelection.SelectedAssay.IsDeleteable))
             {
                 return;
             }

@@ -46,10 +46,10 @@ namespace Build.ViewModel.Commands.Assays
             
 			// The user is asked for confirmation only when one of these four assay types is
 			// showing its summary tab, and every other case is deleted at once.
-			if (assay.Type == Common.Enums.FileType.KineticSizeAssay && ((KineticSizingAssay)assay).SelectedTab == "KineticSizingSummaryView" ||
-				assay.Type == Common.Enums.FileType.TitrationAssay && ((TitrationAssay)assay).SelectedTab == "TitrationSummaryView" ||
-				assay.Type == Common.Enums.FileType.SizeAssay && ((SizeAssay)assay).SelectedTab == "SizeSummaryView" ||
-				assay.Type == Common.Enums.FileType.TemperatureAssay && ((TemperatureAssay)assay).SelectedTab == "TemperatureSummaryView")
+			if (assay.Type == Common.Enums.FileType.KineticSizingFile && ((KineticSizingAssay)assay).SelectedTab == "KineticSizingSummaryView" ||
+				assay.Type == Common.Enums.FileType.TitrationFile && ((TitrationAssay)assay).SelectedTab == "TitrationSummaryView" ||
+				assay.Type == Common.Enums.FileType.SizingFile && ((SizeAssay)assay).SelectedTab == "SizeSummaryView" ||
+				assay.Type == Common.Enums.FileType.ThermalMeltingFile && ((TemperatureAssay)assay).SelectedTab == "TemperatureSummaryView")
 			{
 				string button = "YesNo";
 				MessageBoxResult result = ModernDialog.ShowMessage("Do you really want to delete the assay element?", "Delete Assay Element", button);

@@ -6,6 +6,7 @@ using Build.Common;
 using Build.Common.Enums;
 using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project;
+using Build.Common.PropertyClasses.Project.ValueWithUnitData;
 using Build.Common.PropertyClasses.Project.Channel;
 using Build.Common.PropertyClasses.Project.KineticSizing;
 using Build.Common.PropertyClasses.Project.Passivation;
@@ -178,7 +179,7 @@ namespace Build.ViewModel.Commands.Assays
                         new Dictionary<string, VialData>(MainViewModel.VMProject.ProjectSelection.VialsData96);
 
                     break;
-                case FileType.KineticSizing:
+                case FileType.KineticSizingFile:
                     // The original template is kept unchanged and only the clone is edited and
                     // added. Loading the same template twice gives two separate assays.
                     var kineticSizingAssay = (KineticSizingAssay) parameter;
@@ -211,7 +212,7 @@ namespace Build.ViewModel.Commands.Assays
                         kdAssay.VialParameters.Add(new VialParametersItem(kdAssay)
                         {
                             Concentration = "5.00E-07",
-                            SelectedType = VialType.Sample,
+                            SelectedType = VialType.Analyte,
                             Sample = kineticSizingAssay.SelectedKit == "Covalent, e.g. amine-coupling, DNA binders" || kineticSizingAssay.SelectedKit == "Sandwich assay" ? "cNL A and B" : "cNL A and B-NTA",
                             Aos = "0.0E+00",
                             Mass = "0.0E+00",
@@ -232,8 +233,8 @@ namespace Build.ViewModel.Commands.Assays
                     {
                         kdAssay.VialParameters.Add(new VialParametersItem(kdAssay) {
                         Concentration =
-                            HelperForFillVialsKineticSizing.ConvertNanoMolarToMolar(kdAssay.SelectedConcentrationLigand),
-                        SelectedType = VialType.Sample,
+                            HelperForFillVialsKineticSizing.ConvertNanoMolarToMolar(kdAssay.SelectedConcentrationLigand.ToString(System.Globalization.CultureInfo.InvariantCulture)),
+                        SelectedType = VialType.Analyte,
                         Sample = kdAssay.LigandSampleName,
                         Aos = "0.0E+00",
                         Mass = "0.0E+00",
@@ -352,7 +353,7 @@ namespace Build.ViewModel.Commands.Assays
                             kdAssay.IsFps = true;
                             kdAssay.IsSizing = false;
                         }
-                        if (MainViewModel.VMProject.ProjectSelection.SelectedBuffer == "Custom")
+                        if (MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type == "Custom")
                         {
                             kdAssay.IsSizing = false;
                         }
@@ -382,7 +383,7 @@ namespace Build.ViewModel.Commands.Assays
                     // it is rechecked after each one is added.
                     MainViewModel.VMProject.CmdIsSerialDilutionActive.Execute("");
                     break;
-                case FileType.TemperatureRun:
+                case FileType.ThermalMeltingFile:
                     var temperatureAssay = (TemperatureAssay) parameter;
                     var tempAssay = (TemperatureAssay) temperatureAssay.Clone();
 
@@ -454,7 +455,7 @@ namespace Build.ViewModel.Commands.Assays
                     tempAssay.VialParameters.Add(new VialParametersItem(tempAssay)
                     {
                         Concentration = "5.00E-07",
-                        SelectedType = VialType.Sample,
+                        SelectedType = VialType.Analyte,
                         Sample = "cNL A and B",
                         Aos = "0.0E+00",
                         Mass = "0.0E+00",
@@ -477,7 +478,7 @@ namespace Build.ViewModel.Commands.Assays
                             tempAssay.IsSizing = false;
                             tempAssay.IsEnabledValues = false;
                         }
-                        if (MainViewModel.VMProject.ProjectSelection.SelectedBuffer == "Custom")
+                        if (MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type == "Custom")
                         {
                             tempAssay.IsSizing = false;
                             tempAssay.IsEnabledValues = false;
@@ -485,7 +486,7 @@ namespace Build.ViewModel.Commands.Assays
                         tempAssay.VialParameters.Add(new VialParametersItem(tempAssay)
                         {
                             Concentration = "5.00E-07",
-                            SelectedType = VialType.Sample,
+                            SelectedType = VialType.Analyte,
                             Sample = "Conjugate cNL",
                             Volume = "40",
                             VolumeWithoutDeadVolume = "25",
@@ -507,7 +508,7 @@ namespace Build.ViewModel.Commands.Assays
                             var newVialTemp = new VialParametersItem(tempAssay)
                             {
                                 Concentration = (Convert.ToDouble(smpl.Concentration) * 1e-09).ToString("0.00E+00"),
-                                SelectedType = VialType.Sample,
+                                SelectedType = VialType.Analyte,
                                 Sample = smpl.Sample,
                                 Aos = "0.0E+00",
                                 Volume = "40",
@@ -639,7 +640,7 @@ namespace Build.ViewModel.Commands.Assays
                         {
                             Sample = "Conjugate cNL",
                             MolecularWeight = "20",
-                            Concentration = MainViewModel.VMProject.ProjectSelection.SelectedChip == "MPC-48-1" || MainViewModel.VMProject.ProjectSelection.SelectedChip == "MPC-48-2" || MainViewModel.VMProject.ProjectSelection.SelectedChip == "MPC2-48-2" ? "500" : "200",
+                            Concentration = MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.MPC481 || MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.MPC482 || MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.MPC2482 ? 500 : 200,
                             SampleNr = 1,
                             ConcentrationType = "High"
                         });
@@ -654,19 +655,19 @@ namespace Build.ViewModel.Commands.Assays
                     // setting made above. Every other value, except "Custom ", resets FPS to "No"
                     // and turns on the value fields, which overrides the thiol choice made
                     // earlier.
-                    if (MainViewModel.VMProject.ProjectSelection.SelectedBuffer == "Custom")
+                    if (MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type == "Custom")
                     {
                        tempAssay.IsSizing = false;
                        tempAssay.IsEnabledValues = false;
                     }
-                    else if (MainViewModel.VMProject.ProjectSelection.SelectedBuffer == "Custom ")
+                    else if (MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type == "Custom ")
                     {
                         tempAssay.SelectedFPS = "Yes";
                         tempAssay.IsFps = true;
                         tempAssay.IsSizing = false;
                         tempAssay.IsEnabledValues = false;
                     }
-                    else if (MainViewModel.VMProject.ProjectSelection.SelectedBuffer != "Custom ")
+                    else if (MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type != "Custom ")
                     {
                        tempAssay.SelectedFPS = "No";
                         tempAssay.IsFps = false;
@@ -678,7 +679,7 @@ namespace Build.ViewModel.Commands.Assays
                     MainViewModel.VMProject.ProjectSelection.SelectedAssay = tempAssay;
                     break;
 
-                case FileType.Size:
+                case FileType.SizingFile:
                     var sizeassay = (SizeAssay) parameter;
                     var sAssay = (SizeAssay) sizeassay.Clone();
                     sAssay.Name = HelperForAssayName.GenerateNameNumberIfAlreadyExists(commonAssay.Name);
@@ -690,7 +691,7 @@ namespace Build.ViewModel.Commands.Assays
                     sAssay.VialParameters.Add(new VialParametersItem(sAssay)
                     {
                         Concentration = "5.00E-07",
-                        SelectedType = VialType.Sample,
+                        SelectedType = VialType.Analyte,
                         Sample = "cNL A and B",
                         Aos = "0.0E+00",
                         Mass = "0.0E+00",
@@ -709,7 +710,7 @@ namespace Build.ViewModel.Commands.Assays
                         sAssay.VialParameters.Add(new VialParametersItem(sAssay)
                         {
                             Concentration = "5.00E-07",
-                            SelectedType = VialType.Sample,
+                            SelectedType = VialType.Analyte,
                             Sample = "Conjugate cNL",
                             Volume = "40",
                             VolumeWithoutDeadVolume = "25",
@@ -735,7 +736,7 @@ namespace Build.ViewModel.Commands.Assays
                             var newVialDt = new VialParametersItem(sAssay)
                             {
                                 Concentration = (Convert.ToDouble(smpl.Concentration) * 1e-09).ToString("0.00E+00"),
-                                SelectedType = VialType.Sample,
+                                SelectedType = VialType.Analyte,
                                 Sample = smpl.Sample,
                                 Aos = "0.0E+00",
                                 Volume = sAssay.SelectedKit != "Ni-NTA for His-tagged proteins" ? "40" : "110",
@@ -842,7 +843,7 @@ namespace Build.ViewModel.Commands.Assays
                         sAssay.SamplesInSize.Add(new SampleSize()
                         {
                             Sample = "Conjugate cNL",
-                            Concentration = MainViewModel.VMProject.ProjectSelection.SelectedChip == "MPC-48-1" || MainViewModel.VMProject.ProjectSelection.SelectedChip == "MPC-48-2" || MainViewModel.VMProject.ProjectSelection.SelectedChip == "MPC2-48-2" ? "500" : "200",
+                            Concentration = MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.MPC481 || MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.MPC482 || MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.MPC2482 ? 500 : 200,
                             MolecularWeight = "20",
                             SampleNr = 1,
                             ConcentrationType = "High"
@@ -859,7 +860,7 @@ namespace Build.ViewModel.Commands.Assays
                     MainViewModel.VMProject.ProjectSelection.SelectedAssay = sAssay;
 
                     break;
-                case FileType.Passivation:
+                case FileType.PassivationFile:
                     var passivationAssay = (PassivationAssay) parameter;
                     var pAssay = (PassivationAssay) passivationAssay.Clone();
                     pAssay.Name = HelperForAssayName.GenerateNameNumberIfAlreadyExists(commonAssay.Name);
@@ -937,14 +938,14 @@ namespace Build.ViewModel.Commands.Assays
                     MainViewModel.VMProject.ProjectSelection.AssayCollection.Add(pAssay);
                     MainViewModel.VMProject.ProjectSelection.SelectedAssay = pAssay;
                     break;
-                case FileType.Channel:
+                case FileType.ChannelFile:
 
                     var channelssay = (ChannelAssay) parameter;
                     var chAssay = (ChannelAssay) channelssay.Clone();
                     // A channel assay's Key equals the collection count before it is added, so
                     // keys run 0, 1, 2 in the order assays are added. Later removals can make that
                     // count collide with an existing key.
-                    chAssay.Key = MainViewModel.VMProject.ProjectSelection.ChannelAssayCollection.Count;
+                    chAssay.Key = MainViewModel.VMProject.ProjectSelection.ChannelAssayCollection.Count.ToString();
                     MainViewModel.VMProject.ProjectSelection.ChannelAssayCollection.Add(chAssay);
                     MainViewModel.VMProject.ProjectSelection.SelectedChannelAssay = chAssay;
 
@@ -956,7 +957,7 @@ namespace Build.ViewModel.Commands.Assays
 
                     break;
 
-                case FileType.Wash:
+                case FileType.WashFile:
                     var washassay = (WashAssay) parameter;
                     var wAssay = (WashAssay) washassay.Clone();
                     wAssay.Name = HelperForAssayName.GenerateNameNumberIfAlreadyExists(commonAssay.Name);
@@ -986,7 +987,7 @@ namespace Build.ViewModel.Commands.Assays
                     MainViewModel.VMProject.ProjectSelection.SelectedAssay = wAssay;
                     break;
 
-                case FileType.Vent:
+                case FileType.VentFile:
                     var ventAssay = (VentAssay) parameter;
                     var vAssay = (VentAssay) ventAssay.Clone();
                     vAssay.Name = HelperForAssayName.GenerateNameNumberIfAlreadyExists(commonAssay.Name);
@@ -1001,7 +1002,7 @@ namespace Build.ViewModel.Commands.Assays
                         vAssay.VialParameters.Add(new VialParametersItem(vAssay)
                         {
                             Concentration = "5.00E-07",
-                            SelectedType = VialType.Sample,
+                            SelectedType = VialType.Analyte,
                             Sample = "cNL A and B",
                             Volume = "40",
                             VolumeWithoutDeadVolume = "25",
@@ -1064,25 +1065,25 @@ namespace Build.ViewModel.Commands.Assays
                     MainViewModel.VMProject.ProjectSelection.SelectedAssay = vAssay;
                     break;
 
-                case FileType.Titration:
+                case FileType.TitrationFile:
                     var titrationAssay = (TitrationAssay) parameter;
-                    var titAssay = (TitrationAssay) titrationAssay.Clone();
+                    var titAssay = (TitrationAssay) titrationAssay.Clone(false);
                     titAssay.Name = HelperForAssayName.GenerateNameNumberIfAlreadyExists(commonAssay.Name);
                     // The ligand choices depend on the chip. The MPC 48 chips offer 100, 200 and
                     // 500 with 500 selected, and every other chip offers 50, 100 and 200 with 50
                     // selected. The collection is replaced with a new instance, not just refilled,
                     // so bindings to it get a new reference.
-                    if (MainViewModel.VMProject.ProjectSelection.SelectedChip == "MPC-48-1" || MainViewModel.VMProject.ProjectSelection.SelectedChip == "MPC-48-2" || MainViewModel.VMProject.ProjectSelection.SelectedChip == "MPC2-48-2")
+                    if (MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.MPC481 || MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.MPC482 || MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.MPC2482)
                     {
                         titAssay.ConcentrationLigandCollection.Clear();
-                        titAssay.ConcentrationLigandCollection = new System.Collections.ObjectModel.ObservableCollection<string> { "100", "200", "500" };
-                        titAssay.SelectedConcentrationLigand = "500";
+                        titAssay.ConcentrationLigandCollection = new System.Collections.ObjectModel.ObservableCollection<ConcentrationData> { new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "100 nM" }, new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "200 nM" }, new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "500 nM" } };
+                        titAssay.SelectedConcentrationLigand = 500;
                     }
                     else
                     {
                         titAssay.ConcentrationLigandCollection.Clear();
-                        titAssay.ConcentrationLigandCollection = new System.Collections.ObjectModel.ObservableCollection<string> { "50", "100", "200" };
-                        titAssay.SelectedConcentrationLigand = "50";
+                        titAssay.ConcentrationLigandCollection = new System.Collections.ObjectModel.ObservableCollection<ConcentrationData> { new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "50 nM" }, new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "100 nM" }, new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "200 nM" } };
+                        titAssay.SelectedConcentrationLigand = 50;
                     }
                     titAssay.VialParameters.Clear();
 
@@ -1092,8 +1093,8 @@ namespace Build.ViewModel.Commands.Assays
                     titAssay.VialParameters.Add(new VialParametersItem(titAssay)
                     {
                         Concentration =
-                            HelperForFillVialsTitration.ConvertNanoMolarToMolar(titrationAssay.SelectedConcentrationLigand),
-                        SelectedType = VialType.Sample,
+                            HelperForFillVialsTitration.ConvertNanoMolarToMolar(titrationAssay.SelectedConcentrationLigand.ToString(System.Globalization.CultureInfo.InvariantCulture)),
+                        SelectedType = VialType.Analyte,
                         Sample = titAssay.LigandSampleName,
                         Aos = "0.0E+00",
                         Mass = "0.0E+00",
@@ -1197,7 +1198,7 @@ namespace Build.ViewModel.Commands.Assays
                             titAssay.IsFps = true;
                             titAssay.IsSizing = false;
                         }
-                        if (MainViewModel.VMProject.ProjectSelection.SelectedBuffer == "Custom")
+                        if (MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type == "Custom")
                         {
                             titAssay.IsSizing = false;
                         }
@@ -1320,7 +1321,7 @@ namespace Build.ViewModel.Commands.Assays
             var item = new VialParametersItem(parentAssay)
             {
                 Concentration = "",
-                SelectedType = VialType.Water,
+                SelectedType = VialType.H2O,
                 Sample = "Water",
                 Aos = "",
                 Mass = "",

@@ -65,7 +65,7 @@ namespace Build.ViewModel.Commands.Assays
                 {
                     // This case reads KineticsAssay from the enum, while the typed members are
                     // named KineticSizing.
-                    case FileType.KineticsAssay:
+                    case FileType.KineticSizingFile:
                     {
                         var copiedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.CopiedKineticSizingAssay;
                         // The name is checked against the whole assay list of every type, not only
@@ -98,12 +98,12 @@ namespace Build.ViewModel.Commands.Assays
                         break;
                     }
 
-                    case FileType.TitrationAssay:
+                    case FileType.TitrationFile:
                     {
                         var copiedTitrationAssay = MainViewModel.VMProject.ProjectSelection.CopiedTitrationAssay;
                         if (MainViewModel.VMProject.ProjectSelection.AssayCollection.Any(x => x.Name == copiedTitrationAssay.Name)) // find class from collection
                         {
-                            copiedTitrationAssay = (TitrationAssay) ((TitrationAssay) pasteassay).Clone();
+                            copiedTitrationAssay = (TitrationAssay) ((TitrationAssay) pasteassay).Clone(false);
                             copiedTitrationAssay.Name = HelperForAssayName.GenerateNameNumberIfAlreadyExists(pasteassay.Name);
                         }
 
@@ -114,7 +114,7 @@ namespace Build.ViewModel.Commands.Assays
                         MainViewModel.VMProject.ProjectSelection.SelectedAssay = copiedTitrationAssay;
                         break;
                     }
-                    case FileType.TemperatureAssay:
+                    case FileType.ThermalMeltingFile:
                     {
                         var copiedTemperatureAssay = MainViewModel.VMProject.ProjectSelection.CopiedTemperatureAssay;
                         if (MainViewModel.VMProject.ProjectSelection.AssayCollection.Any(x => x.Name == copiedTemperatureAssay.Name)) // find class from collection
@@ -130,7 +130,7 @@ namespace Build.ViewModel.Commands.Assays
                         MainViewModel.VMProject.ProjectSelection.SelectedAssay = copiedTemperatureAssay;
                         break;
                     }
-                    case FileType.SizingAssay:
+                    case FileType.SizingFile:
                     {
                         var copiedSizeAssay = MainViewModel.VMProject.ProjectSelection.CopiedSizeAssay;
                         if (MainViewModel.VMProject.ProjectSelection.AssayCollection.Any(x => x.Name == copiedSizeAssay.Name)) // find class from collection
@@ -146,7 +146,7 @@ namespace Build.ViewModel.Commands.Assays
                         MainViewModel.VMProject.ProjectSelection.SelectedAssay = copiedSizeAssay;
                         break;
                     }
-                    case FileType.PassivationAssay:
+                    case FileType.PassivationFile:
                     {
                         var copiedPassivationAssay = MainViewModel.VMProject.ProjectSelection.CopiedPassivationAssay;
                         if (MainViewModel.VMProject.ProjectSelection.AssayCollection.Any(x => x.Name == copiedPassivationAssay.Name)) // find class from collection
@@ -162,7 +162,7 @@ namespace Build.ViewModel.Commands.Assays
                         MainViewModel.VMProject.ProjectSelection.SelectedAssay = copiedPassivationAssay;
                         break;
                     }
-                    case FileType.VentAssay:
+                    case FileType.VentFile:
                     {
                         var copiedVentAssay = MainViewModel.VMProject.ProjectSelection.CopiedVentAssay;
                         if (MainViewModel.VMProject.ProjectSelection.AssayCollection.Any(x => x.Name == copiedVentAssay.Name)) // find class from collection
@@ -177,7 +177,7 @@ namespace Build.ViewModel.Commands.Assays
                         MainViewModel.VMProject.ProjectSelection.SelectedAssay = copiedVentAssay;
                         break;
                     }
-                    case FileType.WashAssay:
+                    case FileType.WashFile:
                     {
                         var copiedWashAssay = MainViewModel.VMProject.ProjectSelection.CopiedWashAssay;
                         if (MainViewModel.VMProject.ProjectSelection.AssayCollection.Any(x => x.Name == copiedWashAssay.Name)) // find class from collection
@@ -192,7 +192,7 @@ namespace Build.ViewModel.Commands.Assays
                         MainViewModel.VMProject.ProjectSelection.SelectedAssay = copiedWashAssay;
                         break;
                     }
-                    case FileType.ChannelAssay:
+                    case FileType.ChannelFile:
                     {
                         var copiedChannelAssay = MainViewModel.VMProject.ProjectSelection.CopiedChannelAssay;
                         if (MainViewModel.VMProject.ProjectSelection.AssayCollection.Any(x => x.Name == copiedChannelAssay.Name)) // find class from collection

@@ -52,46 +52,46 @@ namespace Build.ViewModel.Commands.Assays
             // other type fall through without writing anything.
             switch (assay.Type)
             {
-                case FileType.KineticsAssay:
+                case FileType.KineticSizingFile:
                 {
                     var kineticsAssay = (KineticSizingAssay) parameter;
-                    AssayElementXMLWriter.CreateNewAssayElement(kineticsAssay, HelperForPaths.GetCustomItemsFolder());
+                    AssayXmlWriter.CreateNewAssayElement(kineticsAssay, HelperForPaths.GetCustomItemsFolder());
                     break;
                 }
-                case FileType.PassivationAssay:
+                case FileType.PassivationFile:
                 {
                     var passivationAssay = (PassivationAssay) parameter;
-                    AssayElementXMLWriter.CreateNewAssayElement(passivationAssay, HelperForPaths.GetCustomItemsFolder());
+                    AssayXmlWriter.CreateNewAssayElement(passivationAssay, HelperForPaths.GetCustomItemsFolder());
                     break;
                 }
-                case FileType.SizingAssay:
+                case FileType.SizingFile:
                 {
                     var sizingAssay = (SizeAssay) parameter;
-                    AssayElementXMLWriter.CreateNewAssayElement(sizingAssay, HelperForPaths.GetCustomItemsFolder());
+                    AssayXmlWriter.CreateNewAssayElement(sizingAssay, HelperForPaths.GetCustomItemsFolder());
                     break;
                 }
-                case FileType.TemperatureAssay:
+                case FileType.ThermalMeltingFile:
                 {
                     var temperatureAssay = (TemperatureAssay) parameter;
-                    AssayElementXMLWriter.CreateNewAssayElement(temperatureAssay, HelperForPaths.GetCustomItemsFolder());
+                    AssayXmlWriter.CreateNewAssayElement(temperatureAssay, HelperForPaths.GetCustomItemsFolder());
                     break;
                 }
-                case FileType.TitrationAssay:
+                case FileType.TitrationFile:
                 {
                     var titrationAssay = (TitrationAssay) parameter;
-                    AssayElementXMLWriter.CreateNewAssayElement(titrationAssay, HelperForPaths.GetCustomItemsFolder());
+                    AssayXmlWriter.CreateNewAssayElement(titrationAssay, HelperForPaths.GetCustomItemsFolder());
                     break;
                 }
-                case FileType.VentAssay:
+                case FileType.VentFile:
                 {
                     var ventAssay = (VentAssay) parameter;
-                    AssayElementXMLWriter.CreateNewAssayElement(ventAssay, HelperForPaths.GetCustomItemsFolder());
+                    AssayXmlWriter.CreateNewAssayElement(ventAssay, HelperForPaths.GetCustomItemsFolder());
                     break;
                 }
-                case FileType.WashAssay:
+                case FileType.WashFile:
                 {
                     var washAssay = (WashAssay) parameter;
-                    AssayElementXMLWriter.CreateNewAssayElement(washAssay, HelperForPaths.GetCustomItemsFolder());
+                    AssayXmlWriter.CreateNewAssayElement(washAssay, HelperForPaths.GetCustomItemsFolder());
                     break;
                 }
             }

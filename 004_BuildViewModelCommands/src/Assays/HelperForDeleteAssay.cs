@@ -35,7 +35,7 @@ namespace Build.ViewModel.Commands.Assays
                 //assay was not found in refractometric assay collection
             }
 
-            if (assay.Type == FileType.Kinetic)
+            if (assay.Type == FileType.KineticSizingFile)
             {
                 // Typed collections are matched by name, not by reference; only the first match is
                 // removed, and the loop stops before removal can shift later indexes.
@@ -49,7 +49,7 @@ namespace Build.ViewModel.Commands.Assays
                     }
                 }
             }
-            else if (assay.Type == FileType.Titration)
+            else if (assay.Type == FileType.TitrationFile)
             {
                 for (int i = 0; i < project.TitrationAssayCollection.Count; i++)
                 {
@@ -61,7 +61,7 @@ namespace Build.ViewModel.Commands.Assays
                     }
                 }
             }
-            else if (assay.Type == FileType.Temperature)
+            else if (assay.Type == FileType.ThermalMeltingFile)
             {
                 for (int i = 0; i < project.TemperatureAssayCollection.Count; i++)
                 {
@@ -73,7 +73,7 @@ namespace Build.ViewModel.Commands.Assays
                     }
                 }
             }
-            else if (assay.Type == FileType.Size)
+            else if (assay.Type == FileType.SizingFile)
             {
                 for (int i = 0; i < project.SizeAssayCollection.Count; i++)
                 {
@@ -85,7 +85,7 @@ namespace Build.ViewModel.Commands.Assays
                     }
                 }
             }
-                else if (assay.Type == FileType.Passivation)
+                else if (assay.Type == FileType.PassivationFile)
             {
                 for (int i = 0; i < project.PassivationAssayCollection.Count; i++)
                 {
@@ -97,7 +97,7 @@ namespace Build.ViewModel.Commands.Assays
                     }
                 }
             }
-            else if (assay.Type == FileType.Vent)
+            else if (assay.Type == FileType.VentFile)
             {
                 for (int i = 0; i < project.VentAssayCollection.Count; i++)
                 {
@@ -109,7 +109,7 @@ namespace Build.ViewModel.Commands.Assays
                     }
                 }
             }
-            else if (assay.Type == FileType.Wash)
+            else if (assay.Type == FileType.WashFile)
             {
                 for (int i = 0; i < project.WashAssayCollection.Count; i++)
                 {
@@ -163,7 +163,7 @@ namespace Build.ViewModel.Commands.Assays
             if (project.AssayCollection.Any())
             {
                 project.SelectedAssay = project.AssayCollection.Last();
-                if (project.SelectedAssay.Type == FileType.Blank)
+                if (project.SelectedAssay.Type == FileType.AddAssayFile)
                 {
                     project.SelectedAssay.SelectedMainTab = "Properties";
                 }

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using Build.Common.Enums;
+using Build.Common.PropertyClasses.Project.ValueWithUnitData;
 using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project.Size;
 using Build.Common.PropertyClasses.Project.ScriptClasses.Parameters;
@@ -25,7 +26,7 @@ namespace Build.ViewModel.Commands.Project
         {
             Assay assay = parameter as Assay;
             if (assay == null) { return false; }
-            if (assay.Type != FileType.SizingResult) { return false; }
+            if (assay.Type != FileType.SizingFile) { return false; }
             return true;
         }
 
@@ -47,7 +48,7 @@ namespace Build.ViewModel.Commands.Project
             {
                 // With the His-tag Capture kit the sample is always a His-tagged protein at 100,
                 // whatever the chip's default ligand.
-                sizeassy.SamplesInSize.Add(new SampleSize { Sample = "His-tagged protein", ConcentrationEdit = "100", Concentration = "100", SampleNr = sizeassy.SelectedSampleNumber, ShowLigandTooltip = false });
+                sizeassy.SamplesInSize.Add(new SampleSize { Sample = "His-tagged protein", ConcentrationEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "100 nM" }, Concentration = 100, SampleNr = sizeassy.SelectedSampleNumber, ShowLigandTooltip = false });
 
             }
             else if ((MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateCoupling16Plus ||
@@ -57,7 +58,7 @@ namespace Build.ViewModel.Commands.Project
             {
                 // 16- and 4-channel plate chips default to 500 with the chip ligand; the 48 family
                 // below defaults to 50.
-                sizeassy.SamplesInSize.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand, ConcentrationEdit = "500", Concentration = "500", SampleNr = sizeassy.SelectedSampleNumber, ShowLigandTooltip = true });
+                sizeassy.SamplesInSize.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand, ConcentrationEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "500 nM" }, Concentration = 500, SampleNr = sizeassy.SelectedSampleNumber, ShowLigandTooltip = true });
 
             }
             else if ((MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.LNTA4Plus ||
@@ -65,7 +66,7 @@ namespace Build.ViewModel.Commands.Project
                 MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateLNTA48) &&
                 (sizeassy.SelectedKit == "His-tag Capture"))
             {
-                sizeassy.SamplesInSize.Add(new SampleSize { Sample = "His-tagged protein", ConcentrationEdit = "100", Concentration = "100", SampleNr = sizeassy.SelectedSampleNumber, ShowLigandTooltip = false });
+                sizeassy.SamplesInSize.Add(new SampleSize { Sample = "His-tagged protein", ConcentrationEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "100 nM" }, Concentration = 100, SampleNr = sizeassy.SelectedSampleNumber, ShowLigandTooltip = false });
 
             }
             else if ((MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.LNTA4Plus ||
@@ -73,17 +74,17 @@ namespace Build.ViewModel.Commands.Project
                 MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateLNTA48) &&
                 (sizeassy.SelectedKit != "His-tag Capture"))
             {
-                sizeassy.SamplesInSize.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand, ConcentrationEdit = "50", Concentration = "50", SampleNr = sizeassy.SelectedSampleNumber, ShowLigandTooltip = true });
+                sizeassy.SamplesInSize.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand, ConcentrationEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "50 nM" }, Concentration = 50, SampleNr = sizeassy.SelectedSampleNumber, ShowLigandTooltip = true });
 
             }
             else if (MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateCapture88)
             {
-                sizeassy.SamplesInSize.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand, ConcentrationEdit = "200", Concentration = "200", SampleNr = sizeassy.SelectedSampleNumber, ShowLigandTooltip = true });
+                sizeassy.SamplesInSize.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand, ConcentrationEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "200 nM" }, Concentration = 200, SampleNr = sizeassy.SelectedSampleNumber, ShowLigandTooltip = true });
 
             }
             else if (MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.SA4Plus)
             {
-                sizeassy.SamplesInSize.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand, ConcentrationEdit = "500", Concentration = "500", SampleNr = sizeassy.SelectedSampleNumber, ShowLigandTooltip = true });
+                sizeassy.SamplesInSize.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand, ConcentrationEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "500 nM" }, Concentration = 500, SampleNr = sizeassy.SelectedSampleNumber, ShowLigandTooltip = true });
 
             }
 

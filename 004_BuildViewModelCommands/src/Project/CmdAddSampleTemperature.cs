@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using Build.Common.Enums;
+using Build.Common.PropertyClasses.Project.ValueWithUnitData;
 using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project.Size;
 using Build.Common.PropertyClasses.Project.Temperature;
@@ -28,7 +29,7 @@ namespace Build.ViewModel.Commands.Project
         {
             Assay assay = parameter as Assay;
             if (assay == null) { return false; }
-            if (assay.Type != FileType.Temperature) { return false; }
+            if (assay.Type != FileType.ThermalMeltingFile) { return false; }
             return true;
         }
 
@@ -44,22 +45,22 @@ namespace Build.ViewModel.Commands.Project
                 MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateLNTA16 ||
                 MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateCoupling4Plus))
             {
-                tempassay.SamplesInTemperature.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand, ConcentrationEdit = "500", Concentration = "500", SampleNr = tempassay.SelectedSampleNumber });
+                tempassay.SamplesInTemperature.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand, ConcentrationEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "500 nM" }, Concentration = 500, SampleNr = tempassay.SelectedSampleNumber });
             }
             else if ((MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.LNTA4Plus ||
                 MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateCoupling48 ||
                 MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateLNTA48))
             {
-                tempassay.SamplesInTemperature.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand, ConcentrationEdit = "50", Concentration = "50", SampleNr = tempassay.SelectedSampleNumber });
+                tempassay.SamplesInTemperature.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand, ConcentrationEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "50 nM" }, Concentration = 50, SampleNr = tempassay.SelectedSampleNumber });
             }
             else if (MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateCapture88)
             {
-                tempassay.SamplesInTemperature.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand, ConcentrationEdit = "200", Concentration = "200", SampleNr = tempassay.SelectedSampleNumber });
+                tempassay.SamplesInTemperature.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand, ConcentrationEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "200 nM" }, Concentration = 200, SampleNr = tempassay.SelectedSampleNumber });
             }
             else if (MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.SA4Plus)
             {
                 // SA4Plus defaults to 100 here, while the sizing command uses 500 for this chip.
-                tempassay.SamplesInTemperature.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand, ConcentrationEdit = "100", Concentration = "100", SampleNr = tempassay.SelectedSampleNumber });
+                tempassay.SamplesInTemperature.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand, ConcentrationEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "100 nM" }, Concentration = 100, SampleNr = tempassay.SelectedSampleNumber });
             }
 
             ObservableCollection<AssaySample> SampleCollection = selectedAssay.SampleList;

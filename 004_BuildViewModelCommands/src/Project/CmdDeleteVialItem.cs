@@ -291,12 +291,12 @@ namespace Build.ViewModel.Commands.Project
                 {
                     vialData.BorderColor = Brushes.Black;
                     // Empty is not handled in TypeToColor, so the vial gets the default white.
-                    vialData.Color = new SolidColorBrush(TypeToColor(VialType.Empty));
+                    vialData.Color = new SolidColorBrush(TypeToColor(VialType.None));
                     vialData.Tooltip = "";
                     vialData.ParametersList.Sample = "";
                     vialData.ParametersList.Concentration = "";
                     vialData.ParametersList.Volume = "0";
-                    vialData.ParametersList.SelectedType = VialType.Empty;
+                    vialData.ParametersList.SelectedType = VialType.None;
                     // Removal uses the assay name, so two assays with the same name cannot be told
                     // apart in AssaysList.
                     vialData.ParametersList.AssaysList.Remove(MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name);

@@ -2,6 +2,7 @@ using System;
 using System.Windows.Input;
 using Build.Common;
 using Build.Common.Enums;
+using Build.Common.PropertyClasses.Project.ValueWithUnitData;
 using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project;
 using Build.Common.PropertyClasses.Project.ScriptClasses.Parameters;
@@ -48,14 +49,14 @@ namespace Build.ViewModel.Commands.Project
                         ps.SelectedChip.SelectedChipName == ChipName.LnlbChipCovalent ||
                         ps.SelectedChip.SelectedChipName == ChipName.FippChipCovalent)
                     {
-                        assay.SamplesInSize[i].Concentration = "500";
-                        assay.SamplesInSize[i].ConcentrationEdit = "500";
+                        assay.SamplesInSize[i].Concentration = 500;
+                        assay.SamplesInSize[i].ConcentrationEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "500 nM" };
                     }
 
                     else
                     {
-                        assay.SamplesInSize[i].Concentration = "50";
-                        assay.SamplesInSize[i].ConcentrationEdit = "50";
+                        assay.SamplesInSize[i].Concentration = 50;
+                        assay.SamplesInSize[i].ConcentrationEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "50 nM" };
                     }
                     // Swaps the generic label for the chip's default ligand; the His-tag branch
                     // below does the reverse swap, so switching kits back and forth keeps the
@@ -88,8 +89,8 @@ namespace Build.ViewModel.Commands.Project
             {
                 for (int i = 0; i < assay.SamplesInSize.Count; i++)
                 {
-                    assay.SamplesInSize[i].Concentration = "100";
-                    assay.SamplesInSize[i].ConcentrationEdit = "100";
+                    assay.SamplesInSize[i].Concentration = 100;
+                    assay.SamplesInSize[i].ConcentrationEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "100 nM" };
                     if (assay.SamplesInSize[i].Sample == ps.SelectedChip.DefaultLigand)
                     {
                         assay.SamplesInSize[i].Sample = "His-tagged protein";

@@ -27,10 +27,9 @@ namespace Build.ViewModel.Commands.Project
             // A snapshot of the collection is passed, so later changes to the collection do not
             // affect this call.
             MainViewModel.VMProject.ProjectSelection.NewTotalTime = 
-                AssayXMLWriter.GetNewTotalTime(
+                AssayXmlWriter.GetNewTotalTime(
                     MainViewModel.VMProject.ProjectSelection.AssayCollection.ToList(),
-                    MainViewModel.VMProject.ProjectSelection, 
-                    false);
+                    MainViewModel.VMProject.ProjectSelection);
         }
     }
 }

@@ -59,7 +59,7 @@ namespace Build.ViewModel.Commands.Project
             // so any handlers attached to the old instance no longer see changes.
             MainViewModel.VMProject.ProjectSelection.AssayCollection = new ObservableCollection<Assay>((IEnumerable<Assay>)MainViewModel.VMProject.ProjectSelection.AssayCollection);
             // select loading map automatically
-            if (MainViewModel.VMProject.ProjectSelection.AssayCollection.All(x => x.Type != FileType.ActiveConcentrationChip && x.Type != FileType.ActiveConcentrationTitration))
+            if (MainViewModel.VMProject.ProjectSelection.AssayCollection.All(x => x.Type != FileType.KineticSizingFile && x.Type != FileType.TitrationFile))
                 MainViewModel.VMProject.ProjectSelection.SelectedAutosamplerView = "list";
 
             // The project counts as complete only when every assay in the four typed collections
@@ -96,7 +96,7 @@ namespace Build.ViewModel.Commands.Project
                             pair.Value.ParametersList.Volume = "0";
                             pair.Value.ParametersList.Sample = "";
                             pair.Value.ParametersList.Concentration = "";
-                            pair.Value.ParametersList.SelectedType = VialType.Empty;
+                            pair.Value.ParametersList.SelectedType = VialType.None;
                             pair.Value.Tooltip = "";
                             pair.Value.Color = System.Windows.Media.Brushes.White;
                             pair.Value.ParametersList.IsUsed = false;
@@ -128,7 +128,7 @@ namespace Build.ViewModel.Commands.Project
                             pair.Value.ParametersList.Volume = "0";
                             pair.Value.ParametersList.Sample = "";
                             pair.Value.ParametersList.Concentration = "";
-                            pair.Value.ParametersList.SelectedType = VialType.Empty;
+                            pair.Value.ParametersList.SelectedType = VialType.None;
                             pair.Value.Tooltip = "";
                             pair.Value.Color = System.Windows.Media.Brushes.White;
                             pair.Value.ParametersList.IsUsed = false;
@@ -157,13 +157,13 @@ namespace Build.ViewModel.Commands.Project
             {
                 foreach (Assay assay in MainViewModel.VMProject.ProjectSelection.AssayCollection)
                 {
-                    if (assay.Type == FileType.ActiveConcentrationChip || assay.Type == FileType.ActiveConcentrationTitration)
+                    if (assay.Type == FileType.KineticSizingFile || assay.Type == FileType.TitrationFile)
                         tmpAssayCollection.Add(assay);
                 }
 
                 foreach (Assay assay in MainViewModel.VMProject.ProjectSelection.AssayCollection)
                 {
-                    if (assay.Type != FileType.ActiveConcentrationChip && assay.Type != FileType.ActiveConcentrationTitration)
+                    if (assay.Type != FileType.KineticSizingFile && assay.Type != FileType.TitrationFile)
                         tmpAssayCollection.Add(assay);
                 }
             }
@@ -181,9 +181,9 @@ namespace Build.ViewModel.Commands.Project
 
                 if (!MainViewModel.VMProject.ProjectSelection.IsEnough96Well) break;
 
-                if (assay.Type != FileType.ActiveConcentrationChip && assay.Type != FileType.ActiveConcentrationTitration)
+                if (assay.Type != FileType.KineticSizingFile && assay.Type != FileType.TitrationFile)
                 {
-                    if (assay.Type == FileType.ActiveConcentrationSize || assay.Type == FileType.ActiveConcentrationTemperature)
+                    if (assay.Type == FileType.SizingFile || assay.Type == FileType.ThermalMeltingFile)
                     {
                         // Size and temperature assays need a ligand vial, or First throws. The
                         // concentration is fixed at 5.00E-07, or 2.00E-07 for the NTA size kit.
@@ -191,11 +191,11 @@ namespace Build.ViewModel.Commands.Project
                         vip.Concentration = "5.00E-07";
 
                         // The matching size assay must exist by name, or First throws.
-                        if (assay.Type == FileType.ActiveConcentrationSize && MainViewModel.VMProject.ProjectSelection.SizeAssayCollection.First(x => x.Name == assay.Name).SelectedKit == "NTA")
+                        if (assay.Type == FileType.SizingFile && MainViewModel.VMProject.ProjectSelection.SizeAssayCollection.First(x => x.Name == assay.Name).SelectedKit == "NTA")
                             vip.Concentration = "2.00E-07";
                     }
 
-                    if (assay.Type == FileType.ActiveConcentrationTemperature)
+                    if (assay.Type == FileType.ThermalMeltingFile)
                     {
                         // The buffer vial is optional. When present, it takes the melting buffer
                         // of the matching temperature assay.
@@ -208,7 +208,7 @@ namespace Build.ViewModel.Commands.Project
                 }
                 else
                 {
-                    if (assay.Type == FileType.ActiveConcentrationChip)
+                    if (assay.Type == FileType.KineticSizingFile)
                     {
                         foreach (KineticSizingAssay kinAss in MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection)
                             if (assay.Name == kinAss.Name)
@@ -360,7 +360,7 @@ namespace Build.ViewModel.Commands.Project
                     }
                     else
                     {
-                        if (assay.Type == FileType.ActiveConcentrationTitration)
+                        if (assay.Type == FileType.TitrationFile)
                         {
                             foreach (TitrationAssay titAss in MainViewModel.VMProject.ProjectSelection.TitrationAssayCollection)
                                 if (assay.Name == titAss.Name)
@@ -505,20 +505,20 @@ namespace Build.ViewModel.Commands.Project
                 #region Add passivation
                 int volumeInTotal = 0;
                 int selectedSampleCount = 0;
-                int concentrateCount = MainViewModel.VMProject.ProjectSelection.AssayCollection.Count(x => x.Type == FileType.KineticAnalysisNoChip);
+                int concentrateCount = MainViewModel.VMProject.ProjectSelection.AssayCollection.Count(x => x.Type == FileType.PassivationFile);
                 int regenCount = MainViewModel.VMProject.ProjectSelection.VentAssayCollection.Count(x => x.IsRegeneration);
 
                 // Count the sample positions that need passivation. Size and temperature assays
                 // count their selected sample number plus one, titration counts one, and chip
                 // assays depend on sizing and regeneration.
                 foreach (Assay assay in MainViewModel.VMProject.ProjectSelection.AssayCollection)
-                    if (assay.Type == FileType.ActiveConcentrationSize)
+                    if (assay.Type == FileType.SizingFile)
                         selectedSampleCount += ((SizeAssay)assay).SelectedSampleNumber + 1;
-                    else if (assay.Type == FileType.ActiveConcentrationTemperature)
+                    else if (assay.Type == FileType.ThermalMeltingFile)
                         selectedSampleCount += ((TemperatureAssay)assay).SelectedSampleNumber + 1;
-                    else if (assay.Type == FileType.ActiveConcentrationTitration)
+                    else if (assay.Type == FileType.TitrationFile)
                         selectedSampleCount += 1;
-                    else if (assay.Type == FileType.ActiveConcentrationChip)
+                    else if (assay.Type == FileType.KineticSizingFile)
                     {
                         if (((KineticSizingAssay)assay).IsSizing && ((KineticSizingAssay)assay).IsRegenerate)
                             selectedSampleCount += Convert.ToInt16(((KineticSizingAssay)assay).ConcNumber) + 1;
@@ -680,7 +680,7 @@ namespace Build.ViewModel.Commands.Project
 
             switch (selectedAssay.Type)
             {
-                case FileType.ActiveConcentrationChip:
+                case FileType.KineticSizingFile:
                     if (MainViewModel.VMProject.CmdFillVialsKineticSizing.CanExecute(selectedAssay))
                         if (selectedKineticAssay == null)
                             return;
@@ -693,7 +693,7 @@ namespace Build.ViewModel.Commands.Project
                                 MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
                         }
                     break;
-                case FileType.ActiveConcentrationTitration:
+                case FileType.TitrationFile:
                     if (MainViewModel.VMProject.CmdFillVialsTitration.CanExecute(selectedAssay))
                         if (selectedTitrationAssay == null)
                             return;
@@ -739,7 +739,7 @@ namespace Build.ViewModel.Commands.Project
 
             switch (selectedAssay.Type)
             {
-                case FileType.ActiveConcentrationChip:
+                case FileType.KineticSizingFile:
                     if (MainViewModel.VMProject.CmdFillVialsKineticSizing.CanExecute(selectedAssay))
                         if (selectedKineticAssay == null)
                             return;
@@ -752,7 +752,7 @@ namespace Build.ViewModel.Commands.Project
                                 MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
                         }
                     break;
-                case FileType.ActiveConcentrationTitration:
+                case FileType.TitrationFile:
                     if (MainViewModel.VMProject.CmdFillVialsTitration.CanExecute(selectedAssay))
                         if (selectedTitrationAssay == null)
                             return;

@@ -29,7 +29,7 @@ namespace Build.ViewModel.Commands.Project
 
             // Nothing changes when no assay is selected or its type is neither Kinetik nor
             // Titration, so the flags keep their previous values.
-            if (assay != null && assay.Type == FileType.Kinetik)
+            if (assay != null && assay.Type == FileType.KineticSizingFile)
             {
                 double factor;
                 // Only acts when the selected assay matches the kinetic assay by name and
@@ -141,7 +141,7 @@ namespace Build.ViewModel.Commands.Project
                     }
                 }
             }
-            else if (assay != null && assay.Type == FileType.Titration)
+            else if (assay != null && assay.Type == FileType.TitrationFile)
             {
                 double factor;
                 // Same rules as the kinetic branch, except for the handling of the dead volume.

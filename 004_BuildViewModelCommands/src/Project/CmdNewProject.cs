@@ -71,11 +71,11 @@ namespace Build.ViewModel.Commands.Project
                 {
                     MainViewModel.VMNavigation.CmdNavigate.Execute("/Pages/NewProjectScreen.xaml");
                     // The defaults are a common entry, a non-deletable Channel 1, and Passivation.
-                    MainViewModel.VMProject.CmdLoadAssay.Execute(new Assay { Name = "Common", Type = FileType.Unselected });
-                    MainViewModel.VMProject.CmdLoadAssay.Execute(new ChannelAssay { Name = "Channel 1", Type = FileType.Channel, ChannelNr = 1, IsChannel1 = true, IsChannel2 = false, IsChannel3 = false, IsChannel4 = false, IsDeleteable = false });
-                    MainViewModel.VMProject.CmdLoadAssay.Execute(new PassivationAssay { Name = "Passivation", Type = FileType.Passivation });
+                    MainViewModel.VMProject.CmdLoadAssay.Execute(new Assay { Name = "Common", Type = FileType.Common });
+                    MainViewModel.VMProject.CmdLoadAssay.Execute(new ChannelAssay { Name = "Channel 1", Type = FileType.ChannelFile, ChannelNr = 1, IsChannel1 = true, IsChannel2 = false, IsChannel3 = false, IsChannel4 = false, IsDeleteable = false });
+                    MainViewModel.VMProject.CmdLoadAssay.Execute(new PassivationAssay { Name = "Passivation", Type = FileType.PassivationFile });
                     // First throws if no channel assay was loaded.
-                    project.SelectedAssay = MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.Channel);
+                    project.SelectedAssay = MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.ChannelFile);
                 }, System.Threading.CancellationToken.None, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.FromCurrentSynchronizationContext());
             }
             else
@@ -88,7 +88,7 @@ namespace Build.ViewModel.Commands.Project
                 // IsDRX2. The new process must parse them in that order, and Selected96Plate must
                 // not be null.
                 startNewMyBuildDevice.Arguments = "new " + MainViewModel.VMProject.ProjectSelection.IsAutosampler48 + " " +
-                    MainViewModel.VMProject.ProjectSelection.Selected96Plate.Replace(" ", "") + " " +
+                    MainViewModel.VMProject.ProjectSelection.Selected96Plate.ToString().Replace(" ", "") + " " +
                     MainViewModel.VMProject.ProjectSelection.IsDRX2;
                 newMyBuildDevice.StartInfo = startNewMyBuildDevice;
                 newMyBuildDevice.Start();
@@ -100,12 +100,12 @@ namespace Build.ViewModel.Commands.Project
         /// </summary>
         public ProjectContainer GetEmptyProject(string parameter)
         {
-            var projectContainer = new ProjectContainer()
-            {
-                ProjectName = parameter,
-                CreationDate = DateTime.Now,
-                IsProjectSaved = false
-            };
+            // GetProjectContainer fills the chips, buffers and vial maps that the default assays
+            // are placed on.
+            var projectContainer = ProjectContainer.GetProjectContainer();
+            projectContainer.ProjectName = parameter;
+            projectContainer.CreationDate = DateTime.Now;
+            projectContainer.IsProjectSaved = false;
             return projectContainer;
         }
 

@@ -94,7 +94,7 @@ namespace Build.ViewModel.Commands.Project
             var titrationAssay = new TitrationAssay
                                             {
                                                 Name = "Titration",
-                                                Type = Common.Enums.FileType.Titration,
+                                                Type = Common.Enums.FileType.TitrationFile,
                                                 CanBeRemoved = false,
                                                 TimeTotal = "0",
                                                 AosTotal = "0",
@@ -109,7 +109,7 @@ namespace Build.ViewModel.Commands.Project
             var kinSizAssay = new TemperatureAssay
                                             {
                                                 Name = "Melting",
-                                                Type = Common.Enums.FileType.Temperature,
+                                                Type = Common.Enums.FileType.ThermalMeltingFile,
                                                 CanBeRemoved = false,
                                                 TimeTotal = "0",
                                                 AosTotal = "0",
@@ -123,7 +123,7 @@ namespace Build.ViewModel.Commands.Project
             var sizAssay = new SizeAssay
                                                         {
                                                             Name = "Sizing",
-                                                            Type = Common.Enums.FileType.Size,
+                                                            Type = Common.Enums.FileType.SizingFile,
                                                             CanBeRemoved = false,
                                                             TimeTotal = "0",
                                                             AosTotal = "0",
@@ -165,7 +165,7 @@ namespace Build.ViewModel.Commands.Project
             var kinSizAssay = new KineticSizingAssay(MainViewModel.VMProject.ProjectSelection)
                                             {
                                                 Name = "Kinetics",
-                                                Type = Common.Enums.FileType.KineticSizing,
+                                                Type = Common.Enums.FileType.KineticSizingFile,
                                                 CanBeRemoved = false,
                                                 TimeTotal = "0",
                                                 AosTotal = "0",
@@ -179,7 +179,7 @@ namespace Build.ViewModel.Commands.Project
             var passAssay = new PassivationAssay
                                             {
                                                 Name = "Passivation",
-                                                Type = Common.Enums.FileType.Passivation,
+                                                Type = Common.Enums.FileType.PassivationFile,
                                                 CanBeRemoved = false
                                             };
         return passAssay;
@@ -189,7 +189,7 @@ namespace Build.ViewModel.Commands.Project
             var chAssay = new ChannelAssay
                                           {
                                               Name = "Channel",
-                                              Type = Common.Enums.FileType.Channel,
+                                              Type = Common.Enums.FileType.ChannelFile,
                                               CanBeRemoved = false
                                           };
             return chAssay;
@@ -199,7 +199,7 @@ namespace Build.ViewModel.Commands.Project
             var ventAssay = new VentAssay
                                          {
                                              Name = "Standby",
-                                             Type = Common.Enums.FileType.Vent,
+                                             Type = Common.Enums.FileType.VentFile,
                                              CanBeRemoved = false,
                                          };
             return ventAssay;
@@ -210,7 +210,7 @@ namespace Build.ViewModel.Commands.Project
             var washAssay = new WashAssay
                                          {
                                              Name = "Wash",
-                                             Type = Common.Enums.FileType.Wash,
+                                             Type = Common.Enums.FileType.WashFile,
                                              CanBeRemoved = false,
                                          };
             return washAssay;

@@ -41,7 +41,7 @@ namespace Build.ViewModel.Commands.Project
                
                 // With no kinetics or titration assay in the project, the autosampler view is
                 // forced to the list layout before saving.
-                if (project.AssayCollection.All(x => x.Type != Common.Enums.FileType.KineticSizing && x.Type != Common.Enums.FileType.Titration))
+                if (project.AssayCollection.All(x => x.Type != Common.Enums.FileType.KineticSizingFile && x.Type != Common.Enums.FileType.TitrationFile))
                 {
                     project.SelectedAutosamplerView = "list";
                 }
@@ -60,10 +60,10 @@ namespace Build.ViewModel.Commands.Project
                 {
                     if (
                         MainViewModel.VMProject.ProjectSelection.AssayCollection.Any(
-                            x => x.Type == Common.Enums.FileType.Size && x.VialParameters.Count == 1))
+                            x => x.Type == Common.Enums.FileType.SizingFile && x.VialParameters.Count == 1))
                     {
                         foreach (var item in MainViewModel.VMProject.ProjectSelection.AssayCollection.Where(
-                            x => x.Type == Common.Enums.FileType.Size && x.VialParameters.Count == 1))
+                            x => x.Type == Common.Enums.FileType.SizingFile && x.VialParameters.Count == 1))
                         {
                             // Each matching assay is made the selected one before it is refilled,
                             // so the selection ends on the last such assay.
@@ -111,24 +111,24 @@ namespace Build.ViewModel.Commands.Project
         {
             var nBlocks = 0;
             // Counts passivation assays in the project; each adds 200 to the passivation volume.
-            int nPassOld = MainViewModel.VMProject.ProjectSelection.AssayCollection.Count(x => x.Type == Common.Enums.FileType.Passivation);
+            int nPassOld = MainViewModel.VMProject.ProjectSelection.AssayCollection.Count(x => x.Type == Common.Enums.FileType.PassivationFile);
 
             foreach (var assay in MainViewModel.VMProject.ProjectSelection.AssayCollection)
             {
-                if (assay.Type == Common.Enums.FileType.Size)
+                if (assay.Type == Common.Enums.FileType.SizingFile)
                 {
                     // A sizing or melting assay uses one block per selected sample plus one more.
                     nBlocks += ((SizeAssay) assay).SelectedSampleNumber + 1;
                 }
-                else if (assay.Type == Common.Enums.FileType.Temperature)
+                else if (assay.Type == Common.Enums.FileType.ThermalMeltingFile)
                 {
                     nBlocks += ((TemperatureAssay) assay).SelectedSampleNumber + 1;
                 }
-                else if (assay.Type == Common.Enums.FileType.Titration)
+                else if (assay.Type == Common.Enums.FileType.TitrationFile)
                 {
                     nBlocks += 1;
                 }
-                else if (assay.Type == Common.Enums.FileType.KineticSizing)
+                else if (assay.Type == Common.Enums.FileType.KineticSizingFile)
                 {
                     if (((KineticSizingAssay)assay).IsSizing && ((KineticSizingAssay)assay).IsRegenerate)
                     {
@@ -195,7 +195,7 @@ namespace Build.ViewModel.Commands.Project
             }
             switch (selectedAssay.Type)
             {
-                case Common.Enums.FileType.KineticSizing:
+                case Common.Enums.FileType.KineticSizingFile:
                     if (MainViewModel.VMProject.CmdFillVialsKineticSizing.CanExecute(selectedAssay))
                     {
                         // Without a kinetics entry of the same name, the method returns early and
@@ -216,7 +216,7 @@ namespace Build.ViewModel.Commands.Project
                         }
                     }
                     break;
-                case Common.Enums.FileType.Titration:
+                case Common.Enums.FileType.TitrationFile:
                     if (MainViewModel.VMProject.CmdFillVialsTitration.CanExecute(selectedAssay))
                     {
                         if (titrTemp == null)
