@@ -5,6 +5,7 @@ using Build.Common.Enums;
 using Build.Common.PropertyClasses;
 using System.Reflection;
 using Build.Common.PropertyClasses.Project;
+using Build.Common.PropertyClasses.Project.Kinetics;
 using Build.Common.PropertyClasses.Project.KineticSizing;
 using Build.Common.PropertyClasses.Project.Titration;
 using Build.Common.PropertyClasses.Project.Size;
@@ -149,7 +150,7 @@ namespace Build.ViewModel.Commands
                             WashAssay washAssay = _project.WashAssayCollection.First(x => x.Name == _assay.Name);
 
                             // search for the property
-                            PropertyInfo prop = washAssay.GetType().GetProperty(_property, BindingFlags.Public | BindingFlags.Instance);
+                            prop = washAssay.GetType().GetProperty(_property, BindingFlags.Public | BindingFlags.Instance);
 
                             if (null != prop && prop.CanWrite)
                             {
@@ -175,7 +176,7 @@ namespace Build.ViewModel.Commands
                             KineticSizingAssay kinAssay = _project.KineticSizingAssayCollection.First(x => x.Name == _assay.Name);
 
                             // search for the property
-                            PropertyInfo prop = kinAssay.GetType().GetProperty(_property, BindingFlags.Public | BindingFlags.Instance);
+                            prop = kinAssay.GetType().GetProperty(_property, BindingFlags.Public | BindingFlags.Instance);
 
                             if (null != prop && prop.CanWrite)
                             {

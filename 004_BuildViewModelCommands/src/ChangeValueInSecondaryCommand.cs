@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Build.Common.PropertyClasses.Project.KineticSizing;
+using Build.Common.PropertyClasses.Project.Kinetics;
 using PropertyClasses = Build.Common.PropertyClasses;
 
 namespace Build.ViewModel.Commands

@@ -143,9 +143,19 @@ namespace Build.Common.PropertyClasses.Project.Wash
       }
     }
 
+    private string _solutionName = "X40 (Buffer)";
+
     public string SolutionName
     {
-      get { return SampleList.Any() ? SampleList.First().Name : SolutionCollection.FirstOrDefault(); }
+      get { return _solutionName; }
+      set
+      {
+        if (value != _solutionName)
+        {
+          _solutionName = value;
+          OnPropertyChanged("SolutionName");
+        }
+      }
     }
   }
 }

@@ -11,6 +11,7 @@ using Build.ViewModel.Commands.Project;
 using Build.ViewModel.Commands.Project.Kinetic;
 using Build.ViewModel.Commands.Project.KineticSizing;
 using Build.ViewModel.Commands.Project.Titration;
+using Build.XMLWorker.Reader;
 using Build.XMLWorker.Writer;
 using Build.ZipWorker;
 using ModernDialog = FirstFloor.ModernUI.Windows.Controls.ModernDialog;
@@ -143,7 +144,9 @@ namespace Build.ViewModel.ViewModels
             // set by its field initializer, which runs ahead of this body.
             _dbsWorker = new DbsWorker(_fileSystem);
             _xmlWriter = new XMLWriter(_dbsWorker);
-            _treeFill = new TreeFill(_fileSystem);
+            _treeFill = new TreeFill(_fileSystem, XMLReader.ReadAssay);
+            // The assays work out the project's total time through the XML worker's scripts.
+            Assay.NewTotalTimeCalculation = AssayXmlWriter.GetNewTotalTime;
             // All three collections must exist before the tree commands below receive them. The
             // TreeSource properties expose these same instances.
             _treeSource = new ObservableCollection<Assay>();
