@@ -45,6 +45,13 @@ namespace Build.Tests
         }
 
         [Fact]
+        public void TheTotalTimeSumsTheAssaysRunTimesAndSkipsThoseWithout()
+        {
+            var assays = new[] { new Assay { RunTime = "0:14" }, new Assay { RunTime = "1:50" }, new Assay { RunTime = null }, new Assay { RunTime = "soon" } };
+            Assert.Equal("2:04", HelperForRunTime.GetTotalTime(assays));
+        }
+
+        [Fact]
         public void KineticSizingVialsTakeMolarConcentrationsAndTheCaptureLigand()
         {
             Assert.Equal("5.00E-09", HelperForFillVialsKineticSizing.ConvertNanoMolarToMolar("5"));
