@@ -5,6 +5,7 @@ using Build.Common.Enums;
 using Build.Common.PropertyClasses;
 using System.Reflection;
 using Build.Common.PropertyClasses.Project;
+using Build.Common.PropertyClasses.Project.Kinetics;
 using Build.Common.PropertyClasses.Project.KineticSizing;
 using Build.Common.PropertyClasses.Project.Titration;
 using Build.Common.PropertyClasses.Project.Size;
@@ -149,7 +150,7 @@ namespace Build.ViewModel.Commands
                             WashAssay washAssay = _project.WashAssayCollection.First(x => x.Name == _assay.Name);
 
                             // search for the property
-                            PropertyInfo prop = washAssay.GetType().GetProperty(_property, BindingFlags.Public | BindingFlags.Instance);
+                            prop = washAssay.GetType().GetProperty(_property, BindingFlags.Public | BindingFlags.Instance);
 
                             if (null != prop && prop.CanWrite)
                             {
@@ -175,7 +176,7 @@ namespace Build.ViewModel.Commands
                             KineticSizingAssay kinAssay = _project.KineticSizingAssayCollection.First(x => x.Name == _assay.Name);
 
                             // search for the property
-                            PropertyInfo prop = kinAssay.GetType().GetProperty(_property, BindingFlags.Public | BindingFlags.Instance);
+                            prop = kinAssay.GetType().GetProperty(_property, BindingFlags.Public | BindingFlags.Instance);
 
                             if (null != prop && prop.CanWrite)
                             {
@@ -440,11 +441,11 @@ namespace Build.ViewModel.Commands
                 }
 
                 // Update the detail view if a scouting exists
-                if (_project.AssayCollection.Any(x => x.Type == FileType.Scouting))
+                if (_project.AssayCollection.Any(x => x.Type == FileType.ChannelFile))
                 {
                     // Project-level changes move the detail view to the first scouting assay when
                     // there is one.
-                    _project.SelectedAssay = _project.AssayCollection.First(x => x.Type == FileType.Scouting);
+                    _project.SelectedAssay = _project.AssayCollection.First(x => x.Type == FileType.ChannelFile);
                     _project.SelectedAssay.SelectedMainTab = "Properties";
                 }
             }

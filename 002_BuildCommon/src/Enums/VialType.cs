@@ -20,6 +20,14 @@ namespace Build.Common.Enums
         Enzyme,
         Library,
         Dummy,
-        ProteinH
+        ProteinH,
+        DefaultRegeneration,
+        Reagent,
+        BIOSENSORVIAL,
+        Standard,
+        Injection,
+        Dilution,
+        Wash,
+        User
     }
 }

@@ -142,5 +142,20 @@ namespace Build.Common.PropertyClasses.Project.Wash
         return clone;
       }
     }
+
+    private string _solutionName = "X40 (Buffer)";
+
+    public string SolutionName
+    {
+      get { return _solutionName; }
+      set
+      {
+        if (value != _solutionName)
+        {
+          _solutionName = value;
+          OnPropertyChanged("SolutionName");
+        }
+      }
+    }
   }
 }
