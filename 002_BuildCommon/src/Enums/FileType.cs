@@ -19,14 +19,6 @@ namespace Build.Common.Enums
         RegenerationFile,
         Folder,
         KdOnOff,
-        KineticAssay,
-        KineticSizingAssay,
-        PassivationAssay,
-        SizeAssay,
-        TemperatureAssay,
-        TitrationAssay,
-        VentAssay,
-        ChannelAssay,
         Common
     }
 }

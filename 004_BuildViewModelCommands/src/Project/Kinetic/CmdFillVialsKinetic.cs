@@ -20,7 +20,7 @@ namespace Build.ViewModel.Commands.Project.Kinetic
                 return false;
             }
 
-            if (assay.Type != Build.Common.Enums.FileType.KineticAssay)
+            if (assay.Type != Build.Common.Enums.FileType.KineticFile)
             {
                 return false;
             }
@@ -35,7 +35,7 @@ namespace Build.ViewModel.Commands.Project.Kinetic
                 return;
             }
 
-            if (assay.Type != Build.Common.Enums.FileType.KineticAssay)
+            if (assay.Type != Build.Common.Enums.FileType.KineticFile)
             {
                 return;
             }

@@ -30,7 +30,7 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                 return false;
             }
 
-            if (assay.Type != FileType.KineticSizingAssay)
+            if (assay.Type != FileType.KineticSizingFile)
             {
                 return false;
             }
@@ -47,7 +47,7 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                 return;
             }
 
-            if (assay.Type != FileType.KineticSizingAssay)
+            if (assay.Type != FileType.KineticSizingFile)
             {
                 return;
             }

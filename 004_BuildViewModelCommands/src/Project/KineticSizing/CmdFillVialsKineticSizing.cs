@@ -25,7 +25,7 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
             var selectedAssay = parameter as Assay;
             if (selectedAssay == null)
                 return false;
-            if (selectedAssay.Type != FileType.KineticSizingAssay)
+            if (selectedAssay.Type != FileType.KineticSizingFile)
                 return false;
             return true;
         }
@@ -41,7 +41,7 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
             var selectedAssay = parameter as Assay;
             if (selectedAssay == null)
                 return;
-            if (selectedAssay.Type != FileType.KineticSizingAssay)
+            if (selectedAssay.Type != FileType.KineticSizingFile)
                 return;
 
             var kineticSizingAssay = MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection.FirstOrDefault(x => x.Name == selectedAssay.Name);

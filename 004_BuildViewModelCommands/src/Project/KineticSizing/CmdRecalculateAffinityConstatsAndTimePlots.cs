@@ -27,7 +27,7 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
             {
                 return;
             }
-            if (MainViewModel.VMProject.ProjectSelection.SelectedAssay.Type == FileType.KineticSizingAssay)
+            if (MainViewModel.VMProject.ProjectSelection.SelectedAssay.Type == FileType.KineticSizingFile)
             {
                 Common.PropertyClasses.Project.KineticSizing.KineticSizingAssay kineticSizingAssay =
                     MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay;

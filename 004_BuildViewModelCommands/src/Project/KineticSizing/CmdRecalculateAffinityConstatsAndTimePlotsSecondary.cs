@@ -32,7 +32,7 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
             if (MainViewModel.VMProject.ProjectSelection.SelectedAssay == null) return;
             
 
-            if (MainViewModel.VMProject.ProjectSelection.SelectedAssay.Type == FileType.KineticSizingAssay)
+            if (MainViewModel.VMProject.ProjectSelection.SelectedAssay.Type == FileType.KineticSizingFile)
             {
                 KineticSizingAssay kineticPrimaryAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay;
 
