@@ -1,6 +1,7 @@
 namespace Build.Common
 {
     using Build.Common.PropertyClasses.Project.SampleClasses;
+    using Build.Common.PropertyClasses.Project.ScriptClasses.Parameters;
     using Build.Common.PropertyClasses.Project.Titration;
     using System;
     using System.Collections.Generic;
@@ -13,6 +14,14 @@ namespace Build.Common
     /// </summary>
     public class HelperForCalculateLigandsConcentrationPlots
     {
+        /// <summary>
+        /// The samples are made up in the project's running buffer.
+        /// </summary>
+        public static void CalculateLigandsConcentrationPlots(TitrationAssay titrationAssay)
+        {
+            CalculateLigandsConcentrationPlots(titrationAssay, GlobalParameters.RunningBuffer);
+        }
+
         /// <summary>
         /// Any exception is written to the console and swallowed, so the assay may be left partly
         /// updated.

@@ -24,7 +24,7 @@ namespace Build.ViewModel.Commands.Project.Titration
             {
                 return false;
             }
-            if (assay.Type != FileType.TiTrationAssay)
+            if (assay.Type != FileType.TitrationAssay)
             {
                 return false;
             }
@@ -38,7 +38,7 @@ namespace Build.ViewModel.Commands.Project.Titration
             {
                 return;
             }
-            if (assay.Type != FileType.TiTrationAssay)
+            if (assay.Type != FileType.TitrationAssay)
             {
                 return;
             }
@@ -223,7 +223,7 @@ namespace Build.ViewModel.Commands.Project.Titration
                 // The time to equilibrium is about 3 / (Kon * Cmin + Koff) seconds, divided by 60
                 // to give minutes. Example: Kon 1.2e7, Cmin 1e-9 and Koff 0.061 give 3 / 0.073,
                 // about 41 s, shown as 0.7.
-                MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.IncubationTime = ((3 / (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.Kon) * concentrations.Min() + Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.Koff)))/60).ToString("0.#");
+                MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.IncubationTime = Convert.ToDouble(((3 / (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.Kon) * concentrations.Min() + Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.Koff)))/60).ToString("0.#"));
                 
                 
             }

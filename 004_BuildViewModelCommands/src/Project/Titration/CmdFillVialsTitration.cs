@@ -12,6 +12,7 @@ using Build.Common.Messaging;
 using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project;
 using Build.Common.PropertyClasses.Project.KineticSizing;
+using Build.Common.PropertyClasses.Project.Kinetics;
 using Build.Common.PropertyClasses.Project.Titration;
 
 namespace Build.ViewModel.Commands.Project.Titration
@@ -35,7 +36,7 @@ namespace Build.ViewModel.Commands.Project.Titration
       {
         return false;
       }
-      if (assay.Type != FileType.Titration) // only titrations are filtered to be refreshed
+      if (assay.Type != FileType.TitrationAssay) // only titrations are filtered to be refreshed
       {
         return false;
       }
@@ -54,7 +55,7 @@ namespace Build.ViewModel.Commands.Project.Titration
       {
         return;
       }
-      if (selectedAssay.Type != FileType.Titration)
+      if (selectedAssay.Type != FileType.TitrationAssay)
       {
         return;
       }

@@ -163,6 +163,15 @@ namespace Build.Common.PropertyClasses.Project.Titration
             LigandSampleName = "cNL-B-48-Conjugate";
             _stopFlowExPoValue = "1.8";
             _stopFlowExPoUnit = "Mcps";
+            _concentrationSpacing = 7;
+            _ligandsConcentrationPlotList = new LigandsConcentrationPlot();
+            _ligandsConcentrationPlotLine = new LigandsConcentrationPlot();
+            _manualVolumeWithoutDeadVolume = "20";
+            _manualVolume = "60";
+            _checkRecalculateAffinity = true;
+            _konRank = 1;
+            _koffRank = 2;
+            _kdRank = 3;
             _scriptClass = new Build.Common.PropertyClasses.Project.ScriptClasses.Assays.Titration();
             SetupAutomaticExperimentParameterOptimizer();
         }
@@ -170,6 +179,262 @@ namespace Build.Common.PropertyClasses.Project.Titration
         public KineticsParameters AssayKineticsParameters { get; protected set; }
 
         public ConcentrationParameters AssayConcentrationParameters { get; private set; }
+
+        /// <summary>
+        /// Kd, Kon and Koff read and write the kinetics parameters, which keep Kd = Koff / Kon.
+        /// </summary>
+        public double Kd
+        {
+            get { return AssayKineticsParameters.DissociationConstant; }
+            set
+            {
+                if (value != AssayKineticsParameters.DissociationConstant)
+                {
+                    AssayKineticsParameters.DissociationConstant = value;
+                    OnPropertyChanged("Kd");
+                }
+            }
+        }
+
+        public double Kon
+        {
+            get { return AssayKineticsParameters.OnRate; }
+            set
+            {
+                if (value != AssayKineticsParameters.OnRate)
+                {
+                    AssayKineticsParameters.OnRate = value;
+                    OnPropertyChanged("Kon");
+                }
+            }
+        }
+
+        public double Koff
+        {
+            get { return AssayKineticsParameters.OffRate; }
+            set
+            {
+                if (value != AssayKineticsParameters.OffRate)
+                {
+                    AssayKineticsParameters.OffRate = value;
+                    OnPropertyChanged("Koff");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Clow, Chigh, ConcFactor and ConcNumber are the concentration parameters as text. Text
+        /// is read in invariant culture first, then in the current one; text that reads in
+        /// neither is ignored.
+        /// </summary>
+        public string Clow
+        {
+            get { return AssayConcentrationParameters.ConcentrationLowest.ToString(CultureInfo.InvariantCulture); }
+            set
+            {
+                double concentration;
+                if (TryParseConcentrationText(value, out concentration) && concentration != AssayConcentrationParameters.ConcentrationLowest)
+                {
+                    AssayConcentrationParameters.ConcentrationLowest = concentration;
+                    OnPropertyChanged("Clow");
+                }
+            }
+        }
+
+        public string Chigh
+        {
+            get { return AssayConcentrationParameters.ConcentrationHighest.ToString(CultureInfo.InvariantCulture); }
+            set
+            {
+                double concentration;
+                if (TryParseConcentrationText(value, out concentration) && concentration != AssayConcentrationParameters.ConcentrationHighest)
+                {
+                    AssayConcentrationParameters.ConcentrationHighest = concentration;
+                    OnPropertyChanged("Chigh");
+                }
+            }
+        }
+
+        public string ConcFactor
+        {
+            get { return AssayConcentrationParameters.ConcentrationSplittingFactor.ToString(CultureInfo.InvariantCulture); }
+            set
+            {
+                double factor;
+                if (TryParseConcentrationText(value, out factor) && factor != AssayConcentrationParameters.ConcentrationSplittingFactor)
+                {
+                    AssayConcentrationParameters.ConcentrationSplittingFactor = factor;
+                    OnPropertyChanged("ConcFactor");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The count is rounded to a whole number and kept within the count limits (2 to 30).
+        /// </summary>
+        public string ConcNumber
+        {
+            get { return AssayConcentrationParameters.ConcentrationsCount.ToString(CultureInfo.InvariantCulture); }
+            set
+            {
+                double count;
+                if (TryParseConcentrationText(value, out count) && (int)Math.Round(count) != AssayConcentrationParameters.ConcentrationsCount)
+                {
+                    AssayConcentrationParameters.ConcentrationsCount = (int)Math.Round(count);
+                    OnPropertyChanged("ConcNumber");
+                }
+            }
+        }
+
+        private static bool TryParseConcentrationText(string text, out double value)
+        {
+            return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value)
+                   || double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out value);
+        }
+
+        private int _concentrationSpacing;
+
+        /// <summary>
+        /// Number of points of the automatic series: 5, 7 or 9.
+        /// </summary>
+        public int ConcentrationSpacing
+        {
+            get { return _concentrationSpacing; }
+            set
+            {
+                if (value != _concentrationSpacing)
+                {
+                    _concentrationSpacing = value;
+                    OnPropertyChanged("ConcentrationSpacing");
+                }
+            }
+        }
+
+        private LigandsConcentrationPlot _ligandsConcentrationPlotList;
+
+        public LigandsConcentrationPlot LigandsConcentrationPlotList
+        {
+            get { return _ligandsConcentrationPlotList; }
+            set
+            {
+                if (value != _ligandsConcentrationPlotList)
+                {
+                    _ligandsConcentrationPlotList = value;
+                    OnPropertyChanged("LigandsConcentrationPlotList");
+                }
+            }
+        }
+
+        private LigandsConcentrationPlot _ligandsConcentrationPlotLine;
+
+        public LigandsConcentrationPlot LigandsConcentrationPlotLine
+        {
+            get { return _ligandsConcentrationPlotLine; }
+            set
+            {
+                if (value != _ligandsConcentrationPlotLine)
+                {
+                    _ligandsConcentrationPlotLine = value;
+                    OnPropertyChanged("LigandsConcentrationPlotLine");
+                }
+            }
+        }
+
+        private string _manualVolume;
+
+        public string ManualVolume
+        {
+            get { return _manualVolume; }
+            set
+            {
+                if (value != _manualVolume)
+                {
+                    _manualVolume = value;
+                    OnPropertyChanged("ManualVolume");
+                }
+            }
+        }
+
+        private string _manualVolumeWithoutDeadVolume;
+
+        public string ManualVolumeWithoutDeadVolume
+        {
+            get { return _manualVolumeWithoutDeadVolume; }
+            set
+            {
+                if (value != _manualVolumeWithoutDeadVolume)
+                {
+                    _manualVolumeWithoutDeadVolume = value;
+                    OnPropertyChanged("ManualVolumeWithoutDeadVolume");
+                }
+            }
+        }
+
+        private bool _checkRecalculateAffinity;
+
+        /// <summary>
+        /// False lets the next slider change through without recalculating Kd, Kon and Koff.
+        /// </summary>
+        public bool CheckRecalculateAffinity
+        {
+            get { return _checkRecalculateAffinity; }
+            set
+            {
+                if (_checkRecalculateAffinity != value)
+                {
+                    _checkRecalculateAffinity = value;
+                    OnPropertyChanged("CheckRecalculateAffinity");
+                }
+            }
+        }
+
+        private int _kdRank;
+
+        /// <summary>
+        /// Rank 1 is the value the user set last, rank 2 the one recalculated from the other two.
+        /// </summary>
+        public int KdRank
+        {
+            get { return _kdRank; }
+            set
+            {
+                if (_kdRank != value)
+                {
+                    _kdRank = value;
+                    OnPropertyChanged("KdRank");
+                }
+            }
+        }
+
+        private int _konRank;
+
+        public int KonRank
+        {
+            get { return _konRank; }
+            set
+            {
+                if (_konRank != value)
+                {
+                    _konRank = value;
+                    OnPropertyChanged("KonRank");
+                }
+            }
+        }
+
+        private int _koffRank;
+
+        public int KoffRank
+        {
+            get { return _koffRank; }
+            set
+            {
+                if (_koffRank != value)
+                {
+                    _koffRank = value;
+                    OnPropertyChanged("KoffRank");
+                }
+            }
+        }
 
         private void InitializeConcentrationParameters(bool optimizeParameters)
         {
@@ -218,8 +483,27 @@ namespace Build.Common.PropertyClasses.Project.Titration
             AssayKineticsParameters.PropertyChanged += ReactToPropertyChanged;
         }
 
+        private static readonly Dictionary<string, string> JoinedPropertyNames = new Dictionary<string, string>
+        {
+            {"DissociationConstant", "Kd"},
+            {"OnRate", "Kon"},
+            {"OffRate", "Koff"},
+            {"ConcentrationLowest", "Clow"},
+            {"ConcentrationSplittingFactor", "ConcFactor"},
+            {"ConcentrationHighest", "Chigh"},
+            {"ConcentrationsCount", "ConcNumber"},
+        };
+
         private void ReactToPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
+            // The parameters recalculate one value from the other two, so the joined name of
+            // every changed parameter is raised as well.
+            string joinedName;
+            if (JoinedPropertyNames.TryGetValue(e.PropertyName, out joinedName))
+            {
+                OnPropertyChanged(joinedName);
+            }
+
 
             // Only changes to the highest concentration and the rate constants trigger a full
             // recompute. Other concentration properties, such as the count or the lowest value, do
