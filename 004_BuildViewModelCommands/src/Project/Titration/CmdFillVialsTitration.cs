@@ -417,23 +417,23 @@ namespace Build.ViewModel.Commands.Project.Titration
         var exponent = -(kineticSizingAssay.Kon * concentrationsList[i] + kineticSizingAssay.Koff);
         var ligandTimePlot = new LigandsTimePlot();
         ligandTimePlot.Concentration = concentrationsList[i].ToString("0.0E+00", CultureInfo.InvariantCulture);
-        ligandTimePlot.ColorForOverlay = ColorsPaletteForOverlay.GetColor(i);
+        ligandTimePlot.ColorForOverlay = ColorsPaletteForOverlay.GetColor(i).ToString();
 
         //association dissociation assignment
         if (kineticSizingAssay.AssociationDissociation == 0)
         {
-          ligandTimePlot.ColorForOverlayAss = ColorsPaletteForOverlay.GetColor(i);
+          ligandTimePlot.ColorForOverlayAss = ColorsPaletteForOverlay.GetColor(i).ToString();
           ligandTimePlot.ColorForOverlayDis = System.Windows.Media.Color.FromRgb(160, 160, 160).ToString();
         }
         else if (kineticSizingAssay.AssociationDissociation == 1)
         {
-          ligandTimePlot.ColorForOverlayAss = ColorsPaletteForOverlay.GetColor(i);
-          ligandTimePlot.ColorForOverlayDis = ColorsPaletteForOverlay.GetColor(i);
+          ligandTimePlot.ColorForOverlayAss = ColorsPaletteForOverlay.GetColor(i).ToString();
+          ligandTimePlot.ColorForOverlayDis = ColorsPaletteForOverlay.GetColor(i).ToString();
         }
         else
         {
           ligandTimePlot.ColorForOverlayAss = System.Windows.Media.Color.FromRgb(160, 160, 160).ToString(); ;
-          ligandTimePlot.ColorForOverlayDis = ColorsPaletteForOverlay.GetColor(i);
+          ligandTimePlot.ColorForOverlayDis = ColorsPaletteForOverlay.GetColor(i).ToString();
         }
         //association
         double sTpointer = 0.0;
