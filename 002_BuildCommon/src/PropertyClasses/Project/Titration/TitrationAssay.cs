@@ -223,13 +223,13 @@ namespace Build.Common.PropertyClasses.Project.Titration
         }
 
         /// <summary>
-        /// Clow, Chigh, ConcFactor and ConcNumber are the concentration parameters as text. Text
-        /// is read in invariant culture first, then in the current one; text that reads in
-        /// neither is ignored.
+        /// Clow, Chigh, ConcFactor and ConcNumber are the concentration parameters as text, shown
+        /// in the current culture, as the callers read them. Text is read in invariant culture
+        /// first, then in the current one; text that reads in neither is ignored.
         /// </summary>
         public string Clow
         {
-            get { return AssayConcentrationParameters.ConcentrationLowest.ToString(CultureInfo.InvariantCulture); }
+            get { return AssayConcentrationParameters.ConcentrationLowest.ToString(CultureInfo.CurrentCulture); }
             set
             {
                 double concentration;
@@ -243,7 +243,7 @@ namespace Build.Common.PropertyClasses.Project.Titration
 
         public string Chigh
         {
-            get { return AssayConcentrationParameters.ConcentrationHighest.ToString(CultureInfo.InvariantCulture); }
+            get { return AssayConcentrationParameters.ConcentrationHighest.ToString(CultureInfo.CurrentCulture); }
             set
             {
                 double concentration;
@@ -257,7 +257,7 @@ namespace Build.Common.PropertyClasses.Project.Titration
 
         public string ConcFactor
         {
-            get { return AssayConcentrationParameters.ConcentrationSplittingFactor.ToString(CultureInfo.InvariantCulture); }
+            get { return AssayConcentrationParameters.ConcentrationSplittingFactor.ToString(CultureInfo.CurrentCulture); }
             set
             {
                 double factor;
@@ -274,7 +274,7 @@ namespace Build.Common.PropertyClasses.Project.Titration
         /// </summary>
         public string ConcNumber
         {
-            get { return AssayConcentrationParameters.ConcentrationsCount.ToString(CultureInfo.InvariantCulture); }
+            get { return AssayConcentrationParameters.ConcentrationsCount.ToString(CultureInfo.CurrentCulture); }
             set
             {
                 double count;
