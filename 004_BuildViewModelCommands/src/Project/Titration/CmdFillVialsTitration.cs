@@ -12,6 +12,7 @@ using Build.Common.Messaging;
 using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project;
 using Build.Common.PropertyClasses.Project.KineticSizing;
+using Build.Common.PropertyClasses.Project.Kinetics;
 using Build.Common.PropertyClasses.Project.Titration;
 
 namespace Build.ViewModel.Commands.Project.Titration
@@ -35,7 +36,7 @@ namespace Build.ViewModel.Commands.Project.Titration
       {
         return false;
       }
-      if (assay.Type != FileType.Titration) // only titrations are filtered to be refreshed
+      if (assay.Type != FileType.TitrationAssay) // only titrations are filtered to be refreshed
       {
         return false;
       }
@@ -54,7 +55,7 @@ namespace Build.ViewModel.Commands.Project.Titration
       {
         return;
       }
-      if (selectedAssay.Type != FileType.Titration)
+      if (selectedAssay.Type != FileType.TitrationAssay)
       {
         return;
       }
@@ -416,23 +417,23 @@ namespace Build.ViewModel.Commands.Project.Titration
         var exponent = -(kineticSizingAssay.Kon * concentrationsList[i] + kineticSizingAssay.Koff);
         var ligandTimePlot = new LigandsTimePlot();
         ligandTimePlot.Concentration = concentrationsList[i].ToString("0.0E+00", CultureInfo.InvariantCulture);
-        ligandTimePlot.ColorForOverlay = ColorsPaletteForOverlay.GetColor(i);
+        ligandTimePlot.ColorForOverlay = ColorsPaletteForOverlay.GetColor(i).ToString();
 
         //association dissociation assignment
         if (kineticSizingAssay.AssociationDissociation == 0)
         {
-          ligandTimePlot.ColorForOverlayAss = ColorsPaletteForOverlay.GetColor(i);
+          ligandTimePlot.ColorForOverlayAss = ColorsPaletteForOverlay.GetColor(i).ToString();
           ligandTimePlot.ColorForOverlayDis = System.Windows.Media.Color.FromRgb(160, 160, 160).ToString();
         }
         else if (kineticSizingAssay.AssociationDissociation == 1)
         {
-          ligandTimePlot.ColorForOverlayAss = ColorsPaletteForOverlay.GetColor(i);
-          ligandTimePlot.ColorForOverlayDis = ColorsPaletteForOverlay.GetColor(i);
+          ligandTimePlot.ColorForOverlayAss = ColorsPaletteForOverlay.GetColor(i).ToString();
+          ligandTimePlot.ColorForOverlayDis = ColorsPaletteForOverlay.GetColor(i).ToString();
         }
         else
         {
           ligandTimePlot.ColorForOverlayAss = System.Windows.Media.Color.FromRgb(160, 160, 160).ToString(); ;
-          ligandTimePlot.ColorForOverlayDis = ColorsPaletteForOverlay.GetColor(i);
+          ligandTimePlot.ColorForOverlayDis = ColorsPaletteForOverlay.GetColor(i).ToString();
         }
         //association
         double sTpointer = 0.0;
