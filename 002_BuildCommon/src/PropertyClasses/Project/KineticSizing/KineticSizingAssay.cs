@@ -3658,25 +3658,5 @@ namespace Build.Common.PropertyClasses.Project.KineticSizing
 		}
 
 		#endregion methods
-
-		public double Kd
-		{
-			get { return AssayKineticsParameters.DissociationConstant; }
-			set { AssayKineticsParameters.DissociationConstant = value; }
-		}
-
-		public double Kon
-		{
-			get { return AssayKineticsParameters.OnRate; }
-			set { AssayKineticsParameters.OnRate = value; }
-		}
-
-		public double Koff
-		{
-			get { return AssayKineticsParameters.OffRate; }
-			set { AssayKineticsParameters.OffRate = value; }
-		}
-
-		public ObservableCollection<Build.Common.PropertyClasses.Project.Kinetics.LigandsTimePlot> LigantsTimePlotList { get; set; } = new ObservableCollection<Build.Common.PropertyClasses.Project.Kinetics.LigandsTimePlot>();
 	}
 }

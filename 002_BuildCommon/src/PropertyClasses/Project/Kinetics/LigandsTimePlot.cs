@@ -148,20 +148,6 @@ namespace Build.Common.PropertyClasses.Project.Kinetics
 
             return newLigandsTimePlot;
         }
-
-        private string _colorForOverlay;
-        public string ColorForOverlay
-        {
-            get { return _colorForOverlay; }
-            set
-            {
-                if (_colorForOverlay != value)
-                {
-                    _colorForOverlay = value;
-                    OnPropertyChanged();
-                }
-            }
-        }
     }
    
      [Serializable]
