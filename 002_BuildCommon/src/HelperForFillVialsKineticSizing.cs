@@ -26,6 +26,15 @@ namespace Build.Common
         }
 
         /// <summary>
+        /// For a capture kit: the capture ligand that goes with the kit. The caller sets the
+        /// single association concentration of the capture itself.
+        /// </summary>
+        public static void CalculateHisTagParameters(Assay kineticAssay, bool isPrimaryKinetic, Chip selectedChip)
+        {
+            SetLigandForHisTag(kineticAssay, selectedChip);
+        }
+
+        /// <summary>
         /// Derives the capture ligand name from the chip's default ligand by swapping its
         /// "-Conjugate" suffix for the kit's capture partner, e.g. "X-Conjugate" with the His-tag
         /// kit becomes "X-NTA". Any other kit leaves the ligand name unchanged.

@@ -3,6 +3,7 @@ namespace Build.Common
     using System;
     using System.Collections.Generic;
     using System.Globalization;
+    using Build.Common.PropertyClasses.Project.KineticSizing;
     using Build.Common.PropertyClasses.Project;
     using Build.Common.PropertyClasses.Project.Size;
     using Build.Common.PropertyClasses.Project.Temperature;
@@ -82,6 +83,12 @@ namespace Build.Common
         }
 
         public static void GetRunTimeTemperature(TemperatureAssay assay, Chip chip, ProjectContainer project)
+        {
+            assay.SetSampleConsumptionValues();
+            assay.RunTime = SecondsToHoursMins(assay.ScriptClass.TimeConsumption);
+        }
+
+        public static void GetRunTimeKinetics(KineticSizingAssay assay, Chip chip, ProjectContainer project)
         {
             assay.SetSampleConsumptionValues();
             assay.RunTime = SecondsToHoursMins(assay.ScriptClass.TimeConsumption);

@@ -119,7 +119,7 @@ namespace Build.ViewModel.Commands
                                 list.Chigh = value[1];
                                 list.ConcNumber = value[2];
                                 list.ConcFactor = value[3];
-                                list.IncubationTime = value[4];
+                                list.IncubationTime = Convert.ToDouble(value[4]);
                                 MainViewModel.VMProject.CmdUpdatePlotAndAutosamplerTitration.Execute(list);
                             }
                         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Build.Common.PropertyClasses.Project.ValueWithUnitData;
 using Build.Common.Enums;
 using Build.Common.PropertyClasses;
 using System.Reflection;
@@ -183,14 +184,19 @@ namespace Build.ViewModel.Commands
                                 // change the value
                                 if (_valueType == "string")
                                 {
+                                    // The text is set as the value it stands for when the
+                                    // property holds a value with unit.
+                                    object newValue = value;
                                     if (_property == "SelectedConcentrationLigandEdit")
                                     {
-                                        // A typed ligand concentration is added to the choices
-                                        // once, before the property is set, so the selection can
-                                        // match an entry.
-                                        if (kinAssay.ConcentrationLigandCollection.All(x => x != value))
+                                        // A typed ligand concentration (nM) is added to the
+                                        // choices once, before the property is set, so the
+                                        // selection can match an entry.
+                                        var concentration = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = value };
+                                        newValue = kinAssay.ConcentrationLigandCollection.FirstOrDefault(x => x.Concentration == concentration.Concentration) ?? concentration;
+                                        if (newValue == concentration)
                                         {
-                                            kinAssay.ConcentrationLigandCollection.Add(value);
+                                            kinAssay.ConcentrationLigandCollection.Add(concentration);
                                         }
                                         // For capture kits Chigh is the ligand concentration in nM
                                         // turned into M; for example "500" gives "5.00E-07".
@@ -201,13 +207,15 @@ namespace Build.ViewModel.Commands
                                     }
                                     else if (_property == "SelectedTemperature")
                                     {
-                                        if (kinAssay.TemperatureCollection.All(x => x != value))
+                                        var temperature = new TemperatureData { TemperatureWithUnit = value };
+                                        newValue = kinAssay.TemperatureCollection.FirstOrDefault(x => x.Temperature == temperature.Temperature) ?? temperature;
+                                        if (newValue == temperature)
                                         {
-                                            kinAssay.TemperatureCollection.Add(value);
+                                            kinAssay.TemperatureCollection.Add(temperature);
                                         }
                                     }
                                     // change the string values
-                                    prop.SetValue(kinAssay, value, null);
+                                    prop.SetValue(kinAssay, newValue, null);
                                     //if kit gets changed Regenerate , which concentration , Primary Kinetic , Primary Interaction , Concentration Spacing , Total Concentrations has ro be changed
                                     if (_property == "SelectedKit")
                                     {
@@ -223,7 +231,7 @@ namespace Build.ViewModel.Commands
                                             // analyte named like a tagged protein is renamed to
                                             // "Analyte".
                                             kinAssay.LigandSampleName = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand;
-                                            kinAssay.MolecularWeightLigand = "20";
+                                            kinAssay.MolecularWeightLigand = 20;
 
                                             if (kinAssay.AnalyteSampleName.ToLower().Contains("tagged protein"))
                                             {
@@ -267,28 +275,28 @@ namespace Build.ViewModel.Commands
                                                     // Each capture kit has a fixed default ligand
                                                     // concentration in nM; a capture kit not named here
                                                     // keeps its current value.
-                                                    kinAssay.SelectedConcentrationLigand = "500"; //500nM  (Bauer et al., 2005,Ramanaviciene et al., 2007) 
-                                                    kinAssay.SelectedConcentrationLigandEdit = "500"; //500nM  (Bauer et al., 2005,Ramanaviciene et al., 2007) 
+                                                    kinAssay.SelectedConcentrationLigand = 500; //500nM  (Bauer et al., 2005,Ramanaviciene et al., 2007) 
+                                                    kinAssay.SelectedConcentrationLigandEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "500 nM" }; //500nM  (Bauer et al., 2005,Ramanaviciene et al., 2007) 
                                                 }
                                                 else if (kinAssay.SelectedKit == "Biotin-tag Capture")
                                                 {
-                                                    kinAssay.SelectedConcentrationLigand = "200"; //200nM,  (Satomura,  S.  (2005).Journal of Human Genetics, 50 (10), 493-497) 
-                                                    kinAssay.SelectedConcentrationLigandEdit = "200"; //200nM,  (Satomura,  S.  (2005).Journal of Human Genetics, 50 (10), 493-497)
+                                                    kinAssay.SelectedConcentrationLigand = 200; //200nM,  (Satomura,  S.  (2005).Journal of Human Genetics, 50 (10), 493-497) 
+                                                    kinAssay.SelectedConcentrationLigandEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "200 nM" }; //200nM,  (Satomura,  S.  (2005).Journal of Human Genetics, 50 (10), 493-497)
                                                 }
                                                 else if (kinAssay.SelectedKit == "Streptavidin-tag Capture")
                                                 {
-                                                    kinAssay.SelectedConcentrationLigand = "200"; //200nM,  (Satomura,  S.  (2005).Journal of Human Genetics, 50 (10), 493-497) 
-                                                    kinAssay.SelectedConcentrationLigandEdit = "200"; //200nM,  (Satomura,  S.  (2005).Journal of Human Genetics, 50 (10), 493-497) 
+                                                    kinAssay.SelectedConcentrationLigand = 200; //200nM,  (Satomura,  S.  (2005).Journal of Human Genetics, 50 (10), 493-497) 
+                                                    kinAssay.SelectedConcentrationLigandEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "200 nM" }; //200nM,  (Satomura,  S.  (2005).Journal of Human Genetics, 50 (10), 493-497) 
                                                 }
                                                 else if (kinAssay.SelectedKit == "GFP Capture")
                                                 {
-                                                    kinAssay.SelectedConcentrationLigand = "5"; //Actually: 60-70 pM antibody concentration (Bhattacharyya, Hickman et.al 2014)
-                                                    kinAssay.SelectedConcentrationLigandEdit = "5"; //Actually: 60-70 pM antibody concentration (Bhattacharyya, Hickman et.al 2014)
+                                                    kinAssay.SelectedConcentrationLigand = 5; //Actually: 60-70 pM antibody concentration (Bhattacharyya, Hickman et.al 2014)
+                                                    kinAssay.SelectedConcentrationLigandEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "5 nM" }; //Actually: 60-70 pM antibody concentration (Bhattacharyya, Hickman et.al 2014)
                                                 }
                                                 else if (kinAssay.SelectedKit == "GST Capture")
                                                 {
-                                                    kinAssay.SelectedConcentrationLigand = "1000"; // GST capture uses reversible spotting 250mg/ml, Capacity around 14 ==> 1000nM
-                                                    kinAssay.SelectedConcentrationLigandEdit = "1000";// GST capture uses reversible spotting 250mg/ml, Capacity around 14 ==> 1000nM
+                                                    kinAssay.SelectedConcentrationLigand = 1000; // GST capture uses reversible spotting 250mg/ml, Capacity around 14 ==> 1000nM
+                                                    kinAssay.SelectedConcentrationLigandEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "1000 nM" };// GST capture uses reversible spotting 250mg/ml, Capacity around 14 ==> 1000nM
                                                 }
                                                 
                                                 //recalculate titration series for His tag protein
@@ -299,7 +307,7 @@ namespace Build.ViewModel.Commands
                                                 kinAssay.IsAuto = false;//set Ligandconcentration to manual
                                                 // Chigh in M from the nM value; for example "200"
                                                 // gives "2.00E-07".
-                                                kinAssay.Chigh = (Convert.ToDouble(kinAssay.SelectedConcentrationLigandEdit) * 1e-9).ToString("0.00E+00");
+                                                kinAssay.Chigh = (kinAssay.SelectedConcentrationLigandEdit.Concentration * 1e-9).ToString("0.00E+00");
                                                 HelperForCalculateLigandsTimePlots.CalculateLigandsTimePlots(kinAssay, _project.IsAutosampler48, GlobalParameters.RunningBuffer);
                                             }
                                             else

@@ -24,7 +24,7 @@ namespace Build.ViewModel.Commands.Project.Titration
             {
                 return false;
             }
-            if (assay.Type != FileType.TitrationAssay)
+            if (assay.Type != FileType.TitrationFile)
             {
                 return false;
             }
@@ -38,7 +38,7 @@ namespace Build.ViewModel.Commands.Project.Titration
             {
                 return;
             }
-            if (assay.Type != FileType.TitrationAssay)
+            if (assay.Type != FileType.TitrationFile)
             {
                 return;
             }

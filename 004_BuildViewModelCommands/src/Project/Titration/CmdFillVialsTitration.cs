@@ -36,7 +36,7 @@ namespace Build.ViewModel.Commands.Project.Titration
       {
         return false;
       }
-      if (assay.Type != FileType.TitrationAssay) // only titrations are filtered to be refreshed
+      if (assay.Type != FileType.TitrationFile) // only titrations are filtered to be refreshed
       {
         return false;
       }
@@ -55,7 +55,7 @@ namespace Build.ViewModel.Commands.Project.Titration
       {
         return;
       }
-      if (selectedAssay.Type != FileType.TitrationAssay)
+      if (selectedAssay.Type != FileType.TitrationFile)
       {
         return;
       }

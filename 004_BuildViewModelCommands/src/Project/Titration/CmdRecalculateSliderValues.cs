@@ -26,7 +26,7 @@ namespace Build.ViewModel.Commands.Project.Titration
       {
         return;
       }
-      if (MainViewModel.VMProject.ProjectSelection.SelectedAssay.Type == FileType.TitrationAssay)
+      if (MainViewModel.VMProject.ProjectSelection.SelectedAssay.Type == FileType.TitrationFile)
       {
         var titrationAssay = MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay;
         titrationAssay.CheckRecalculateAffinity = false;

@@ -1877,6 +1877,36 @@ namespace Build.Common.PropertyClasses.Project.KineticSizing
 			}
 		}
 
+		private bool _isSerialDilution;
+
+		public bool IsSerialDilution
+		{
+		    get { return _isSerialDilution; }
+		    set
+		    {
+		        if (_isSerialDilution != value)
+		        {
+		            _isSerialDilution = value;
+		            OnPropertyChanged("IsSerialDilution");
+		        }
+		    }
+		}
+
+		private bool _isSerialDilutionActivate;
+
+		public bool IsSerialDilutionActivate
+		{
+		    get { return _isSerialDilutionActivate; }
+		    set
+		    {
+		        if (_isSerialDilutionActivate != value)
+		        {
+		            _isSerialDilutionActivate = value;
+		            OnPropertyChanged("IsSerialDilutionActivate");
+		        }
+		    }
+		}
+
 		public string ManualDeadVolume
 		{
 			get { return _manualDeadVolume; }

@@ -1167,6 +1167,39 @@ namespace Build.Common.PropertyClasses.Project.Titration
             }
         }
 
+        private bool _isSerialDilution;
+
+        public bool IsSerialDilution
+        {
+            get { return _isSerialDilution; }
+            set
+            {
+                if (_isSerialDilution != value)
+                {
+                    _isSerialDilution = value;
+                    OnPropertyChanged("IsSerialDilution");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The dead volume of a manual fill, as the user enters it (µl).
+        /// </summary>
+        private string _manualDeadVolume = "0";
+
+        public string ManualDeadVolume
+        {
+            get { return _manualDeadVolume; }
+            set
+            {
+                if (_manualDeadVolume != value)
+                {
+                    _manualDeadVolume = value;
+                    OnPropertyChanged("ManualDeadVolume");
+                }
+            }
+        }
+
         private bool _addExtraBuffer;
 
         public bool AddExtraBuffer
