@@ -19,9 +19,9 @@ namespace Build.Pages
             var assay = item as Assay;
             if (assay != null)
             {
-                // Water and blank assays return null, so they show with the default presentation
+                // Water assays and the new-assay button return null, so they show with the default presentation
                 // instead of the assay template.
-                if (assay.Type == FileType.Water || assay.Type == FileType.Blank)
+                if (assay.Type == FileType.Water || assay.Type == FileType.AddAssayFile)
                     return null;
                 return AssayDataTemplate;
             }

@@ -31,7 +31,7 @@ namespace Build.Resources
             if (buffer.Type == BufferType.Custom.ToString())
                 return this.CustomBufferTemplate;
 
-            if (buffer.Type == BufferType.CustomThiol.ToString())
+            if (buffer.Type == BufferType.ThiolBased.ToString())
                 return this.CustomThiolBufferTemplate;
 
             return this.X40BufferTemplate;

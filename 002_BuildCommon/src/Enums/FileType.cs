@@ -19,6 +19,7 @@ namespace Build.Common.Enums
         RegenerationFile,
         Folder,
         KdOnOff,
-        Common
+        Common,
+        Water
     }
 }

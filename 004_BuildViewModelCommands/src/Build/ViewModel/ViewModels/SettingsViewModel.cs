@@ -45,5 +45,10 @@ namespace Build.ViewModel.ViewModels
             // on the old one.
             set { _visualSettings = value; }
         }
+
+        /// <summary>
+        /// True while a software update is being downloaded.
+        /// </summary>
+        public bool DownloadInProgress { get; set; }
     }
 }
