@@ -1,9 +1,5 @@
 using Build.Common.Enums;
-using Build.Common.Helper;
-using Build.Common.PropertyClasses.TextBox;
-using Build.Resources.UserControls;
 using Build.ViewModel;
-using FirstFloor.ModernUI.Windows.Navigation;
 using System;
 using System.Linq;
 using System.Windows;
@@ -14,7 +10,6 @@ using Build.Common.PropertyClasses.Project.Kinetic;
 using Build.Common;
 using Build.Common.PropertyClasses.Project;
 using Build.Common.PropertyClasses.Project.ValueWithUnitData;
-using Telerik.Windows.Controls.Navigation;
 
 namespace Build.Pages.Properties.Kinetic
 {

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Build.Common;
-using Build.Common.Calculation;
 using Build.Common.Enums;
 using Build.Common.PropertyClasses.Project;
 using Build.Common.PropertyClasses.Project.Kinetic;

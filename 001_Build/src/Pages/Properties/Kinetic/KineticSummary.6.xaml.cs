@@ -11,7 +11,6 @@ using Build.Common.Enums;
 using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project;
 using Build.Common.PropertyClasses.Project.Kinetic;
-using Build.View;
 using Build.Common.PropertyClasses.Project.SampleClasses;
 using Build.Common.PropertyClasses.Project.ValueWithUnitData;
 using Build.ViewModel;

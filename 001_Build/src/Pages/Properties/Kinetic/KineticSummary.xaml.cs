@@ -4,7 +4,6 @@ using Build.Common.Enums;
 using Build.Common.PropertyClasses.Project.Kinetic;
 using Build.Common.PropertyClasses.Project.SampleClasses;
 using Build.Common.PropertyClasses.Project.ValueWithUnitData;
-using Build.DataAccessLayer.AlnoviaData;
 using Build.ViewModel;
 using FirstFloor.ModernUI.Windows.Controls;
 using System;
