@@ -7,7 +7,6 @@ using Build.Common.PropertyClasses.Project.KineticSizing;
 using Build.ViewModel;
 using FirstFloor.ModernUI.Presentation;
 using FirstFloor.ModernUI.Windows;
-using Telerik.Charting;
 using Point = System.Windows.Point;
 
 namespace Build.Pages.Properties.KineticSizing

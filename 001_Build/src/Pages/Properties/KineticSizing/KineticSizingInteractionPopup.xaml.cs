@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using ceTe.DynamicPDF;
-
 using FirstFloor.ModernUI.Windows.Controls;
 
 namespace Build.Pages.Properties.KineticSizing

@@ -8,8 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Build.ViewModel;
-using Image = System.Windows.Controls.Image;
-using PreferencesAssayDefinitionFileParser = Build.Common.PreferencesClasses.AssayDefinitionFileParser;
 
 
 namespace Build.Pages.Properties.KineticSizing
