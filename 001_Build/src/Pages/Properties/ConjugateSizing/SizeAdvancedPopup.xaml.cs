@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
 using Build.Common;
-using Build.Common.PropertyClasses.Project.Size;
 using Build.ViewModel;
 using FirstFloor.ModernUI.Windows.Controls;
 

@@ -9,8 +9,6 @@ using System.Windows.Media;
 using Build.Common;
 using Build.Common.Enums;
 using Build.Common.PropertyClasses;
-using Build.Common.PropertyClasses.Project;
-using Build.Common.PropertyClasses.Project.Size;
 using Build.ViewModel;
 using FirstFloor.ModernUI.Presentation;
 

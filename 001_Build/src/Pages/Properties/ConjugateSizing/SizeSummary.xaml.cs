@@ -7,7 +7,6 @@ using System.Windows.Input;
 using Build.Common;
 using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project;
-using Build.Common.PropertyClasses.Project.Size;
 using Build.ViewModel;
 using FirstFloor.ModernUI.Windows.Controls;
 using Telerik.Windows.Controls;

@@ -6,10 +6,8 @@ using System.Windows.Media;
 using Build.Common;
 using Build.Common.Enums;
 using Build.Common.PropertyClasses.Project;
-using Build.Common.PropertyClasses.Project.Size;
 using Build.ViewModel;
 using FirstFloor.ModernUI.Windows.Controls;
-using Telerik.Windows.Controls;
 
 namespace Build.Pages.Properties.ConjugateSizing
 {

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Build.Common;
-using Build.Common.PropertyClasses.Project.Temperature;
 using Build.ViewModel;
 using FirstFloor.ModernUI.Windows.Controls;
 using Telerik.Windows.Controls;

@@ -5,7 +5,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Build.Common;
 using Build.Common.Enums;
-using Build.Common.PropertyClasses.Project.Temperature;
 using Build.ViewModel;
 using FirstFloor.ModernUI.Windows.Controls;
 

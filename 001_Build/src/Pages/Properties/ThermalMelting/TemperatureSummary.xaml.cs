@@ -17,16 +17,12 @@ using Build.Common.Enums;
 using Build.Common.Converter;
 using Build.Common.PropertyClasses.Project.Temperature;
 
-using Build.Pages.MainWindow;
-using Build.PropertyClasses;
 using Build.ViewModel;
 
 using FirstFloor.ModernUI.Windows.Controls;
 
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.StateManager;
 
-using VisualStateManager = System.Windows.VisualStateManager;
 
 namespace Build.Pages.Properties.ThermalMelting
 {
