@@ -23,7 +23,6 @@ using FirstFloor.ModernUI.Windows.Controls;
 
 using Telerik.Windows.Controls;
 
-
 namespace Build.Pages.Properties.ThermalMelting
 {
     /// <summary>
