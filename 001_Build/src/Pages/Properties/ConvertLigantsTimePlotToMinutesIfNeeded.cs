@@ -5,7 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Windows.Data;
 using Build.Common.Enums;
-using Build.Common.PropertyClasses.Project.KineticSizing;
+using Build.Common.PropertyClasses.Project.Kinetics;
 using Build.ViewModel;
 
 namespace Build.Pages.Properties

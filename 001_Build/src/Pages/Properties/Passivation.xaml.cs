@@ -1,9 +1,7 @@
 using System.Windows;
-using System.Windows.Controls;
 using MahApps.Metro.Controls;
 using System;
 using Build.ViewModel;
-using System.CodeDom;
 using FirstFloor.ModernUI.Windows.Controls;
 using Build.Common.Enums;
 

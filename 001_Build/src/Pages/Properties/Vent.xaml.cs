@@ -3,9 +3,7 @@ namespace Build.Pages.Properties
   using System.Collections.Generic;
   using System.Windows.Controls;
   using Build.Common;
-  using Build.Common.PropertyClasses.Project;
   using Build.ViewModel;
-  using Build.ViewModel.Commands;
 
   /// <summary>
   /// Interaction logic for Vent.xaml

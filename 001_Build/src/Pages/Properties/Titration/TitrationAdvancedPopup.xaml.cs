@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
 using Build.Common;
 using Build.Common.PropertyClasses;
@@ -11,7 +10,6 @@ using Build.Common.PropertyClasses.Project.Titration;
 using Build.ViewModel;
 using FirstFloor.ModernUI.Windows.Controls;
 using Key = System.Windows.Input.Key;
-using MessageBox = System.Windows.MessageBox;
 using TextBox = System.Windows.Controls.TextBox;
 using RadComboBox = Telerik.Windows.Controls.RadComboBox;
 

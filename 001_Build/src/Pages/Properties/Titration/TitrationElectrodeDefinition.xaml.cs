@@ -6,7 +6,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project.Titration;
 using Build.ViewModel;
 using FirstFloor.ModernUI.Windows.Controls;

@@ -1,4 +1,3 @@
-using FirstFloor.ModernUI.Windows.Controls;
 
 namespace Build.Pages.Properties.Titration
 {

@@ -1,13 +1,10 @@
 using System;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
 using Build.Common;
 using Build.Common.PropertyClasses;
-using Build.Common.PropertyClasses.Project.Titration;
 using Build.ViewModel;
 using FirstFloor.ModernUI.Windows.Controls;
-using MahApps.Metro.Controls;
 
 namespace Build.Pages.Properties.Titration
 {

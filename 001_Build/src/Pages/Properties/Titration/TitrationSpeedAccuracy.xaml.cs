@@ -1,9 +1,7 @@
 using System;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using Build.Common;
 using Build.ViewModel;
 using FirstFloor.ModernUI.Windows.Controls;
 

@@ -14,7 +14,6 @@ using Build.Common.PropertyClasses.Project.Titration;
 using Build.Common.PropertyClasses.Project.ValueWithUnitData;
 using Build.ViewModel;
 using FirstFloor.ModernUI.Windows.Controls;
-using MessageBox = System.Windows.MessageBox;
 using MessageBoxButton = System.Windows.MessageBoxButton;
 
 namespace Build.Pages.Properties.Titration

@@ -1,5 +1,4 @@
 using System.Windows;
-using System.Windows.Controls;
 using Build.ViewModel;
 
 namespace Build.Pages.Properties.Titration
