@@ -54,6 +54,18 @@ namespace Build.Pages
         {
             switch (assay.Type)
             {
+                // I: channel, passivation, regeneration, wash, vent
+
+                // J: kinetics
+
+                // K: kinetic sizing
+
+                // L: conjugate sizing
+
+                // M: thermal melting
+
+                // N: titration
+
                 default:
                     return null;
             }
