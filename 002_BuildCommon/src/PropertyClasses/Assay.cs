@@ -55,6 +55,10 @@ namespace Build.Common.PropertyClasses
         private int[] _electrode5;
         private int[] _electrode6;
         private List<int[]> _electrodeNr;
+        private ObservableCollection<bool> _tabsIsClickedCollection;
+        private ObservableCollection<string> _tabsCollection;
+        private ObservableCollection<int> _pumpRateCollection;
+        private bool _autosamplerOrderRegular;
         private string _selectedKit;
         private MeasurementMode _selectedMeasurement;
         private string _selectedTab;
@@ -98,6 +102,10 @@ namespace Build.Common.PropertyClasses
             _electrode5 = new int[2];
             _electrode6 = new int[2];
             _electrodeNr = new List<int[]>();
+            _tabsIsClickedCollection = new ObservableCollection<bool> { false, false, false, false };
+            _tabsCollection = new ObservableCollection<string>();
+            _pumpRateCollection = new ObservableCollection<int>(FluidicPump.SyringePump.GetAvailableFlowRates());
+            _autosamplerOrderRegular = true;
             _selectedKit = "";
             _selectedTab = "";
             _ligandSampleName = "";
@@ -732,6 +740,93 @@ namespace Build.Common.PropertyClasses
                     OnPropertyChanged("SelectedPumpRate");
                 }
             }
+        }
+
+        /// <summary>
+        /// Which of the assay page's steps the user has opened, in step order.
+        /// </summary>
+        public ObservableCollection<bool> TabsIsClickedCollection
+        {
+            get { return _tabsIsClickedCollection; }
+            set
+            {
+                if (value != _tabsIsClickedCollection)
+                {
+                    _tabsIsClickedCollection = value;
+                    OnPropertyChanged("TabsIsClickedCollection");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The names of the assay page's steps.
+        /// </summary>
+        public ObservableCollection<string> TabsCollection
+        {
+            get { return _tabsCollection; }
+            set
+            {
+                if (value != _tabsCollection)
+                {
+                    _tabsCollection = value;
+                    OnPropertyChanged("TabsCollection");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The pump rates (µl/min) that can be chosen; the syringe pump's at first.
+        /// </summary>
+        public ObservableCollection<int> PumpRateCollection
+        {
+            get { return _pumpRateCollection; }
+            set
+            {
+                if (value != _pumpRateCollection)
+                {
+                    _pumpRateCollection = value;
+                    OnPropertyChanged("PumpRateCollection");
+                }
+            }
+        }
+
+        /// <summary>
+        /// True when the autosampler takes the samples in ascending order.
+        /// </summary>
+        public bool AutosamplerOrderRegular
+        {
+            get { return _autosamplerOrderRegular; }
+            set
+            {
+                if (value != _autosamplerOrderRegular)
+                {
+                    _autosamplerOrderRegular = value;
+                    OnPropertyChanged("AutosamplerOrderRegular");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The instrument's temperature range (°C), within which the chip is held.
+        /// </summary>
+        public double ChipTemperatureMinimum
+        {
+            get { return 8.0; }
+        }
+
+        public double ChipTemperatureMaximum
+        {
+            get { return 75.0; }
+        }
+
+        /// <summary>
+        /// What the selected measurement mode does, for the pages' info buttons.
+        /// </summary>
+        public string MeasurementTypeInfoMessage()
+        {
+            return SelectedMeasurement == MeasurementMode.DynamicMode
+                ? "Dynamic Mode: the nanolevers are moved by an alternating potential, and their motion shows how fast they switch."
+                : "Static Mode: the nanolevers are held still (proximity sensing), and the signal of the dye near the surface is measured.";
         }
 
         /// <summary>

@@ -25,8 +25,25 @@ namespace Build.Common.PropertyClasses.Project
 
     private bool _addExtraBufferAssociation;
     private string _hisTagConcentration;
+    private ObservableCollection<string> _kitCollection;
 
     public KineticsParameters AssayKineticsParameters { get; protected set; }
+
+    /// <summary>
+    /// The kits that can be chosen for the assay.
+    /// </summary>
+    public ObservableCollection<string> KitCollection
+    {
+      get { return _kitCollection; }
+      set
+      {
+        if (value != _kitCollection)
+        {
+          _kitCollection = value;
+          OnPropertyChanged("KitCollection");
+        }
+      }
+    }
 
     public FluidicParameters AssociationFluidicParameters { get; protected set; }
 
@@ -35,6 +52,7 @@ namespace Build.Common.PropertyClasses.Project
       _addExtraBufferAssociation = false;
 
       _hisTagConcentration = "200";
+      _kitCollection = new ObservableCollection<string>();
 
       InitializeKineticsParameters(true);
     }
