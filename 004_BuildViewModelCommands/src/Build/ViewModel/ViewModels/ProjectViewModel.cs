@@ -487,6 +487,8 @@ namespace Build.ViewModel.ViewModels
                 if (value != _projectSelection)
                 {
                     _projectSelection = value;
+                    // The scripts are built with the settings of the selected project.
+                    _projectSelection?.SetAsCurrentProject();
                     OnPropertyChanged("ProjectSelection");
                 }
             }
