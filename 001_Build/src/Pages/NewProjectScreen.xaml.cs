@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Build.Common.Enums;
 using Build.Common.PropertyClasses;
 using Build.ViewModel;
 
@@ -55,6 +56,16 @@ namespace Build.Pages
             switch (assay.Type)
             {
                 // I: channel, passivation, regeneration, wash, vent
+                case FileType.ChannelFile:
+                    return new Properties.Channel();
+                case FileType.PassivationFile:
+                    return new Properties.Passivation();
+                case FileType.RegenerationFile:
+                    return new Properties.Regeneration();
+                case FileType.WashFile:
+                    return new Properties.Wash();
+                case FileType.VentFile:
+                    return new Properties.Vent();
 
                 // J: kinetics
 

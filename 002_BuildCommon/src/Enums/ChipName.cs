@@ -33,6 +33,12 @@ namespace Build.Common.Enums
         SA4Plus,
         NiNtaChip,
         LnlbChipCovalent,
-        FippChipCovalent
+        FippChipCovalent,
+        DRX2_768,
+        DRX2SSF768,
+        DRX2_768SF,
+        RX3_SAS,
+        AHC768X3D,
+        DHC768
     }
 }

@@ -9,6 +9,7 @@ using Build.Common;
 using Build.Common.Enums;
 using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project;
+using Build.Common.PropertyClasses.Project.Channel;
 using Build.Common.PropertyClasses.Project.KineticSizing;
 using Build.Common.PropertyClasses.Project.SampleClasses;
 using Build.Common.PropertyClasses.Project.Size;
@@ -34,6 +35,13 @@ namespace Build.Pages.Properties
 
         public Channel()
         {
+            // The page edits the selected assay: the typed selection that its handlers use
+            // follows it, since loading or pasting an assay is all that sets it otherwise.
+            var channelAssay = ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay as ChannelAssay;
+            if (channelAssay != null)
+            {
+                ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedChannelAssay = channelAssay;
+            }
             InitializeComponent();
             _oldValues = new Dictionary<string, string>();
         }
@@ -46,7 +54,7 @@ namespace Build.Pages.Properties
         {
             // The neighbour check only runs when the project holds more than one channel element;
             // with a single channel element any channel may be chosen.
-            if (ViewModel.MainViewModel.VMProject.ProjectSelection.AssayCollection.Count(x => x.Type == FileType.ChannelElement) > 1)
+            if (ViewModel.MainViewModel.VMProject.ProjectSelection.AssayCollection.Count(x => x.Type == FileType.ChannelFile) > 1)
             {
                 // IndexOf returns -1 when SelectedChannelAssay is not in ChannelAssayCollection,
                 // so the index - 1 >= 0 guard also covers that case and the first entry, which has
@@ -71,7 +79,7 @@ namespace Build.Pages.Properties
             ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.IsChannel4 = false;
             // Only channel elements are renamed to "Channel n"; other assay types keep their
             // user-given names.
-            if (ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.Type == FileType.ChannelElement)
+            if (ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.Type == FileType.ChannelFile)
             {
                 ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name = "Channel 1";
                 ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.ChannelNr = 1;
@@ -92,7 +100,7 @@ namespace Build.Pages.Properties
         /// </summary>
         private void Ch2_OnClick(object sender, RoutedEventArgs e)
         {
-            if (ViewModel.MainViewModel.VMProject.ProjectSelection.AssayCollection.Count(x => x.Type == FileType.ChannelElement) > 1)
+            if (ViewModel.MainViewModel.VMProject.ProjectSelection.AssayCollection.Count(x => x.Type == FileType.ChannelFile) > 1)
             {
                 var index = ViewModel.MainViewModel.VMProject.ProjectSelection.ChannelAssayCollection.IndexOf(ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedChannelAssay);
                 if (index - 1 >= 0 && ((Assay)ViewModel.MainViewModel.VMProject.ProjectSelection.ChannelAssayCollection[index - 1]).IsChannel2)
@@ -107,7 +115,7 @@ namespace Build.Pages.Properties
             ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.IsChannel2 = true;
             ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.IsChannel3 = false;
             ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.IsChannel4 = false;
-            if (ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.Type == FileType.ChannelElement)
+            if (ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.Type == FileType.ChannelFile)
             {
                 ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name = "Channel 2";
                 ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.ChannelNr = 2;
@@ -125,7 +133,7 @@ namespace Build.Pages.Properties
         /// </summary>
         private void Ch3_OnClick(object sender, RoutedEventArgs e)
         {
-            if (ViewModel.MainViewModel.VMProject.ProjectSelection.AssayCollection.Count(x => x.Type == FileType.ChannelElement) > 1)
+            if (ViewModel.MainViewModel.VMProject.ProjectSelection.AssayCollection.Count(x => x.Type == FileType.ChannelFile) > 1)
             {
                 var index = ViewModel.MainViewModel.VMProject.ProjectSelection.ChannelAssayCollection.IndexOf(ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedChannelAssay);
                 if (index - 1 >= 0 && ((Assay)ViewModel.MainViewModel.VMProject.ProjectSelection.ChannelAssayCollection[index - 1]).IsChannel3)
@@ -140,7 +148,7 @@ namespace Build.Pages.Properties
             ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.IsChannel2 = false;
             ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.IsChannel3 = true;
             ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.IsChannel4 = false;
-            if (ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.Type == FileType.ChannelElement)
+            if (ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.Type == FileType.ChannelFile)
             {
                 ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name = "Channel 3";
                 ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.ChannelNr = 3;
@@ -159,7 +167,7 @@ namespace Build.Pages.Properties
         /// </summary>
         private void Ch4_OnClick(object sender, RoutedEventArgs e)
         {
-            if (ViewModel.MainViewModel.VMProject.ProjectSelection.AssayCollection.Count(x => x.Type == FileType.ChannelElement) > 1)
+            if (ViewModel.MainViewModel.VMProject.ProjectSelection.AssayCollection.Count(x => x.Type == FileType.ChannelFile) > 1)
             {
                 var index = ViewModel.MainViewModel.VMProject.ProjectSelection.ChannelAssayCollection.IndexOf(ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedChannelAssay);
                 if (index - 1 >= 0 && ((Assay)ViewModel.MainViewModel.VMProject.ProjectSelection.ChannelAssayCollection[index - 1]).IsChannel4)
@@ -174,7 +182,7 @@ namespace Build.Pages.Properties
             ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.IsChannel2 = false;
             ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.IsChannel3 = false;
             ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.IsChannel4 = true;
-            if (ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.Type == FileType.ChannelElement)
+            if (ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.Type == FileType.ChannelFile)
             {
                 ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name = "Channel 4";
                 ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.ChannelNr = 4;
@@ -316,22 +324,22 @@ namespace Build.Pages.Properties
 
                     foreach (var assay in ViewModel.MainViewModel.VMProject.ProjectSelection.KineticAssayCollection)
                     {
-                        assay.SelectedMeasurement = MeasurementMode.FixedPhase;
+                        assay.SelectedMeasurement = MeasurementMode.StaticMode;
                     }
                     foreach (var assay in ViewModel.MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection)
                     {
-                        assay.SelectedMeasurement = MeasurementMode.FixedPhase;
+                        assay.SelectedMeasurement = MeasurementMode.StaticMode;
                         assay.IsSizing = false;
                         assay.IsDynamicMode = false;
                     }
                     foreach (var assay in ViewModel.MainViewModel.VMProject.ProjectSelection.TitrationAssayCollection)
                     {
-                        assay.SelectedMeasurement = MeasurementMode.FixedPhase;
+                        assay.SelectedMeasurement = MeasurementMode.StaticMode;
                         assay.IsSizing = false;
                     }
                     foreach (var assay in ViewModel.MainViewModel.VMProject.ProjectSelection.TemperatureAssayCollection)
                     {
-                        assay.SelectedMeasurement = MeasurementMode.FixedPhase;
+                        assay.SelectedMeasurement = MeasurementMode.StaticMode;
                         assay.IsSizing = false;
                         assay.IsEnabledValues = false;
                         assay.IsDynamicMode = false;
@@ -355,9 +363,9 @@ namespace Build.Pages.Properties
             }
 
             HelperForConcentrationCollections.UpdateConcentrationCollections(ViewModel.MainViewModel.VMProject.ProjectSelection, Build.Common.PropertyClasses.Project.ScriptClasses.Parameters.GlobalParameters.RunningBuffer);
-            // The tree is replaced with a new ObservableCollection so that bindings to TreeSource
-            // see a new instance and refresh.
-            ViewModel.MainViewModel.VMProject.TreeSource = new System.Collections.ObjectModel.ObservableCollection<Build.Common.PropertyClasses.Assay>(ViewModel.MainViewModel.VMProject.TreeSource);
+            // The tree's view is refreshed so that bindings to TreeSource redraw its assays. The
+            // collection itself is kept, because the tree commands hold the same instance.
+            System.Windows.Data.CollectionViewSource.GetDefaultView(ViewModel.MainViewModel.VMProject.TreeSource).Refresh();
 
             // IsRedoUndoActive being false means this change came from undo or redo, so no new
             // entry is recorded and the flag is turned back on for the next user change.
@@ -666,7 +674,7 @@ namespace Build.Pages.Properties
                     UpdateSampleListForMelting(assay);
 
                     ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay =
-                ViewModel.MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.ChannelElement);
+                ViewModel.MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.ChannelFile);
                 }
                 foreach (var assay in ViewModel.MainViewModel.VMProject.ProjectSelection.SizeAssayCollection)
                 {
@@ -690,7 +698,7 @@ namespace Build.Pages.Properties
                     UpdateSampleListForSizing(assay);
 
                     ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay =
-                    ViewModel.MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.ChannelElement);
+                    ViewModel.MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.ChannelFile);
                 }
             }
             else
@@ -752,7 +760,7 @@ namespace Build.Pages.Properties
                         UpdateSampleListForMelting(assay);
 
                         ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay =
-                        ViewModel.MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.ChannelElement);
+                        ViewModel.MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.ChannelFile);
                     }
                     foreach (var assay in ViewModel.MainViewModel.VMProject.ProjectSelection.SizeAssayCollection)
                     {
@@ -770,7 +778,7 @@ namespace Build.Pages.Properties
                         UpdateSampleListForSizing(assay);
 
                         ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay =
-                        ViewModel.MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.ChannelElement);
+                        ViewModel.MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.ChannelFile);
                     }                    
                 }
             }
@@ -1037,7 +1045,8 @@ namespace Build.Pages.Properties
                 }
                 else if (ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type == BufferType.X140.ToString())
                 {
-                    listBox.SelectedIndex = 3;
+                    // The project's buffer list is X40, X140, Custom, Custom (GetProjectContainer).
+                    listBox.SelectedIndex = 1;
                 }
             }
 

@@ -30,7 +30,7 @@ namespace Build.Pages.Properties
             if (selAssay == null)
                 return null;
 
-            if (selAssay.Type == FileType.Rigaku)
+            if (selAssay.Type == FileType.KineticSizingFile)
             {
                 // Matched by exact, case-sensitive name; the first match wins.
                 var kineticAssay = (MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection.FirstOrDefault(x => x.Name == selAssay.Name));                

@@ -28,7 +28,7 @@ namespace Build.Pages.Properties
             if (selAssay == null)
                 return null;
 
-            if (selAssay.Type == FileType.Rigaku)
+            if (selAssay.Type == FileType.KineticSizingFile)
             {
                 var kineticAssay = (MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection.FirstOrDefault(x => x.Name == selAssay.Name));
 

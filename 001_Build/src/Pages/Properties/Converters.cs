@@ -48,7 +48,7 @@ namespace Build.Pages.Properties
             // in the collection is of type Sizing.
             if (((assays != null) && (c_col != null)) && (c_col.IndexOf(c) >= 1)) // Container other first are not selected
             {
-                 if (assays.Any(x => x.Type == FileType.Sizing))
+                 if (assays.Any(x => x.Type == FileType.SizingFile))
                  {
                     return Brushes.Gray; // Grey if list is not the buffer and the assay holds a Sizing element
                  }
@@ -85,11 +85,11 @@ namespace Build.Pages.Properties
 
             if (selectedContainer != null)
             {
-                if (selectedContainer.Type == BufferType.CustomBuffer.ToString() || selectedContainer.Type == BufferType.ThiolBased.ToString() || selectedContainer.Type == BufferType.Azide.ToString())
+                if (selectedContainer.Type == BufferType.Custom.ToString() || selectedContainer.Type == BufferType.ThiolBased.ToString() || selectedContainer.Type == BufferType.Azide.ToString())
                 {
                     if (assays != null)
                     {
-                        if (assays.Any(x => x.Type == FileType.Sizing))
+                        if (assays.Any(x => x.Type == FileType.SizingFile))
                         {
                             // ThiolBased is shown to the user as "Custom", so a thiol-based buffer
                             // reads as a Custom running buffer in the message.
@@ -140,7 +140,7 @@ namespace Build.Pages.Properties
             // disabled.
             if (((assays != null) && (c_col != null)) && (c_col.IndexOf(c) >= 3)) // Chip : ENZ_54_1 = 8, ENZ_80_1 = 9 and MPC_96_1 = 5, MPC_96_2 = 6, MPC2_96_2 = 7
             {
-                if (assays.Any(x => x.Type == FileType.Sizing))
+                if (assays.Any(x => x.Type == FileType.SizingFile))
                 {
                     return Brushes.Gray; // Grey if list is not the buffer and the assay holds a Sizing element
                 }
@@ -177,7 +177,7 @@ namespace Build.Pages.Properties
             else
             {
                 chip = new Chip();
-                chip.SelectedChipName = ChipName.MPC_48_1 ; // Current container in XAML
+                chip.SelectedChipName = ChipName.MPC481 ; // Current container in XAML
                 chip.DefaultcNL = "cNL-B-48";
             }
             
@@ -189,28 +189,28 @@ namespace Build.Pages.Properties
 
             switch (selectedContainer)
             {
-                case ChipName.MPC_48_1:
+                case ChipName.MPC481:
                     chipName = "MPC-48-1";
                     break;
-                case ChipName.MPC_48_2:
+                case ChipName.MPC482:
                     chipName = "MPC-48-2";
                     break;
-                case ChipName.MPC2_48_2:
+                case ChipName.MPC2482:
                     chipName = "MPC2-48-2";
                     break;
-                case ChipName.MPC_96_1:
+                case ChipName.MPC961:
                     chipName = "MPC-96-1";
                     break;
-                case ChipName.MPC_96_2:
+                case ChipName.MPC962:
                     chipName = "MPC-96-2";
                     break;
-                case ChipName.MPC2_96_2:
+                case ChipName.MPC2962:
                     chipName = "MPC2-96-2";
                     break;
-                case ChipName.ENZ_54_1:
+                case ChipName.ENZ541:
                     chipName = "ENZ-54-1";
                     break;
-                case ChipName.ENZ_80_1:
+                case ChipName.ENZ801:
                     chipName = "ENZ-80-1";
                     break;
                 // Chip names not listed here are shown as MPC-48-1.
@@ -219,11 +219,11 @@ namespace Build.Pages.Properties
                     break;
             }
 
-            if (selectedContainer == ChipName.ENZ_54_1 || selectedContainer ==  ChipName.ENZ_80_1 || selectedContainer == ChipName.MPC_96_1 || selectedContainer == ChipName.MPC_96_2 || selectedContainer == ChipName.MPC2_96_2)
+            if (selectedContainer == ChipName.ENZ541 || selectedContainer ==  ChipName.ENZ801 || selectedContainer == ChipName.MPC961 || selectedContainer == ChipName.MPC962 || selectedContainer == ChipName.MPC2962)
             {
                 if (assays != null)
                 {
-                    if (assays.Any(x => x.Type == FileType.Sizing))
+                    if (assays.Any(x => x.Type == FileType.SizingFile))
                     {
                         return "The assay contains Sizing elements. Sizing can not be performed with " + chipName + " chips. Remove all Sizing elements from your assay to use a " + chipName + " chip.";
                     }
@@ -453,28 +453,28 @@ namespace Build.Pages.Properties
             // counts as a 48 chip.
             switch (selectedChip)
             {
-                case ChipName.MPC_48_1:
+                case ChipName.MPC481:
                     chipName = "MPC-48-1";
                     break;
-                case ChipName.MPC_48_2:
+                case ChipName.MPC482:
                     chipName = "MPC-48-2";
                     break;
-                case ChipName.MPC2_48_2:
+                case ChipName.MPC2482:
                     chipName = "MPC2-48-2";
                     break;
-                case ChipName.MPC_96_1:
+                case ChipName.MPC961:
                     chipName = "MPC-96-1";
                     break;
-                case ChipName.MPC_96_2:
+                case ChipName.MPC962:
                     chipName = "MPC-96-2";
                     break;
-                case ChipName.MPC2_96_2:
+                case ChipName.MPC2962:
                     chipName = "MPC2-96-2";
                     break;
-                case ChipName.ENZ_54_1:
+                case ChipName.ENZ541:
                     chipName = "ENZ-54-1";
                     break;
-                case ChipName.ENZ_80_1:
+                case ChipName.ENZ801:
                     chipName = "ENZ-80-1";
                     break;
                 default:
@@ -484,7 +484,7 @@ namespace Build.Pages.Properties
 
             if (selectedContainer != null && pContainer !=null)
             {
-                if (selectedContainer == BufferType.CustomBuffer.ToString() || selectedContainer == BufferType.ThiolBased.ToString() || selectedContainer == BufferType.Azide.ToString())
+                if (selectedContainer == BufferType.Custom.ToString() || selectedContainer == BufferType.ThiolBased.ToString() || selectedContainer == BufferType.Azide.ToString())
                 {
                     // On a 48 chip only the buffer is the obstacle, so the message suggests
                     // changing the buffer.
@@ -499,7 +499,7 @@ namespace Build.Pages.Properties
             {
                 // A Standard buffer on a 96 or ENZ chip is blocked by the chip alone, so this
                 // message names the chip. A Standard buffer on a 48 chip gives no tooltip.
-                if (selectedContainer == BufferType.Standard.ToString())
+                if (selectedContainer == BufferType.X40.ToString())
                 {
                     if (chipName.Contains("96") || chipName.Contains("ENZ"))
                     {
@@ -512,7 +512,7 @@ namespace Build.Pages.Properties
             {
                 // A custom-type buffer on a 96 or ENZ chip gets the buffer message here, not a
                 // chip message.
-                if (selectedContainer == BufferType.CustomBuffer.ToString() || selectedContainer == BufferType.ThiolBased.ToString() || selectedContainer == BufferType.Azide.ToString())
+                if (selectedContainer == BufferType.Custom.ToString() || selectedContainer == BufferType.ThiolBased.ToString() || selectedContainer == BufferType.Azide.ToString())
                 {
                     if (chipName.Contains("96") || chipName.Contains("ENZ"))
                     {
@@ -558,28 +558,28 @@ namespace Build.Pages.Properties
 
             switch (selectedChip)
             {
-                case ChipName.MPC_48_1:
+                case ChipName.MPC481:
                     chipName = "MPC-48-1";
                     break;
-                case ChipName.MPC_48_2:
+                case ChipName.MPC482:
                     chipName = "MPC-48-2";
                     break;
-                case ChipName.MPC2_48_2:
+                case ChipName.MPC2482:
                     chipName = "MPC2-48-2";
                     break;
-                case ChipName.MPC_96_1:
+                case ChipName.MPC961:
                     chipName = "MPC-96-1";
                     break;
-                case ChipName.MPC_96_2:
+                case ChipName.MPC962:
                     chipName = "MPC-96-2";
                     break;
-                case ChipName.MPC2_96_2:
+                case ChipName.MPC2962:
                     chipName = "MPC2-96-2";
                     break;
-                case ChipName.ENZ_54_1:
+                case ChipName.ENZ541:
                     chipName = "ENZ-54-1";
                     break;
-                case ChipName.ENZ_80_1:
+                case ChipName.ENZ801:
                     chipName = "ENZ-80-1";
                     break;
                 default:
@@ -589,7 +589,7 @@ namespace Build.Pages.Properties
 
             if (selectedContainer != null && pContainer != null)
             {
-                if (selectedContainer == BufferType.CustomBuffer.ToString() || selectedContainer == BufferType.ThiolBased.ToString() || selectedContainer == BufferType.Azide.ToString())
+                if (selectedContainer == BufferType.Custom.ToString() || selectedContainer == BufferType.ThiolBased.ToString() || selectedContainer == BufferType.Azide.ToString())
                 {
                     if (chipName.Contains("96") || chipName.Contains("ENZ"))
                     {

@@ -4,6 +4,7 @@ using System;
 using Build.ViewModel;
 using FirstFloor.ModernUI.Windows.Controls;
 using Build.Common.Enums;
+using Build.Common.PropertyClasses.Project.Passivation;
 
 namespace Build.Pages.Properties
 {
@@ -11,13 +12,20 @@ namespace Build.Pages.Properties
 	{
         public Passivation()
 		{
+            // The page edits the selected assay: the typed selection that its binding and handler
+            // use follows it, since loading or pasting an assay is all that sets it otherwise.
+            var passivationAssay = MainViewModel.VMProject.ProjectSelection.SelectedAssay as PassivationAssay;
+            if (passivationAssay != null)
+            {
+                MainViewModel.VMProject.ProjectSelection.SelectedPassivationAssay = passivationAssay;
+            }
 			this.InitializeComponent();
 		}
 
         private void Next_Button_Clicked(object sender, RoutedEventArgs e)
         {
             // Only acts from the Properties tab, and never for a Standby assay.
-            if (MainViewModel.VMProject.ProjectSelection.SelectedAssay.SelectedMainTab == "Properties" && MainViewModel.VMProject.ProjectSelection.SelectedAssay.Type != FileType.Standby)
+            if (MainViewModel.VMProject.ProjectSelection.SelectedAssay.SelectedMainTab == "Properties" && MainViewModel.VMProject.ProjectSelection.SelectedAssay.Type != FileType.VentFile)
             {
                 if (MainViewModel.VMProject.CmdGoToAutosampler.CanExecute(MainViewModel.VMProject.ProjectSelection.AssayCollection))
                 {
@@ -47,7 +55,7 @@ namespace Build.Pages.Properties
 
             // Only passivation assays record this change. The null-conditional makes a missing
             // selected assay a no-op.
-            if (assay?.Type == FileType.Passivation)
+            if (assay?.Type == FileType.PassivationFile)
             {
                 MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
                 // The total time is recomputed first. The undo entry then stores the current

@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using Build.Common.PropertyClasses.Project.Regeneration;
 
 namespace Build.Pages.Properties
 {
@@ -10,6 +11,13 @@ namespace Build.Pages.Properties
     {
         public Regeneration()
         {
+            // The page edits the selected assay: the typed selection that its binding and handler
+            // use follows it, since loading or pasting an assay is all that sets it otherwise.
+            var regenerationAssay = ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay as RegenerationAssay;
+            if (regenerationAssay != null)
+            {
+                ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedRegenerationAssay = regenerationAssay;
+            }
             InitializeComponent();
         }
 
@@ -48,7 +56,7 @@ namespace Build.Pages.Properties
             }
             var assay = ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay;
             // Only Autoregeneration assays react; a null selection does nothing.
-            if (assay != null && assay.Type == Common.Enums.FileType.Autoregeneration)
+            if (assay != null && assay.Type == Common.Enums.FileType.RegenerationFile)
             {
 
                 ViewModel.MainViewModel.VMProject.CmdGetTotalTime.Execute(null);

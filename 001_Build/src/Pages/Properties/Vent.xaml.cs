@@ -3,6 +3,7 @@ namespace Build.Pages.Properties
   using System.Collections.Generic;
   using System.Windows.Controls;
   using Build.Common;
+  using Build.Common.PropertyClasses.Project.Vent;
   using Build.ViewModel;
 
   /// <summary>
@@ -19,6 +20,13 @@ namespace Build.Pages.Properties
 
     public Vent()
     {
+      // The page edits the selected assay: the typed selection that its bindings use follows it,
+      // since loading or pasting an assay is all that sets it otherwise.
+      var ventAssay = MainViewModel.VMProject.ProjectSelection.SelectedAssay as VentAssay;
+      if (ventAssay != null)
+      {
+        MainViewModel.VMProject.ProjectSelection.SelectedVentAssay = ventAssay;
+      }
       InitializeComponent();
 
       _oldValues = new Dictionary<string, string>();

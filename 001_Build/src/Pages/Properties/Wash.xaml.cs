@@ -25,6 +25,14 @@ namespace Build.Pages.Properties
 
         public Wash()
         {
+            // The page edits the selected assay: the typed selection that its bindings and
+            // handlers use follows it, since loading or pasting an assay is all that sets it
+            // otherwise.
+            var washAssay = MainViewModel.VMProject.ProjectSelection.SelectedAssay as WashAssay;
+            if (washAssay != null)
+            {
+                MainViewModel.VMProject.ProjectSelection.SelectedWashAssay = washAssay;
+            }
             InitializeComponent();
             // Maps a control name to its value at the last MouseEnter. These entries become the
             // "old" side of the undo entries.

@@ -8,6 +8,9 @@ namespace Build.Common.PropertyClasses.Project
         X40,
         X140,
         Custom,
-        ThiolBased
+        ThiolBased,
+        BufferA,
+        BufferB,
+        Azide
     }
 }
