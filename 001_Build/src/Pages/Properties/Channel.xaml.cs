@@ -1023,8 +1023,9 @@ namespace Build.Pages.Properties
         }
 
         /// <summary>
-        /// Shows the stored buffer in the list. Index order X40, B, A, X140 must match the list
-        /// items. Other types, such as Custom, leave the selection unchanged.
+        /// Shows the stored buffer in the list. The indexes must match the list items (buffers B and
+        /// A are not in the project's list). Other types, such as Custom, leave the selection
+        /// unchanged.
         /// </summary>
         private void BufferListBox_OnLoaded(object sender, RoutedEventArgs e)
         {
