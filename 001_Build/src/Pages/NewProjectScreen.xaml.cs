@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Build.Common.Enums;
 using Build.Common.PropertyClasses;
 using Build.ViewModel;
 
@@ -57,6 +58,8 @@ namespace Build.Pages
                 // I: channel, passivation, regeneration, wash, vent
 
                 // J: kinetics
+                case FileType.KineticFile:
+                    return new Properties.Kinetic.KineticSummary();
 
                 // K: kinetic sizing
 

@@ -33,6 +33,16 @@ namespace Build.Common.Enums
         SA4Plus,
         NiNtaChip,
         LnlbChipCovalent,
-        FippChipCovalent
+        FippChipCovalent,
+        XFab3Fold,
+        XFab,
+        XFab8,
+        FOSChipXFab12,
+        SpotReaderA,
+        SpotReaderB,
+        SpotReaderC,
+        X2Fold4ConcXFab,
+        DynamicPEG,
+        StandardPEG
     }
 }

@@ -20,6 +20,8 @@ namespace Build.Common.Enums
         Folder,
         KdOnOff,
         Common,
-        Water
+        Water,
+        Sweep,
+        AssayManager1D
     }
 }

@@ -196,7 +196,7 @@ namespace Build.Pages.Properties.Kinetic
 
         private void GetOldValue(object sender, MouseEventArgs e)
         {
-            _oldValue = sender.GetOldValue(e);
+            _oldValue = HelperForUndoRedo.GetOldValue(sender, e);
         }
     }
 }

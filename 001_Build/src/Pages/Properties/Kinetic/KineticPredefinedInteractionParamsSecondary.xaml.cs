@@ -188,7 +188,7 @@ namespace Build.Pages.Properties.Kinetic
         /// </summary>
         private void GetOldValue(object sender, MouseEventArgs e)
         {
-            _oldValue = sender.GetOldValue(e);
+            _oldValue = HelperForUndoRedo.GetOldValue(sender, e);
         }
     }
 }

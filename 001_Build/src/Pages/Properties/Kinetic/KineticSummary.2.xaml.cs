@@ -55,7 +55,7 @@ namespace Build.Pages.Properties.Kinetic
             // In kinetic mode any temperature other than 25 turns on both extra buffer injections
             // and adds the buffers. This is done before the count clamps elsewhere use
             // AddExtraBufferAssociation, so later counts are capped at 11.
-            if (MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SelectedMeasurement == MeasurementMode.Kinetic && selectedTemperature.Temperature != 25d)
+            if (MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SelectedMeasurement == MeasurementMode.StaticMode && selectedTemperature.Temperature != 25d)
             {
                 MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.AddExtraBufferAssociation = true;
                 MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.AddExtraBufferDissociation = true;

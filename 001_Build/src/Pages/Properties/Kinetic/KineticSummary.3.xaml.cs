@@ -119,7 +119,7 @@ namespace Build.Pages.Properties.Kinetic
                 return;
             }
             var selectedAssay = MainViewModel.VMProject.ProjectSelection.SelectedAssay;
-            if (selectedAssay != null && selectedAssay.Type == FileType.Kinetic1)
+            if (selectedAssay != null && selectedAssay.Type == FileType.KineticFile)
             {
                 MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
                 // The undo entry records IsRegenerate as changing from its negation to its current
@@ -183,7 +183,7 @@ namespace Build.Pages.Properties.Kinetic
             }
             // In FPS mode, any temperature other than 25 adds extra buffer to both association and
             // dissociation.
-            if (MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SelectedMeasurement == MeasurementMode.Fps && MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SelectedTemperature.Temperature != 25)
+            if (MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SelectedMeasurement == MeasurementMode.StaticMode && MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SelectedTemperature.Temperature != 25)
             {
                 MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.AddExtraBufferAssociation = true;
                 MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.AddExtraBufferDissociation = true;

@@ -189,7 +189,7 @@ namespace Build.Pages.Properties.Kinetic
             var kin = MainViewModel.VMProject.ProjectSelection.KineticAssayCollection.First(x=>x.Name == MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name);
             if ((sender as RadMaskedTextInput).Name == "MolecularWeightSecondary") kin = kin.SecondaryKineticAssay;
             var assay = MainViewModel.VMProject.ProjectSelection.SelectedAssay;
-            if (assay != null && assay.Type == FileType.Kinetic)
+            if (assay != null && assay.Type == FileType.KineticFile)
             {
                 var mw = new MolecularWeightData();
                 mw.MolecularWeightWithUnit = (e.Source as RadMaskedTextInput).Text;

@@ -503,7 +503,7 @@ namespace Build.Pages.Properties.Kinetic
 
       // Fast mode at any temperature other than 25 turns on extra buffer for both association and
       // dissociation.
-      if (kineticAssay.SelectedMeasurement == MeasurementMode.Fast &&
+      if (kineticAssay.SelectedMeasurement == MeasurementMode.StaticMode &&
           MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SelectedTemperature.Temperature != 25)
       {
         MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.AddExtraBufferAssociation = true;
@@ -518,7 +518,7 @@ namespace Build.Pages.Properties.Kinetic
       }
 
       // This only sets dynamic mode. Choosing another mode does not clear the flag here.
-      if (kineticAssay.SelectedMeasurement == MeasurementMode.Dynamic)
+      if (kineticAssay.SelectedMeasurement == MeasurementMode.DynamicMode)
       {
         kineticAssay.IsDynamicMode = true;
       }

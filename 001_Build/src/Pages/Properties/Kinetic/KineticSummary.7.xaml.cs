@@ -52,10 +52,10 @@ namespace Build.Pages.Properties.Kinetic
             // degrees is pulled down to 200.
             if (kineticAssay.SelectedTemperature.Temperature != 25.0)
             {
-                kineticAssay.PumpRateCollection.Remove(500.0);
-                kineticAssay.PumpRateCollection.Remove(1000.0);
-                kineticAssay.PumpRateCollection.Remove(2000.0);
-                kineticAssay.PumpRateCollection.Remove(4000.0);
+                kineticAssay.PumpRateCollection.Remove(500);
+                kineticAssay.PumpRateCollection.Remove(1000);
+                kineticAssay.PumpRateCollection.Remove(2000);
+                kineticAssay.PumpRateCollection.Remove(4000);
 
                 if (kineticAssay.AssociationFlow > 200.0)
                 {

@@ -528,7 +528,7 @@ namespace Build.Pages.Properties.Kinetic
             // Only single clicks act, so each click of a double click does not re-run the add.
             if (e.ClickCount == 1)
             {
-                if (assay != null && assay.Type == FileType.KineticWizard)
+                if (assay != null && assay.Type == FileType.KineticFile)
                 {
                     if (kineticAssay.AssayConcentrationParameters.ConcentrationSplittingFactor < MINFACTOR)
                     {
@@ -612,7 +612,7 @@ namespace Build.Pages.Properties.Kinetic
             uiElement.Dispatcher.Invoke(DispatcherPriority.Render, EmptyDelegate);
         }
 
-        private void UpdatePlotAndAutosampler(KineticAssay kineticAssay, bool updateExcitationPower)
+        private void UpdatePlotAndAutosampler(KineticAssay kineticAssay, bool updateExcitationPower = false)
         {
             var selectedAssay = MainViewModel.VMProject.ProjectSelection.KineticAssayCollection.FirstOrDefault(x => x.Name == kineticAssay.Name);
             if (selectedAssay == null)

@@ -373,6 +373,7 @@ namespace Build.Common.PropertyClasses.Project.Kinetic
             AssociationFluidicParameters.ThrowExceptionUponLimitViolation = true;
 
             AssociationFluidicParameters.PropertyChanged += SynchronizeFluidics;
+            AssociationFluidicParameters.PropertyChanged += RaiseFluidicTexts;
         }
 
         void InitializeDissociationFluidicParameters(bool optimizeParameters)
@@ -393,6 +394,7 @@ namespace Build.Common.PropertyClasses.Project.Kinetic
             DissociationFluidicParameters.ThrowExceptionUponLimitViolation = true;
 
             DissociationFluidicParameters.PropertyChanged += SynchronizeFluidics;
+            DissociationFluidicParameters.PropertyChanged += RaiseFluidicTexts;
         }
 
         /// <summary>
@@ -2190,6 +2192,111 @@ namespace Build.Common.PropertyClasses.Project.Kinetic
             }
 
             return assayClone;
+        }
+
+        /// <summary>
+        /// The association volume as text with unit ("50 µl"), for the page's volume box and the
+        /// undo entry that names it. Text that is no volume leaves the volume as it is.
+        /// </summary>
+        public string AssVolume
+        {
+            get
+            {
+                return new VolumeData { Volume = MathExtensions.MathExt.Round(AssociationFluidicParameters.Volume, 3) }.VolumeWithUnit;
+            }
+            set
+            {
+                var volume = new VolumeData();
+                if (value == null || !volume.RegexMain.Match(value.Trim()).Success)
+                {
+                    return;
+                }
+                volume.VolumeWithUnit = value.Trim();
+                AssociationFluidicParameters.Volume = volume.Volume;
+                OnPropertyChanged("AssVolume");
+            }
+        }
+
+        /// <summary>
+        /// The dissociation volume as text with unit, like AssVolume.
+        /// </summary>
+        public string DisVolume
+        {
+            get
+            {
+                return new VolumeData { Volume = MathExtensions.MathExt.Round(DissociationFluidicParameters.Volume, 3) }.VolumeWithUnit;
+            }
+            set
+            {
+                var volume = new VolumeData();
+                if (value == null || !volume.RegexMain.Match(value.Trim()).Success)
+                {
+                    return;
+                }
+                volume.VolumeWithUnit = value.Trim();
+                DissociationFluidicParameters.Volume = volume.Volume;
+                OnPropertyChanged("DisVolume");
+            }
+        }
+
+        /// <summary>
+        /// The association and dissociation times as text with unit ("5 min"), for the page's time
+        /// boxes and the undo entries that name them. Text that is no time leaves the time as it is.
+        /// </summary>
+        public string TimeAssociation
+        {
+            get
+            {
+                return new TimeData { Time = AssociationFluidicParameters.Time }.TimeWithUnit;
+            }
+            set
+            {
+                var time = new TimeData();
+                if (value == null || !time.RegexMain.Match(value.Trim()).Success)
+                {
+                    return;
+                }
+                time.TimeWithUnit = value.Trim();
+                AssociationFluidicParameters.Time = time.Time;
+                OnPropertyChanged("TimeAssociation");
+            }
+        }
+
+        public string TimeDissociation
+        {
+            get
+            {
+                return new TimeData { Time = DissociationFluidicParameters.Time }.TimeWithUnit;
+            }
+            set
+            {
+                var time = new TimeData();
+                if (value == null || !time.RegexMain.Match(value.Trim()).Success)
+                {
+                    return;
+                }
+                time.TimeWithUnit = value.Trim();
+                DissociationFluidicParameters.Time = time.Time;
+                OnPropertyChanged("TimeDissociation");
+            }
+        }
+
+        /// <summary>
+        /// A volume or time that the fluidic parameters change by themselves (time from volume and
+        /// flow, the shared volume limit) shows in the boxes bound to the texts above.
+        /// </summary>
+        void RaiseFluidicTexts(object sender, PropertyChangedEventArgs e)
+        {
+            if (sender == AssociationFluidicParameters)
+            {
+                OnPropertyChanged("AssVolume");
+                OnPropertyChanged("TimeAssociation");
+            }
+            else if (sender == DissociationFluidicParameters)
+            {
+                OnPropertyChanged("DisVolume");
+                OnPropertyChanged("TimeDissociation");
+            }
         }
     }
 }
