@@ -68,6 +68,8 @@ namespace Build.Pages
                     return new Properties.Vent();
 
                 // J: kinetics
+                case FileType.KineticFile:
+                    return new Properties.Kinetic.KineticSummary();
 
                 // K: kinetic sizing
 

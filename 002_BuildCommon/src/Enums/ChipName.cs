@@ -39,6 +39,16 @@ namespace Build.Common.Enums
         DRX2_768SF,
         RX3_SAS,
         AHC768X3D,
-        DHC768
+        DHC768,
+        XFab3Fold,
+        XFab,
+        XFab8,
+        FOSChipXFab12,
+        SpotReaderA,
+        SpotReaderB,
+        SpotReaderC,
+        X2Fold4ConcXFab,
+        DynamicPEG,
+        StandardPEG
     }
 }

@@ -22,6 +22,8 @@ namespace Build.Common.Enums
         Common,
         Water,
         Blank,
-        Calibration
+        Calibration,
+        Sweep,
+        AssayManager1D
     }
 }
