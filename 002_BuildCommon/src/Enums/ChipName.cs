@@ -33,6 +33,9 @@ namespace Build.Common.Enums
         SA4Plus,
         NiNtaChip,
         LnlbChipCovalent,
-        FippChipCovalent
+        FippChipCovalent,
+        GpArX,
+        GpCXL,
+        MPArX
     }
 }

@@ -6,6 +6,7 @@ namespace Build.Common.Enums
     public enum MeasurementMode
     {
         DynamicMode,
-        StaticMode
+        StaticMode,
+        StoppedFlow
     }
 }

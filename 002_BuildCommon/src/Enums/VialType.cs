@@ -28,6 +28,12 @@ namespace Build.Common.Enums
         Injection,
         Dilution,
         Wash,
-        User
+        User,
+        Reference,
+        Sample,
+        Instrument,
+        LigandMix,
+        TitrantMix,
+        Unknown
     }
 }

@@ -92,7 +92,8 @@ namespace Build.Pages.Properties.ThermalMelting
         {
             var selectedTemperature = MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay;
 
-            HelperForFillVialsTemperature.AddSampleTemperature(MainViewModel.VMProject.ProjectSelection.SelectedAssay, selectedTemperature, MainViewModel.VMProject.ProjectSelection.IsAutosampler48, MainViewModel.VMProject.ProjectSelection);
+            if (MainViewModel.VMProject.CmdAddSampleTemperature.CanExecute(MainViewModel.VMProject.ProjectSelection.SelectedAssay))
+                MainViewModel.VMProject.CmdAddSampleTemperature.Execute(MainViewModel.VMProject.ProjectSelection.SelectedAssay);
             HelperForRunTime.GetRunTimeTemperature(selectedTemperature, MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
             if (MainViewModel.VMProject.CmdClearAutosamplerForAssay.CanExecute(MainViewModel.VMProject.ProjectSelection.SelectedAssay))
             {
@@ -128,7 +129,7 @@ namespace Build.Pages.Properties.ThermalMelting
                     temperature.MeltingBuffer = "Melting Buffer";
                 }
 
-                var vialParameterItem = temperature.VialParameters.FirstOrDefault(x => x.SelectedType == VialType.MeltingBuffer);
+                var vialParameterItem = temperature.VialParameters.FirstOrDefault(x => x.SelectedType == VialType.Buffer);
                 if (vialParameterItem != null)
                 {
                     vialParameterItem.Sample = temperature.MeltingBuffer;

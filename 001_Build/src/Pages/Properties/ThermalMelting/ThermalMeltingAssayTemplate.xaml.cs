@@ -162,7 +162,7 @@ namespace Build.Pages.Properties.ThermalMelting
         {
             // Rebuilds only for temperature-related assays, and only while the name is non-empty,
             // so typing never adds a nameless sample.
-            if (MainViewModel.VMProject.ProjectSelection.SelectedAssay.Type == FileType.TemperatureRelatedAssay)
+            if (MainViewModel.VMProject.ProjectSelection.SelectedAssay.Type == FileType.ThermalMeltingFile)
             {
                 var s = (sender as FrameworkElement)?.DataContext as SampleSize;
 
@@ -352,7 +352,7 @@ namespace Build.Pages.Properties.ThermalMelting
         {
             var selectedSample = (sender as FrameworkElement)?.DataContext as SampleSize;
             var selected = MainViewModel.VMProject.ProjectSelection.SelectedAssay;
-            if (selectedSample != null && selected.Type == FileType.TemperatureRelatedAssay)
+            if (selectedSample != null && selected.Type == FileType.ThermalMeltingFile)
             {
                 // A parsed weight of at least 0.001 is replaced by the sample's stored
                 // MolecularWeightSample, reformatted with its unit. Smaller entries keep the typed
