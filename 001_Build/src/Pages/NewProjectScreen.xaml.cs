@@ -63,6 +63,11 @@ namespace Build.Pages
                 // L: conjugate sizing
 
                 // M: thermal melting
+                case Build.Common.Enums.FileType.ThermalMeltingFile:
+                    // The pages edit SelectedTemperatureAssay, so it follows the selected assay.
+                    if (assay is Build.Common.PropertyClasses.Project.Temperature.TemperatureAssay temperatureAssay)
+                        MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay = temperatureAssay;
+                    return new Properties.ThermalMelting.TemperatureView();
 
                 // N: titration
 

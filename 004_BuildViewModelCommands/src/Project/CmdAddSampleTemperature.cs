@@ -62,12 +62,17 @@ namespace Build.ViewModel.Commands.Project
                 // SA4Plus defaults to 100 here, while the sizing command uses 500 for this chip.
                 tempassay.SamplesInTemperature.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand, ConcentrationEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "100 nM" }, Concentration = 100, SampleNr = tempassay.SelectedSampleNumber });
             }
+            else
+            {
+                // Every other chip takes the sample's own default, 500 nM.
+                tempassay.SamplesInTemperature.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand, SampleNr = tempassay.SelectedSampleNumber });
+            }
 
             ObservableCollection<AssaySample> SampleCollection = selectedAssay.SampleList;
             AssaySample sampleToInsert = new AssaySample()
             {
                 Name = tempassay.SamplesInTemperature.Last().Sample,
-                Sample = new List<Ingredient>() { new Ingredient() { Concentration = Convert.ToDouble(tempassay.SamplesInTemperature.Last().ConcentrationEdit) * 1E-9, MolecularWeight = 20.0 } },
+                Sample = new List<Ingredient>() { new Ingredient() { Concentration = tempassay.SamplesInTemperature.Last().Concentration * 1E-9, MolecularWeight = 20.0 } },
                 Solution = GlobalParameters.RunningBuffer,
                 SourceAssay = selectedAssay,
                 Type = DefinedParameters.SampleTypeList[3]

@@ -11,6 +11,12 @@ namespace Build.Pages.Properties.ThermalMelting {
         /// </summary>
         public TemperatureView() {
             InitializeComponent();
+
+            // An assay whose steps have not been opened yet starts on the general information step.
+            var temperatureAssay = MainViewModel.VMProject.ProjectSelection?.SelectedTemperatureAssay;
+            if (temperatureAssay != null && string.IsNullOrEmpty(temperatureAssay.SelectedTab)) {
+                GeneralInformation_OnClick(this, null);
+            }
         }
 
         private void GeneralInformation_OnClick(object sender, System.Windows.RoutedEventArgs e) {
