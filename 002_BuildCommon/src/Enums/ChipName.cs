@@ -49,6 +49,9 @@ namespace Build.Common.Enums
         SpotReaderC,
         X2Fold4ConcXFab,
         DynamicPEG,
-        StandardPEG
+        StandardPEG,
+        GpArX,
+        GpCXL,
+        MPArX
     }
 }

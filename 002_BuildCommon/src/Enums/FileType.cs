@@ -24,6 +24,7 @@ namespace Build.Common.Enums
         Blank,
         Calibration,
         Sweep,
-        AssayManager1D
+        AssayManager1D,
+        Consistency
     }
 }
