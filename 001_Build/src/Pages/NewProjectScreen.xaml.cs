@@ -65,6 +65,11 @@ namespace Build.Pages
                 // M: thermal melting
 
                 // N: titration
+                case Build.Common.Enums.FileType.TitrationFile:
+                    // The pages edit SelectedTitrationAssay, so it follows the selected assay.
+                    if (assay is Build.Common.PropertyClasses.Project.Titration.TitrationAssay titrationAssay)
+                        MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay = titrationAssay;
+                    return new Properties.Titration.TitrationView();
 
                 default:
                     return null;

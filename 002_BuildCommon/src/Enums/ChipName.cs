@@ -33,6 +33,12 @@ namespace Build.Common.Enums
         SA4Plus,
         NiNtaChip,
         LnlbChipCovalent,
-        FippChipCovalent
+        FippChipCovalent,
+        NTA,
+        NTA_Short,
+        Ab_Capture_Small,
+        Ab_Capture_Medium,
+        Ab_Capture_Large,
+        Ab_Capture_Super
     }
 }

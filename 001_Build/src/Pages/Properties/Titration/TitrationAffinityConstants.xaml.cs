@@ -219,11 +219,11 @@ namespace Build.Pages.Properties.Titration
       }
       //incubationtime
       MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.IncubationTime =
-        (3d/
+        Convert.ToDouble((3d/
          (
            Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.Kon) *
            Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.Clow) +
-           Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.Koff))/60d).ToString("0.#");
+           Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.Koff))/60d).ToString("0.#"));
     }
 
     /// <summary>

@@ -7,6 +7,7 @@ using System.Windows.Input;
 using Build.Annotations;
 using Build.Common;
 using Build.Common.PropertyClasses.Project.Titration;
+using Build.Common.PropertyClasses.Project.ValueWithUnitData;
 using Build.ViewModel;
 using FirstFloor.ModernUI.Windows.Controls;
 
@@ -41,9 +42,9 @@ namespace Build.Pages.Properties.Titration
             if (e.Key != Key.Return) return;
             TitrationAssay titrationAssay = MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay;
             var assay = MainViewModel.VMProject.ProjectSelection.SelectedAssay;
-            // Only Titration_Nl assays carry a molecular weight that drives the stock
+            // Only titration assays carry a molecular weight that drives the stock
             // concentration. Other assay types are left untouched.
-            if (assay != null && assay.Type == Enums.FileType.Titration_Nl)
+            if (assay != null && assay.Type == Common.Enums.FileType.TitrationFile)
             {
                 double temp;
                 if (double.TryParse(assay.MolecularWeight, out temp))
@@ -84,7 +85,7 @@ namespace Build.Pages.Properties.Titration
             if (!IsVisible) return;
             TitrationAssay titrationAssay = MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay;
             var assay = MainViewModel.VMProject.ProjectSelection.SelectedAssay;
-            if (assay != null && assay.Type == Enums.FileType.Titration_Nl)
+            if (assay != null && assay.Type == Common.Enums.FileType.TitrationFile)
             {
                 // An emptied field gets the stored molecular weight back. The stock value is then
                 // recomputed from it, without rebuilding the plots or vials.
@@ -137,8 +138,9 @@ namespace Build.Pages.Properties.Titration
                     if (myDouble > 80) TemperatureComboBox.Text = "80";
                     // The entered value is added to the list before it is selected, so the combo
                     // box can hold it as SelectedItem.
-                    MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection.Add(TemperatureComboBox.Text);
-                    MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.SelectedTemperature = TemperatureComboBox.Text;
+                    var temperature = new TemperatureData { TemperatureWithUnit = TemperatureComboBox.Text };
+                    MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection.Add(temperature);
+                    MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.SelectedTemperature = temperature;
                 }
                 else
                 {
@@ -147,7 +149,7 @@ namespace Build.Pages.Properties.Titration
             }
         }
 
-        private string _oldTemperature;
+        private TemperatureData _oldTemperature;
         /// <summary>
         /// On opening, the current temperature is saved and the list is rebuilt with the fixed
         /// presets from 10 to 50 °C. Typed values outside these presets disappear from the list
@@ -158,13 +160,13 @@ namespace Build.Pages.Properties.Titration
             if (!IsVisible) return;
             _oldTemperature = MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.SelectedTemperature;
             MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection.Clear();
-            MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection.Add("10");
-            MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection.Add("20");
-            MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection.Add("25");
-            MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection.Add("30");
-            MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection.Add("37");
-            MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection.Add("40");
-            MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection.Add("50");
+            MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection.Add(new TemperatureData { Temperature = 10 });
+            MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection.Add(new TemperatureData { Temperature = 20 });
+            MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection.Add(new TemperatureData { Temperature = 25 });
+            MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection.Add(new TemperatureData { Temperature = 30 });
+            MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection.Add(new TemperatureData { Temperature = 37 });
+            MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection.Add(new TemperatureData { Temperature = 40 });
+            MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection.Add(new TemperatureData { Temperature = 50 });
         }
 
         /// <summary>
@@ -176,7 +178,7 @@ namespace Build.Pages.Properties.Titration
             if (!IsVisible) return;
             if (MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.SelectedTemperature != null)
             {
-                string temp = MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.SelectedTemperature;
+                TemperatureData temp = MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.SelectedTemperature;
                 MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection.Clear();
                 MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection.Add(temp);
                 MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.SelectedTemperature = temp;
@@ -194,11 +196,14 @@ namespace Build.Pages.Properties.Titration
                 }
                 else
                 {
-                    if (!MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection.Contains(TemperatureComboBox.Text))
+                    var typed = new TemperatureData { TemperatureWithUnit = TemperatureComboBox.Text };
+                    var temperature = MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection.FirstOrDefault(x => x.Temperature == typed.Temperature);
+                    if (temperature == null)
                     {
-                        MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection.Add(TemperatureComboBox.Text);
+                        temperature = typed;
+                        MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection.Add(temperature);
                     }
-                    MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.SelectedTemperature = TemperatureComboBox.Text;
+                    MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.SelectedTemperature = temperature;
                 }
             }
         }
@@ -237,8 +242,9 @@ namespace Build.Pages.Properties.Titration
                     {
                         if (myDouble < 8) TemperatureComboBox.Text = "8";
                         if (myDouble > 80) TemperatureComboBox.Text = "80";
-                        MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection.Add(TemperatureComboBox.Text);
-                        MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.SelectedTemperature = TemperatureComboBox.Text;
+                        var temperature = new TemperatureData { TemperatureWithUnit = TemperatureComboBox.Text };
+                        MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection.Add(temperature);
+                        MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.SelectedTemperature = temperature;
                     }
                     else
                     {
@@ -256,16 +262,16 @@ namespace Build.Pages.Properties.Titration
             // value in that order decides the type. The smallest is "Low", the second is "Middle",
             // the third is "High". At least three parsable entries are needed. A selection beyond
             // the third keeps its previous type.
-            var assayConcentrationList = titrationAssay.ConcentrationLigandCollection.OrderBy(Convert.ToDouble).ToList();
-            if (titrationAssay.SelectedConcentrationLigand == assayConcentrationList[0])
+            var assayConcentrationList = titrationAssay.ConcentrationLigandCollection.OrderBy(x => x.Concentration).ToList();
+            if (titrationAssay.SelectedConcentrationLigand == assayConcentrationList[0].Concentration)
             {
                 titrationAssay.ConcentrationType = "Low";
             }
-            else if (titrationAssay.SelectedConcentrationLigand == assayConcentrationList[1])
+            else if (titrationAssay.SelectedConcentrationLigand == assayConcentrationList[1].Concentration)
             {
                 titrationAssay.ConcentrationType = "Middle";
             }
-            else if (titrationAssay.SelectedConcentrationLigand == assayConcentrationList[2])
+            else if (titrationAssay.SelectedConcentrationLigand == assayConcentrationList[2].Concentration)
             {
                 titrationAssay.ConcentrationType = "High";
             }

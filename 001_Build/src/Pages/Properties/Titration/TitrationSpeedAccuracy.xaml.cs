@@ -60,11 +60,11 @@ namespace Build.Pages.Properties.Titration
 
             // update processing time
             MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.IncubationTime =
-                (3/
+                Convert.ToDouble((3/
                  ((Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.Kon)*
                    Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.Clow)) +
                   Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.Koff))/60).
-                    ToString("0.#");
+                    ToString("0.#"));
         }
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace Build.Pages.Properties.Titration
 
             // update processing time
             MainViewModel.VMProject.
-                ProjectSelection.SelectedTitrationAssay.IncubationTime = (3/
+                ProjectSelection.SelectedTitrationAssay.IncubationTime = Convert.ToDouble((3/
                                                                           ((Convert.ToDouble(
                                                                                 MainViewModel.VMProject.
                                                                                     ProjectSelection.
@@ -110,7 +110,7 @@ namespace Build.Pages.Properties.Titration
                                                                                MainViewModel.VMProject.
                                                                                    ProjectSelection.
                                                                                    SelectedTitrationAssay.Koff))/60).
-                    ToString("0.#");
+                    ToString("0.#"));
         }
 
         /// <summary>

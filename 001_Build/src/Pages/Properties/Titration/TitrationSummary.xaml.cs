@@ -313,7 +313,7 @@ namespace Build.Pages.Properties.Titration
             }
             var titrationAssay = MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay;
             var project = MainViewModel.VMProject.ProjectSelection.SelectedAssay;
-            if (project != null && project.Type == Common.Enums.FileType.Titration)
+            if (project != null && project.Type == Common.Enums.FileType.TitrationFile)
             {
                 // Here we set stock concentration   
                 if (new MolecularWeightData { MolecularWeightWithUnit = ((Telerik.Windows.Controls.RadMaskedTextInput)e.Source).Text }.MolecularWeight >= 0.001)
@@ -843,9 +843,9 @@ namespace Build.Pages.Properties.Titration
             }
             var timePoint = 10;
             var sum = titrationAssay.MolecularWeightAnalyte + titrationAssay.MolecularWeightLigand;
-            if (project.SelectedChip.SelectedChipName == Common.Enums.ChipName.SA ||
+            if (project.SelectedChip.SelectedChipName == Common.Enums.ChipName.SA4Plus ||
                 project.SelectedChip.SelectedChipName == Common.Enums.ChipName.NTA ||
-                project.SelectedChip.SelectedChipName == Common.Enums.ChipName.NTA_Short || project.SelectedChip.SelectedChipName == Common.Enums.ChipName.NiNTA)
+                project.SelectedChip.SelectedChipName == Common.Enums.ChipName.NTA_Short || project.SelectedChip.SelectedChipName == Common.Enums.ChipName.NiNtaChip)
             {
                 // timePoint depends on the chip family and on whether the combined molecular
                 // weight is below or at least 150. The default of 10 applies to chips not listed
@@ -929,7 +929,7 @@ namespace Build.Pages.Properties.Titration
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
             // When sizing is switched on in Fps mode with no electrodes selected, electrodes 2 and
             // 4 are used as the default selection.
-            if (titrationAssay.IsSizing && titrationAssay.SelectedMeasurement==Common.Enums.MeasurementMode.Fps && !titrationAssay.ElectrodeNrSize.Any())
+            if (titrationAssay.IsSizing && titrationAssay.SelectedMeasurement==Common.Enums.MeasurementMode.StaticMode && !titrationAssay.ElectrodeNrSize.Any())
             {
                 titrationAssay.ElectrodeNrSize.Clear();
                 titrationAssay.Electrode2Size[0] = 2;
@@ -1132,7 +1132,7 @@ namespace Build.Pages.Properties.Titration
         private void MolecularWeightLigand_OnLostFocus(object sender, RoutedEventArgs e)
         {
             var project = MainViewModel.VMProject.ProjectSelection.SelectedAssay;
-            if (project != null && project.Type == Common.Enums.FileType.Titration)
+            if (project != null && project.Type == Common.Enums.FileType.TitrationFile)
             {
                 if (new MolecularWeightData { MolecularWeightWithUnit = ((Telerik.Windows.Controls.RadMaskedTextInput)e.Source).Text }.MolecularWeight >= 0.001)
                 {
@@ -1473,7 +1473,7 @@ namespace Build.Pages.Properties.Titration
             }
             // Leaving Fps saves the current sizing choice and turns sizing off. Returning to Fps
             // restores the saved choice.
-            if (selectedAssay.SelectedMeasurement == Common.Enums.MeasurementMode.Fps)
+            if (selectedAssay.SelectedMeasurement == Common.Enums.MeasurementMode.StaticMode)
             {
                 selectedAssay.IsSizing = selectedAssay.IsSizingOld;
             }

@@ -11,6 +11,13 @@ namespace Build.Pages.Properties.Titration
         public TitrationView()
         {
             InitializeComponent();
+
+            // An assay whose steps have not been opened yet starts on the general information step.
+            var titrationAssay = MainViewModel.VMProject.ProjectSelection?.SelectedTitrationAssay;
+            if (titrationAssay != null && string.IsNullOrEmpty(titrationAssay.SelectedTab))
+            {
+                GeneralInformationButton_OnClick(this, null);
+            }
         }
 
         /// <summary>

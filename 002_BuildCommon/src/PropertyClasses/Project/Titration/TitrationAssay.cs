@@ -1660,6 +1660,74 @@ namespace Build.Common.PropertyClasses.Project.Titration
             }
         }
 
+        private bool _updateKdSliderValues;
+
+        /// <summary>
+        /// True while Kd, Kon and Koff match none of the predefined interactions (custom values);
+        /// the affinity page sets all three together.
+        /// </summary>
+        public bool UpdateKdSliderValues
+        {
+            get { return _updateKdSliderValues; }
+            set
+            {
+                if (_updateKdSliderValues != value)
+                {
+                    _updateKdSliderValues = value;
+                    OnPropertyChanged("UpdateKdSliderValues");
+                }
+            }
+        }
+
+        private bool _updateKonSliderValues;
+
+        public bool UpdateKonSliderValues
+        {
+            get { return _updateKonSliderValues; }
+            set
+            {
+                if (_updateKonSliderValues != value)
+                {
+                    _updateKonSliderValues = value;
+                    OnPropertyChanged("UpdateKonSliderValues");
+                }
+            }
+        }
+
+        private bool _updateKoffSliderValues;
+
+        public bool UpdateKoffSliderValues
+        {
+            get { return _updateKoffSliderValues; }
+            set
+            {
+                if (_updateKoffSliderValues != value)
+                {
+                    _updateKoffSliderValues = value;
+                    OnPropertyChanged("UpdateKoffSliderValues");
+                }
+            }
+        }
+
+        private string _concentrationType = "High";
+
+        /// <summary>
+        /// Where the selected cNL concentration stands among the offered ones: "Low", "Middle" or
+        /// "High" (the default 500 nM is the highest of 100, 200 and 500 nM).
+        /// </summary>
+        public string ConcentrationType
+        {
+            get { return _concentrationType; }
+            set
+            {
+                if (value != _concentrationType)
+                {
+                    _concentrationType = value;
+                    OnPropertyChanged("ConcentrationType");
+                }
+            }
+        }
+
         /// <summary>
         /// Deep copy through BinaryFormatter. Fields marked [NonSerialized] (both simulations and
         /// the optimizer) come back null, so they are rebuilt below before the clone is used. The
