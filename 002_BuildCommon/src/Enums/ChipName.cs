@@ -52,6 +52,12 @@ namespace Build.Common.Enums
         StandardPEG,
         GpArX,
         GpCXL,
-        MPArX
+        MPArX,
+        NTA,
+        NTA_Short,
+        Ab_Capture_Small,
+        Ab_Capture_Medium,
+        Ab_Capture_Large,
+        Ab_Capture_Super
     }
 }

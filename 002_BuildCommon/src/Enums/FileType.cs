@@ -25,6 +25,7 @@ namespace Build.Common.Enums
         Calibration,
         Sweep,
         AssayManager1D,
-        Consistency
+        Consistency,
+        InitialValue
     }
 }
