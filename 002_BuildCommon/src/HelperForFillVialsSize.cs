@@ -1,8 +1,8 @@
-using System;
 using System.Linq;
 using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project;
 using Build.Common.PropertyClasses.Project.Size;
+using Build.Common.PropertyClasses.Project.ValueWithUnitData;
 
 namespace Build.Common
 {
@@ -22,14 +22,15 @@ namespace Build.Common
             selectedSizeAssay.SelectedSampleNumber += 1;
 
             // if MP48chip
-            if (projectSelection.SelectedChip == "MPC-48-1" || projectSelection.SelectedChip == "MPC-48-2" || projectSelection.SelectedChip == "MPC2-48-2")
+            if (projectSelection.SelectedChip.SelectedChipName == Enums.ChipName.MPC481 || projectSelection.SelectedChip.SelectedChipName == Enums.ChipName.MPC482 || projectSelection.SelectedChip.SelectedChipName == Enums.ChipName.MPC2482)
             {
-                if (selectedSizeAssay.SelectedKit == "NTA")
+                if (selectedSizeAssay.SelectedKit == "Capture: His-tag")
                 {
                     selectedSizeAssay.SamplesInSize.Add(new SampleSize
                     {
                         Sample = "His-tagged protein",
-                        Concentration = "100",
+                        Concentration = 100,
+                        ConcentrationEdit = NanoMolar(100),
                         SampleNr = selectedSizeAssay.SelectedSampleNumber,
                         ShowLigandTooltip = false
                     });
@@ -39,7 +40,8 @@ namespace Build.Common
                     selectedSizeAssay.SamplesInSize.Add(new SampleSize
                     {
                         Sample = "Conjugate cNL",
-                        Concentration = "500",
+                        Concentration = 500,
+                        ConcentrationEdit = NanoMolar(500),
                         SampleNr = selectedSizeAssay.SelectedSampleNumber,
                         ShowLigandTooltip = true
                     });
@@ -47,12 +49,13 @@ namespace Build.Common
             }
             else
             {
-                if (selectedSizeAssay.SelectedKit == "NTA")
+                if (selectedSizeAssay.SelectedKit == "Capture: His-tag")
                 {
                     selectedSizeAssay.SamplesInSize.Add(new SampleSize
                     {
                         Sample = "His-tagged protein",
-                        Concentration = "50",
+                        Concentration = 50,
+                        ConcentrationEdit = NanoMolar(50),
                         SampleNr = selectedSizeAssay.SelectedSampleNumber,
                         ShowLigandTooltip = false
                     });
@@ -62,7 +65,8 @@ namespace Build.Common
                     selectedSizeAssay.SamplesInSize.Add(new SampleSize
                     {
                         Sample = "Conjugate cNL",
-                        Concentration = "50",
+                        Concentration = 50,
+                        ConcentrationEdit = NanoMolar(50),
                         SampleNr = selectedSizeAssay.SelectedSampleNumber,
                         ShowLigandTooltip = true
                     });
@@ -74,12 +78,12 @@ namespace Build.Common
             // the fixed dead volume of 15: for NTA, 95 + 15 = 110, and otherwise 25 + 15 = 40.
             var vialParameterItem = new VialParametersItem(selectedSizeAssay)
             {
-                Concentration = (Convert.ToDouble(selectedSizeAssay.SamplesInSize.Last().Concentration) * 1e-9).ToString("0.00E+00"),
+                Concentration = (selectedSizeAssay.SamplesInSize.Last().Concentration * 1e-9).ToString("0.00E+00"),
                 SelectedType = Enums.VialType.Ligand,
                 Sample = selectedSizeAssay.SamplesInSize.Last().Sample,
                 Aos = "0.0E+00",
-                Volume = selectedSizeAssay.SelectedKit == "NTA" ? "110" : "40",
-                VolumeWithoutDeadVolume = selectedSizeAssay.SelectedKit == "NTA" ? "95" : "25",
+                Volume = selectedSizeAssay.SelectedKit == "Capture: His-tag" ? "110" : "40",
+                VolumeWithoutDeadVolume = selectedSizeAssay.SelectedKit == "Capture: His-tag" ? "95" : "25",
                 DeadVolume = "15",
                 DeleteActive = false,
                 Mass = "0.0E+00",
@@ -87,7 +91,7 @@ namespace Build.Common
                 Vial = isAutosampler48 ? "small" : "",
                 Inset = isAutosampler48 ? "small" : "",
                 SampleNr = selectedSizeAssay.SelectedSampleNumber,
-                ShowLigandTooltip = selectedSizeAssay.SelectedKit == "Covalent"
+                ShowLigandTooltip = selectedSizeAssay.SelectedKit == "Conjugate Hybridization"
             };
             selectedAssay.VialParameters.Add(vialParameterItem);
     
@@ -100,7 +104,7 @@ namespace Build.Common
         public static void UpdateVialsAfterSelectedKitChanged(Assay selectedAssay, SizeAssay selectedSizeAssay, bool isAutosampler48, ProjectContainer selectedProject)
         {
             var viallist = selectedAssay.VialParameters;
-            if (selectedSizeAssay.SelectedKit == "Covalent")
+            if (selectedSizeAssay.SelectedKit == "Conjugate Hybridization")
             {
                 // Removing a missing item passes null to Remove and leaves the list unchanged, so
                 // this step also works when the EDTA and Loading vials are absent.
@@ -118,16 +122,18 @@ namespace Build.Common
                 // if MP48chip
                 for (int i = 0; i < selectedSizeAssay.SamplesInSize.Count; i++)
                 {
-                    if (selectedProject.SelectedChip == "MPC-48-1" || selectedProject.SelectedChip == "MPC-48-2" || selectedProject.SelectedChip == "MPC2-48-2")
+                    if (selectedProject.SelectedChip.SelectedChipName == Enums.ChipName.MPC481 || selectedProject.SelectedChip.SelectedChipName == Enums.ChipName.MPC482 || selectedProject.SelectedChip.SelectedChipName == Enums.ChipName.MPC2482)
                     {
-                        selectedSizeAssay.SamplesInSize[i].Concentration = "500";
+                        selectedSizeAssay.SamplesInSize[i].Concentration = 500;
+                        selectedSizeAssay.SamplesInSize[i].ConcentrationEdit = NanoMolar(500);
                         // The index assumes sample i sits at vial 1 + i. If the sample and vial
                         // lists differ in length, this throws.
                         selectedSizeAssay.VialParameters[1 + i].Concentration = "5.00E-7";
                     }
                     else
                     {
-                        selectedSizeAssay.SamplesInSize[i].Concentration = "50";
+                        selectedSizeAssay.SamplesInSize[i].Concentration = 50;
+                        selectedSizeAssay.SamplesInSize[i].ConcentrationEdit = NanoMolar(50);
                         selectedSizeAssay.VialParameters[1 + i].Concentration = "5.00E-8";
                     }
 
@@ -141,7 +147,7 @@ namespace Build.Common
                     selectedSizeAssay.VialParameters[1 + i].ShowLigandTooltip = true;
                 }
             }
-            else if (selectedSizeAssay.SelectedKit == "NTA")
+            else if (selectedSizeAssay.SelectedKit == "Capture: His-tag")
             {
                 // EDTA and Loading are inserted straight after the reagent vial, so sample vials
                 // start at index 3 for NTA. Calling this twice for NTA inserts them again. Their
@@ -188,14 +194,16 @@ namespace Build.Common
                 // if MP48chip
                 for (var i = 0; i < selectedSizeAssay.SamplesInSize.Count; i++)
                 {
-                    if (selectedProject.SelectedChip == "MPC-48-1" || selectedProject.SelectedChip == "MPC-48-2" || selectedProject.SelectedChip == "MPC2-48-2")
+                    if (selectedProject.SelectedChip.SelectedChipName == Enums.ChipName.MPC481 || selectedProject.SelectedChip.SelectedChipName == Enums.ChipName.MPC482 || selectedProject.SelectedChip.SelectedChipName == Enums.ChipName.MPC2482)
                     {
-                        selectedSizeAssay.SamplesInSize[i].Concentration = "100";
+                        selectedSizeAssay.SamplesInSize[i].Concentration = 100;
+                        selectedSizeAssay.SamplesInSize[i].ConcentrationEdit = NanoMolar(100);
                         selectedSizeAssay.VialParameters[3+i].Concentration = "1.00E-07";
                     }
                     else
                     {
-                        selectedSizeAssay.SamplesInSize[i].Concentration = "50";
+                        selectedSizeAssay.SamplesInSize[i].Concentration = 50;
+                        selectedSizeAssay.SamplesInSize[i].ConcentrationEdit = NanoMolar(50);
                         selectedSizeAssay.VialParameters[3+i].Concentration = "5.00E-8";
                     }
                    
@@ -229,10 +237,19 @@ namespace Build.Common
                 // Total volume equals the volume without dead volume plus the dead volume. With
                 // the 48 sampler, 25 + 5 = 30 or 95 + 5 = 100; otherwise 25 + 10 = 35 or 95 + 10 =
                 // 105.
-                vialsWithSampleName.Volume = selectedSizeAssay.SelectedKit != "NTA" ? (isAutosampler48 ? "30" : "35") : (isAutosampler48 ? "100" : "105");
-                vialsWithSampleName.VolumeWithoutDeadVolume = selectedSizeAssay.SelectedKit != "NTA" ? "25" : "95";
+                vialsWithSampleName.Volume = selectedSizeAssay.SelectedKit != "Capture: His-tag" ? (isAutosampler48 ? "30" : "35") : (isAutosampler48 ? "100" : "105");
+                vialsWithSampleName.VolumeWithoutDeadVolume = selectedSizeAssay.SelectedKit != "Capture: His-tag" ? "25" : "95";
                 vialsWithSampleName.DeadVolume = isAutosampler48 ? "5" : "10";
             }
+        }
+
+        /// <summary>
+        /// The edited concentration that goes with a sample's concentration in nM, so that the two
+        /// stay in step.
+        /// </summary>
+        private static ConcentrationData NanoMolar(double concentration)
+        {
+            return new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = concentration.ToString(System.Globalization.CultureInfo.InvariantCulture) + " nM" };
         }
     }
 }

@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Build.Common.Enums;
 using Build.Common.PropertyClasses;
 using Build.ViewModel;
 
@@ -61,6 +62,8 @@ namespace Build.Pages
                 // K: kinetic sizing
 
                 // L: conjugate sizing
+                case FileType.SizingFile:
+                    return new Properties.ConjugateSizing.SizeView();
 
                 // M: thermal melting
 

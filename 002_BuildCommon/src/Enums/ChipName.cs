@@ -33,6 +33,16 @@ namespace Build.Common.Enums
         SA4Plus,
         NiNtaChip,
         LnlbChipCovalent,
-        FippChipCovalent
+        FippChipCovalent,
+        CAP,
+        ProteinA,
+        ProteinG,
+        ProteinL,
+        NTA,
+        SA,
+        Au,
+        NeutrAv,
+        Sample_A,
+        Sample_B
     }
 }

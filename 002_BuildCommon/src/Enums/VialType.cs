@@ -28,6 +28,20 @@ namespace Build.Common.Enums
         Injection,
         Dilution,
         Wash,
-        User
+        User,
+        Regular,
+        Biomolecule,
+        Residual,
+        Clean,
+        Table,
+        HSBuffer,
+        Biomolecule2,
+        Conjugate,
+        Sample,
+        Sizing,
+        Pos,
+        Neg,
+        FreeDye,
+        NTC
     }
 }

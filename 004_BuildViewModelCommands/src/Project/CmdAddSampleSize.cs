@@ -44,7 +44,7 @@ namespace Build.ViewModel.Commands.Project
             if ((MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateCoupling16Plus ||
                 MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateLNTA16 ||
                 MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateCoupling4Plus) &&
-                (sizeassy.SelectedKit == "His-tag Capture"))
+                (sizeassy.SelectedKit == "Capture: His-tag"))
             {
                 // With the His-tag Capture kit the sample is always a His-tagged protein at 100,
                 // whatever the chip's default ligand.
@@ -54,7 +54,7 @@ namespace Build.ViewModel.Commands.Project
             else if ((MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateCoupling16Plus ||
                 MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateLNTA16 ||
                 MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateCoupling4Plus) &&
-                (sizeassy.SelectedKit != "His-tag Capture"))
+                (sizeassy.SelectedKit != "Capture: His-tag"))
             {
                 // 16- and 4-channel plate chips default to 500 with the chip ligand; the 48 family
                 // below defaults to 50.
@@ -64,7 +64,7 @@ namespace Build.ViewModel.Commands.Project
             else if ((MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.LNTA4Plus ||
                 MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateCoupling48 ||
                 MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateLNTA48) &&
-                (sizeassy.SelectedKit == "His-tag Capture"))
+                (sizeassy.SelectedKit == "Capture: His-tag"))
             {
                 sizeassy.SamplesInSize.Add(new SampleSize { Sample = "His-tagged protein", ConcentrationEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "100 nM" }, Concentration = 100, SampleNr = sizeassy.SelectedSampleNumber, ShowLigandTooltip = false });
 
@@ -72,7 +72,7 @@ namespace Build.ViewModel.Commands.Project
             else if ((MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.LNTA4Plus ||
                 MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateCoupling48 ||
                 MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateLNTA48) &&
-                (sizeassy.SelectedKit != "His-tag Capture"))
+                (sizeassy.SelectedKit != "Capture: His-tag"))
             {
                 sizeassy.SamplesInSize.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand, ConcentrationEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "50 nM" }, Concentration = 50, SampleNr = sizeassy.SelectedSampleNumber, ShowLigandTooltip = true });
 
@@ -96,10 +96,10 @@ namespace Build.ViewModel.Commands.Project
             AssaySample sampleToInsert = new AssaySample()
             {
                 Name = sizeassy.SamplesInSize.Last().Sample,
-                Sample = new List<Ingredient>() { new Ingredient() { Concentration = Convert.ToDouble(sizeassy.SamplesInSize.Last().ConcentrationEdit) * 1E-9 /*Assay Concentration, not final Sample Concentration (1:1 coupling)*/, MolecularWeight = 20.0 } },
+                Sample = new List<Ingredient>() { new Ingredient() { Concentration = sizeassy.SamplesInSize.Last().ConcentrationEdit.Concentration * 1E-9 /*Assay Concentration, not final Sample Concentration (1:1 coupling)*/, MolecularWeight = 20.0 } },
                 Solution = GlobalParameters.RunningBuffer,
                 SourceAssay = selectedAssay,
-                Type = sizeassy.SelectedKit == "His-tag Capture" ? DefinedParameters.SampleTypeList[7] : DefinedParameters.SampleTypeList[3]
+                Type = sizeassy.SelectedKit == "Capture: His-tag" ? DefinedParameters.SampleTypeList[7] : DefinedParameters.SampleTypeList[3]
             };
             SampleCollection.Add(sampleToInsert);
         }

@@ -73,7 +73,7 @@ namespace Build.ViewModel.Commands.Project
                         {
                             new Ingredient
                             {
-                                Concentration = Convert.ToDouble(assay.SamplesInSize[i].ConcentrationEdit) * 1E-9,
+                                Concentration = assay.SamplesInSize[i].ConcentrationEdit.Concentration * 1E-9,
                                 MolecularWeight = 20
                             }
                         },
@@ -85,7 +85,7 @@ namespace Build.ViewModel.Commands.Project
                     assay.SamplesInSize[i].ShowLigandTooltip = true;
                 }
             }
-            else if (assay.SelectedKit == "His-tag Capture")
+            else if (assay.SelectedKit == "Capture: His-tag")
             {
                 for (int i = 0; i < assay.SamplesInSize.Count; i++)
                 {
@@ -103,7 +103,7 @@ namespace Build.ViewModel.Commands.Project
                         {
                             new Ingredient
                             {
-                                Concentration = Convert.ToDouble(assay.SamplesInSize[i].ConcentrationEdit) * 1E-9,
+                                Concentration = assay.SamplesInSize[i].ConcentrationEdit.Concentration * 1E-9,
                                 MolecularWeight = 20
                             }
                         },

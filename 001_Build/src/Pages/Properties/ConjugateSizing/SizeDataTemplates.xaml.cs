@@ -325,7 +325,7 @@ namespace Build.Pages.Properties.ConjugateSizing
             {
                 var vSelectedAssay = MainViewModel.VMProject.ProjectSelection.SelectedAssay;
                 // Edits are only applied while the selected assay is a conjugate-sizing assay.
-                if (vSelectedAssay.Type == FileType.ConjugateSizing)
+                if (vSelectedAssay.Type == FileType.SizingFile)
                 {
                     var checkMinimalValue =
                         new MolecularWeightData { MolecularWeightWithUnit = ((RadMaskedTextInput)(e.Source)).Text };

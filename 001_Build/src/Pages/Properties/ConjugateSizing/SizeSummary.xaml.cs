@@ -5,8 +5,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Build.Common;
+using Build.Common.Enums;
 using Build.Common.PropertyClasses;
-using Build.Common.PropertyClasses.Project;
 using Build.ViewModel;
 using FirstFloor.ModernUI.Windows.Controls;
 using Telerik.Windows.Controls;
@@ -508,7 +508,7 @@ namespace Build.Pages.Properties.ConjugateSizing
         /// </summary>
         private void Next_Button_Clicked(object sender, RoutedEventArgs e)
         {
-            if (MainViewModel.VMProject.ProjectSelection.SelectedAssay.SelectedMainTab == "Properties" && MainViewModel.VMProject.ProjectSelection.SelectedAssay.Type != Enums.FileType.Concentration)
+            if (MainViewModel.VMProject.ProjectSelection.SelectedAssay.SelectedMainTab == "Properties" && MainViewModel.VMProject.ProjectSelection.SelectedAssay.Type != FileType.Concentration)
             {
                 //Go To Autosampler
                 if (MainViewModel.VMProject.CmdGoToAutosampler.CanExecute(MainViewModel.VMProject.ProjectSelection.AssayCollection))
@@ -599,8 +599,8 @@ namespace Build.Pages.Properties.ConjugateSizing
             //hide kit have
             var assay = MainViewModel.VMProject.ProjectSelection.SizeAssayCollection.First(x => x.Name == MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name);
             // ReSharper disable once ConvertIfStatementToConditional
-            if (MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == Enums.ChipName.Sample_A ||
-                MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == Enums.ChipName.Sample_B)
+            if (MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.Sample_A ||
+                MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.Sample_B)
             {
                 assay.KitCollection = new System.Collections.ObjectModel.ObservableCollection<string> { "Conjugate Hybridization" };
             }
