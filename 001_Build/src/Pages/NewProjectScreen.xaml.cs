@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Build.Common.Enums;
 using Build.Common.PropertyClasses;
+using Build.Common.PropertyClasses.Project.Size;
 using Build.ViewModel;
 
 namespace Build.Pages
@@ -63,6 +64,8 @@ namespace Build.Pages
 
                 // L: conjugate sizing
                 case FileType.SizingFile:
+                    // The size pages edit the project's selected size assay.
+                    MainViewModel.VMProject.ProjectSelection.SelectedSizeAssay = (SizeAssay)assay;
                     return new Properties.ConjugateSizing.SizeView();
 
                 // M: thermal melting
