@@ -58,6 +58,15 @@ namespace Build.Common.Enums
         Ab_Capture_Small,
         Ab_Capture_Medium,
         Ab_Capture_Large,
-        Ab_Capture_Super
+        Ab_Capture_Super,
+        CAP,
+        ProteinA,
+        ProteinG,
+        ProteinL,
+        SA,
+        Au,
+        NeutrAv,
+        Sample_A,
+        Sample_B
     }
 }

@@ -26,6 +26,7 @@ namespace Build.Common.Enums
         Sweep,
         AssayManager1D,
         Consistency,
-        InitialValue
+        InitialValue,
+        Concentration
     }
 }

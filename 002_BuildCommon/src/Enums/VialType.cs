@@ -34,6 +34,19 @@ namespace Build.Common.Enums
         Instrument,
         LigandMix,
         TitrantMix,
-        Unknown
+        Unknown,
+        Regular,
+        Biomolecule,
+        Residual,
+        Clean,
+        Table,
+        HSBuffer,
+        Biomolecule2,
+        Conjugate,
+        Sizing,
+        Pos,
+        Neg,
+        FreeDye,
+        NTC
     }
 }
