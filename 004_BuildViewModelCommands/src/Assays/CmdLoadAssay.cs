@@ -11,6 +11,7 @@ using Build.Common.PropertyClasses.Project.ValueWithUnitData;
 using Build.Common.PropertyClasses.Project.Channel;
 using Build.Common.PropertyClasses.Project.KineticSizing;
 using Build.Common.PropertyClasses.Project.Passivation;
+using Build.Common.PropertyClasses.Project.Regeneration;
 using Build.Common.PropertyClasses.Project.Size;
 using Build.Common.PropertyClasses.Project.Temperature;
 using Build.Common.PropertyClasses.Project.Titration;
@@ -986,6 +987,15 @@ namespace Build.ViewModel.Commands.Assays
                     MainViewModel.VMProject.ProjectSelection.SelectedWashAssay = wAssay;
                     MainViewModel.VMProject.ProjectSelection.AssayCollection.Add(wAssay);
                     MainViewModel.VMProject.ProjectSelection.SelectedAssay = wAssay;
+                    break;
+
+                case FileType.RegenerationFile:
+                    var regenerationAssay = (RegenerationAssay) ((RegenerationAssay) parameter).Clone();
+                    regenerationAssay.Name = HelperForAssayName.GenerateNameNumberIfAlreadyExists(commonAssay.Name);
+
+                    MainViewModel.VMProject.ProjectSelection.SelectedRegenerationAssay = regenerationAssay;
+                    MainViewModel.VMProject.ProjectSelection.AssayCollection.Add(regenerationAssay);
+                    MainViewModel.VMProject.ProjectSelection.SelectedAssay = regenerationAssay;
                     break;
 
                 case FileType.VentFile:

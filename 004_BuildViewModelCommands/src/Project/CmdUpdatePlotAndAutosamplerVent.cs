@@ -38,13 +38,13 @@ namespace Build.ViewModel.Commands.Project
             if (assay.IsResetSurface)
             {
                 AssaySample regenerationSolution = GetRegenerationVialItem(
-                MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.SizingFile));
+                MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.Common));
                 // Sample type id 1 marks a regeneration vial, so the vial is added only when none
-                // is there yet, keeping one at most; First throws if the project holds no size
-                // assay.
-                if (MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.SizingFile).SampleList.All(x => x.Type.Id != 1))
+                // is there yet, keeping one at most. Like the other shared vials it belongs to the
+                // project's Common assay.
+                if (MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.Common).SampleList.All(x => x.Type.Id != 1))
                 {
-                    MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.SizingFile).SampleList.Add(regenerationSolution);
+                    MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.Common).SampleList.Add(regenerationSolution);
 
                 }
             }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 using Build.Common.Device;
@@ -116,6 +117,7 @@ namespace Build.Common.PropertyClasses.Project
             _creationDate = DateTime.Now;
             _selected96Plate = WellType.PcrPlate;
             _assayCollection = new ObservableCollection<Assay>();
+            _assayCollection.CollectionChanged += OnAssayCollectionChanged;
             _kineticAssayCollection = new ObservableCollection<KineticAssay>();
             _kineticSizingAssayCollection = new ObservableCollection<KineticSizingAssay>();
             _sizeAssayCollection = new ObservableCollection<SizeAssay>();
@@ -340,9 +342,33 @@ namespace Build.Common.PropertyClasses.Project
             {
                 if (value != _assayCollection)
                 {
+                    _assayCollection.CollectionChanged -= OnAssayCollectionChanged;
                     _assayCollection = value;
+                    _assayCollection.CollectionChanged += OnAssayCollectionChanged;
+                    foreach (var assay in _assayCollection)
+                    {
+                        assay.Project = this;
+                    }
+
                     OnPropertyChanged("AssayCollection");
                 }
+            }
+        }
+
+        /// <summary>
+        /// An assay added to the project belongs to it: the assays build their scripts and plots
+        /// with their project's device and settings.
+        /// </summary>
+        private void OnAssayCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (e.NewItems == null)
+            {
+                return;
+            }
+
+            foreach (Assay assay in e.NewItems)
+            {
+                assay.Project = this;
             }
         }
 
