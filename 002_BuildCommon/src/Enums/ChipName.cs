@@ -33,6 +33,24 @@ namespace Build.Common.Enums
         SA4Plus,
         NiNtaChip,
         LnlbChipCovalent,
-        FippChipCovalent
+        FippChipCovalent,
+        C2,
+        C3,
+        C4,
+        C5,
+        D2,
+        D3,
+        D4,
+        D5,
+        PRO_EA,
+        PRO_KB,
+        PRO_M2,
+        PRO_CJ,
+        SCREEN_N,
+        SCREEN_HP,
+        SCREEN_EA,
+        XT8,
+        SensorChipEastNano,
+        SensorChipNorthNano
     }
 }

@@ -20,6 +20,7 @@ namespace Build.Common.Enums
         Folder,
         KdOnOff,
         Common,
-        Water
+        Water,
+        CaptureParametersProject
     }
 }

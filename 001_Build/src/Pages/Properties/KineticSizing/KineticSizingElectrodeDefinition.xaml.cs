@@ -1337,7 +1337,7 @@ namespace Build.Pages.Properties.KineticSizing
 
             var selectedAssay = MainViewModel.VMProject.ProjectSelection.SelectedAssay;
 
-            if (selectedAssay != null && selectedAssay.Type == FileType.KineticSizingAssay)
+            if (selectedAssay != null && selectedAssay.Type == FileType.KineticSizingFile)
             {
                 var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection.First(x => x.Name == selectedAssay.Name);
                 HelperForRunTime.GetRunTimeKinetics(selectedKineticSizingAssay, MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
@@ -1345,12 +1345,12 @@ namespace Build.Pages.Properties.KineticSizing
                 // For a "Sandwich assay" kit the run time of the assay directly before it in
                 // AssayCollection is also recomputed. That works only if the previous assay is a
                 // kinetic sizing assay.
-                if (selectedAssay.Type == FileType.KineticSizingAssay && MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection.First(x => x.Name == selectedAssay.Name).SelectedKit == "Sandwich assay")
+                if (selectedAssay.Type == FileType.KineticSizingFile && MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection.First(x => x.Name == selectedAssay.Name).SelectedKit == "Sandwich assay")
                 {
                     var assayIndex = MainViewModel.VMProject.ProjectSelection.AssayCollection.IndexOf(selectedAssay);
                     var previousAssay = MainViewModel.VMProject.ProjectSelection.AssayCollection[assayIndex - 1];
                     
-                    if (previousAssay.Type == FileType.KineticSizingAssay)
+                    if (previousAssay.Type == FileType.KineticSizingFile)
                     {
                         var previousSelectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection.First(x => x.Name == previousAssay.Name);
                         HelperForRunTime.GetRunTimeKinetics(previousSelectedKineticSizingAssay, MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);

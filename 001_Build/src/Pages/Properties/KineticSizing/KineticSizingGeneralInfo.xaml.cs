@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Build.Common;
 using Build.Common.Enums;
+using Build.Common.PropertyClasses.Project.ValueWithUnitData;
 using Build.ViewModel;
 using FirstFloor.ModernUI.Windows.Controls;
 using Key = System.Windows.Input.Key;
@@ -19,7 +20,7 @@ namespace Build.Pages.Properties.KineticSizing
         /// Temperature selected when the drop-down opened. It is restored if the drop-down closes
         /// with no text.
         /// </summary>
-        private string _oldTemperature;
+        private TemperatureData _oldTemperature;
 
         public KineticSizingGeneralInfo()
         {
@@ -55,9 +56,9 @@ namespace Build.Pages.Properties.KineticSizing
             var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay;
             var selectedAssay = MainViewModel.VMProject.ProjectSelection.SelectedAssay;
 
-            // Only FRSKinX assays carry this molecular-weight-to-stock link; every other assay
+            // Only kinetic sizing assays carry this molecular-weight-to-stock link; every other assay
             // type is ignored here.
-            if (selectedAssay == null || selectedAssay.Type != FileType.FRSKinX)
+            if (selectedAssay == null || selectedAssay.Type != FileType.KineticSizingFile)
                 return;
 
             double d;
@@ -108,7 +109,7 @@ namespace Build.Pages.Properties.KineticSizing
             var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay;
             var selectedAssay = MainViewModel.VMProject.ProjectSelection.SelectedAssay;
 
-            if (selectedAssay == null || selectedAssay.Type != FileType.FRSKinX)
+            if (selectedAssay == null || selectedAssay.Type != FileType.KineticSizingFile)
                 return;
 
             if (!string.IsNullOrEmpty(((TextBox) e.Source).Text))
@@ -182,10 +183,11 @@ namespace Build.Pages.Properties.KineticSizing
                         TemperatureComboBox.Text = "50";
 
                     //User added number into combobox. Add it to the temperatureCollection
+                    var typedTemperature = new TemperatureData { TemperatureWithUnit = TemperatureComboBox.Text };
                     MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.TemperatureCollection.Add(
-                        TemperatureComboBox.Text);
+                        typedTemperature);
                     MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedTemperature =
-                        TemperatureComboBox.Text;
+                        typedTemperature;
                 }
                 else
                 {
@@ -194,11 +196,10 @@ namespace Build.Pages.Properties.KineticSizing
                     TemperatureComboBox.Text = "25";
                 }
 
-                double t;
                 // Proximity Sensing ("Yes") at any temperature other than 25 needs extra
                 // association and dissociation buffer. Setting both flags before AddBuffer lets
                 // the plots and vial filling include it.
-                if (double.TryParse(MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedTemperature, out t) && MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedFPS == "Yes" && t != 25)
+                if (MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedTemperature != null && MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedTemperature.Temperature != 25 && MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedFPS == "Yes")
                 {
                     MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.AddExtraBufferAssociation = true;
                     MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.AddExtraBufferDissociation = true;
@@ -221,13 +222,13 @@ namespace Build.Pages.Properties.KineticSizing
             // added to the collection are discarded at this point.
             MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.TemperatureCollection.Clear();
 
-            MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.TemperatureCollection.Add("10");
-            MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.TemperatureCollection.Add("20");
-            MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.TemperatureCollection.Add("25");
-            MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.TemperatureCollection.Add("30");
-            MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.TemperatureCollection.Add("37");
-            MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.TemperatureCollection.Add("40");
-            MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.TemperatureCollection.Add("50");
+            MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.TemperatureCollection.Add(new TemperatureData { TemperatureWithUnit = "10" });
+            MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.TemperatureCollection.Add(new TemperatureData { TemperatureWithUnit = "20" });
+            MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.TemperatureCollection.Add(new TemperatureData { TemperatureWithUnit = "25" });
+            MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.TemperatureCollection.Add(new TemperatureData { TemperatureWithUnit = "30" });
+            MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.TemperatureCollection.Add(new TemperatureData { TemperatureWithUnit = "37" });
+            MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.TemperatureCollection.Add(new TemperatureData { TemperatureWithUnit = "40" });
+            MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.TemperatureCollection.Add(new TemperatureData { TemperatureWithUnit = "50" });
         }
 
         private void TemperatureComboBox_OnDropDownClosed(object sender, EventArgs e)
@@ -268,20 +269,21 @@ namespace Build.Pages.Properties.KineticSizing
             {
                 // A typed value that is not in the presets is added to the list first, so
                 // SelectedItem can point at it.
+                var typedTemperature = new TemperatureData { TemperatureWithUnit = TemperatureComboBox.Text };
                 if (
-                    !MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.TemperatureCollection.Contains(
-                        TemperatureComboBox.Text))
+                    MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.TemperatureCollection.All(
+                        x => x.TemperatureWithUnit != typedTemperature.TemperatureWithUnit))
                 {
                     MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.TemperatureCollection.Add(
-                        TemperatureComboBox.Text);
+                        typedTemperature);
                 }
 
                 MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedTemperature =
-                    TemperatureComboBox.Text;
+                    MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.TemperatureCollection.First(
+                        x => x.TemperatureWithUnit == typedTemperature.TemperatureWithUnit);
             }
 
-            double t;
-            if (double.TryParse(MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedTemperature, out t) && MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedFPS == "Yes" && t != 25)
+            if (MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedTemperature != null && MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedTemperature.Temperature != 25 && MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedFPS == "Yes")
             {
                 MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.AddExtraBufferAssociation = true;
                 MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.AddExtraBufferDissociation = true;
@@ -323,18 +325,18 @@ namespace Build.Pages.Properties.KineticSizing
                             TemperatureComboBox.Text = "50";
 
                         //User added number into combobox. Add it to the temperatureCollection
+                        var typedTemperature = new TemperatureData { TemperatureWithUnit = TemperatureComboBox.Text };
                         MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.TemperatureCollection.Add(
-                            TemperatureComboBox.Text);
+                            typedTemperature);
                         MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedTemperature =
-                            TemperatureComboBox.Text;
+                            typedTemperature;
                     }
                     else
                     {
                         TemperatureComboBox.Text = "25";
                     }
 
-                    double t;
-                    if (double.TryParse(MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedTemperature, out t) && MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedFPS == "Yes" && t != 25)
+                    if (MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedTemperature != null && MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedTemperature.Temperature != 25 && MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedFPS == "Yes")
                     {
                         MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.AddExtraBufferAssociation = true;
                         MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.AddExtraBufferDissociation = true;
@@ -356,10 +358,10 @@ namespace Build.Pages.Properties.KineticSizing
 
             var assay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay;
 
-            // Ligand concentrations are held as strings, so they are sorted numerically here. The
+            // Ligand concentrations are held in M, so they are taken in nM and sorted here. The
             // lowest maps to "Low", the second to "Middle" and the third to "High". A selection
             // that matches none of these leaves ConcentrationType unchanged.
-            var values = assay.ConcentrationLigandCollection.OrderBy(Convert.ToDouble).ToList();
+            var values = assay.ConcentrationLigandCollection.Select(x => Math.Round(x.Concentration * 1e9, 6)).OrderBy(x => x).ToList();
             if (assay.SelectedConcentrationLigand == values[0])
             {
                 assay.ConcentrationType = "Low";
@@ -414,13 +416,13 @@ namespace Build.Pages.Properties.KineticSizing
 
             // Only these 48-position chips get kit-dependent ligand tooltips and default ligand
             // names.
-            if (MainViewModel.VMProject.ProjectSelection.SelectedChip == "MPC-48-1" || MainViewModel.VMProject.ProjectSelection.SelectedChip == "MPC-48-2" || MainViewModel.VMProject.ProjectSelection.SelectedChip == "MPC2-48-2")
+            if (MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.MPC481 || MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.MPC482 || MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.MPC2482)
             {
                 if (selectedKineticSizingAssay.SelectedKit == "Covalent, e.g. amine-coupling, DNA binders")
                 {
-                    // The tooltip is set on the last Pellet8Ch vial only.
-                    if (MainViewModel.VMProject.ProjectSelection.SelectedAssay.VialParameters.Any(x => x.SelectedType == VialType.Pellet8Ch))
-                        MainViewModel.VMProject.ProjectSelection.SelectedAssay.VialParameters.Last(x => x.SelectedType == VialType.Pellet8Ch).ShowLigandTooltip = true;
+                    // The tooltip is set on the last ligand vial only.
+                    if (MainViewModel.VMProject.ProjectSelection.SelectedAssay.VialParameters.Any(x => x.SelectedType == VialType.Ligand))
+                        MainViewModel.VMProject.ProjectSelection.SelectedAssay.VialParameters.Last(x => x.SelectedType == VialType.Ligand).ShowLigandTooltip = true;
 
                     // A default ligand name is swapped only when it still holds the other kit's
                     // default, so a name the user typed is kept.
@@ -429,8 +431,8 @@ namespace Build.Pages.Properties.KineticSizing
                 }
                 else if (selectedKineticSizingAssay.SelectedKit == "Ni-NTA for His-tagged proteins")
                 {
-                    if (MainViewModel.VMProject.ProjectSelection.SelectedAssay.VialParameters.Any(x => x.SelectedType == VialType.Pellet8Ch))
-                        MainViewModel.VMProject.ProjectSelection.SelectedAssay.VialParameters.Last(x => x.SelectedType == VialType.Pellet8Ch).ShowLigandTooltip = false;
+                    if (MainViewModel.VMProject.ProjectSelection.SelectedAssay.VialParameters.Any(x => x.SelectedType == VialType.Ligand))
+                        MainViewModel.VMProject.ProjectSelection.SelectedAssay.VialParameters.Last(x => x.SelectedType == VialType.Ligand).ShowLigandTooltip = false;
 
                     if (selectedKineticSizingAssay.LigandSampleName == "Conjugate cNL")
                         selectedKineticSizingAssay.LigandSampleName = "His-tagged protein";
@@ -581,8 +583,7 @@ namespace Build.Pages.Properties.KineticSizing
             // AddBuffer, so calculations inside AddBuffer still see the previous mode value.
             selectedKineticSizingAssay.IsSizing = false;
 
-            double t;
-            if (double.TryParse(MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedTemperature, out t) && t != 25)
+            if (MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedTemperature != null && MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedTemperature.Temperature != 25)
             {
                 MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.AddExtraBufferAssociation = true;
                 MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.AddExtraBufferDissociation = true;

@@ -173,7 +173,7 @@ namespace Build.Pages.Properties.KineticSizing
             // Only kinetic sizing assays record an undo entry here. The previous value is taken as
             // the negation of the current flag, which assumes the checkbox toggles a bool exactly
             // once per event.
-            if (ldeas.Type == FileType.KineticSizingAssayProject)
+            if (ldeas.Type == FileType.KineticSizingFile)
             {
                 MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
                 MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay, "IsRegenerate", MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.IsRegenerate.ToString(), "bool", (!MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.IsRegenerate).ToString());
@@ -234,7 +234,7 @@ namespace Build.Pages.Properties.KineticSizing
 
             // High-resolution measurement at any temperature other than 25 °C forces extra buffer
             // for both association and dissociation.
-            if ((MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedMeasurement == MeasurementMode.HighRes) && MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedTemperature.Temperature != 25)
+            if ((MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedMeasurement == MeasurementMode.StaticMode) && MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedTemperature.Temperature != 25)
             {
                 MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.AddExtraBufferAssociation = true;
                 MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.AddExtraBufferDissociation = true;

@@ -212,7 +212,7 @@ namespace Build.Pages.Properties.KineticSizing
             }
 
             var selAssay = MainViewModel.VMProject.ProjectSelection.SelectedAssay;
-            if (selAssay != null && selAssay.Type == FileType.KineticsSizingAssay)
+            if (selAssay != null && selAssay.Type == FileType.KineticSizingFile)
             {
 
                 var molecularWeightTest = new MolecularWeightData { MolecularWeightWithUnit = (e.Source as RadMaskedTextInput).Text };

@@ -168,7 +168,7 @@ namespace Build.Pages.Properties.KineticSizing
             }
             // Keys are swallowed when the helper check returns true, and also whenever the text is
             // already longer than 4 characters. From that length on, Return is swallowed as well.
-            if (e.CheckCharIsValidForTemperatureField() || (((RadComboBox)e.Source).Text != null && ((RadComboBox)e.Source).Text.Count() > 4))
+            if (HelperForCheckUserInput.CheckCharIsValidForTemperatureField(e) || (((RadComboBox)e.Source).Text != null && ((RadComboBox)e.Source).Text.Count() > 4))
             {
                 e.Handled = true;
                 return;
@@ -255,7 +255,7 @@ namespace Build.Pages.Properties.KineticSizing
         private void MolecularWeightLigand_OnLostFocus(object sender, RoutedEventArgs e)
         {
             var o = MainViewModel.VMProject.ProjectSelection.SelectedAssay;
-            if (o?.Type != FileType.KineticSizing)
+            if (o?.Type != FileType.KineticSizingFile)
             {
                 return;
             }

@@ -147,7 +147,7 @@ namespace Build.Pages.Properties.KineticSizing
 
             // Equilibrium-based measurement away from 25 °C forces extra buffer on association and
             // dissociation before the buffer is added.
-            if (kineticSizingAssay.SelectedMeasurement == MeasurementMode.EquilibriumBased && MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedTemperature.Temperature != 25)
+            if (kineticSizingAssay.SelectedMeasurement == MeasurementMode.StaticMode && MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedTemperature.Temperature != 25)
             {
                 ((SandwichableAssay)MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay).AddExtraBufferAssociation = true;
                 MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.AddExtraBufferDissociation = true;
@@ -159,7 +159,7 @@ namespace Build.Pages.Properties.KineticSizing
 
             // Switching to dynamic measurement turns dynamic mode on; other modes leave the flag
             // as it is.
-            if (kineticSizingAssay.SelectedMeasurement == MeasurementMode.DynamicBased)
+            if (kineticSizingAssay.SelectedMeasurement == MeasurementMode.DynamicMode)
                 kineticSizingAssay.IsDynamicMode = true;
         }
 

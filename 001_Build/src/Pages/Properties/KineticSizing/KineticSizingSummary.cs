@@ -205,7 +205,7 @@ namespace Build.Pages.Properties.KineticSizing
                     x => x.Name == MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name);
 
             var selectedAssay = MainViewModel.VMProject.ProjectSelection.SelectedAssay;
-            if ((e.ClickCount == 1) && (selectedAssay != null) && (selectedAssay.Type == FileType.KinSizing))
+            if ((e.ClickCount == 1) && (selectedAssay != null) && (selectedAssay.Type == FileType.KineticSizingFile))
             {
                 // A splitting factor below 1, including zero or a negative value, is reset to 1.
                 if (kineticSizingAssay.AssayConcentrationParameters.ConcentrationSplittingFactor < 1)
@@ -415,7 +415,7 @@ namespace Build.Pages.Properties.KineticSizing
             }
 
             //If the temperature is not 25 °C but measurement = solution, buffer has to be added
-            if (MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedMeasurement == MeasurementMode.Solution)
+            if (MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedMeasurement == MeasurementMode.StaticMode)
             {
                 // In solution mode, any temperature other than 25 switches on extra buffer for
                 // both association and dissociation before buffer is added.

@@ -126,7 +126,7 @@ namespace Build.Pages.Properties.KineticSizing
         /// samples for capture kits, then fills the vials from the merged list, and finally
         /// recalculates the total run time.
         /// </summary>
-        private void UpdatePlotAndAutosampler(KineticSizingAssay kineticSizingAssay, bool updateExcitationPower)
+        private void UpdatePlotAndAutosampler(KineticSizingAssay kineticSizingAssay, bool updateExcitationPower = false)
         {
             var assayInCollection = MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection
                 .FirstOrDefault(x => x.Name == kineticSizingAssay.Name);

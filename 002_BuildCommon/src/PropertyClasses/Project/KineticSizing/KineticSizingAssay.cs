@@ -410,6 +410,10 @@ namespace Build.Common.PropertyClasses.Project.KineticSizing
 		private string _manualVolume;
 		private string _manualVolumeWithoutDeadVolume;
 		private string _manualDeadVolume;
+		private bool _updateKdSliderValues;
+		private bool _updateKonSliderValues;
+		private bool _updateKoffSliderValues;
+		private string _concentrationType;
 
 		#endregion members
 
@@ -1920,6 +1924,67 @@ namespace Build.Common.PropertyClasses.Project.KineticSizing
 			}
 		}
 
+
+		/// <summary>
+		/// Set when the Kd slider left the reference interactions, so that releasing it
+		/// recalculates the time plots and vials.
+		/// </summary>
+		public bool UpdateKdSliderValues
+		{
+			get { return _updateKdSliderValues; }
+			set
+			{
+				if( value != _updateKdSliderValues )
+				{
+					_updateKdSliderValues = value;
+					OnPropertyChanged( "UpdateKdSliderValues" );
+				}
+			}
+		}
+
+		public bool UpdateKonSliderValues
+		{
+			get { return _updateKonSliderValues; }
+			set
+			{
+				if( value != _updateKonSliderValues )
+				{
+					_updateKonSliderValues = value;
+					OnPropertyChanged( "UpdateKonSliderValues" );
+				}
+			}
+		}
+
+		public bool UpdateKoffSliderValues
+		{
+			get { return _updateKoffSliderValues; }
+			set
+			{
+				if( value != _updateKoffSliderValues )
+				{
+					_updateKoffSliderValues = value;
+					OnPropertyChanged( "UpdateKoffSliderValues" );
+				}
+			}
+		}
+
+		/// <summary>
+		/// Where the selected ligand concentration stands in the offered list: "Low", "Middle" or
+		/// "High".
+		/// </summary>
+		public string ConcentrationType
+		{
+			get { return _concentrationType; }
+			set
+			{
+				if( value != _concentrationType )
+				{
+					_concentrationType = value;
+					OnPropertyChanged( "ConcentrationType" );
+				}
+			}
+		}
+
 		#endregion properties
 
 		#region constructors
@@ -1964,6 +2029,10 @@ namespace Build.Common.PropertyClasses.Project.KineticSizing
 			_manualVolume = "0";
 			_manualVolumeWithoutDeadVolume = "0";
 			_manualDeadVolume = "0";
+			_updateKdSliderValues = false;
+			_updateKonSliderValues = false;
+			_updateKoffSliderValues = false;
+			_concentrationType = "High";
 
 			_assocConcOrderCollection = new ObservableCollection<string>() { "Ascending", "Descending" };
 			_selectedAssocConcOrder = "Ascending";
