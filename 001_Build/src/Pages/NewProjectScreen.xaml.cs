@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Build.Common.Enums;
 using Build.Common.PropertyClasses;
 using Build.ViewModel;
 
@@ -59,6 +60,11 @@ namespace Build.Pages
                 // J: kinetics
 
                 // K: kinetic sizing
+                case FileType.KineticSizingFile:
+                    // The pages edit SelectedKineticSizingAssay, so it follows the selected assay.
+                    if (assay is Build.Common.PropertyClasses.Project.KineticSizing.KineticSizingAssay kineticSizingAssay)
+                        MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay = kineticSizingAssay;
+                    return new Properties.KineticSizing.KineticSizingView();
 
                 // L: conjugate sizing
 

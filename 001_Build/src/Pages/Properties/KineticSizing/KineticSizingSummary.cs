@@ -573,7 +573,7 @@ namespace Build.Pages.Properties.KineticSizing
             }
             // The primary field is recorded with the "string" type tag. The secondary field below
             // uses "double", so the two undo entries are typed differently.
-            if (((RadMaskedTextInput)e.Source).Name == "HighConcentration")
+            if (((RadMaskedTextInput)e.Source).Name == "PrimaryHighConcentration")
             {
                 // An undo step is written only if an old value was captured under this control's
                 // name.
