@@ -73,6 +73,11 @@ namespace Build.Pages
                     return new Properties.Kinetic.KineticSummary();
 
                 // K: kinetic sizing
+                case FileType.KineticSizingFile:
+                    // The pages edit SelectedKineticSizingAssay, so it follows the selected assay.
+                    if (assay is Build.Common.PropertyClasses.Project.KineticSizing.KineticSizingAssay kineticSizingAssay)
+                        MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay = kineticSizingAssay;
+                    return new Properties.KineticSizing.KineticSizingView();
 
                 // L: conjugate sizing
                 case FileType.SizingFile:

@@ -27,6 +27,7 @@ namespace Build.Common.Enums
         AssayManager1D,
         Consistency,
         InitialValue,
-        Concentration
+        Concentration,
+        CaptureParametersProject
     }
 }
