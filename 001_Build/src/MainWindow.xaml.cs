@@ -53,11 +53,16 @@ namespace Build
                     break;
             }
 
+            // A project file given on the command line is opened.
             var args = App.Arguments;
             if (args != null && args.Length > 0)
             {
                 var fileInfo = new FileInfo(args[0]);
                 var exists = fileInfo.Exists;
+                if (exists && MainViewModel.VMProject.CmdOpenProject.CanExecute(fileInfo.FullName))
+                {
+                    MainViewModel.VMProject.CmdOpenProject.Execute(fileInfo.FullName);
+                }
             }
         }
 

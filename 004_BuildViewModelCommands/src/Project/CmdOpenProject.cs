@@ -40,7 +40,7 @@ namespace Build.ViewModel.Commands.Project
                 var dlg = new OpenFileDialog
                 {
                     DefaultExt = ".dbb",
-                    Filter = "Contoso projects|*.dbb",
+                    Filter = "Projects|*.dbb",
                     InitialDirectory = MainViewModel.VMSettings.FileSaveOptions.SavingFolder
                 };
                 // Cancelling the dialog opens nothing.

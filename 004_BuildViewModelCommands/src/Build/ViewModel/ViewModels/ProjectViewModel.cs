@@ -15,7 +15,6 @@ using Build.XMLWorker.Reader;
 using Build.XMLWorker.Writer;
 using Build.ZipWorker;
 using ModernDialog = FirstFloor.ModernUI.Windows.Controls.ModernDialog;
-using Build.ViewModel.Commands.Project;
 using System.Windows.Documents;
 using Build.Common;
 using System.Windows;
