@@ -45,6 +45,14 @@ namespace Build.Pages.Properties
             }
         }
 
+        /// <summary>
+        /// Shows the passivation help window; the main window closes it when it closes.
+        /// </summary>
+        private void PassivationInfoButton_OnClick(object sender, RoutedEventArgs e)
+        {
+            new PassivationInfo().Show();
+        }
+
         private void WithStatusCheckBox(object sender, RoutedEventArgs e)
         {
             // The click is ignored while the page is hidden, so no total-time update or undo entry
