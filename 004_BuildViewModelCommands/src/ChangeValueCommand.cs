@@ -439,13 +439,13 @@ namespace Build.ViewModel.Commands
 
                 else if (_valueType == "custom")
                 {
-                    // "Custom" and "Custom " with a trailing space are two separate buffer types;
-                    // only the name of the matching buffer changes.
+                    // The custom buffer and the custom thiol-based buffer are two separate buffer
+                    // types; only the name of the matching buffer changes.
                     MainViewModel.VMProject.ProjectSelection.BufferCollection.First(x => x.Type == "Custom").Name = value;
                 }
                 else if (_valueType == "customthiol")
                 {
-                    MainViewModel.VMProject.ProjectSelection.BufferCollection.First(x => x.Type == "Custom ").Name = value;
+                    MainViewModel.VMProject.ProjectSelection.BufferCollection.First(x => x.Type == BufferType.ThiolBased.ToString()).Name = value;
                 }
 
                 // Update the detail view if a scouting exists

@@ -159,7 +159,7 @@ namespace Build.ViewModel.Commands.Assays
             
             // Hvis Chip 1 = Molecular Dynamics, da kaldes assayen for Molecular Dynamics
             if (project.SelectedBuffer.Type=="X140" || project.SelectedBuffer.Type == "Custom" ||
-                project.SelectedBuffer.Type == "Custom " || project.SelectedChip.SelectedChipName == Build.Common.Enums.ChipName.Trans1 ||
+                project.SelectedBuffer.Type == BufferType.ThiolBased.ToString() || project.SelectedChip.SelectedChipName == Build.Common.Enums.ChipName.Trans1 ||
                 project.SelectedChip.SelectedChipName == Build.Common.Enums.ChipName.Trans2 ||
                 project.SelectedChip.SelectedChipName == Build.Common.Enums.ChipName.Single1 ||
                 project.SelectedChip.SelectedChipName == Build.Common.Enums.ChipName.UmpBfH1 ||

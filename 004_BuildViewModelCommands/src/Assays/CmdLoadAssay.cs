@@ -652,9 +652,9 @@ namespace Build.ViewModel.Commands.Assays
                     HelperForRunTime.GetRunTimeTemperature(tempAssay, MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
 
 
-                    // Three buffer strings are told apart here: "Custom", "Custom " with a
-                    // trailing space, and anything else. Only the exact "Custom" keeps the FPS
-                    // setting made above. Every other value, except "Custom ", resets FPS to "No"
+                    // Three buffer types are told apart here: "Custom", the custom thiol-based
+                    // buffer, and anything else. Only "Custom" keeps the FPS setting made above.
+                    // Every other value, except the thiol-based one, resets FPS to "No"
                     // and turns on the value fields, which overrides the thiol choice made
                     // earlier.
                     if (MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type == "Custom")
@@ -662,14 +662,14 @@ namespace Build.ViewModel.Commands.Assays
                        tempAssay.IsSizing = false;
                        tempAssay.IsEnabledValues = false;
                     }
-                    else if (MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type == "Custom ")
+                    else if (MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type == BufferType.ThiolBased.ToString())
                     {
                         tempAssay.SelectedFPS = "Yes";
                         tempAssay.IsFps = true;
                         tempAssay.IsSizing = false;
                         tempAssay.IsEnabledValues = false;
                     }
-                    else if (MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type != "Custom ")
+                    else if (MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type != BufferType.ThiolBased.ToString())
                     {
                        tempAssay.SelectedFPS = "No";
                         tempAssay.IsFps = false;

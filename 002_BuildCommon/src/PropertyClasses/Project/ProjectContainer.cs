@@ -162,10 +162,11 @@ namespace Build.Common.PropertyClasses.Project
                 project.ChipCollection.Add(new Chip { SelectedChipName = chipName });
             }
 
-            project.BufferCollection.Add(new BufferClass { Name = "X40", Type = "X40" });
-            project.BufferCollection.Add(new BufferClass { Name = "X140", Type = "X140" });
-            project.BufferCollection.Add(new BufferClass { Name = "Custom", Type = "Custom" });
-            project.BufferCollection.Add(new BufferClass { Name = "Custom", Type = "Custom " });
+            // The running buffers to choose from; the two custom ones take the names the user gives.
+            foreach (var bufferType in new[] { BufferType.X40, BufferType.X140, BufferType.Custom, BufferType.ThiolBased })
+            {
+                project.BufferCollection.Add(new BufferClass { Name = bufferType == BufferType.ThiolBased ? "Custom" : bufferType.ToString(), Type = bufferType.ToString() });
+            }
             project.SelectedChip = project.ChipCollection.First();
             project.SelectedChipOld = project.SelectedChip;
             project.SelectedBuffer = project.BufferCollection.First();
