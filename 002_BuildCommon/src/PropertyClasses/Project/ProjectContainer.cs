@@ -157,7 +157,10 @@ namespace Build.Common.PropertyClasses.Project
         public static ProjectContainer GetProjectContainer()
         {
             var project = new ProjectContainer();
-            foreach (ChipName chipName in Enum.GetValues(typeof(ChipName)))
+            // The chips of the instrument; the other ChipName values only name chips that the
+            // pages tell apart.
+            foreach (var chipName in new[] { ChipName.MPC48, ChipName.MPC96, ChipName.MPC481, ChipName.MPC482, ChipName.MPC2482,
+                         ChipName.MPC961, ChipName.MPC962, ChipName.MPC2962, ChipName.ENZ541, ChipName.ENZ801 })
             {
                 project.ChipCollection.Add(new Chip { SelectedChipName = chipName });
             }
