@@ -30,6 +30,11 @@ namespace Build.Common.PropertyClasses.Project
     {
         private static ProjectContainer _currentProject;
 
+        /// <summary>
+        /// The hybridization time that the scripts use when a chip names none for a concentration.
+        /// </summary>
+        private const int DEFAULT_HYBRIDIZATION_TIME = 360;
+
         private string _projectName;
         private DateTime _creationDate;
         private bool _isProjectSaved;
@@ -162,7 +167,7 @@ namespace Build.Common.PropertyClasses.Project
             foreach (var chipName in new[] { ChipName.MPC48, ChipName.MPC96, ChipName.MPC481, ChipName.MPC482, ChipName.MPC2482,
                          ChipName.MPC961, ChipName.MPC962, ChipName.MPC2962, ChipName.ENZ541, ChipName.ENZ801 })
             {
-                project.ChipCollection.Add(new Chip { SelectedChipName = chipName });
+                project.ChipCollection.Add(GetChip(chipName));
             }
 
             // The running buffers to choose from; the two custom ones take the names the user gives.
@@ -187,6 +192,43 @@ namespace Build.Common.PropertyClasses.Project
 
             _currentProject = project;
             return project;
+        }
+
+        /// <summary>
+        /// A chip with the ligand concentrations (nM) offered for it, as the concentration
+        /// collections snap to them: 100, 200 and 500 on the 48-spot chips and ENZ801, 50, 100
+        /// and 200 on the 96-spot chips, 200 and 500 on ENZ541. Each concentration gets the
+        /// default hybridization time. The 48-spot chips carry the cNL-B-48 nanolevers.
+        /// </summary>
+        private static Chip GetChip(ChipName chipName)
+        {
+            var chip = new Chip { SelectedChipName = chipName };
+            switch (chipName)
+            {
+                case ChipName.MPC48:
+                case ChipName.MPC481:
+                case ChipName.MPC482:
+                case ChipName.MPC2482:
+                    chip.DefaultcNL = "cNL-B-48";
+                    chip.DefaultLigand = "cNL-B-48-Conjugate";
+                    chip.ConcentrationList = new List<string> { "100", "200", "500" };
+                    break;
+                case ChipName.MPC96:
+                case ChipName.MPC961:
+                case ChipName.MPC962:
+                case ChipName.MPC2962:
+                    chip.ConcentrationList = new List<string> { "50", "100", "200" };
+                    break;
+                case ChipName.ENZ541:
+                    chip.ConcentrationList = new List<string> { "200", "500" };
+                    break;
+                default:
+                    chip.ConcentrationList = new List<string> { "100", "200", "500" };
+                    break;
+            }
+
+            chip.HybridizationList = chip.ConcentrationList.Select(x => DEFAULT_HYBRIDIZATION_TIME).ToList();
+            return chip;
         }
 
         /// <summary>
