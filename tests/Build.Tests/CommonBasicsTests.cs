@@ -55,5 +55,37 @@ namespace Build.Tests
             parameters.ThrowExceptionUponLimitViolation = true;
             Assert.Throws<System.ComponentModel.DataAnnotations.ValidationException>(() => parameters.OnRate = 1);
         }
+
+        [Fact]
+        public void ConcentrationSeriesRunsGeometricallyFromTheLowestToTheHighest()
+        {
+            var concentrations = new ConcentrationParameters { ConcentrationsCount = 4 };
+            concentrations.ConcentrationLowest = 1e-9;
+            concentrations.ConcentrationSplittingFactor = 10;
+
+            Assert.Equal(1e-6, concentrations.ConcentrationHighest, 15);
+            Assert.Equal(new[] { 1e-9, 1e-8, 1e-7, 1e-6 }, concentrations.ConcentrationRange(), new DoubleComparer(1e-15));
+            Assert.Equal(4, ConcentrationParameters.CalculateCount(1e-9, 10, 1e-6));
+        }
+
+        private class DoubleComparer : System.Collections.Generic.IEqualityComparer<double>
+        {
+            private readonly double _tolerance;
+
+            public DoubleComparer(double tolerance)
+            {
+                _tolerance = tolerance;
+            }
+
+            public bool Equals(double x, double y)
+            {
+                return System.Math.Abs(x - y) <= _tolerance;
+            }
+
+            public int GetHashCode(double obj)
+            {
+                return 0;
+            }
+        }
     }
 }
