@@ -106,9 +106,12 @@ namespace Build.ViewModel.Commands
                     if (null != prop && prop.CanWrite)
                     {
                         // change the value
+                        // Text for a property that holds no text (a temperature, a ligand
+                        // concentration) is set by the assay type's branch below.
                         if (_valueType == "string")
                         {
-                            prop.SetValue(_assay, value, null);
+                            if (prop.PropertyType == typeof(string))
+                                prop.SetValue(_assay, value, null);
                         }
                         else if (_valueType == "double")
                         {
@@ -120,8 +123,15 @@ namespace Build.ViewModel.Commands
                         }
                         else if (_valueType == "bool")
                         {
-                            // Any text other than "true" in any case sets false.
-                            prop.SetValue(_assay, value.ToLower() == "true", null);
+                            // Any text other than "true" in any case sets false. The measurement
+                            // mode is recorded as "bool" too, with its mode's name.
+                            if (prop.PropertyType == typeof(MeasurementMode))
+                            {
+                                if (Enum.GetNames(typeof(MeasurementMode)).Contains(value))
+                                    prop.SetValue(_assay, Enum.Parse(typeof(MeasurementMode), value), null);
+                            }
+                            else
+                                prop.SetValue(_assay, value.ToLower() == "true", null);
                         }
                         else if (_valueType == "channelnr")
                         {
@@ -270,7 +280,7 @@ namespace Build.ViewModel.Commands
                                             {
                                                 // Irreversible format sets directly the MW of the Species              
                                                
-                                                if (kinAssay.SelectedKit == "His-tag Capture")
+                                                if (kinAssay.SelectedKit == "Capture: His-tag")
                                                 {
                                                     // Each capture kit has a fixed default ligand
                                                     // concentration in nM; a capture kit not named here
@@ -278,22 +288,22 @@ namespace Build.ViewModel.Commands
                                                     kinAssay.SelectedConcentrationLigand = 500; //500nM  (Bauer et al., 2005,Ramanaviciene et al., 2007) 
                                                     kinAssay.SelectedConcentrationLigandEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "500 nM" }; //500nM  (Bauer et al., 2005,Ramanaviciene et al., 2007) 
                                                 }
-                                                else if (kinAssay.SelectedKit == "Biotin-tag Capture")
+                                                else if (kinAssay.SelectedKit == "Capture: Biotin-tag")
                                                 {
                                                     kinAssay.SelectedConcentrationLigand = 200; //200nM,  (Satomura,  S.  (2005).Journal of Human Genetics, 50 (10), 493-497) 
                                                     kinAssay.SelectedConcentrationLigandEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "200 nM" }; //200nM,  (Satomura,  S.  (2005).Journal of Human Genetics, 50 (10), 493-497)
                                                 }
-                                                else if (kinAssay.SelectedKit == "Streptavidin-tag Capture")
+                                                else if (kinAssay.SelectedKit == "Capture: Streptavidin-tag")
                                                 {
                                                     kinAssay.SelectedConcentrationLigand = 200; //200nM,  (Satomura,  S.  (2005).Journal of Human Genetics, 50 (10), 493-497) 
                                                     kinAssay.SelectedConcentrationLigandEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "200 nM" }; //200nM,  (Satomura,  S.  (2005).Journal of Human Genetics, 50 (10), 493-497) 
                                                 }
-                                                else if (kinAssay.SelectedKit == "GFP Capture")
+                                                else if (kinAssay.SelectedKit == "Capture: GFP")
                                                 {
                                                     kinAssay.SelectedConcentrationLigand = 5; //Actually: 60-70 pM antibody concentration (Bhattacharyya, Hickman et.al 2014)
                                                     kinAssay.SelectedConcentrationLigandEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "5 nM" }; //Actually: 60-70 pM antibody concentration (Bhattacharyya, Hickman et.al 2014)
                                                 }
-                                                else if (kinAssay.SelectedKit == "GST Capture")
+                                                else if (kinAssay.SelectedKit == "Capture: GST")
                                                 {
                                                     kinAssay.SelectedConcentrationLigand = 1000; // GST capture uses reversible spotting 250mg/ml, Capacity around 14 ==> 1000nM
                                                     kinAssay.SelectedConcentrationLigandEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "1000 nM" };// GST capture uses reversible spotting 250mg/ml, Capacity around 14 ==> 1000nM
@@ -353,7 +363,7 @@ namespace Build.ViewModel.Commands
                                 {
                                     prop.SetValue(kinAssay, Convert.ToDouble(value), null);
                                 }
-                                else if (_valueType == "bool")
+                                else if (_valueType == "bool" && prop.PropertyType == typeof(bool))
                                 {
                                     prop.SetValue(kinAssay, value.ToLower() == "true", null);
                                 }

@@ -170,12 +170,12 @@ namespace Build.Pages.Properties.Kinetic
                                                           selectedKineticAssay.AssayConcentrationParameters.ConcentrationHighest).ToString();
             }
 
-            // The primary undo entry is stored as "string" and the secondary one as "double"; each
-            // is stored under its own property path.
+            // The primary undo entry is stored as "string", the text with unit that the box shows,
+            // under ConcentrationHighestWithUnit; the secondary one as "double".
             if (((RadMaskedTextInput)e.Source).Name == "HighConcentration" && _oldValues.ContainsKey(((RadMaskedTextInput)sender).Name))
                 MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(
                     MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay,
-                    "ConcentrationHighest", ((RadMaskedTextInput)e.Source).Text, "string", _oldValues[((RadMaskedTextInput)e.Source).Name]);
+                    "ConcentrationHighestWithUnit", ((RadMaskedTextInput)e.Source).Text, "string", _oldValues[((RadMaskedTextInput)e.Source).Name]);
 
             if (((RadMaskedTextInput)e.Source).Name == "HighConcentrationSecondary" && _oldValues.ContainsKey(((RadMaskedTextInput)sender).Name))
                 MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(

@@ -295,10 +295,6 @@ namespace Build.Pages.Properties.Kinetic
             {
                 return;
             }
-            // Undo recording stays suspended while the kit defaults are applied. This keeps the
-            // many property changes below from each becoming an undo entry. It is switched back on
-            // only after the single SelectedKit entry is recorded.
-            MainViewModel.VMProject.ProjectSelection.IsRedoUndoActive = false;
             var selectedKineticAssay = MainViewModel.VMProject.ProjectSelection.KineticAssayCollection.First(x => x.Name == MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name);
             // Reopening the dropdown without picking a different kit must not reset the user's
             // edited parameters.
@@ -306,6 +302,10 @@ namespace Build.Pages.Properties.Kinetic
             {
                 return;
             }
+            // Undo recording stays suspended while the kit defaults are applied. This keeps the
+            // many property changes below from each becoming an undo entry. It is switched back on
+            // only after the single SelectedKit entry is recorded.
+            MainViewModel.VMProject.ProjectSelection.IsRedoUndoActive = false;
             // Any kit whose name contains "capture" but not "custom" is treated as a tag-capture
             // kit. Matching is case-insensitive.
             if (selectedKineticAssay.SelectedKit.ToLower().Contains("capture") && !selectedKineticAssay.SelectedKit.ToLower().Contains("custom"))

@@ -75,11 +75,11 @@ namespace Build.Pages.Properties.Kinetic
                 // object that was edited.
                 if (isPrimaryInteraction)
                 {
-                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay, "DissociationFlow", currentKineticAssay.DissociationFlow.ToString(), "string", _oldValues[((RadComboBox)sender).Name]);
+                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay, "DissociationFlow", currentKineticAssay.DissociationFlow.ToString(), "double", _oldValues[((RadComboBox)sender).Name]);
                 }
                 else
                 {
-                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay, "DissociationFlow", currentKineticAssay.DissociationFlow.ToString(), "string", _oldValues[((RadComboBox)sender).Name]);
+                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay, "DissociationFlow", currentKineticAssay.DissociationFlow.ToString(), "double", _oldValues[((RadComboBox)sender).Name]);
                 }
             }
             // Total time is recomputed after the flow values are final, because it depends on

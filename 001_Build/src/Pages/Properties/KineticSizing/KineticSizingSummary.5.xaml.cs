@@ -115,9 +115,9 @@ namespace Build.Pages.Properties.KineticSizing {
             
             if (_oldValues.ContainsKey(((RadComboBox)sender).Name)) {
                 if (isSec)
-                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay, "DisFlow", assay.DissociationFluidicParameters.Flow.ToString(), "double", _oldValues[((RadComboBox)sender).Name]);
+                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay, "DissociationFlow", assay.DissociationFluidicParameters.Flow.ToString(), "double", _oldValues[((RadComboBox)sender).Name]);
                 else
-                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay, "DisFlow", assay.DissociationFluidicParameters.Flow.ToString(), "double", _oldValues[((RadComboBox)sender).Name]);
+                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay, "DissociationFlow", assay.DissociationFluidicParameters.Flow.ToString(), "double", _oldValues[((RadComboBox)sender).Name]);
             }
 
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);

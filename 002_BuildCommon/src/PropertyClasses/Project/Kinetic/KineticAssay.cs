@@ -2282,6 +2282,29 @@ namespace Build.Common.PropertyClasses.Project.Kinetic
         }
 
         /// <summary>
+        /// The highest concentration as text with unit ("5 nM"), as the page's highest-concentration
+        /// box shows it, for the undo entry that names it. Text that is no concentration leaves the
+        /// concentration as it is.
+        /// </summary>
+        public string ConcentrationHighestWithUnit
+        {
+            get
+            {
+                return new ConcentrationData { Concentration = AssayConcentrationParameters.ConcentrationHighest }.ConcentrationWithUnit;
+            }
+            set
+            {
+                var concentration = new ConcentrationData();
+                if (value == null || !concentration.RegexMain.Match(value.Trim()).Success)
+                {
+                    return;
+                }
+                concentration.ConcentrationWithUnit = value.Trim();
+                AssayConcentrationParameters.ConcentrationHighest = concentration.Concentration;
+            }
+        }
+
+        /// <summary>
         /// A volume or time that the fluidic parameters change by themselves (time from volume and
         /// flow, the shared volume limit) shows in the boxes bound to the texts above.
         /// </summary>
