@@ -53,9 +53,14 @@ namespace Build
                     break;
             }
 
-            // A project file given on the command line is opened.
+            // A project file given on the command line is opened; "new" with the settings that
+            // CmdNewProject passes starts a new project.
             var args = App.Arguments;
-            if (args != null && args.Length > 0)
+            if (args != null && args.Length == 4 && args[0] == "new")
+            {
+                GoToNewProjectScreen(args[1], args[2], args[3]);
+            }
+            else if (args != null && args.Length > 0)
             {
                 var fileInfo = new FileInfo(args[0]);
                 var exists = fileInfo.Exists;

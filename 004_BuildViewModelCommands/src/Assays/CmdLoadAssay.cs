@@ -86,6 +86,9 @@ namespace Build.ViewModel.Commands.Assays
             // The selected element is cleared before the collections change. Any editor for the
             // old element is released before new assays are inserted and selected.
             MainViewModel.VMProject.SelectedAssayElement = null;
+            // The scripts read the device and the autosampler through the assay's Project, which
+            // the clones below take over from the template.
+            commonAssay.Project = MainViewModel.VMProject.ProjectSelection;
 
             // These template vial items are built once with no parent assay. Each
             // HelperForAutosampler.GetVialDataFromTable call below turns one of them into the
@@ -186,6 +189,8 @@ namespace Build.ViewModel.Commands.Assays
                     // added. Loading the same template twice gives two separate assays.
                     var kineticSizingAssay = (KineticSizingAssay) parameter;
                     var kdAssay = (KineticSizingAssay) kineticSizingAssay.Clone();
+                    // This clone does not carry Project over.
+                    kdAssay.Project = MainViewModel.VMProject.ProjectSelection;
                     // The name is made unique against assays already present. It is set before any
                     // vial registration because AssaysList entries point to the assay by this
                     // name.
@@ -725,14 +730,14 @@ namespace Build.ViewModel.Commands.Assays
                             Vial = "small",
                             Inset = "small",
                             SampleNr = 1,
-                            ShowLigandTooltip = sAssay.SelectedKit == "Covalent"
+                            ShowLigandTooltip = sAssay.SelectedKit == "Conjugate Hybridization"
                         });
                     }
                     else
                     {
                         // Non-default size samples take the same nM-to-M conversion, for example
-                        // 500 becomes 5.00E-07. With the Ni-NTA kit each vial is larger, 110 = 95
-                        // usable + 15 dead, instead of 40 = 25 + 15.
+                        // 500 becomes 5.00E-07. With the His-tag capture kit each vial is larger,
+                        // 110 = 95 usable + 15 dead, instead of 40 = 25 + 15.
                         foreach (var smpl in sAssay.SamplesInSize)
                         {
                             var newVialDt = new VialParametersItem(sAssay)
@@ -741,8 +746,8 @@ namespace Build.ViewModel.Commands.Assays
                                 SelectedType = VialType.Analyte,
                                 Sample = smpl.Sample,
                                 Aos = "0.0E+00",
-                                Volume = sAssay.SelectedKit != "Ni-NTA for His-tagged proteins" ? "40" : "110",
-                                VolumeWithoutDeadVolume = sAssay.SelectedKit != "Ni-NTA for His-tagged proteins" ? "25" : "95",
+                                Volume = sAssay.SelectedKit != "Capture: His-tag" ? "40" : "110",
+                                VolumeWithoutDeadVolume = sAssay.SelectedKit != "Capture: His-tag" ? "25" : "95",
                                 DeadVolume = "15",
                                 DeleteActive = false,
                                 Mass = "0.0E+00",
@@ -750,7 +755,7 @@ namespace Build.ViewModel.Commands.Assays
                                 Vial = MainViewModel.VMProject.ProjectSelection.IsAutosampler48 ? "small" : "",
                                 Inset = MainViewModel.VMProject.ProjectSelection.IsAutosampler48 ? "small" : "",
                                 SampleNr = smpl.SampleNr,
-                                ShowLigandTooltip = sAssay.SelectedKit == "Covalent"
+                                ShowLigandTooltip = sAssay.SelectedKit == "Conjugate Hybridization"
                             };
 
                             sAssay.VialParameters.Add(newVialDt);

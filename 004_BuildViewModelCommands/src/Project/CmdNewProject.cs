@@ -76,6 +76,8 @@ namespace Build.ViewModel.Commands.Project
                     MainViewModel.VMProject.CmdLoadAssay.Execute(new PassivationAssay { Name = "Passivation", Type = FileType.PassivationFile });
                     // First throws if no channel assay was loaded.
                     project.SelectedAssay = MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.ChannelFile);
+                    // The new-assay button stays the last entry.
+                    project.AssayCollection.Add(new Assay { Name = "", Type = FileType.AddAssayFile });
                 }, System.Threading.CancellationToken.None, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.FromCurrentSynchronizationContext());
             }
             else

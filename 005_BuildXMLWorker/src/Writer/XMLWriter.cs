@@ -34,14 +34,17 @@ namespace Build.XMLWorker.Writer
 
         /// <summary>
         /// The .dbb is ProjectName.dbb in the project path, or in the saving folder while the
-        /// project has no path yet; a file already there is replaced.
+        /// project has no path yet; a file already there is replaced. The file goes first in the
+        /// recent projects.
         /// </summary>
         public void OverwriteExistingProject(FileSaveOptions fileSaveOptions, ProjectContainer project)
         {
             string folder = string.IsNullOrEmpty(fileSaveOptions.ProjectPath) ? fileSaveOptions.SavingFolder : fileSaveOptions.ProjectPath;
             var projectXmlStream = new MemoryStream();
             new XDocument(new XDeclaration("1.0", "utf-8", "yes"), GetProjectAsXElement(project)).Save(projectXmlStream);
-            DbsWorker.CreateNew(Path.Combine(folder, project.ProjectName + ".dbb"), projectXmlStream, project);
+            string path = Path.Combine(folder, project.ProjectName + ".dbb");
+            DbsWorker.CreateNew(path, projectXmlStream, project);
+            _dbsWorker.WritePathToRecentProjectsFile(path);
         }
 
         public static XElement GetProjectAsXElement(ProjectContainer project)

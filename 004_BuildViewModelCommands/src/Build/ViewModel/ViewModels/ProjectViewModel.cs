@@ -578,5 +578,13 @@ namespace Build.ViewModel.ViewModels
             if (handler != null) handler(this, new PropertyChangedEventArgs(propertyName));
         }
         #endregion
+
+        //Adds the assay chosen in the new-assay menu of the project screen
+        private readonly ICommand _cmdAddAssay = new CmdAddAssay();
+
+        public ICommand CmdAddAssay
+        {
+            get { return _cmdAddAssay; }
+        }
     }
 }
