@@ -45,6 +45,25 @@ namespace Build.Pages
         }
 
         /// <summary>
+        /// Ctrl+Z undoes and Ctrl+Y redoes the last change recorded in the project's history.
+        /// </summary>
+        private void NewProjectScreen_OnPreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            if (Keyboard.Modifiers != ModifierKeys.Control)
+                return;
+            if (e.Key == Key.Z)
+            {
+                MainViewModel.VMProject.UnDoObject.Undo(1);
+                e.Handled = true;
+            }
+            else if (e.Key == Key.Y)
+            {
+                MainViewModel.VMProject.UnDoObject.Redo(1);
+                e.Handled = true;
+            }
+        }
+
+        /// <summary>
         /// Shows the page that edits the selected assay, chosen by its type.
         /// </summary>
         private void ShowAssayPage(Assay assay)

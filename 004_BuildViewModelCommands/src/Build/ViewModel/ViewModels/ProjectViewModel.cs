@@ -586,5 +586,19 @@ namespace Build.ViewModel.ViewModels
         {
             get { return _cmdAddAssay; }
         }
+
+        //Cut and duplicate of the selected assay in the project screen's assay list
+        private readonly ICommand _cmdCutAssay = new CmdCutAssay();
+        private readonly ICommand _cmdDuplicateAssay = new CmdDuplicateAssay();
+
+        public ICommand CmdCutAssay
+        {
+            get { return _cmdCutAssay; }
+        }
+
+        public ICommand CmdDuplicateAssay
+        {
+            get { return _cmdDuplicateAssay; }
+        }
     }
 }
