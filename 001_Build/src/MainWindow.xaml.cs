@@ -53,6 +53,10 @@ namespace Build
                     break;
             }
 
+            // The saving folder kept in the config is where new projects are saved and the open
+            // dialog starts.
+            MainViewModel.VMSettings.CmdGetSavingFolder.Execute(null);
+
             // A project file given on the command line is opened; "new" with the settings that
             // CmdNewProject passes starts a new project.
             var args = App.Arguments;
