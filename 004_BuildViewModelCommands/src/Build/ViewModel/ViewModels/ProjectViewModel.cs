@@ -578,5 +578,27 @@ namespace Build.ViewModel.ViewModels
             if (handler != null) handler(this, new PropertyChangedEventArgs(propertyName));
         }
         #endregion
+
+        //Adds the assay chosen in the new-assay menu of the project screen
+        private readonly ICommand _cmdAddAssay = new CmdAddAssay();
+
+        public ICommand CmdAddAssay
+        {
+            get { return _cmdAddAssay; }
+        }
+
+        //Cut and duplicate of the selected assay in the project screen's assay list
+        private readonly ICommand _cmdCutAssay = new CmdCutAssay();
+        private readonly ICommand _cmdDuplicateAssay = new CmdDuplicateAssay();
+
+        public ICommand CmdCutAssay
+        {
+            get { return _cmdCutAssay; }
+        }
+
+        public ICommand CmdDuplicateAssay
+        {
+            get { return _cmdDuplicateAssay; }
+        }
     }
 }
