@@ -13,8 +13,8 @@ namespace Build.Common
     public static class HelperForFillVialsSize
     {
         /// <summary>
-        /// Adds one sample for the chosen chip and kit, then appends a matching ligand vial to the
-        /// assay. The sample number is incremented first, so the new sample and its vial share the
+        /// Adds one sample for the chosen chip and kit, then appends a matching ligand vial and
+        /// script sample to the assay. The sample number is incremented first, so the new sample and its vial share the
         /// new number; the first sample added gets number 1 if counting starts at 0.
         /// </summary>
         public static void AddSampleSize(Assay selectedAssay, SizeAssay selectedSizeAssay, bool isAutosampler48, ProjectContainer projectSelection)
@@ -73,6 +73,18 @@ namespace Build.Common
                 }
             }
 
+            AddSampleVial(selectedAssay, selectedSizeAssay, isAutosampler48);
+            // The script's sample, as HelperForConcentrationCollections builds it, so the run time
+            // counts the new sample.
+            var sampleSize = selectedSizeAssay.SamplesInSize.Last();
+            selectedAssay.SampleList.Add(PropertyClasses.Project.SampleClasses.AssaySample.CreateAssaySample(sampleSize.Sample, sampleSize.ConcentrationEdit.Concentration * 1E-9, sampleSize.MolecularWeightSample, selectedSizeAssay.SelectedKit == "Capture: His-tag" ? 7 : 3, selectedSizeAssay));
+        }
+
+        /// <summary>
+        /// Appends the ligand vial of the size assay's last sample to the assay's vial list.
+        /// </summary>
+        public static void AddSampleVial(Assay selectedAssay, SizeAssay selectedSizeAssay, bool isAutosampler48)
+        {
             // The vial concentration is the sample's value times 1e-9 in scientific notation. For
             // example, "500" becomes "5.00E-07" and "50" becomes "5.00E-08". Both volumes include
             // the fixed dead volume of 15: for NTA, 95 + 15 = 110, and otherwise 25 + 15 = 40.
@@ -150,8 +162,10 @@ namespace Build.Common
             else if (selectedSizeAssay.SelectedKit == "Capture: His-tag")
             {
                 // EDTA and Loading are inserted straight after the reagent vial, so sample vials
-                // start at index 3 for NTA. Calling this twice for NTA inserts them again. Their
+                // start at index 3 for NTA. Ones left from an earlier call are removed first. Their
                 // volume scales with the sample count: with 4 samples, 4 * 50 + 250 = 450.
+                viallist.Remove(viallist.FirstOrDefault(x => x.Sample == "EDTA"));
+                viallist.Remove(viallist.FirstOrDefault(x => x.Sample == "Loading"));
                 viallist.Insert(1,new VialParametersItem(selectedSizeAssay)
                 {
                     Concentration = "",

@@ -457,7 +457,7 @@ namespace Build.ViewModel.Commands.Assays
                     tempAssay.VialParameters.Add(new VialParametersItem(tempAssay)
                     {
                         Concentration = "5.00E-07",
-                        SelectedType = VialType.Analyte,
+                        SelectedType = VialType.Ligand,
                         Sample = "cNL A and B",
                         Aos = "0.0E+00",
                         Mass = "0.0E+00",
@@ -693,7 +693,7 @@ namespace Build.ViewModel.Commands.Assays
                     sAssay.VialParameters.Add(new VialParametersItem(sAssay)
                     {
                         Concentration = "5.00E-07",
-                        SelectedType = VialType.Analyte,
+                        SelectedType = VialType.Ligand,
                         Sample = "cNL A and B",
                         Aos = "0.0E+00",
                         Mass = "0.0E+00",
@@ -725,13 +725,13 @@ namespace Build.ViewModel.Commands.Assays
                             Vial = "small",
                             Inset = "small",
                             SampleNr = 1,
-                            ShowLigandTooltip = sAssay.SelectedKit == "Covalent"
+                            ShowLigandTooltip = sAssay.SelectedKit == "Conjugate Hybridization"
                         });
                     }
                     else
                     {
                         // Non-default size samples take the same nM-to-M conversion, for example
-                        // 500 becomes 5.00E-07. With the Ni-NTA kit each vial is larger, 110 = 95
+                        // 500 becomes 5.00E-07. With the His-tag Capture kit each vial is larger, 110 = 95
                         // usable + 15 dead, instead of 40 = 25 + 15.
                         foreach (var smpl in sAssay.SamplesInSize)
                         {
@@ -741,8 +741,8 @@ namespace Build.ViewModel.Commands.Assays
                                 SelectedType = VialType.Analyte,
                                 Sample = smpl.Sample,
                                 Aos = "0.0E+00",
-                                Volume = sAssay.SelectedKit != "Ni-NTA for His-tagged proteins" ? "40" : "110",
-                                VolumeWithoutDeadVolume = sAssay.SelectedKit != "Ni-NTA for His-tagged proteins" ? "25" : "95",
+                                Volume = sAssay.SelectedKit != "Capture: His-tag" ? "40" : "110",
+                                VolumeWithoutDeadVolume = sAssay.SelectedKit != "Capture: His-tag" ? "25" : "95",
                                 DeadVolume = "15",
                                 DeleteActive = false,
                                 Mass = "0.0E+00",
@@ -750,7 +750,7 @@ namespace Build.ViewModel.Commands.Assays
                                 Vial = MainViewModel.VMProject.ProjectSelection.IsAutosampler48 ? "small" : "",
                                 Inset = MainViewModel.VMProject.ProjectSelection.IsAutosampler48 ? "small" : "",
                                 SampleNr = smpl.SampleNr,
-                                ShowLigandTooltip = sAssay.SelectedKit == "Covalent"
+                                ShowLigandTooltip = sAssay.SelectedKit == "Conjugate Hybridization"
                             };
 
                             sAssay.VialParameters.Add(newVialDt);

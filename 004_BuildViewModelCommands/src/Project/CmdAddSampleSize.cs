@@ -37,8 +37,7 @@ namespace Build.ViewModel.Commands.Project
             // First throws if no sizing assay has the selected assay's name; CanExecute checks
             // only the file type.
             SizeAssay sizeassy = MainViewModel.VMProject.ProjectSelection.SizeAssayCollection.First(x => x.Name == selectedAssay.Name);
-            // The counter goes up before the chip check, so a chip that matches no branch still
-            // advances it without adding a row.
+            // The counter goes up before the chip check, so the new row takes the new number.
             sizeassy.SelectedSampleNumber++;
 
             if ((MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.PlateCoupling16Plus ||
@@ -87,11 +86,21 @@ namespace Build.ViewModel.Commands.Project
                 sizeassy.SamplesInSize.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand, ConcentrationEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "500 nM" }, Concentration = 500, SampleNr = sizeassy.SelectedSampleNumber, ShowLigandTooltip = true });
 
             }
+            else
+            {
+                // The instrument's MPC and ENZ chips take the sample that the general information
+                // page adds: 500 (His-tag 100) on the 48 chips, 50 on the others.
+                bool isHisTag = sizeassy.SelectedKit == "Capture: His-tag";
+                ChipName chipName = MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName;
+                double concentration = chipName == ChipName.MPC481 || chipName == ChipName.MPC482 || chipName == ChipName.MPC2482 ? (isHisTag ? 100 : 500) : 50;
+                sizeassy.SamplesInSize.Add(new SampleSize { Sample = isHisTag ? "His-tagged protein" : "Conjugate cNL", ConcentrationEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = concentration + " nM" }, Concentration = concentration, SampleNr = sizeassy.SelectedSampleNumber, ShowLigandTooltip = !isHisTag });
+            }
 
+            // The sample's ligand vial goes into the assay's vial list, as on the general
+            // information page.
+            Build.Common.HelperForFillVialsSize.AddSampleVial(selectedAssay, sizeassy, MainViewModel.VMProject.ProjectSelection.IsAutosampler48);
 
-
-            // Uses the last row of SamplesInSize. If no branch added one, this repeats the
-            // previous row, and on an empty list Last throws.
+            // Uses the last row of SamplesInSize, the one just added.
             ObservableCollection<AssaySample> SampleCollection = selectedAssay.SampleList;
             AssaySample sampleToInsert = new AssaySample()
             {

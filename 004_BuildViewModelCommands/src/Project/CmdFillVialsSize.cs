@@ -43,11 +43,11 @@ namespace Build.ViewModel.Commands.Project
             {
                 for (int i = 0; i < assay.SamplesInSize.Count; i++)
                 {
-                    // These three chips get a default of 500, every other chip 50, applied to both
+                    // The three 48 chips get a default of 500, every other chip 50, applied to both
                     // the shown and the edited concentration.
-                    if (ps.SelectedChip.SelectedChipName == ChipName.NiNtaChip ||
-                        ps.SelectedChip.SelectedChipName == ChipName.LnlbChipCovalent ||
-                        ps.SelectedChip.SelectedChipName == ChipName.FippChipCovalent)
+                    if (ps.SelectedChip.SelectedChipName == ChipName.MPC481 ||
+                        ps.SelectedChip.SelectedChipName == ChipName.MPC482 ||
+                        ps.SelectedChip.SelectedChipName == ChipName.MPC2482)
                     {
                         assay.SamplesInSize[i].Concentration = 500;
                         assay.SamplesInSize[i].ConcentrationEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "500 nM" };
@@ -58,12 +58,12 @@ namespace Build.ViewModel.Commands.Project
                         assay.SamplesInSize[i].Concentration = 50;
                         assay.SamplesInSize[i].ConcentrationEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "50 nM" };
                     }
-                    // Swaps the generic label for the chip's default ligand; the His-tag branch
+                    // Swaps the His-tag label for the conjugate sample's name; the His-tag branch
                     // below does the reverse swap, so switching kits back and forth keeps the
                     // names paired.
                     if (assay.SamplesInSize[i].Sample == "His-tagged protein")
                     {
-                        assay.SamplesInSize[i].Sample = ps.SelectedChip.DefaultLigand;
+                        assay.SamplesInSize[i].Sample = "Conjugate cNL";
                     }
 
                     assay.SampleList.Add(new AssaySample
@@ -91,7 +91,7 @@ namespace Build.ViewModel.Commands.Project
                 {
                     assay.SamplesInSize[i].Concentration = 100;
                     assay.SamplesInSize[i].ConcentrationEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "100 nM" };
-                    if (assay.SamplesInSize[i].Sample == ps.SelectedChip.DefaultLigand)
+                    if (assay.SamplesInSize[i].Sample == "Conjugate cNL")
                     {
                         assay.SamplesInSize[i].Sample = "His-tagged protein";
                     }

@@ -186,12 +186,12 @@ namespace Build.ViewModel.Commands.Project
                     if (assay.Type == FileType.SizingFile || assay.Type == FileType.ThermalMeltingFile)
                     {
                         // Size and temperature assays need a ligand vial, or First throws. The
-                        // concentration is fixed at 5.00E-07, or 2.00E-07 for the NTA size kit.
+                        // concentration is fixed at 5.00E-07, or 2.00E-07 for the His-tag size kit.
                         VialParametersItem vip = assay.VialParameters.First(x => x.SelectedType == VialType.Ligand);
                         vip.Concentration = "5.00E-07";
 
                         // The matching size assay must exist by name, or First throws.
-                        if (assay.Type == FileType.SizingFile && MainViewModel.VMProject.ProjectSelection.SizeAssayCollection.First(x => x.Name == assay.Name).SelectedKit == "NTA")
+                        if (assay.Type == FileType.SizingFile && MainViewModel.VMProject.ProjectSelection.SizeAssayCollection.First(x => x.Name == assay.Name).SelectedKit == "Capture: His-tag")
                             vip.Concentration = "2.00E-07";
                     }
 
@@ -626,6 +626,9 @@ namespace Build.ViewModel.Commands.Project
                 HelperForAutosampler.ResetBorderColors(MainViewModel.VMProject.ProjectSelection.VialsData);
             else
                 HelperForAutosampler.ResetBorderColors96(MainViewModel.VMProject.ProjectSelection.VialsData96);
+
+            // The pages read this after the step: false when the samples did not fit the rack.
+            MainViewModel.VMProject.ProjectSelection.ShouldSaveScript = !MainViewModel.VMProject.ProjectSelection.IsTooManySamples && MainViewModel.VMProject.ProjectSelection.IsEnough96Well;
 
         }
 

@@ -493,6 +493,8 @@ namespace Build.Pages.Properties.ConjugateSizing
 
             //Fill vials 
             MainViewModel.VMProject.CmdFillVialsSize.Execute(null);
+            // The vial table follows the kit, as on the general information page.
+            HelperForFillVialsSize.UpdateVialsAfterSelectedKitChanged(project.SelectedAssay, project.SelectedSizeAssay, project.IsAutosampler48, project);
             //update all concentrations
             HelperForConcentrationCollections.UpdateConcentrationCollections(project, Build.Common.PropertyClasses.Project.ScriptClasses.Parameters.GlobalParameters.RunningBuffer);
             //Update TotalTime
