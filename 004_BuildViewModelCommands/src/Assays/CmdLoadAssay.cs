@@ -477,6 +477,7 @@ namespace Build.ViewModel.Commands.Assays
                         {
                             tempAssay.SelectedFPS = "Yes";
                             tempAssay.IsFps = true;
+                            tempAssay.SelectedMeasurement = MeasurementMode.StaticMode;
                             tempAssay.IsSizing = false;
                             tempAssay.IsEnabledValues = false;
                         }

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using Build.Common.Enums;
 using Build.Common.PropertyClasses.Project.ValueWithUnitData;
 using Build.Common.PropertyClasses;
+using Build.Common.PropertyClasses.Project;
 using Build.Common.PropertyClasses.Project.Size;
 using Build.Common.PropertyClasses.Project.Temperature;
 using Build.Common.PropertyClasses.Project.ScriptClasses.Parameters;
@@ -15,8 +16,8 @@ using Build.Common.PropertyClasses.Project.SampleClasses;
 namespace Build.ViewModel.Commands.Project
 {
     /// <summary>
-    /// Adds a sample to a temperature assay with a chip-dependent default concentration in nM. On a
-    /// 48-position autosampler it also resizes the entry of type Id 8.
+    /// Adds a sample and its vial to a temperature assay with a chip-dependent default concentration
+    /// in nM. On a 48-position autosampler it also resizes the entry of type Id 8.
     /// </summary>
     public class CmdAddSampleTemperature : ICommand
     {
@@ -64,9 +65,29 @@ namespace Build.ViewModel.Commands.Project
             }
             else
             {
-                // Every other chip takes the sample's own default, 500 nM.
-                tempassay.SamplesInTemperature.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand, SampleNr = tempassay.SelectedSampleNumber });
+                // Every other chip takes the sample's own default, 500 nM; a chip without a
+                // default ligand names it as a new assay's first sample.
+                tempassay.SamplesInTemperature.Add(new SampleSize { Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand ?? "Conjugate cNL", SampleNr = tempassay.SelectedSampleNumber });
             }
+
+            // The sample's vial, as a loaded assay's samples get theirs.
+            var sampleTemperature = tempassay.SamplesInTemperature.Last();
+            selectedAssay.VialParameters.Add(new VialParametersItem(tempassay)
+            {
+                Concentration = (sampleTemperature.Concentration * 1e-09).ToString("0.00E+00"),
+                SelectedType = VialType.Analyte,
+                Sample = sampleTemperature.Sample,
+                Aos = "0.0E+00",
+                Volume = "40",
+                VolumeWithoutDeadVolume = "25",
+                DeadVolume = "15",
+                DeleteActive = false,
+                Mass = "0.0E+00",
+                Time = "0",
+                Vial = MainViewModel.VMProject.ProjectSelection.IsAutosampler48 ? "small" : "",
+                Inset = MainViewModel.VMProject.ProjectSelection.IsAutosampler48 ? "small" : "",
+                SampleNr = sampleTemperature.SampleNr
+            });
 
             ObservableCollection<AssaySample> SampleCollection = selectedAssay.SampleList;
             AssaySample sampleToInsert = new AssaySample()
@@ -97,7 +118,10 @@ namespace Build.ViewModel.Commands.Project
                     actualvol = vol + 1500;
                     DeadVolume = 1500;
                 }
-                // First throws unless the list already holds a sample with type Id 8.
+                // The melting buffer's entry (type Id 8) goes first, as the concentration
+                // collections build it, when the list has none yet.
+                if (selectedAssay.SampleList.All(x => x.Type.Id != 8))
+                    selectedAssay.SampleList.Insert(0, AssaySample.CreateAssaySample(tempassay.MeltingBuffer, 0, 0, 8, selectedAssay));
                 selectedAssay.SampleList.First(x => x.Type.Id == 8).Volume = actualvol;
                 selectedAssay.SampleList.First(x => x.Type.Id == 8).InjectionVolume = vol;
                 selectedAssay.SampleList.First(x => x.Type.Id == 8).DeadVolume = DeadVolume;

@@ -62,6 +62,9 @@ namespace Build.Pages.Properties.ThermalMelting
             var temperatureAssay = MainViewModel.VMProject.ProjectSelection.TemperatureAssayCollection.First(x => x.Name == MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name);
             // The mode is stored as the string "Yes" or "No", not as a bool.
             temperatureAssay.SelectedFPS = "Yes";
+            // The script reads the mode: proximity sensing is the static mode.
+            temperatureAssay.SelectedMeasurement = MeasurementMode.StaticMode;
+            temperatureAssay.SetExPoParametersForMelting();
         }
 
 
@@ -74,6 +77,8 @@ namespace Build.Pages.Properties.ThermalMelting
 
             var temperatureAssay = MainViewModel.VMProject.ProjectSelection.TemperatureAssayCollection.First(x => x.Name == MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name);
             temperatureAssay.SelectedFPS = "No";
+            temperatureAssay.SelectedMeasurement = MeasurementMode.DynamicMode;
+            temperatureAssay.SetExPoParametersForMelting();
         }
 
         private void NoFpsToggleButton_OnPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
