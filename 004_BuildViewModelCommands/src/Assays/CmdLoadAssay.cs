@@ -462,7 +462,7 @@ namespace Build.ViewModel.Commands.Assays
                     tempAssay.VialParameters.Add(new VialParametersItem(tempAssay)
                     {
                         Concentration = "5.00E-07",
-                        SelectedType = VialType.Analyte,
+                        SelectedType = VialType.Ligand,
                         Sample = "cNL A and B",
                         Aos = "0.0E+00",
                         Mass = "0.0E+00",
@@ -482,6 +482,7 @@ namespace Build.ViewModel.Commands.Assays
                         {
                             tempAssay.SelectedFPS = "Yes";
                             tempAssay.IsFps = true;
+                            tempAssay.SelectedMeasurement = MeasurementMode.StaticMode;
                             tempAssay.IsSizing = false;
                             tempAssay.IsEnabledValues = false;
                         }
@@ -698,7 +699,7 @@ namespace Build.ViewModel.Commands.Assays
                     sAssay.VialParameters.Add(new VialParametersItem(sAssay)
                     {
                         Concentration = "5.00E-07",
-                        SelectedType = VialType.Analyte,
+                        SelectedType = VialType.Ligand,
                         Sample = "cNL A and B",
                         Aos = "0.0E+00",
                         Mass = "0.0E+00",
