@@ -203,7 +203,9 @@ namespace Build.XMLWorker.Writer
 			{
 				if (assay.Type == FileType.ChannelFile)
 				{
-					if (channel.AssaysAndToolsList.Any())
+					// The first channel assay is the one already collecting, so it is not flushed
+					// when the walk reaches it.
+					if (assay != channelAssay && channel.AssaysAndToolsList.Any())
 					{
 						xElement.Add(channel.CreateScript());
 						// num is a running total, so after channels of 100 s and 200 s it holds
@@ -258,7 +260,7 @@ namespace Build.XMLWorker.Writer
 			{
 				if (assay.Type == FileType.ChannelFile)
 				{
-					if (channel.AssaysAndToolsList.Any())
+					if (assay != channelAssay && channel.AssaysAndToolsList.Any())
 					{
 						channelAssay.SetSampleConsumptionValues();
 						project.AllSamples.AddRange(channelAssay.AllSamples);
