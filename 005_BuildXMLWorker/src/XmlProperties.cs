@@ -84,7 +84,7 @@ namespace Build.XMLWorker
             XmlConstants.MinDissociationX, XmlConstants.Electrode1Diss, XmlConstants.Electrode2Diss, XmlConstants.Electrode3Diss,
             XmlConstants.Electrode4Diss, XmlConstants.Electrode5Diss, XmlConstants.Electrode6Diss, XmlConstants.Electrode1Size,
             XmlConstants.Electrode2Size, XmlConstants.Electrode3Size, XmlConstants.Electrode4Size, XmlConstants.Electrode5Size,
-            XmlConstants.Electrode6Size
+            XmlConstants.Electrode6Size, XmlConstants.ConcentrationSpacing
         }).ToArray();
 
         internal static readonly string[] SizeAssay =
@@ -110,7 +110,8 @@ namespace Build.XMLWorker
             XmlConstants.AddExtraBuffer, XmlConstants.IsAuto, XmlConstants.StepX + "=StepX", XmlConstants.MaxX + "=MaxX",
             XmlConstants.SelectedProtein + "=SelectedProtein", XmlConstants.SelectedTemperature,
             XmlConstants.SelectedTemperatureFunctionalization, XmlConstants.Electrode1Size, XmlConstants.Electrode2Size,
-            XmlConstants.Electrode3Size, XmlConstants.Electrode4Size, XmlConstants.Electrode5Size, XmlConstants.Electrode6Size
+            XmlConstants.Electrode3Size, XmlConstants.Electrode4Size, XmlConstants.Electrode5Size, XmlConstants.Electrode6Size,
+            XmlConstants.ConcentrationSpacing
         }).ToArray();
 
         internal static readonly string[] PassivationAssay = { XmlConstants.WithStatus, XmlConstants.IsPassivationXXL };
@@ -119,18 +120,20 @@ namespace Build.XMLWorker
 
         internal static readonly string[] WashAssay =
         {
-            XmlConstants.WithRunningBuffer, XmlConstants.WithChannel, XmlConstants.IsOnlyNeedle + "=WithNeedle"
+            XmlConstants.WithRunningBuffer, XmlConstants.WithChannel, XmlConstants.IsOnlyNeedle + "=WithNeedle", XmlConstants.SolutionName
         };
 
         internal static readonly string[] RegenerationAssay = { XmlConstants.WithStatus };
 
         /// <summary>
-        /// The samples of a sizing or melting assay.
+        /// The samples of a sizing or melting assay; the concentration that the page edits and the
+        /// script reads is the text with unit of ConcentrationEdit.
         /// </summary>
         internal static readonly string[] SampleSize =
         {
             XmlConstants.SampleNr, XmlConstants.Sample, XmlConstants.Concentration, XmlConstants.ConcentrationType,
-            XmlConstants.IsReference, XmlConstants.ShowLigandTooltip, XmlConstants.MolecularWeight + "=MolecularWeightSample"
+            XmlConstants.IsReference, XmlConstants.ShowLigandTooltip, XmlConstants.MolecularWeight + "=MolecularWeightSample",
+            XmlConstants.ConcentrationEdit + "=ConcentrationEdit.ConcentrationWithUnit"
         };
 
         internal static readonly string[] VialParametersItem =

@@ -42,6 +42,20 @@ namespace Build.Tests
         }
 
         [Fact]
+        public void ReadAssayListsTheSavedSpotsInUse()
+        {
+            var assay = new PassivationAssay
+            {
+                Name = "Spots", Type = FileType.PassivationFile, Electrode2 = new[] { 2, 0 }, Electrode5 = new[] { 0, 5 }
+            };
+
+            var read = XMLReader.GetAssayFromXElement(XMLWriter.GetPassivationAssayAsXElement(assay), null);
+
+            Assert.Equal(new[] { new[] { 2, 0 }, new[] { 0, 5 } }, read.ElectrodeNr);
+            Assert.Same(read.Electrode2, read.ElectrodeNr[0]);
+        }
+
+        [Fact]
         public void VentAssayElementReadsBackAsAVentAssay()
         {
             var assay = new VentAssay { Name = "Standby", Type = FileType.VentFile, IsPassivateSurface = true, IsResetSurface = true };

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Media;
 using System.Xml.Linq;
 using Build.Common.PropertyClasses;
@@ -14,6 +15,7 @@ using Build.Common.PropertyClasses.Project.Regeneration;
 using Build.Common.PropertyClasses.Project.Size;
 using Build.Common.PropertyClasses.Project.Temperature;
 using Build.Common.PropertyClasses.Project.Titration;
+using Build.Common.PropertyClasses.Project.ValueWithUnitData;
 using Build.Common.PropertyClasses.Project.Vent;
 using Build.Common.PropertyClasses.Project.Wash;
 
@@ -87,6 +89,14 @@ namespace Build.XMLWorker.Reader
             }
             ReadVials(element.Element(XmlConstants.AutoSampler), project.VialsData);
             ReadVials(element.Element(XmlConstants.AutoSampler96), project.VialsData96);
+            // The simulations and the samples that the script reads follow from the saved values,
+            // once every assay (and so every channel) is read.
+            foreach (Assay assay in project.AssayCollection)
+            {
+                if (assay is KineticAssay) ((KineticAssay)assay).UpdateEverything();
+                else if (assay is KineticSizingAssay) ((KineticSizingAssay)assay).UpdateEverything();
+                else if (assay is TitrationAssay) ((TitrationAssay)assay).UpdateEverything();
+            }
             return project;
         }
 
@@ -104,7 +114,47 @@ namespace Build.XMLWorker.Reader
             Assay assay = assayClass.Item1(project);
             XmlProperties.Read(element, assay, XmlProperties.Assay.Concat(assayClass.Item2));
             ReadAssayParts(element, assay, project);
+            RebuildElectrodeLists(assay);
+            ChooseSavedTemperatures(assay);
             return assay;
+        }
+
+        /// <summary>
+        /// A saved temperature is read as a new object, which no drop-down lists; the item of the
+        /// assay's list (TemperatureCollection, PrimaryTemperatureCollection) with the same
+        /// temperature is chosen instead, where there is one.
+        /// </summary>
+        private static void ChooseSavedTemperatures(Assay assay)
+        {
+            foreach (string name in new[] { "Temperature", "PrimaryTemperature" })
+            {
+                PropertyInfo selected = assay.GetType().GetProperty("Selected" + name);
+                var saved = selected?.GetValue(assay) as TemperatureData;
+                var temperatures = assay.GetType().GetProperty(name + "Collection")?.GetValue(assay) as IEnumerable<TemperatureData>;
+                if (saved != null && temperatures != null)
+                {
+                    selected.SetValue(assay, temperatures.FirstOrDefault(x => x.Temperature == saved.Temperature) ?? saved);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The lists of the spots in use (ElectrodeNr, and ElectrodeNrDiss, ElectrodeNrSize or
+        /// ElectrodeNrSizing where the assay has them), which the scripts read, are made again
+        /// from the saved spots Electrode1 to Electrode6 of the same suffix, leaving out {0, 0}.
+        /// </summary>
+        private static void RebuildElectrodeLists(Assay assay)
+        {
+            foreach (string suffix in new[] { "", "Diss", "Size", "Sizing" })
+            {
+                PropertyInfo list = assay.GetType().GetProperty("ElectrodeNr" + suffix);
+                if (list != null)
+                {
+                    list.SetValue(assay, Enumerable.Range(1, 6)
+                        .Select(i => (int[])assay.GetType().GetProperty("Electrode" + i + suffix).GetValue(assay))
+                        .Where(x => x[0] != 0 || x[1] != 0).ToList());
+                }
+            }
         }
 
         /// <summary>
