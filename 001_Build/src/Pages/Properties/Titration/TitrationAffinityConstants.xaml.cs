@@ -214,16 +214,16 @@ namespace Build.Pages.Properties.Titration
         // Incubation time is recomputed on every release while visible, even when no flag was set.
         // It is 3 / (Kon·Clow + Koff) / 60, shown with one decimal. For Kon = 1e6, Clow = 1e-8 and
         // Koff = 0.01, the denominator is 0.02, giving 3 / 0.02 = 150, then 150 / 60 = 2.5, so it
-        // shows "2.5".
+        // shows "2.5". A fast binding is held at the assay's 10 s floor, below which it throws.
         _koffChanged = false;
       }
       //incubationtime
-      MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.IncubationTime =
+      MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.IncubationTime = Math.Max(TitrationAssay.TEN_SECONDS_IN_MINUTES,
         Convert.ToDouble((3d/
          (
            Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.Kon) *
            Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.Clow) +
-           Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.Koff))/60d).ToString("0.#"));
+           Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.Koff))/60d).ToString("0.#")));
     }
 
     /// <summary>

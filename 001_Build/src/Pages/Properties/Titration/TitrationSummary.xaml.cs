@@ -145,6 +145,16 @@ namespace Build.Pages.Properties.Titration
             }
         }
 
+        /// <summary>
+        /// A typed constant reaches the assay through its box's binding; the plots follow once
+        /// the binding has written it.
+        /// </summary>
+        private void KineticParameters_OnSourceUpdated(object sender, System.Windows.Data.DataTransferEventArgs e)
+        {
+            ActualizePlotsAfterAffinityValueChanged();
+            _sliderValueChanged = false;
+        }
+
         private void KdSlider_OnValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             if (!IsVisible)
@@ -193,9 +203,11 @@ namespace Build.Pages.Properties.Titration
                 // Auto mode sets incubation to three time constants of the slowest observed
                 // binding rate (kon·cLowest + koff), converted from seconds to minutes. Example:
                 // kon = 1e5, cLowest = 1e-8, koff = 1e-3 gives kobs = 2e-3 1/s, so 3 / 2e-3 = 1500
-                // s, which is 25 min.
-                MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.IncubationTime = 3 / (MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.AssayKineticsParameters.OnRate * MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.AssayConcentrationParameters.ConcentrationLowest + MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.AssayKineticsParameters.OffRate) / 60;
+                // s, which is 25 min. A faster binding is held at the 10 s floor, below which the
+                // assay throws.
+                MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.IncubationTime = Math.Max(TitrationAssay.TEN_SECONDS_IN_MINUTES, 3 / (MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.AssayKineticsParameters.OnRate * MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.AssayConcentrationParameters.ConcentrationLowest + MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.AssayKineticsParameters.OffRate) / 60);
             }
+            UpdatePlotAndAutosampler(titrationAssay);
 
             var newValues = new List<double> { titrationAssay.AssayKineticsParameters.DissociationConstant, titrationAssay.AssayKineticsParameters.OnRate, titrationAssay.AssayKineticsParameters.OffRate };
             MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeAffinityValue(MainViewModel.VMProject.ProjectSelection, titrationAssay, "Kd,kon,koff", newValues, "double", _oldAffinityValues);
