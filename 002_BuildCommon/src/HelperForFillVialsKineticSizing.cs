@@ -107,7 +107,7 @@ namespace Build.Common
             }
 
             // The ligand vial holds the volume of one analyte vial, as in the automatic filling.
-            if (kineticSizingAssay.SelectedKit != "Sandwich assay")
+            if (kineticSizingAssay.SelectedKit != "Sandwich Format")
             {
                 vialList.Insert(0, new VialParametersItem(kineticSizingAssay)
                 {

@@ -214,13 +214,13 @@ namespace Build.ViewModel.Commands.Assays
                     // && binds tighter than ||, so this reads as (IsSizing && kit is Covalent) ||
                     // kit is Ni-NTA. With the Ni-NTA kit the sample vial is added whether or not
                     // sizing is on.
-                    if (kineticSizingAssay.IsSizing && kineticSizingAssay.SelectedKit == "Covalent, e.g. amine-coupling, DNA binders" || kineticSizingAssay.SelectedKit == "Ni-NTA for His-tagged proteins")
+                    if (kineticSizingAssay.IsSizing && kineticSizingAssay.SelectedKit == "Conjugate Hybridization" || kineticSizingAssay.SelectedKit == "Capture: His-tag")
                     {
                         kdAssay.VialParameters.Add(new VialParametersItem(kdAssay)
                         {
                             Concentration = "5.00E-07",
                             SelectedType = VialType.Analyte,
-                            Sample = kineticSizingAssay.SelectedKit == "Covalent, e.g. amine-coupling, DNA binders" || kineticSizingAssay.SelectedKit == "Sandwich assay" ? "cNL A and B" : "cNL A and B-NTA",
+                            Sample = kineticSizingAssay.SelectedKit == "Conjugate Hybridization" || kineticSizingAssay.SelectedKit == "Sandwich Format" ? "cNL A and B" : "cNL A and B-NTA",
                             Aos = "0.0E+00",
                             Mass = "0.0E+00",
                             Time = "0",
@@ -236,7 +236,7 @@ namespace Build.ViewModel.Commands.Assays
 
                     // The Sandwich kit gets no ligand vial. Every other kit gets one whose molar
                     // concentration is converted from the nanomolar ligand choice.
-                    if (kineticSizingAssay.SelectedKit != "Sandwich assay")
+                    if (kineticSizingAssay.SelectedKit != "Sandwich Format")
                     {
                         kdAssay.VialParameters.Add(new VialParametersItem(kdAssay) {
                         Concentration =
@@ -253,7 +253,7 @@ namespace Build.ViewModel.Commands.Assays
                         DeleteActive = false,
                         Vial = "small",
                         Inset = "small",
-                        ShowLigandTooltip = kineticSizingAssay.SelectedKit != "Covalent, e.g. amine-coupling, DNA binders" ? false : true
+                        ShowLigandTooltip = kineticSizingAssay.SelectedKit != "Conjugate Hybridization" ? false : true
                     });
                     }
 
@@ -368,7 +368,7 @@ namespace Build.ViewModel.Commands.Assays
 
                     // The Sandwich kit never regenerates, which matches the missing ligand vial
                     // above.
-                    if (kdAssay.SelectedKit == "Sandwich assay")
+                    if (kdAssay.SelectedKit == "Sandwich Format")
                     {
                         kdAssay.IsRegenerate = false;
                     }

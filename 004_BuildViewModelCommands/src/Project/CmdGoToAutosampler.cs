@@ -243,8 +243,8 @@ namespace Build.ViewModel.Commands.Project
                                     // Sandwich assays keep their ligand sample name. For sizing or
                                     // Ni-NTA kits the name goes on the second ligand vial, so at
                                     // least two ligand vials must exist or the index throws.
-                                    if (kinAss.SelectedKit != "Sandwich assay")
-                                        assay.VialParameters.Where(x => x.SelectedType == VialType.Ligand).ToList()[((kinAss.IsSizing || kinAss.SelectedKit == "Ni-NTA for His-tagged proteins") ? 1 : 0)].Sample =
+                                    if (kinAss.SelectedKit != "Sandwich Format")
+                                        assay.VialParameters.Where(x => x.SelectedType == VialType.Ligand).ToList()[((kinAss.IsSizing || kinAss.SelectedKit == "Capture: His-tag") ? 1 : 0)].Sample =
                                         assay.LigandSampleName;
 
                                     foreach (VialParametersItem vip in assay.VialParameters.Where(

@@ -50,7 +50,7 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                 return;
 
             // Looks at the assay that follows in AssayCollection. When it is a regenerating
-            // "Sandwich assay", each vial here has to supply every Unknown and Buffer vial of that
+            // "Sandwich Format", each vial here has to supply every Unknown and Buffer vial of that
             // next assay, so samplesCount scales the volumes further down.
             var indexofNextAssay = MainViewModel.VMProject.ProjectSelection.AssayCollection.IndexOf(selectedAssay) + 1;
             var isNextKineticAndSandwich = false;
@@ -58,7 +58,7 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
             if (indexofNextAssay < MainViewModel.VMProject.ProjectSelection.AssayCollection.Count)
             {
                 var kineticNext = MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection.FirstOrDefault(x => x.Name == MainViewModel.VMProject.ProjectSelection.AssayCollection[indexofNextAssay].Name);
-                if (kineticNext != null && kineticNext.IsRegenerate && kineticNext.SelectedKit == "Sandwich assay")
+                if (kineticNext != null && kineticNext.IsRegenerate && kineticNext.SelectedKit == "Sandwich Format")
                 {
                     isNextKineticAndSandwich = true;
                     samplesCount = kineticNext.VialParameters.Count(x => x.SelectedType == VialType.Analyte || x.SelectedType == VialType.Buffer);
@@ -588,24 +588,24 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                     volumeBuffer = (samplesCount * 50).ToString();
                     if (c.Count > 0 && c.Count <= 11)
                     {
-                        volumeLigant = ((kineticSizingAssay.SelectedKit != "Ni-NTA for His-tagged proteins" ? 25 : 95) * (samplesCount) + 15).ToString();
+                        volumeLigant = ((kineticSizingAssay.SelectedKit != "Capture: His-tag" ? 25 : 95) * (samplesCount) + 15).ToString();
                         deadVolume = "15";
                     }
                     else if (c.Count > 11 && c.Count <= 18)
                     {
-                        volumeLigant = ((kineticSizingAssay.SelectedKit != "Ni-NTA for His-tagged proteins" ? 25 : 95) * (samplesCount) + 30).ToString();
+                        volumeLigant = ((kineticSizingAssay.SelectedKit != "Capture: His-tag" ? 25 : 95) * (samplesCount) + 30).ToString();
                         deadVolume = "30";
                     }
                     else
                     {
-                        volumeLigant = ((kineticSizingAssay.SelectedKit != "Ni-NTA for His-tagged proteins" ? 25 : 95) * (samplesCount) + 250).ToString();
+                        volumeLigant = ((kineticSizingAssay.SelectedKit != "Capture: His-tag" ? 25 : 95) * (samplesCount) + 250).ToString();
                         deadVolume = "250";
                     }
                 }
                 else
                 {
                     volumeBuffer = "50";
-                    volumeLigant = (kineticSizingAssay.SelectedKit != "Ni-NTA for His-tagged proteins" ? 40 : 110).ToString();
+                    volumeLigant = (kineticSizingAssay.SelectedKit != "Capture: His-tag" ? 40 : 110).ToString();
                     deadVolume = "15";
 
                 }
@@ -618,24 +618,24 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                     volumeBuffer = (c.Count * 50).ToString();
                     if (c.Count > 0 && c.Count <= 11)
                     {
-                        volumeLigant = ((kineticSizingAssay.SelectedKit != "Ni-NTA for His-tagged proteins" ? 25 : 95) * (c.Count) + 15).ToString();
+                        volumeLigant = ((kineticSizingAssay.SelectedKit != "Capture: His-tag" ? 25 : 95) * (c.Count) + 15).ToString();
                         deadVolume = "15";
                     }
                     else if (c.Count > 11 && c.Count <= 18)
                     {
-                        volumeLigant = ((kineticSizingAssay.SelectedKit != "Ni-NTA for His-tagged proteins" ? 25 : 95) * (c.Count) + 30).ToString();
+                        volumeLigant = ((kineticSizingAssay.SelectedKit != "Capture: His-tag" ? 25 : 95) * (c.Count) + 30).ToString();
                         deadVolume = "30";
                     }
                     else
                     {
-                        volumeLigant = ((kineticSizingAssay.SelectedKit != "Ni-NTA for His-tagged proteins" ? 25 : 95) * (c.Count) + 250).ToString();
+                        volumeLigant = ((kineticSizingAssay.SelectedKit != "Capture: His-tag" ? 25 : 95) * (c.Count) + 250).ToString();
                         deadVolume = "250";
                     }
                 }
                 else
                 {
                     volumeBuffer = "50";
-                    volumeLigant = (kineticSizingAssay.SelectedKit != "Ni-NTA for His-tagged proteins" ? 40 : 110).ToString();
+                    volumeLigant = (kineticSizingAssay.SelectedKit != "Capture: His-tag" ? 40 : 110).ToString();
                     deadVolume = "15";
                 }
             }
@@ -643,7 +643,7 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
             // Every extra vial is inserted at index 0, so the final order is the cNL vial, then
             // ligand, then EDTA, then Loading, then the analyte vials. Changing the insert order
             // changes the displayed order.
-            if (kineticSizingAssay.SelectedKit == "Ni-NTA for His-tagged proteins")
+            if (kineticSizingAssay.SelectedKit == "Capture: His-tag")
             {
                 vialList.Insert(0, new VialParametersItem(kineticSizingAssay)
                 {
@@ -677,9 +677,9 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                     IsSampleNameReadOnly = true
                 });
             }
-            // A "Sandwich assay" gets no separate ligand vial here. Its vial and insert size use
+            // A "Sandwich Format" gets no separate ligand vial here. Its vial and insert size use
             // the same 1300 and 300 limits as analyte vials.
-            if (kineticSizingAssay.SelectedKit != "Sandwich assay")
+            if (kineticSizingAssay.SelectedKit != "Sandwich Format")
             {
                 vialList.Insert(0, new VialParametersItem(kineticSizingAssay)
                 {
@@ -696,19 +696,19 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                     IsUsed = false,
                     Vial = Convert.ToDouble(volumeLigant) <= 1300 ? "small" : "large",
                     Inset = Convert.ToDouble(volumeLigant) <= 300 ? "small" : "no",
-                    ShowLigandTooltip = kineticSizingAssay.SelectedKit == "Covalent, e.g. amine-coupling, DNA binders"
+                    ShowLigandTooltip = kineticSizingAssay.SelectedKit == "Conjugate Hybridization"
                 });
             }
 
             // The cNL vial uses 2.00E-07 for Ni-NTA and 5.00E-07 for the covalent kit, with a
             // fixed 40 = 25 + 15 dead volume.
-            if ((kineticSizingAssay.IsSizing && kineticSizingAssay.SelectedKit == "Covalent, e.g. amine-coupling, DNA binders") || kineticSizingAssay.SelectedKit == "Ni-NTA for His-tagged proteins")
+            if ((kineticSizingAssay.IsSizing && kineticSizingAssay.SelectedKit == "Conjugate Hybridization") || kineticSizingAssay.SelectedKit == "Capture: His-tag")
             {
                 var vialParametesIemToAdd = new VialParametersItem(kineticSizingAssay)
                 {
                     Concentration = "0",
                     SelectedType = VialType.Ligand,
-                    Sample = kineticSizingAssay.SelectedKit == "Covalent, e.g. amine-coupling, DNA binders" || kineticSizingAssay.SelectedKit == "Sandwich assay" ? "cNL A and B" : "cNL A and B-NTA",
+                    Sample = kineticSizingAssay.SelectedKit == "Conjugate Hybridization" || kineticSizingAssay.SelectedKit == "Sandwich Format" ? "cNL A and B" : "cNL A and B-NTA",
                     Aos = "0.0E+00",
                     Mass = "0.0E+00",
                     Time = "0",
@@ -720,7 +720,7 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                     Vial = "small",
                     Inset = "small"
                 };
-                if (kineticSizingAssay.SelectedKit != "Covalent, e.g. amine-coupling, DNA binders" && kineticSizingAssay.SelectedKit != "Sandwich assay")
+                if (kineticSizingAssay.SelectedKit != "Conjugate Hybridization" && kineticSizingAssay.SelectedKit != "Sandwich Format")
                     vialParametesIemToAdd.Concentration = "2.00E-07";
                 else
                     vialParametesIemToAdd.Concentration = "5.00E-07";

@@ -1342,10 +1342,10 @@ namespace Build.Pages.Properties.KineticSizing
                 var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection.First(x => x.Name == selectedAssay.Name);
                 HelperForRunTime.GetRunTimeKinetics(selectedKineticSizingAssay, MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
 
-                // For a "Sandwich assay" kit the run time of the assay directly before it in
+                // For a "Sandwich Format" kit the run time of the assay directly before it in
                 // AssayCollection is also recomputed. That works only if the previous assay is a
                 // kinetic sizing assay.
-                if (selectedAssay.Type == FileType.KineticSizingFile && MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection.First(x => x.Name == selectedAssay.Name).SelectedKit == "Sandwich assay")
+                if (selectedAssay.Type == FileType.KineticSizingFile && MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection.First(x => x.Name == selectedAssay.Name).SelectedKit == "Sandwich Format")
                 {
                     var assayIndex = MainViewModel.VMProject.ProjectSelection.AssayCollection.IndexOf(selectedAssay);
                     var previousAssay = MainViewModel.VMProject.ProjectSelection.AssayCollection[assayIndex - 1];

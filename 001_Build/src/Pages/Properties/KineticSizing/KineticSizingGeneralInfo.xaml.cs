@@ -404,8 +404,8 @@ namespace Build.Pages.Properties.KineticSizing
             // no assay has that name.
             var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection.First(x => x.Name == MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name);
 
-            // Every capture kit except "Sandwich assay" regenerates the surface.
-            if (selectedKineticSizingAssay.SelectedKit != "Sandwich assay")
+            // Every capture kit except "Sandwich Format" regenerates the surface.
+            if (selectedKineticSizingAssay.SelectedKit != "Sandwich Format")
                 selectedKineticSizingAssay.IsRegenerate = true;
             else
                 selectedKineticSizingAssay.IsRegenerate = false;
@@ -418,7 +418,7 @@ namespace Build.Pages.Properties.KineticSizing
             // names.
             if (MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.MPC481 || MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.MPC482 || MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.MPC2482)
             {
-                if (selectedKineticSizingAssay.SelectedKit == "Covalent, e.g. amine-coupling, DNA binders")
+                if (selectedKineticSizingAssay.SelectedKit == "Conjugate Hybridization")
                 {
                     // The tooltip is set on the last ligand vial only.
                     if (MainViewModel.VMProject.ProjectSelection.SelectedAssay.VialParameters.Any(x => x.SelectedType == VialType.Ligand))
@@ -429,7 +429,7 @@ namespace Build.Pages.Properties.KineticSizing
                     if (selectedKineticSizingAssay.LigandSampleName == "His-tagged protein")
                         selectedKineticSizingAssay.LigandSampleName = "Conjugate cNL";
                 }
-                else if (selectedKineticSizingAssay.SelectedKit == "Ni-NTA for His-tagged proteins")
+                else if (selectedKineticSizingAssay.SelectedKit == "Capture: His-tag")
                 {
                     if (MainViewModel.VMProject.ProjectSelection.SelectedAssay.VialParameters.Any(x => x.SelectedType == VialType.Ligand))
                         MainViewModel.VMProject.ProjectSelection.SelectedAssay.VialParameters.Last(x => x.SelectedType == VialType.Ligand).ShowLigandTooltip = false;
@@ -527,7 +527,7 @@ namespace Build.Pages.Properties.KineticSizing
             if (e.Key == Key.Return && string.IsNullOrEmpty(MainViewModel.VMProject.ProjectSelection.SelectedAssay.LigandSampleName))
             {
                 // set default ligand name if textbox is empty
-                if (MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedKit != "Ni-NTA for His-tagged proteins")
+                if (MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedKit != "Capture: His-tag")
                 {
                     MainViewModel.VMProject.ProjectSelection.SelectedAssay.LigandSampleName = "Conjugate cNL";
                 }
@@ -543,7 +543,7 @@ namespace Build.Pages.Properties.KineticSizing
             // set default ligand name if textbox is empty
             if (string.IsNullOrEmpty(MainViewModel.VMProject.ProjectSelection.SelectedAssay.LigandSampleName))
             {
-                if (MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedKit != "Ni-NTA for His-tagged proteins")
+                if (MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedKit != "Capture: His-tag")
                 {
                     MainViewModel.VMProject.ProjectSelection.SelectedAssay.LigandSampleName = "Conjugate cNL";
                 }
