@@ -222,8 +222,8 @@ namespace Build.ViewModel.Commands.Project.Titration
             {
                 // The time to equilibrium is about 3 / (Kon * Cmin + Koff) seconds, divided by 60
                 // to give minutes. Example: Kon 1.2e7, Cmin 1e-9 and Koff 0.061 give 3 / 0.073,
-                // about 41 s, shown as 0.7.
-                MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.IncubationTime = Convert.ToDouble(((3 / (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.Kon) * concentrations.Min() + Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.Koff)))/60).ToString("0.#"));
+                // about 41 s, shown as 0.7; never less than the 10 s the assay accepts.
+                MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.IncubationTime = Math.Max(TitrationAssay.TEN_SECONDS_IN_MINUTES, Convert.ToDouble(((3 / (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.Kon) * concentrations.Min() + Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.Koff)))/60).ToString("0.#")));
                 
                 
             }

@@ -545,12 +545,12 @@ namespace Build.Common.PropertyClasses.Project.Titration
                 // Auto incubation time is three time constants at the lowest concentration,
                 // converted from seconds to minutes. The lowest concentration binds slowest, so it
                 // gives the longest wait. Example: kon = 63000, c = 3.6e-8, koff = 0.061 gives
-                // about 47 s, or about 0.79 min. Results below TEN_SECONDS_IN_MINUTES make the
-                // IncubationTime setter throw.
-                titrationAssay.IncubationTime = (3 / (titrationAssay.AssayKineticsParameters.OnRate
+                // about 47 s, or about 0.79 min. Fast binding gives less than the shortest
+                // incubation the assay accepts, 10 s, which is taken then.
+                titrationAssay.IncubationTime = Math.Max(TEN_SECONDS_IN_MINUTES, (3 / (titrationAssay.AssayKineticsParameters.OnRate
                                                       * titrationAssay.AssayConcentrationParameters
                                                           .ConcentrationLowest
-                                                      + titrationAssay.AssayKineticsParameters.OffRate))/60;
+                                                      + titrationAssay.AssayKineticsParameters.OffRate))/60);
             }
             // Simulating needs at least two concentrations. With one or none, both simulations
             // keep their previous points.
