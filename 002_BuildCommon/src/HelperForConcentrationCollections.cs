@@ -19,8 +19,8 @@ namespace Build.Common;
 /// <summary>
 /// Snaps entered concentrations in nM to the levels each chip group or capture kit allows, and
 /// rebuilds the concentration choice lists. The same floors recur in both halves of the class: 100
-/// nM for MPC481, MPC482, MPC2482 and ENZ801, 50 nM for MPC961, MPC962 and MPC2962, and 200 nM for
-/// ENZ541. The Update* methods and the two UpdateConcentrationCollections overloads carry these
+/// nM for MPC48, MPC481, MPC482, MPC2482 and ENZ801, 50 nM for MPC96, MPC961, MPC962 and MPC2962,
+/// and 200 nM for ENZ541. The Update* methods and the two UpdateConcentrationCollections overloads carry these
 /// floors separately, so a floor changed in one place has to be changed in the others for them to
 /// agree.
 /// </summary>
@@ -138,7 +138,8 @@ public static class HelperForConcentrationCollections
     public static void UpdateConcentrationForSizing(double concentration, SampleSize sampleSize, ProjectContainer project, bool withWarning)
     {
         // Lower bounds are inclusive throughout, so exactly 200 gives 200 while 199.9 gives 100.
-        if (project.SelectedChip.SelectedChipName == Enums.ChipName.MPC481 ||
+        if (project.SelectedChip.SelectedChipName == Enums.ChipName.MPC48 ||
+            project.SelectedChip.SelectedChipName == Enums.ChipName.MPC481 ||
             project.SelectedChip.SelectedChipName == Enums.ChipName.MPC482 ||
             project.SelectedChip.SelectedChipName == Enums.ChipName.MPC2482 ||
             project.SelectedChip.SelectedChipName == Enums.ChipName.ENZ801)
@@ -171,7 +172,8 @@ public static class HelperForConcentrationCollections
                 sampleSize.Concentration = 500;
             }
         }
-        else if (project.SelectedChip.SelectedChipName == Enums.ChipName.MPC961 ||
+        else if (project.SelectedChip.SelectedChipName == Enums.ChipName.MPC96 ||
+                 project.SelectedChip.SelectedChipName == Enums.ChipName.MPC961 ||
                  project.SelectedChip.SelectedChipName == Enums.ChipName.MPC962 ||
                  project.SelectedChip.SelectedChipName == Enums.ChipName.MPC2962)
         {
@@ -276,7 +278,8 @@ public static class HelperForConcentrationCollections
         {
             // The chip ladders here match those in UpdateConcentrationForSizing, except that the
             // MPC961 group has no His-tag variant on this route.
-            if (project.SelectedChip.SelectedChipName == Enums.ChipName.MPC481 ||
+            if (project.SelectedChip.SelectedChipName == Enums.ChipName.MPC48 ||
+                project.SelectedChip.SelectedChipName == Enums.ChipName.MPC481 ||
                 project.SelectedChip.SelectedChipName == Enums.ChipName.MPC482 ||
                 project.SelectedChip.SelectedChipName == Enums.ChipName.MPC2482 ||
                 project.SelectedChip.SelectedChipName == Enums.ChipName.ENZ801)
@@ -303,7 +306,8 @@ public static class HelperForConcentrationCollections
                     assay.SelectedConcentrationLigand = 500;
                 }
             }
-            else if (project.SelectedChip.SelectedChipName == Enums.ChipName.MPC961 ||
+            else if (project.SelectedChip.SelectedChipName == Enums.ChipName.MPC96 ||
+                     project.SelectedChip.SelectedChipName == Enums.ChipName.MPC961 ||
                      project.SelectedChip.SelectedChipName == Enums.ChipName.MPC962 ||
                      project.SelectedChip.SelectedChipName == Enums.ChipName.MPC2962)
             {
@@ -501,7 +505,8 @@ public static class HelperForConcentrationCollections
         // non-null.
         if (!assay.SelectedKit.ToLower().Contains("capture") || assay.SelectedKit.ToLower().Contains("custom"))
         {
-            if (project.SelectedChip.SelectedChipName == Enums.ChipName.MPC481 ||
+            if (project.SelectedChip.SelectedChipName == Enums.ChipName.MPC48 ||
+                project.SelectedChip.SelectedChipName == Enums.ChipName.MPC481 ||
                 project.SelectedChip.SelectedChipName == Enums.ChipName.MPC482 ||
                 project.SelectedChip.SelectedChipName == Enums.ChipName.MPC2482 ||
                 project.SelectedChip.SelectedChipName == Enums.ChipName.ENZ801)
@@ -527,7 +532,8 @@ public static class HelperForConcentrationCollections
                     assay.SelectedConcentrationLigand = 500;
                 }
             }
-            else if (project.SelectedChip.SelectedChipName == Enums.ChipName.MPC961 ||
+            else if (project.SelectedChip.SelectedChipName == Enums.ChipName.MPC96 ||
+                     project.SelectedChip.SelectedChipName == Enums.ChipName.MPC961 ||
                      project.SelectedChip.SelectedChipName == Enums.ChipName.MPC962 ||
                      project.SelectedChip.SelectedChipName == Enums.ChipName.MPC2962)
             {
@@ -708,7 +714,8 @@ public static class HelperForConcentrationCollections
         // The levels are 100, 200 and 500 nM for this group, 50, 100 and 200 nM for the MPC961
         // group, and a 200 nM floor for ENZ541. A chip outside the groups leaves the value
         // unchanged.
-        if (project.SelectedChip.SelectedChipName == Enums.ChipName.MPC481 ||
+        if (project.SelectedChip.SelectedChipName == Enums.ChipName.MPC48 ||
+            project.SelectedChip.SelectedChipName == Enums.ChipName.MPC481 ||
             project.SelectedChip.SelectedChipName == Enums.ChipName.MPC482 ||
             project.SelectedChip.SelectedChipName == Enums.ChipName.MPC2482 ||
             project.SelectedChip.SelectedChipName == Enums.ChipName.ENZ801)
@@ -734,7 +741,8 @@ public static class HelperForConcentrationCollections
                 assay.SelectedConcentrationLigand = 500;
             }
         }
-        else if (project.SelectedChip.SelectedChipName == Enums.ChipName.MPC961 ||
+        else if (project.SelectedChip.SelectedChipName == Enums.ChipName.MPC96 ||
+                 project.SelectedChip.SelectedChipName == Enums.ChipName.MPC961 ||
                  project.SelectedChip.SelectedChipName == Enums.ChipName.MPC962 ||
                  project.SelectedChip.SelectedChipName == Enums.ChipName.MPC2962)
         {
@@ -803,7 +811,7 @@ public static class HelperForConcentrationCollections
         // Kinetic
         // Kinetic
         // Kinetic
-        if (projectSelection.SelectedChip.SelectedChipName == Enums.ChipName.MPC481 || projectSelection.SelectedChip.SelectedChipName == Enums.ChipName.MPC482 || projectSelection.SelectedChip.SelectedChipName == Enums.ChipName.MPC2482)
+        if (projectSelection.SelectedChip.SelectedChipName == Enums.ChipName.MPC48 || projectSelection.SelectedChip.SelectedChipName == Enums.ChipName.MPC481 || projectSelection.SelectedChip.SelectedChipName == Enums.ChipName.MPC482 || projectSelection.SelectedChip.SelectedChipName == Enums.ChipName.MPC2482)
         {
             // ENZ801 has its own branch further down with the same 100 nM floor, although
             // UpdateConcentrationForKinetics groups it with these chips.
@@ -1025,7 +1033,8 @@ public static class HelperForConcentrationCollections
                     assay.SampleList.Add(AssaySample.CreateAssaySample(sampleTM.Sample, sampleTM.ConcentrationEdit.Concentration * 1E-9, sampleTM.MolecularWeightSample, 3, assay));
             }
         }
-        else if (projectSelection.SelectedChip.SelectedChipName == Enums.ChipName.MPC961 || 
+        else if (projectSelection.SelectedChip.SelectedChipName == Enums.ChipName.MPC96 ||
+                 projectSelection.SelectedChip.SelectedChipName == Enums.ChipName.MPC961 || 
                  projectSelection.SelectedChip.SelectedChipName == Enums.ChipName.MPC962 ||
                  projectSelection.SelectedChip.SelectedChipName == Enums.ChipName.MPC2962)
         {
@@ -1566,7 +1575,7 @@ public static class HelperForConcentrationCollections
     /// </summary>
     public static void UpdateConcentrationCollections(ProjectContainer projectSelection, Assay assay)
     {
-        if (projectSelection.SelectedChip.SelectedChipName == Enums.ChipName.MPC481 || projectSelection.SelectedChip.SelectedChipName == Enums.ChipName.MPC482 || projectSelection.SelectedChip.SelectedChipName == Enums.ChipName.MPC2482)
+        if (projectSelection.SelectedChip.SelectedChipName == Enums.ChipName.MPC48 || projectSelection.SelectedChip.SelectedChipName == Enums.ChipName.MPC481 || projectSelection.SelectedChip.SelectedChipName == Enums.ChipName.MPC482 || projectSelection.SelectedChip.SelectedChipName == Enums.ChipName.MPC2482)
         {
             // Type values are distinct, so at most one of these separate ifs matches.
             if (assay.Type == FileType.KineticSizingFile)
@@ -1722,7 +1731,8 @@ public static class HelperForConcentrationCollections
                 }
             }
         }
-        else if (projectSelection.SelectedChip.SelectedChipName == Enums.ChipName.MPC961 ||
+        else if (projectSelection.SelectedChip.SelectedChipName == Enums.ChipName.MPC96 ||
+                 projectSelection.SelectedChip.SelectedChipName == Enums.ChipName.MPC961 ||
                  projectSelection.SelectedChip.SelectedChipName == Enums.ChipName.MPC962 ||
                  projectSelection.SelectedChip.SelectedChipName == Enums.ChipName.MPC2962)
         {

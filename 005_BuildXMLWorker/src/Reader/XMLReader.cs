@@ -58,8 +58,9 @@ namespace Build.XMLWorker.Reader
         }
 
         /// <summary>
-        /// A new project from GetProjectContainer with the written settings; the chip and the
-        /// buffer are chosen from its lists by name. AssayCollection gets every assay in order, and
+        /// A new project from GetProjectContainer with the written settings; the chip is chosen
+        /// from its list by name, the buffer by type, and the buffer keeps its written name (the
+        /// custom ones carry the name the user gave). AssayCollection gets every assay in order, and
         /// each typed collection the assays of its class.
         /// </summary>
         public static ProjectContainer GetProjectFromXElement(XElement element)
@@ -67,8 +68,8 @@ namespace Build.XMLWorker.Reader
             ProjectContainer project = ProjectContainer.GetProjectContainer();
             XmlProperties.Read(element, project, XmlProperties.Project);
             project.SelectedChip = project.ChipCollection.FirstOrDefault(x => x.SelectedChipName.ToString() == (string)element.Element(XmlConstants.SelectedChip)) ?? project.SelectedChip;
-            project.SelectedBuffer = project.BufferCollection.FirstOrDefault(x => x.Name == (string)element.Element(XmlConstants.SelectedBufferName)
-                && x.Type == (string)element.Element(XmlConstants.SelectedBufferType)) ?? project.SelectedBuffer;
+            project.SelectedBuffer = project.BufferCollection.FirstOrDefault(x => x.Type == (string)element.Element(XmlConstants.SelectedBufferType)) ?? project.SelectedBuffer;
+            project.SelectedBuffer.Name = (string)element.Element(XmlConstants.SelectedBufferName) ?? project.SelectedBuffer.Name;
             project.SelectedChipOld = project.SelectedChip;
             project.SelectedBufferOld = project.SelectedBuffer;
 

@@ -219,10 +219,10 @@ namespace Build.Pages.Properties
                 return;
             }
 
-            // An X140 (thiol) buffer cannot coexist with sizing assays. The selection is reverted
+            // A thiol-based buffer cannot coexist with sizing assays. The selection is reverted
             // to SelectedBufferOld and a warning is shown, then the method goes on to apply the
             // rules for the restored buffer.
-            if (ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type == BufferType.X140.ToString()
+            if (ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type == BufferType.ThiolBased.ToString()
                 && ViewModel.MainViewModel.VMProject.ProjectSelection.SizeAssayCollection.Any())
             {
                 ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedBuffer = ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedBufferOld;
@@ -259,11 +259,12 @@ namespace Build.Pages.Properties
             ViewModel.MainViewModel.VMProject.ProjectSelection.SizingToolTip1 = converterTooltip1.Convert(objects, null, null, null) as string;
             ViewModel.MainViewModel.VMProject.ProjectSelection.SizingToolTip2 = converterTooltip2.Convert(objects, null, null, null) as string;
 
-            // Buffer A, Buffer B, X140 or a non-sizing chip turn sizing off for size assays.
+            // A custom, thiol-based or X140 buffer or a non-sizing chip turn sizing off for size
+            // assays.
             // Assays named with "Sizing" are renamed to "Molecular Dynamics" and given a number
             // suffix if that name is taken.
-            if (ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type == BufferType.BufferA.ToString()
-                || ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type == BufferType.BufferB.ToString()
+            if (ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type == BufferType.Custom.ToString()
+                || ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type == BufferType.ThiolBased.ToString()
                 || ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type == BufferType.X140.ToString()
                 || !ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedChip.Sizing)
             {
@@ -318,7 +319,7 @@ namespace Build.Pages.Properties
                 // A thiol buffer forces every measuring assay into FixedPhase mode with sizing and
                 // dynamic mode off, matching the FPS-without-switching rule in the thiol help
                 // text.
-                if (ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type == BufferType.X140.ToString())
+                if (ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type == BufferType.ThiolBased.ToString())
                 {
                     ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedThiol = "Yes";
 
@@ -345,7 +346,7 @@ namespace Build.Pages.Properties
                         assay.IsDynamicMode = false;
                     }
                 }
-                else if (ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type != BufferType.X140.ToString())
+                else if (ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type != BufferType.ThiolBased.ToString())
                 {
                     ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedThiol = "No";
                     foreach (var assay in ViewModel.MainViewModel.VMProject.ProjectSelection.TemperatureAssayCollection)
@@ -384,7 +385,7 @@ namespace Build.Pages.Properties
                         _oldValues["NewCustomBufferTextBox"] = ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Name;
                     }
                 }
-                else if (ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type == BufferType.X140.ToString())
+                else if (ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type == BufferType.ThiolBased.ToString())
                 {
                     if (!_oldValues.ContainsKey("NewCustomThiolBufferTextBox"))
                     {
@@ -545,8 +546,8 @@ namespace Build.Pages.Properties
             ViewModel.MainViewModel.VMProject.ProjectSelection.SizingToolTip1 = converterTooltip1.Convert(objects, null, null, null) as string;
             ViewModel.MainViewModel.VMProject.ProjectSelection.SizingToolTip2 = converterTooltip2.Convert(objects, null, null, null) as string;
 
-            if (ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type == BufferType.BufferA.ToString()
-                || ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type == BufferType.BufferB.ToString()
+            if (ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type == BufferType.Custom.ToString()
+                || ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type == BufferType.ThiolBased.ToString()
                 || ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedBuffer.Type == BufferType.X140.ToString()
                 || !ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedChip.Sizing)
             {

@@ -137,8 +137,8 @@ namespace Build.Common.PropertyClasses.Project
             _chipCollection = new ObservableCollection<Chip>();
             _selectedChip = new Chip();
             _selectedThiol = "No";
-            _selectGreenLedMode = "";
-            _selectRedLedMode = "";
+            _selectGreenLedMode = "Green";
+            _selectRedLedMode = "Red";
             _vialsData = new Dictionary<string, VialData>();
             _vialsData96 = new Dictionary<string, VialData>();
             _selectedAutosamplerView = "list";
@@ -198,7 +198,8 @@ namespace Build.Common.PropertyClasses.Project
         /// A chip with the ligand concentrations (nM) offered for it, as the concentration
         /// collections snap to them: 100, 200 and 500 on the 48-spot chips and ENZ801, 50, 100
         /// and 200 on the 96-spot chips, 200 and 500 on ENZ541. Each concentration gets the
-        /// default hybridization time. The 48-spot chips carry the cNL-B-48 nanolevers.
+        /// default hybridization time. The 48-spot chips carry the cNL-B-48 nanolevers and are the
+        /// chips a sizing runs on.
         /// </summary>
         private static Chip GetChip(ChipName chipName)
         {
@@ -211,6 +212,7 @@ namespace Build.Common.PropertyClasses.Project
                 case ChipName.MPC2482:
                     chip.DefaultcNL = "cNL-B-48";
                     chip.DefaultLigand = "cNL-B-48-Conjugate";
+                    chip.Sizing = true;
                     chip.ConcentrationList = new List<string> { "100", "200", "500" };
                     break;
                 case ChipName.MPC96:
