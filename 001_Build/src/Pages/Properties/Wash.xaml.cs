@@ -117,7 +117,7 @@ namespace Build.Pages.Properties
                 // manually register state "WithChannelRadioButton_Checked"
                 MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(
                     MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay,
-                    "WithChannel", "false", "bool", "true");
+                    "WithChannel", "true", "bool", "false");
             }
 
             // The total time is recomputed after the forced change, so it reflects the final pair
@@ -145,7 +145,7 @@ namespace Build.Pages.Properties
                 // manually register state "WithNeedleRadioButton_Checked"
                 MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(
                     MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay,
-                    "WithNeedle", "false", "bool", "true");
+                    "WithNeedle", "true", "bool", "false");
             }
 
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
@@ -164,17 +164,14 @@ namespace Build.Pages.Properties
         private void GetOldValueNeedle(object sender, MouseEventArgs e)
         {
             // Both checkboxes use this handler, and each gets its own key from its control name.
-            // The value stored is always WithNeedle, whichever box is hovered.
+            // The value stored is the hovered box's own flag (WithNeedle or WithChannel).
             if (!_oldValues.ContainsKey(HelperForUndoRedo.GetOldName(sender, e)))
             {
-                _oldValues.Add(HelperForUndoRedo.GetOldName(sender, e),
-                    MainViewModel.VMProject.ProjectSelection.SelectedWashAssay.WithNeedle.ToString());
+                _oldValues.Add(HelperForUndoRedo.GetOldName(sender, e), HelperForUndoRedo.GetOldValue(sender, e));
             }
             else
             {
-                _oldValues[HelperForUndoRedo.GetOldName(sender, e)] = MainViewModel.VMProject.ProjectSelection
-                    .SelectedWashAssay
-                    .WithNeedle.ToString();
+                _oldValues[HelperForUndoRedo.GetOldName(sender, e)] = HelperForUndoRedo.GetOldValue(sender, e);
             }
         }
 
