@@ -1,11 +1,7 @@
 using Build.DataAccessLayer.Properties;
-using System;
-using System.Collections.Generic;
 using System.IO;
 using System.IO.Ports;
-using System.Linq;
 using System.Xml;
-using System.Xml.Linq;
 
 namespace Build.DataAccessLayer
 {
@@ -15,10 +11,14 @@ namespace Build.DataAccessLayer
       public static bool IsDataGridActive()
         {
             bool isDataGridActive = false;
-            
-            StreamReader fileReader = new StreamReader(
-                Environment.GetFolderPath(Environment.SpecialFolder.Personal)
-                + @"\EvteVik\ConfigurationFileBuilder.xml");
+            // The setting is kept in the program's config file, which exists once a first setting
+            // has been saved; until then the list box is shown.
+            if (!File.Exists(Build.Common.HelperForConfigFile.GetConfigFilePath()))
+            {
+                return false;
+            }
+
+            StreamReader fileReader = new StreamReader(Build.Common.HelperForConfigFile.GetConfigFilePath());
 
             XmlTextReader installationXmlReader = new XmlTextReader(fileReader);
             // No external entities or DTDs are resolved while reading the file.
@@ -59,30 +59,9 @@ namespace Build.DataAccessLayer
 
       public static void SetIsDataGridActive(bool  isActive=false)
       {
-          //Loading XML File.
-          XDocument doc = XDocument.Load(
-                      Environment.GetFolderPath(Environment.SpecialFolder.Personal)
-                      + @"\EvteVik\ConfigurationFileBuilder.xml");
-          List<XElement> list = doc.Elements().ToList();
-
-          if (isActive)
-          {
-              // SetElementValue creates the child under the root if it is missing. Otherwise it
-              // replaces the value. The strings must match what IsDataGridActive compares against.
-              list[0].SetElementValue("DataVisualization", "datagrid");
-          }
-          else
-          {
-              list[0].SetElementValue("DataVisualization", "listbox");
-          }
-
-
-          //Saving XML File.
-          doc.Save(
-              Environment.GetFolderPath(Environment.SpecialFolder.Personal)
-              + @"\EvteVik\ConfigurationFileBuilder.xml");
-
-
+          // The config file's helper makes the file when it is missing. The strings must match
+          // what IsDataGridActive compares against.
+          Build.Common.HelperForConfigFile.SaveParamInConfigFile("DataVisualization", isActive ? "datagrid" : "listbox");
       }
 
 

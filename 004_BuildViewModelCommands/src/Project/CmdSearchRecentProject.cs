@@ -8,7 +8,7 @@ using Build.ZipWorker;
 namespace Build.ViewModel.Commands.Project
 {
     /// <summary>
-    /// Refreshes SearchRecentProjects with the project files returned by DbsWorker.
+    /// Refreshes SearchRecentProjects with the recent project files returned by DbsWorker.
     /// </summary>
     public class CmdSearchRecentProject : ICommand
     {
@@ -30,7 +30,7 @@ namespace Build.ViewModel.Commands.Project
             try
             {
                 // On error the message is shown and the existing list is left unchanged.
-                fileList = _dbsWorker.GetDbsFiles();
+                fileList = _dbsWorker.GetRecentDbsFiles();
             }
             catch(Exception exception)
             {
