@@ -185,12 +185,15 @@ namespace Build
                     {
                         case MessageBoxResult.Yes:
                             // When the project is already saved, this close is cancelled and
-                            // CloseRequested is set. The next close then passes the check above
-                            // without a prompt.
+                            // CloseRequested is set; once this handler has returned, save-and-close
+                            // overwrites the project and shuts down, and that close passes the
+                            // check above without a prompt.
                             if (MainViewModel.VMProject.ProjectSelection.IsProjectSaved)
                             {
                                 MainViewModel.VMProject.CloseRequested = true;
                                 cancelEventArgs.Cancel = true;
+                                var project = MainViewModel.VMProject.ProjectSelection;
+                                Dispatcher.BeginInvoke(new Action(() => MainViewModel.VMProject.CmdSaveAndClose.Execute(project)));
                             }
                             else if (MainViewModel.VMProject.CmdSaveAsProject.CanExecute(
                                      MainViewModel.VMProject.ProjectSelection))
