@@ -672,6 +672,16 @@ namespace Build.Pages.Properties.ThermalMelting
         }
 
         /// <summary>
+        /// The toggles set the measurement mode through their binding; the excitation power and
+        /// the time follow it, as they do for the measurement drop-down.
+        /// </summary>
+        private void FpsToggleButton_OnClick(object sender, RoutedEventArgs e)
+        {
+            MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.SetExPoParametersForMelting();
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
+        }
+
+        /// <summary>
         /// The text is built on each call so the electrode notation and buffer name follow the
         /// current project.
         /// </summary>

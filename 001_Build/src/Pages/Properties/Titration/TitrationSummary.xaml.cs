@@ -280,6 +280,7 @@ namespace Build.Pages.Properties.Titration
             }
             // The preset list is rebuilt each time the dropdown opens, which discards custom
             // values added earlier.
+            var selectedTemperature = MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.SelectedTemperature;
             MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection.Clear();
             MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection.Add(new TemperatureData { Temperature = 10 });
             MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection.Add(new TemperatureData { Temperature = 20 });
@@ -293,6 +294,9 @@ namespace Build.Pages.Properties.Titration
             // Clear and Add alone do not trigger.
             MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection = new System.Collections.ObjectModel.ObservableCollection<TemperatureData>(
                     MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.TemperatureCollection);
+            // The rebuilt list no longer holds the selected entry, so the drop-down's binding has
+            // cleared the assay's temperature; the assay keeps it until another is picked.
+            MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.SelectedTemperature = selectedTemperature;
         }
 
         private void TemperatureComboBox_OnDropDownClosed(object sender, EventArgs e)
@@ -323,6 +327,8 @@ namespace Build.Pages.Properties.Titration
             {
                 return;
             }
+            // The typed weight reaches the assay through the box's binding before it is read here.
+            ((Telerik.Windows.Controls.RadMaskedTextInput)sender).GetBindingExpression(Telerik.Windows.Controls.RadMaskedTextInput.ValueProperty)?.UpdateSource();
             var titrationAssay = MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay;
             var project = MainViewModel.VMProject.ProjectSelection.SelectedAssay;
             if (project != null && project.Type == Common.Enums.FileType.TitrationFile)
@@ -836,7 +842,8 @@ namespace Build.Pages.Properties.Titration
         private void IncubationLostFocus(object sender, RoutedEventArgs e)
         {
             // When the parsed time is at least 1/6, the box is rewritten from the model's
-            // incubation time in its formatted form.
+            // incubation time in its formatted form, once its binding has written the typed time.
+            ((Telerik.Windows.Controls.RadMaskedTextInput)sender).GetBindingExpression(Telerik.Windows.Controls.RadMaskedTextInput.ValueProperty)?.UpdateSource();
             var titrationAssay = MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay; if (new TimeData { TimeWithUnit = ((Telerik.Windows.Controls.RadMaskedTextInput)e.Source).Text }.Time >= 1.0 / 6)
             {
                 ((Telerik.Windows.Controls.RadMaskedTextInput)e.Source).Text = new TimeData { Time = titrationAssay.IncubationTime }.TimeWithUnit;
@@ -907,8 +914,8 @@ namespace Build.Pages.Properties.Titration
             var titrationAssay = MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay;
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
             MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay, "IsIncubationTimeManualChanged",
-                MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.IsConcentrationDependentIncubationTime.ToString(), "bool",
-                (!MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.IsConcentrationDependentIncubationTime).ToString());
+                MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.IsIncubationTimeManualChanged.ToString(), "bool",
+                (!MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.IsIncubationTimeManualChanged).ToString());
         }
 
         private void NoFpsToggleButton_OnPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -928,6 +935,16 @@ namespace Build.Pages.Properties.Titration
             {
                 e.Handled = true;
             }
+        }
+
+        /// <summary>
+        /// The toggles set the measurement mode through their binding; the excitation power and
+        /// the time follow it, as they do for the measurement drop-down.
+        /// </summary>
+        private void FpsToggleButton_OnClick(object sender, RoutedEventArgs e)
+        {
+            MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.SetExPoParametersForTitration();
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
         }
 
         private void SizeModeCheckBox_OnValueChanged(object sender, RoutedEventArgs routedEventArgs)
@@ -1143,6 +1160,7 @@ namespace Build.Pages.Properties.Titration
 
         private void MolecularWeightLigand_OnLostFocus(object sender, RoutedEventArgs e)
         {
+            ((Telerik.Windows.Controls.RadMaskedTextInput)sender).GetBindingExpression(Telerik.Windows.Controls.RadMaskedTextInput.ValueProperty)?.UpdateSource();
             var project = MainViewModel.VMProject.ProjectSelection.SelectedAssay;
             if (project != null && project.Type == Common.Enums.FileType.TitrationFile)
             {

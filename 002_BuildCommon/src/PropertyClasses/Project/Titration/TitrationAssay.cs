@@ -1765,5 +1765,22 @@ namespace Build.Common.PropertyClasses.Project.Titration
 
             return clonedObject;
         }
+
+        /// <summary>
+        /// The summary's "set all" box: the one incubation time is waited for every
+        /// concentration, instead of the concentration-dependent time.
+        /// </summary>
+        public bool IsIncubationTimeManualChanged
+        {
+            get { return !IsConcentrationDependentIncubationTime; }
+            set
+            {
+                if (value == IsConcentrationDependentIncubationTime)
+                {
+                    IsConcentrationDependentIncubationTime = !value;
+                    OnPropertyChanged("IsIncubationTimeManualChanged");
+                }
+            }
+        }
     }
 }
