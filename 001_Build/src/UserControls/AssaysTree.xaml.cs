@@ -46,6 +46,10 @@ namespace Build.UserControls
             };
 
 
+            // The custom assays folder is made on first use, so the watcher has a path, the trees
+            // load and a custom assay can be saved into it.
+            Directory.CreateDirectory(HelperForPaths.GetCustomItemsFolder());
+
             //при работе по VPN запрещаем понимать локальный адрес для сетевого диска UNC путио
              if (Directory.Exists(HelperForPaths.GetCustomItemsFolder()))
              {
@@ -262,11 +266,14 @@ namespace Build.UserControls
         }
 
         /// <summary>
-        /// Renames the assay file when the name box loses focus, but only if the name changed,
-        /// ignoring case.
+        /// Renames the assay file when the name box loses focus after Rename was chosen, but only
+        /// if the name changed, ignoring case.
         /// </summary>
         private void CustomAssayNameTextBox_OnLostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
+            // Any other focus change of a name box leaves the files alone.
+            if (!MainViewModel.VMProject.ProjectSelection.IsCustomNameEditable)
+                return;
             MainViewModel.VMProject.ProjectSelection.IsCustomNameEditable = false;
 
             TextBox senderTextBox = sender as TextBox;
@@ -285,8 +292,6 @@ namespace Build.UserControls
                 if (File.Exists(assayFolder + "//" + assayName + ".xml"))
                     File.Delete(assayFolder + "//" + assayName + ".xml");
 
-                // If _assayName is null because Rename was never chosen, no file matches and
-                // nothing is moved.
                 if (File.Exists(assayFolder + "//" + _assayName + ".xml"))
                 {
                     File.Move(assayFolder + "//" + _assayName + ".xml",

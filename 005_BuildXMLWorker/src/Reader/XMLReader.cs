@@ -12,6 +12,7 @@ using Build.Common.PropertyClasses.Project.Kinetic;
 using Build.Common.PropertyClasses.Project.KineticSizing;
 using Build.Common.PropertyClasses.Project.Passivation;
 using Build.Common.PropertyClasses.Project.Regeneration;
+using Build.Common.PropertyClasses.Project.SampleClasses;
 using Build.Common.PropertyClasses.Project.Size;
 using Build.Common.PropertyClasses.Project.Temperature;
 using Build.Common.PropertyClasses.Project.Titration;
@@ -159,8 +160,9 @@ namespace Build.XMLWorker.Reader
         }
 
         /// <summary>
-        /// The vials, the samples of sizing and melting, and a secondary kinetic assay, which
-        /// kinetic and kinetic sizing assays both name SecondaryKineticAssay.
+        /// The vials, the samples of sizing and melting (and the SampleList made from them), and a
+        /// secondary kinetic assay, which kinetic and kinetic sizing assays both name
+        /// SecondaryKineticAssay.
         /// </summary>
         private static void ReadAssayParts(XElement element, Assay assay, ProjectContainer project)
         {
@@ -183,11 +185,33 @@ namespace Build.XMLWorker.Reader
                     XmlProperties.Read(sampleElement, sample, XmlProperties.SampleSize);
                     sampleList.Add(sample);
                 }
+                RebuildSampleList(assay, sampleList);
             }
             XElement secondary = element.Element(XmlConstants.SecondaryKinetic);
             if (secondary != null)
             {
                 assay.GetType().GetProperty("SecondaryKineticAssay").SetValue(assay, GetAssayFromXElement(secondary.Elements().First(), project));
+            }
+        }
+
+        /// <summary>
+        /// The samples that the script reads are made again from the saved ones, as the
+        /// concentration lists' refresh makes them: a melting assay's buffer first, then each
+        /// sample with its concentration in nM as molar.
+        /// </summary>
+        private static void RebuildSampleList(Assay assay, IList<SampleSize> samples)
+        {
+            assay.SampleList.Clear();
+            if (assay is TemperatureAssay)
+            {
+                assay.SampleList.Add(AssaySample.CreateAssaySample(((TemperatureAssay)assay).MeltingBuffer, 0, 0, 8, assay));
+            }
+            foreach (SampleSize sample in samples)
+            {
+                AssaySample assaySample = AssaySample.CreateAssaySample(sample.Sample, sample.ConcentrationEdit.Concentration * 1E-9, sample.MolecularWeightSample,
+                    (assay as SizeAssay)?.SelectedKit == "Capture: His-tag" ? 7 : 3, assay);
+                assaySample.IsReference = sample.IsReference;
+                assay.SampleList.Add(assaySample);
             }
         }
 
