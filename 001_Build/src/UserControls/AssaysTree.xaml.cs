@@ -250,6 +250,9 @@ namespace Build.UserControls
 
         private void RenameMenuItem_OnClick(object sender, RoutedEventArgs e)
         {
+            // The menu belongs to one item's template, so it acts on that item, whichever was
+            // clicked last.
+            _selectedAssay = (sender as FrameworkElement)?.DataContext as Assay ?? _selectedAssay;
             if (_selectedAssay == null) return;
 
             // Keeps the old name; the name text box handler later uses it to find the file to
@@ -260,6 +263,7 @@ namespace Build.UserControls
 
         private void DeleteMenuItem_OnClick(object sender, RoutedEventArgs e)
         {
+            _selectedAssay = (sender as FrameworkElement)?.DataContext as Assay ?? _selectedAssay;
             if (_selectedAssay != null && MainViewModel.VMProject.CmdDeleteStandardAssay.CanExecute(_selectedAssay))
 
                 MainViewModel.VMProject.CmdDeleteStandardAssay.Execute(_selectedAssay);
