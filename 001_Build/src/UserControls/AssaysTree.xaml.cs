@@ -46,6 +46,10 @@ namespace Build.UserControls
             };
 
 
+            // The custom assays folder is made on first use, so the watcher has a path, the trees
+            // load and a custom assay can be saved into it.
+            Directory.CreateDirectory(HelperForPaths.GetCustomItemsFolder());
+
             //при работе по VPN запрещаем понимать локальный адрес для сетевого диска UNC путио
              if (Directory.Exists(HelperForPaths.GetCustomItemsFolder()))
              {
@@ -246,6 +250,9 @@ namespace Build.UserControls
 
         private void RenameMenuItem_OnClick(object sender, RoutedEventArgs e)
         {
+            // The menu belongs to one item's template, so it acts on that item, whichever was
+            // clicked last.
+            _selectedAssay = (sender as FrameworkElement)?.DataContext as Assay ?? _selectedAssay;
             if (_selectedAssay == null) return;
 
             // Keeps the old name; the name text box handler later uses it to find the file to
@@ -256,17 +263,21 @@ namespace Build.UserControls
 
         private void DeleteMenuItem_OnClick(object sender, RoutedEventArgs e)
         {
+            _selectedAssay = (sender as FrameworkElement)?.DataContext as Assay ?? _selectedAssay;
             if (_selectedAssay != null && MainViewModel.VMProject.CmdDeleteStandardAssay.CanExecute(_selectedAssay))
 
                 MainViewModel.VMProject.CmdDeleteStandardAssay.Execute(_selectedAssay);
         }
 
         /// <summary>
-        /// Renames the assay file when the name box loses focus, but only if the name changed,
-        /// ignoring case.
+        /// Renames the assay file when the name box loses focus after Rename was chosen, but only
+        /// if the name changed, ignoring case.
         /// </summary>
         private void CustomAssayNameTextBox_OnLostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
+            // Any other focus change of a name box leaves the files alone.
+            if (!MainViewModel.VMProject.ProjectSelection.IsCustomNameEditable)
+                return;
             MainViewModel.VMProject.ProjectSelection.IsCustomNameEditable = false;
 
             TextBox senderTextBox = sender as TextBox;
@@ -285,8 +296,6 @@ namespace Build.UserControls
                 if (File.Exists(assayFolder + "//" + assayName + ".xml"))
                     File.Delete(assayFolder + "//" + assayName + ".xml");
 
-                // If _assayName is null because Rename was never chosen, no file matches and
-                // nothing is moved.
                 if (File.Exists(assayFolder + "//" + _assayName + ".xml"))
                 {
                     File.Move(assayFolder + "//" + _assayName + ".xml",
