@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Build.Common.Enums;
@@ -105,6 +106,15 @@ namespace Build.Common
             titrationAssay.ManualVolumeWithoutDeadVolume = volumeWithoutDeadVolume;
             titrationAssay.DeadVolume = deadVolume;
 
+            InsertLigandVials(titrationAssay, selectedAssay, vialParameters);
+        }
+
+        /// <summary>
+        /// Puts the ligand vial in front of the analyte vials, and the sizing vial before it when
+        /// the assay sizes.
+        /// </summary>
+        public static void InsertLigandVials(TitrationAssay titrationAssay, Assay selectedAssay, IList<VialParametersItem> vialParameters)
+        {
             vialParameters.Insert(0, new VialParametersItem(titrationAssay)
             {
                 Concentration = ConvertNanoMolarToMolar(titrationAssay.SelectedConcentrationLigand),

@@ -352,42 +352,8 @@ namespace Build.ViewModel.Commands.Project.Titration
         }
       }
 
-      vialParameters.Insert(0, new VialParametersItem(titrationAssay)
-      {
-        Concentration = HelperForFillVialsTitration.ConvertNanoMolarToMolar(titrationAssay.SelectedConcentrationLigand),
-        SelectedType = VialType.Ligand,
-        Sample = selectedAssay.LigandSampleName,
-        Aos = "0.0E+00",
-        Mass = "0.0E+00",
-        Time = "0",
-        Volume = "40",
-        VolumeWithoutDeadVolume = "25",
-        DeadVolume = "15",
-        DeleteActive = false,
-        IsUsed = false,
-        Vial = "small",
-        Inset = "small"
-      });
-      //if sizing add vial
-      if (titrationAssay.IsSizing)
-      {
-        vialParameters.Insert(0, new VialParametersItem(titrationAssay)
-        {
-          Concentration = "5.00E-07",
-          SelectedType = VialType.Ligand,
-          Sample = "cNL A and B",
-          Aos = "0.0E+00",
-          Mass = "0.0E+00",
-          Time = "0",
-          Volume = "40",
-          VolumeWithoutDeadVolume = "25",
-          DeadVolume = "15",
-          DeleteActive = false,
-          IsUsed = false,
-          Vial = "small",
-          Inset = "small"
-        });
-      }
+      // The ligand vial goes in front, and the sizing vial before it when the assay sizes.
+      HelperForFillVialsTitration.InsertLigandVials(titrationAssay, selectedAssay, vialParameters);
 
 
 
