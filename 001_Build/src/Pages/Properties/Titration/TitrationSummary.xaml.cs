@@ -378,6 +378,8 @@ namespace Build.Pages.Properties.Titration
             {
                 return;
             }
+            // The typed concentration reaches the assay through the box's binding before it is read here.
+            ((Telerik.Windows.Controls.RadMaskedTextInput)sender).GetBindingExpression(Telerik.Windows.Controls.RadMaskedTextInput.TextProperty)?.UpdateSource();
             var titrationAssay = MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay;
             // If the highest series concentration is above the stock concentration, the stock is
             // raised to match it and mg/ml is recomputed as 1000 × c × MW.
@@ -399,6 +401,8 @@ namespace Build.Pages.Properties.Titration
             {
                 return;
             }
+            // The typed count or factor reaches the assay through the box's binding before it is read here.
+            ((Telerik.Windows.Controls.RadMaskedNumericInput)sender).GetBindingExpression(Telerik.Windows.Controls.RadMaskedNumericInput.TextProperty)?.UpdateSource();
             var titrationAssay = MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay;
 
             if (((Telerik.Windows.Controls.RadMaskedNumericInput)e.Source).Name == "NumOfConcentrations")
@@ -1466,6 +1470,7 @@ namespace Build.Pages.Properties.Titration
             // entries that follow are the concentration and time values that auto-generation
             // replaces.
             _oldManualValues = new List<string> { "false", titrationAssay.AssayConcentrationParameters.ConcentrationHighest.ToString(), titrationAssay.AssayConcentrationParameters.ConcentrationsCount.ToString(), titrationAssay.AssayConcentrationParameters.ConcentrationSplittingFactor.ToString(), titrationAssay.IncubationTime.ToString() };
+            titrationAssay.IsAuto = true;
             titrationAssay.AutoCalculateConcentrationParameters();
             UpdatePlotAndAutosampler(titrationAssay);
 
