@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Input;
 using Build.Common;
 using Build.Common.PropertyClasses;
+using Build.Common.PropertyClasses.Project.Titration;
 using Build.ViewModel;
 using FirstFloor.ModernUI.Windows.Controls;
 
@@ -76,8 +77,9 @@ namespace Build.Pages.Properties.Titration
 		    {
 		        // Three times 1/(kon·c + koff), from seconds to minutes. Example: kon 1.2e7, c
 		        // 1e-9, koff 0.06 gives 3/(0.012+0.06)/60 ≈ 0.69 min. Runs after the switch so it
-		        // uses the new on-rate; a zero denominator yields infinity.
-		        MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.IncubationTime = 3 / (MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.AssayKineticsParameters.OnRate * MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.AssayConcentrationParameters.ConcentrationLowest + MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.AssayKineticsParameters.OffRate) / 60;
+		        // uses the new on-rate; a zero denominator yields infinity. A fast binding is held
+		        // at the assay's 10 s floor, below which it throws.
+		        MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.IncubationTime = Math.Max(TitrationAssay.TEN_SECONDS_IN_MINUTES, 3 / (MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.AssayKineticsParameters.OnRate * MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.AssayConcentrationParameters.ConcentrationLowest + MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.AssayKineticsParameters.OffRate) / 60);
             }
 
             // Recorded even when the selection is unchanged.

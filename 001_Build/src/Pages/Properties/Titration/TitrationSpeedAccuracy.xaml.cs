@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using Build.Common.PropertyClasses.Project.Titration;
 using Build.ViewModel;
 using FirstFloor.ModernUI.Windows.Controls;
 
@@ -58,13 +59,13 @@ namespace Build.Pages.Properties.Titration
                 }
             }
 
-            // update processing time
-            MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.IncubationTime =
+            // update processing time, never less than the 10 s the assay accepts
+            MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.IncubationTime = Math.Max(TitrationAssay.TEN_SECONDS_IN_MINUTES,
                 Convert.ToDouble((3/
                  ((Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.Kon)*
                    Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.Clow)) +
                   Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.Koff))/60).
-                    ToString("0.#"));
+                    ToString("0.#")));
         }
 
         /// <summary>
@@ -95,9 +96,9 @@ namespace Build.Pages.Properties.Titration
                 }
             }
 
-            // update processing time
+            // update processing time, never less than the 10 s the assay accepts
             MainViewModel.VMProject.
-                ProjectSelection.SelectedTitrationAssay.IncubationTime = Convert.ToDouble((3/
+                ProjectSelection.SelectedTitrationAssay.IncubationTime = Math.Max(TitrationAssay.TEN_SECONDS_IN_MINUTES, Convert.ToDouble((3/
                                                                           ((Convert.ToDouble(
                                                                                 MainViewModel.VMProject.
                                                                                     ProjectSelection.
@@ -110,7 +111,7 @@ namespace Build.Pages.Properties.Titration
                                                                                MainViewModel.VMProject.
                                                                                    ProjectSelection.
                                                                                    SelectedTitrationAssay.Koff))/60).
-                    ToString("0.#"));
+                    ToString("0.#")));
         }
 
         /// <summary>
