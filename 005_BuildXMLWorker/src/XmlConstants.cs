@@ -88,6 +88,7 @@ namespace Build.XMLWorker
 		public const string VolumeWithoutDeadVolume = "VolumeWithoutDeadVolume";
 		public const string IncubationTime = "IncubationTime";
 		public const string IsIncubationTimeManualChanged = "IsIncubationTimeManualChanged";
+		public const string IsSerialDilution = "IsSerialDilution";
 		public const string ConcentrationType = "ConcentrationType";
 		public const string SelectedStockUnit = "SelectedStockUnit";
 		public const string IsDRX2 = "IsDRX2";
@@ -135,6 +136,7 @@ namespace Build.XMLWorker
 		public const string SelectedPumpRate = "SelectedPumpRate";
 		public const string MolecularWeight = "MolecularWeight";
 		public const string MolecularWeightLigand = "MolecularWeightLigand";
+		public const string MolecularWeightAnalyte = "MolecularWeightAnalyte";
 		public const string ConcentrationSpacing = "ConcentrationSpacing";
 		public const string AssociationDissociation = "AssociationDissociation";
 		public const string ChannelNr = "ChannelNr";

@@ -107,6 +107,7 @@ namespace Build.XMLWorker
         {
             XmlConstants.StopFlowExPoValue, XmlConstants.StopFlowExPoUnit, XmlConstants.SelectedStockUnit,
             XmlConstants.StockConcentration, XmlConstants.ConcentrationMgMl, XmlConstants.IsSizing, XmlConstants.IncubationTime,
+            XmlConstants.IsIncubationTimeManualChanged, XmlConstants.IsSerialDilution, XmlConstants.MolecularWeightAnalyte,
             XmlConstants.AddExtraBuffer, XmlConstants.IsAuto, XmlConstants.StepX + "=StepX", XmlConstants.MaxX + "=MaxX",
             XmlConstants.SelectedProtein + "=SelectedProtein", XmlConstants.SelectedTemperature,
             XmlConstants.SelectedTemperatureFunctionalization, XmlConstants.Electrode1Size, XmlConstants.Electrode2Size,
