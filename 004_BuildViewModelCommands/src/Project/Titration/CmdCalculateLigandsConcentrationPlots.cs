@@ -59,6 +59,8 @@ namespace Build.ViewModel.Commands.Project.Titration
             if (titrationAssay.IsAuto)
             {
                 CalculateLigandsConcentrationPlotsAuto(titrationAssay);
+                // The samples that the script reads follow the series, as the manual helper's do.
+                titrationAssay.UpdateEverything();
             }
             else
             {
