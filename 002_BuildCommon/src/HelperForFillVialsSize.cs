@@ -87,7 +87,7 @@ namespace Build.Common
         {
             // The vial concentration is the sample's value times 1e-9 in scientific notation. For
             // example, "500" becomes "5.00E-07" and "50" becomes "5.00E-08". Both volumes include
-            // the fixed dead volume of 15: for NTA, 95 + 15 = 110, and otherwise 25 + 15 = 40.
+            // the fixed dead volume of 15: for Capture: His-tag, 95 + 15 = 110, and otherwise 25 + 15 = 40.
             var vialParameterItem = new VialParametersItem(selectedSizeAssay)
             {
                 Concentration = (selectedSizeAssay.SamplesInSize.Last().Concentration * 1e-9).ToString("0.00E+00"),
@@ -110,8 +110,8 @@ namespace Build.Common
         }
 
         /// <summary>
-        /// Switches the vial list and the sample list between the Covalent and NTA kits. Any other
-        /// kit value changes nothing except the final volume update.
+        /// Switches the vial list and the sample list between the Conjugate Hybridization and
+        /// Capture: His-tag kits. Any other kit value changes nothing except the final volume update.
         /// </summary>
         public static void UpdateVialsAfterSelectedKitChanged(Assay selectedAssay, SizeAssay selectedSizeAssay, bool isAutosampler48, ProjectContainer selectedProject)
         {
@@ -162,7 +162,7 @@ namespace Build.Common
             else if (selectedSizeAssay.SelectedKit == "Capture: His-tag")
             {
                 // EDTA and Loading are inserted straight after the reagent vial, so sample vials
-                // start at index 3 for NTA. Ones left from an earlier call are removed first. Their
+                // start at index 3 for Capture: His-tag. Ones left from an earlier call are removed first. Their
                 // volume scales with the sample count: with 4 samples, 4 * 50 + 250 = 450.
                 viallist.Remove(viallist.FirstOrDefault(x => x.Sample == "EDTA"));
                 viallist.Remove(viallist.FirstOrDefault(x => x.Sample == "Loading"));

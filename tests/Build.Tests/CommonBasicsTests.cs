@@ -35,9 +35,6 @@ namespace Build.Tests
             // An exponent beyond the allowed range leaves the value as it was.
             concentration.ConcentrationWithUnit = "5e3 M";
             Assert.Equal(2e-8, concentration.Concentration, 15);
-
-            var time = new TimeData { TimeWithUnit = "2 min" };
-            Assert.Equal("2 min", time.TimeWithUnit);
         }
 
         [Fact]

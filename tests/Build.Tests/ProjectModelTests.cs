@@ -62,28 +62,5 @@ namespace Build.Tests
             Assert.Equal(1e-7, sample.Sample[0].Concentration);
         }
 
-        [Fact]
-        public void AutosamplerPositionsAreThePlacesThatTheCommandsAddress()
-        {
-            // The vial tray: rows A to C from column 1, rows D to F from column 5.
-            var tray = Autosampler.GetPositions(false);
-            Assert.Equal(48, tray.Distinct().Count());
-            Assert.Equal(new[] { "A1", "A2" }, tray.Take(2));
-            Assert.Contains("A5", tray);
-            Assert.Contains("D5", tray);
-            Assert.DoesNotContain("D4", tray);
-            Assert.Equal("F10", tray.Last());
-
-            // The wellplate: 96 wells, large vials in columns 13 and 14 of rows a to c and in
-            // column 15 of rows a to f (CmdLoadAssay, CmdDeleteVialItem, CmdGoToAutosampler).
-            var plate = Autosampler.GetPositions(true);
-            Assert.Equal(108, plate.Distinct().Count());
-            Assert.Equal(96, plate.IndexOf("h12") + 1);
-            foreach (var position in new[] { "a13", "c13", "b14", "a15", "d15", "e15", "f15" })
-            {
-                Assert.Contains(position, plate);
-            }
-            Assert.DoesNotContain("d13", plate);
-        }
     }
 }

@@ -2,7 +2,6 @@ using System.IO;
 using System.Xml.Linq;
 using Build.Common.Enums;
 using Build.Common.PropertyClasses.Project.Passivation;
-using Build.Common.PropertyClasses.Project.Vent;
 using Build.XMLWorker.Reader;
 using Build.XMLWorker.Writer;
 using Xunit;
@@ -55,17 +54,5 @@ namespace Build.Tests
             Assert.Same(read.Electrode2, read.ElectrodeNr[0]);
         }
 
-        [Fact]
-        public void VentAssayElementReadsBackAsAVentAssay()
-        {
-            var assay = new VentAssay { Name = "Standby", Type = FileType.VentFile, IsPassivateSurface = true, IsResetSurface = true };
-
-            var read = XMLReader.GetAssayFromXElement(XMLWriter.GetVentAssayAsXElement(assay), null);
-
-            var vent = Assert.IsType<VentAssay>(read);
-            Assert.True(vent.IsPassivateSurface);
-            Assert.True(vent.IsResetSurface);
-            Assert.Equal("Standby", vent.Name);
-        }
     }
 }

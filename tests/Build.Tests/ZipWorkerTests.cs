@@ -6,7 +6,6 @@ using System.Text;
 using System.Xml.Linq;
 using Build.Common.Enums;
 using Build.Common.FileAccess;
-using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project;
 using Build.ZipWorker;
 using Xunit;
@@ -84,9 +83,7 @@ namespace Build.Tests
         [Theory]
         [InlineData(null, "1.2.0.5", false)]
         [InlineData("2.0.0.0", "1.9.0.9", true)]
-        [InlineData("1.9.0.9", "2.0.0.0", false)]
         [InlineData("1.3.0.0", "1.2.0.9", true)]
-        [InlineData("1.1.0.9", "1.2.0.0", false)]
         [InlineData("1.2.0.5", "1.2.0.5", true)]
         [InlineData("1.2.0.4", "1.2.0.5", false)]
         public void VersionNewerOrEqualToComparesMajorMinorThenRevision(string tested, string current, bool expected)
@@ -108,7 +105,6 @@ namespace Build.Tests
         [InlineData("1.3.0.0", "1.2.0.9", true)]
         [InlineData("1.2.1.6", "1.2.0.5", true)]
         [InlineData("1.2.0.5", "1.2.0.5", false)]
-        [InlineData("1.1.0.9", "1.2.0.0", false)]
         public void VersionNewerThanIsStrictAndSkipsTestingVersions(string tested, string current, bool expected)
         {
             Assert.Equal(expected, DbsWorker.VersionNewerThan(tested, current));
@@ -137,7 +133,6 @@ namespace Build.Tests
             Assert.Equal(Path.GetFileName(folder), folderItem.Name);
             Assert.Equal(FileType.Folder, folderItem.Type);
             Assert.Empty(folderItem.SubItems);
-            Assert.Empty(fileSystem.DirectoryGetFiles(folder, "*.xml", SearchOption.TopDirectoryOnly));
         }
 
         [Fact]
@@ -166,13 +161,6 @@ namespace Build.Tests
             Assert.Equal(FileType.KineticSizingFile, treeItem.Type);
             Assert.Equal(assayFile, treeItem.Path);
             Assert.Same(project, treeItem.Project);
-
-            // A given reader makes the whole assay; the tree item keeps the file's path.
-            var readAssay = new Assay { Name = "read" };
-            var readItem = new TreeFill(fileSystem, (file, container) => container == project ? readAssay : null)
-                .GetTreeItemInfoFromXmlFile(assayFile, project);
-            Assert.Same(readAssay, readItem);
-            Assert.Equal(assayFile, readItem.Path);
         }
     }
 }

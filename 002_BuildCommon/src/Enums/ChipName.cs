@@ -32,8 +32,6 @@ namespace Build.Common.Enums
         PlateCapture88,
         SA4Plus,
         NiNtaChip,
-        LnlbChipCovalent,
-        FippChipCovalent,
         DRX2_768,
         DRX2SSF768,
         DRX2_768SF,

@@ -211,9 +211,9 @@ namespace Build.ViewModel.Commands.Assays
                     // copied from the template are never carried over.
                     kdAssay.VialParameters.Clear();
 
-                    // && binds tighter than ||, so this reads as (IsSizing && kit is Covalent) ||
-                    // kit is Ni-NTA. With the Ni-NTA kit the sample vial is added whether or not
-                    // sizing is on.
+                    // && binds tighter than ||, so this reads as (IsSizing && kit is Conjugate
+                    // Hybridization) || kit is Capture: His-tag. With the His-tag kit the sample vial
+                    // is added whether or not sizing is on.
                     if (kineticSizingAssay.IsSizing && kineticSizingAssay.SelectedKit == "Conjugate Hybridization" || kineticSizingAssay.SelectedKit == "Capture: His-tag")
                     {
                         kdAssay.VialParameters.Add(new VialParametersItem(kdAssay)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Media;
@@ -47,16 +46,6 @@ namespace Build.XMLWorker.Reader
                 { "ChannelAssay", Tuple.Create<Func<ProjectContainer, Assay>, string[]>(p => new ChannelAssay { Project = p }, new string[0]) },
                 { XmlConstants.Assay, Tuple.Create<Func<ProjectContainer, Assay>, string[]>(p => new Assay { Project = p }, new string[0]) }
             };
-
-        /// <summary>
-        /// Opens a .dbb through DbsWorker and reads the project XML inside it.
-        /// </summary>
-        public static ProjectContainer ReadProject(string projectFilePath)
-        {
-            MemoryStream projectStream = Build.ZipWorker.DbsWorker.Open(projectFilePath);
-            projectStream.Seek(0, SeekOrigin.Begin);
-            return GetProjectFromXElement(XDocument.Load(projectStream).Root);
-        }
 
         /// <summary>
         /// A new project from GetProjectContainer with the written settings; the chip is chosen
