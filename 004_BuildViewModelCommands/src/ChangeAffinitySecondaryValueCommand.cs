@@ -1,6 +1,7 @@
 using Build.Common.Enums;
 using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project;
+using Build.Common.PropertyClasses.Project.Kinetic;
 using Build.Common.PropertyClasses.Project.KineticSizing;
 using Build.Common.PropertyClasses.Project.Kinetics;
 using Build.Common.PropertyClasses.Project.Titration;
@@ -11,8 +12,8 @@ using System.Windows.Forms;
 namespace Build.ViewModel.Commands
 {
     /// <summary>
-    /// Undoable edit of the binding constants of a kinetic sizing assay's secondary interaction.
-    /// Other assay kinds are matched by name but left unchanged.
+    /// Undoable edit of the binding constants of a kinetic sizing or kinetics assay's secondary
+    /// interaction. Other assay kinds are matched by name but left unchanged.
     /// </summary>
     class ChangeAffinitySecondaryValueCommand : ICommandRedoUndo
     {
@@ -93,6 +94,27 @@ namespace Build.ViewModel.Commands
                                 new System.Collections.ObjectModel.ObservableCollection<LigandsTimePlot>(
                                     ((KineticSizingAssay)_project.SelectedAssay).LigantsTimePlotList);
                         }
+                    }
+                    else if (_assay.GetType() == typeof(KineticAssay) && _project.KineticAssayCollection.Any(x => x.Name == _assay.Name))
+                    {
+                        // The kinetics assay holds the same constants in its secondary assay's
+                        // kinetics parameters; its plots and vials are made again as the kinetics
+                        // page makes them.
+                        var kineticAssay = _project.KineticAssayCollection.First(x => x.Name == _assay.Name);
+                        if (kineticAssay.SecondaryKineticAssay != null)
+                        {
+                            kineticAssay.SecondaryKineticAssay.AssayKineticsParameters.DissociationConstant = value[0];
+                            kineticAssay.SecondaryKineticAssay.AssayKineticsParameters.OnRate = value[1];
+                            kineticAssay.SecondaryKineticAssay.AssayKineticsParameters.OffRate = value[2];
+
+                            Build.Common.HelperForUndoRedo.CheckIfDefinedProteinForKinetics(kineticAssay.SecondaryKineticAssay);
+                            MainViewModel.VMProject.CmdCalculateLigandsTimePlotsKinetic.Execute(kineticAssay.SecondaryKineticAssay);
+                            MainViewModel.VMProject.CmdFillVialsKinetic.Execute(kineticAssay);
+                        }
+
+                        _project.SelectedAssay = kineticAssay;
+                        _project.SelectedAssay.SelectedMainTab = "Properties";
+                        kineticAssay.IsPrimaryInteraction = false;
                     }
                 }
             }

@@ -1,6 +1,7 @@
 using Build.Common.Enums;
 using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project;
+using Build.Common.PropertyClasses.Project.Kinetic;
 using Build.Common.PropertyClasses.Project.KineticSizing;
 using Build.Common.PropertyClasses.Project.Titration;
 using System.Collections.Generic;
@@ -84,6 +85,19 @@ namespace Build.ViewModel.Commands
                         selectedKineticAssay.Koff = value[2];
                         Build.Common.HelperForUndoRedo.CheckIfDefinedProteinForTitration(selectedKineticAssay);
                         MainViewModel.VMProject.CmdUpdatePlotAndAutosamplerTitration.Execute(selectedKineticAssay);
+                    }
+                    else if (_assay.GetType() == typeof(KineticAssay))
+                    {
+                        // The kinetics assay holds the same constants in its kinetics parameters;
+                        // its plots and vials are made again as the kinetics page makes them.
+                        KineticAssay selectedKineticAssay = _project.KineticAssayCollection.First(x => x.Name == _assay.Name);
+                        selectedKineticAssay.AssayKineticsParameters.DissociationConstant = value[0];
+                        selectedKineticAssay.AssayKineticsParameters.OnRate = value[1];
+                        selectedKineticAssay.AssayKineticsParameters.OffRate = value[2];
+                        Build.Common.HelperForUndoRedo.CheckIfDefinedProteinForKinetics(selectedKineticAssay);
+                        MainViewModel.VMProject.CmdCalculateLigandsTimePlotsKinetic.Execute(selectedKineticAssay);
+                        MainViewModel.VMProject.CmdFillVialsKinetic.Execute(selectedKineticAssay);
+                        selectedKineticAssay.IsPrimaryInteraction = true;
                     }
 
                     // The assay is selected only after its values are written, so the properties

@@ -98,8 +98,10 @@ namespace Build.ViewModel.Commands
                 _assay = _project.AssayCollection.FirstOrDefault(x => x.Name == _assay.Name);
                 if (_assay != null)
                 {
-                    // search for the property
-                    PropertyInfo prop = _assay.GetType().GetProperty(_property, BindingFlags.Public | BindingFlags.Instance);
+                    // search for the property; a name with a dot names a property of a part of the
+                    // assay, as the page binds it (AssayConcentrationParameters.ConcentrationsCount)
+                    object owner = _property.Contains(".") ? _assay.GetType().GetProperty(_property.Split('.')[0])?.GetValue(_assay, null) : _assay;
+                    PropertyInfo prop = owner?.GetType().GetProperty(_property.Split('.').Last(), BindingFlags.Public | BindingFlags.Instance);
 
                     // A missing, read-only, or unknown-type property leaves the value unchanged,
                     // but the view refresh and type-specific updates below still run.
@@ -111,15 +113,15 @@ namespace Build.ViewModel.Commands
                         if (_valueType == "string")
                         {
                             if (prop.PropertyType == typeof(string))
-                                prop.SetValue(_assay, value, null);
+                                prop.SetValue(owner, value, null);
                         }
                         else if (_valueType == "double")
                         {
-                            prop.SetValue(_assay, Convert.ToDouble(value), null);
+                            prop.SetValue(owner, Convert.ToDouble(value), null);
                         }
                         else if (_valueType == "int")
                         {
-                            prop.SetValue(_assay, Convert.ToInt32(value), null);
+                            prop.SetValue(owner, Convert.ToInt32(value), null);
                         }
                         else if (_valueType == "bool")
                         {
@@ -128,16 +130,16 @@ namespace Build.ViewModel.Commands
                             if (prop.PropertyType == typeof(MeasurementMode))
                             {
                                 if (Enum.GetNames(typeof(MeasurementMode)).Contains(value))
-                                    prop.SetValue(_assay, Enum.Parse(typeof(MeasurementMode), value), null);
+                                    prop.SetValue(owner, Enum.Parse(typeof(MeasurementMode), value), null);
                             }
                             else
-                                prop.SetValue(_assay, value.ToLower() == "true", null);
+                                prop.SetValue(owner, value.ToLower() == "true", null);
                         }
                         else if (_valueType == "channelnr")
                         {
                             // Channel values go in as Int16; the four IsChannel flags are set so
                             // exactly one is true for 1 to 4, and none for any other number.
-                            prop.SetValue(_assay, Convert.ToInt16(value), null);
+                            prop.SetValue(owner, Convert.ToInt16(value), null);
                             _assay.IsChannel1 = Convert.ToInt16(value) == 1;
                             _assay.IsChannel2 = Convert.ToInt16(value) == 2;
                             _assay.IsChannel3 = Convert.ToInt16(value) == 3;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Build.Common.PropertyClasses.Project.Kinetic;
 using Build.Common.PropertyClasses.Project.KineticSizing;
 using Build.Common.PropertyClasses.Project.Kinetics;
 using PropertyClasses = Build.Common.PropertyClasses;
@@ -9,7 +10,7 @@ using PropertyClasses = Build.Common.PropertyClasses;
 namespace Build.ViewModel.Commands
 {
     /// <summary>
-    /// Undoable edit of one property on the secondary kinetic assay of a kinetic sizing assay,
+    /// Undoable edit of one property on the secondary kinetic assay of a kinetic sizing or kinetics assay,
     /// addressed by property name and applied through reflection.
     /// </summary>
     class ChangeValueInSecondaryCommand : ICommandRedoUndo
@@ -67,8 +68,8 @@ namespace Build.ViewModel.Commands
 
         /// <summary>
         /// Shared by Execute and UnExecute, which differ only in the string they pass. Nothing
-        /// happens unless the assay is exactly a KineticSizingAssay (not a subclass) and an assay
-        /// with the same name is still in the project.
+        /// happens unless the assay is exactly a KineticSizingAssay or KineticAssay (not a
+        /// subclass) and an assay with the same name is still in the project.
         /// </summary>
         private void GetValue(string value)
         {
@@ -83,28 +84,7 @@ namespace Build.ViewModel.Commands
                 {
                     // An unknown or read-only property name skips only the write; the plot refresh
                     // and reselection below still run.
-                    var field = assay.GetType().GetProperty(_property, BindingFlags.Public | BindingFlags.Instance);
-                    if (null != field && field.CanWrite)
-                    {
-                        if (_valueType == "string")
-                        {
-                            field.SetValue(assay, value, null);
-                        }
-                        else if (_valueType == "double")
-                        {
-                            field.SetValue(assay, Convert.ToDouble(value), null);
-                        }
-                        else if (_valueType == "int")
-                        {
-                            field.SetValue(assay, Convert.ToInt32(value), null);
-                        }
-                        else if (_valueType == "bool")
-                        {
-                            // Any text other than "true" in any casing becomes false; a null value
-                            // throws here.
-                            field.SetValue(assay, value.ToLower() == "true" ? true : false, null);
-                        }
-                    }
+                    SetProperty(assay, value);
 
                     // ConcNumber mirrors ConcentrationSpacing as text and has to be refreshed by
                     // hand whenever the spacing is set through reflection.
@@ -131,7 +111,54 @@ namespace Build.ViewModel.Commands
                 }
 
             }
+            else if (_assay != null && _assay.GetType() == typeof(KineticAssay) && _project.KineticAssayCollection.Any(x => x.Name == _assay.Name))
+            {
+                // The kinetics assay keeps its secondary interaction as the kinetic sizing assay
+                // does; its plots and vials are made again as the kinetics page makes them.
+                var kineticAssay = _project.KineticAssayCollection.First(x => x.Name == _assay.Name);
+                if (kineticAssay.SecondaryKineticAssay != null)
+                {
+                    SetProperty(kineticAssay.SecondaryKineticAssay, value);
+                    MainViewModel.VMProject.CmdCalculateLigandsTimePlotsKinetic.Execute(kineticAssay.SecondaryKineticAssay);
+                    MainViewModel.VMProject.CmdFillVialsKinetic.Execute(kineticAssay);
 
+                    _project.SelectedAssay = kineticAssay;
+                    _project.SelectedAssay.SelectedMainTab = "Properties";
+                    kineticAssay.IsPrimaryInteraction = false;
+                }
+            }
+
+        }
+
+        /// <summary>
+        /// Sets the property named _property on the secondary assay; a name with a dot names a
+        /// property of a part of it, as the page binds it (AssayConcentrationParameters.ConcentrationsCount).
+        /// </summary>
+        private void SetProperty(object assay, string value)
+        {
+            object owner = _property.Contains(".") ? assay.GetType().GetProperty(_property.Split('.')[0])?.GetValue(assay, null) : assay;
+            var field = owner?.GetType().GetProperty(_property.Split('.').Last(), BindingFlags.Public | BindingFlags.Instance);
+            if (null != field && field.CanWrite)
+            {
+                if (_valueType == "string")
+                {
+                    field.SetValue(owner, value, null);
+                }
+                else if (_valueType == "double")
+                {
+                    field.SetValue(owner, Convert.ToDouble(value), null);
+                }
+                else if (_valueType == "int")
+                {
+                    field.SetValue(owner, Convert.ToInt32(value), null);
+                }
+                else if (_valueType == "bool")
+                {
+                    // Any text other than "true" in any casing becomes false; a null value
+                    // throws here.
+                    field.SetValue(owner, value.ToLower() == "true" ? true : false, null);
+                }
+            }
         }
         #endregion
     }

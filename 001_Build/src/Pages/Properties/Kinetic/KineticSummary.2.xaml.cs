@@ -237,22 +237,22 @@ namespace Build.Pages.Properties.Kinetic
             if (((RadMaskedNumericInput)e.Source).Name == "NumOfConcentrations" && _oldValues.ContainsKey(((RadMaskedNumericInput)sender).Name))
                 MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(
                     MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay,
-                    "ConcentrationsCount", ((RadMaskedNumericInput)e.Source).Text, "int", _oldValues[((RadMaskedNumericInput)e.Source).Name]);
+                    "AssayConcentrationParameters.ConcentrationsCount", ((RadMaskedNumericInput)e.Source).Text, "int", _oldValues[((RadMaskedNumericInput)e.Source).Name]);
 
             if (((RadMaskedNumericInput)e.Source).Name == "IncrementTextBox" && _oldValues.ContainsKey(((RadMaskedNumericInput)sender).Name))
                 MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(
                     MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay,
-                    "ConcentrationSplittingFactor", ((RadMaskedNumericInput)e.Source).Text, "double", _oldValues[((RadMaskedNumericInput)e.Source).Name]);
+                    "AssayConcentrationParameters.ConcentrationSplittingFactor", ((RadMaskedNumericInput)e.Source).Text, "double", _oldValues[((RadMaskedNumericInput)e.Source).Name]);
 
             if (((RadMaskedNumericInput)e.Source).Name == "NumOfConcentrationsSecondary" && _oldValues.ContainsKey(((RadMaskedNumericInput)sender).Name))
                 MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(
                     MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay,
-                    "ConcentrationsCount", ((RadMaskedNumericInput)e.Source).Text, "int", _oldValues[((RadMaskedNumericInput)e.Source).Name]);
+                    "AssayConcentrationParameters.ConcentrationsCount", ((RadMaskedNumericInput)e.Source).Text, "int", _oldValues[((RadMaskedNumericInput)e.Source).Name]);
 
             if (((RadMaskedNumericInput)e.Source).Name == "IncrementTextBoxSecondary" && _oldValues.ContainsKey(((RadMaskedNumericInput)sender).Name))
                 MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(
                    MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay,
-                   "ConcentrationSplittingFactor", ((RadMaskedNumericInput)e.Source).Text, "double", _oldValues[((RadMaskedNumericInput)e.Source).Name]);
+                   "AssayConcentrationParameters.ConcentrationSplittingFactor", ((RadMaskedNumericInput)e.Source).Text, "double", _oldValues[((RadMaskedNumericInput)e.Source).Name]);
 
             // The plot and autosampler are refreshed from the primary assay looked up by name,
             // even when a secondary field changed.
@@ -295,14 +295,14 @@ namespace Build.Pages.Properties.Kinetic
                 selectedKineticAssay.SecondaryKineticAssay.AssayConcentrationParameters.ConcentrationSplittingFactor = 1d;
 
             if (((TextBox)e.Source).Name == "NumOfConcentrationsSecondary" && _oldValues.ContainsKey(((TextBox)sender).Name))
-                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(
+                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(
                     MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay,
-                    "ConcentrationsCount", ((TextBox)e.Source).Text, "int", _oldValues[((TextBox)e.Source).Name]);
+                    "AssayConcentrationParameters.ConcentrationsCount", ((TextBox)e.Source).Text, "int", _oldValues[((TextBox)e.Source).Name]);
 
             if (((TextBox)e.Source).Name == "IncrementTextBoxSecondary" && _oldValues.ContainsKey(((TextBox)sender).Name))
-                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(
+                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(
                     MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay,
-                    "ConcentrationSplittingFactor", ((TextBox)e.Source).Text, "double", _oldValues[((TextBox)e.Source).Name]);
+                    "AssayConcentrationParameters.ConcentrationSplittingFactor", ((TextBox)e.Source).Text, "double", _oldValues[((TextBox)e.Source).Name]);
 
             if (((TextBox)e.Source).Name == "SecondaryAssociationVolume" && _oldValues.ContainsKey(((TextBox)sender).Name))
                 MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(

@@ -316,12 +316,12 @@ namespace Build.Pages.Properties.Kinetic
       {
         if (secondary)
           MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(MainViewModel.VMProject.ProjectSelection,
-            MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay, "SelectedPumpRate", kineticAssay.AssociationFluidicParameters.Flow.ToString(),
-            "string", _oldValues[((RadComboBox)sender).Name]);
+            MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay, "AssociationFlow", kineticAssay.AssociationFluidicParameters.Flow.ToString(),
+            "double", _oldValues[((RadComboBox)sender).Name]);
         else
           MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection,
-            MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay, "SelectedPumpRate", kineticAssay.AssociationFluidicParameters.Flow.ToString(),
-            "string", _oldValues[((RadComboBox)sender).Name]);
+            MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay, "AssociationFlow", kineticAssay.AssociationFluidicParameters.Flow.ToString(),
+            "double", _oldValues[((RadComboBox)sender).Name]);
       }
       MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
     }

@@ -145,11 +145,11 @@ namespace Build.Pages.Properties.Kinetic
 
             if (kineticAssay.SelectedKit.ToLower().Contains("capture"))
             {
-                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay, "IsIndividualDissociations", (!(sender as CheckBox).IsChecked).ToString(), "bool", (sender as CheckBox).IsChecked.ToString());
+                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay, "IsIndividualDissociations", (sender as CheckBox).IsChecked.ToString(), "bool", (!(sender as CheckBox).IsChecked).ToString());
             }
             else
             {
-                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay, "IsIndividualDissociations", (!(sender as CheckBox).IsChecked).ToString(), "bool", (sender as CheckBox).IsChecked.ToString());
+                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay, "IsIndividualDissociations", (sender as CheckBox).IsChecked.ToString(), "bool", (!(sender as CheckBox).IsChecked).ToString());
             }
 
             // The plot and the sample plan are rebuilt after the undo step is stored, using the

@@ -95,7 +95,7 @@ namespace Build.Pages.Properties.KineticSizing
             {
                 MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(
                     MainViewModel.VMProject.ProjectSelection,
-                    MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay, "ConcentrationsCount",
+                    MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay, "AssayConcentrationParameters.ConcentrationsCount",
                     ((Telerik.Windows.Controls.RadMaskedNumericInput)e.Source).Text, "int",
                     _oldValues[((Telerik.Windows.Controls.RadMaskedNumericInput)e.Source).Name]);
             }
@@ -106,7 +106,7 @@ namespace Build.Pages.Properties.KineticSizing
                 MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(
                     MainViewModel.VMProject.ProjectSelection,
                     MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay,
-                    "ConcentrationSplittingFactor", ((Telerik.Windows.Controls.RadMaskedNumericInput)e.Source).Text,
+                    "AssayConcentrationParameters.ConcentrationSplittingFactor", ((Telerik.Windows.Controls.RadMaskedNumericInput)e.Source).Text,
                     "double", _oldValues[((Telerik.Windows.Controls.RadMaskedNumericInput)e.Source).Name]);
             }
 
@@ -116,7 +116,7 @@ namespace Build.Pages.Properties.KineticSizing
                 MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(
                     MainViewModel.VMProject.ProjectSelection,
                     MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay,
-                    "ConcentrationsCount", ((Telerik.Windows.Controls.RadMaskedNumericInput)e.Source).Text, "int",
+                    "AssayConcentrationParameters.ConcentrationsCount", ((Telerik.Windows.Controls.RadMaskedNumericInput)e.Source).Text, "int",
                     _oldValues[((Telerik.Windows.Controls.RadMaskedNumericInput)e.Source).Name]);
             }
 
@@ -126,7 +126,7 @@ namespace Build.Pages.Properties.KineticSizing
                 MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(
                     MainViewModel.VMProject.ProjectSelection,
                     MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay,
-                    "ConcentrationSplittingFactor", ((Telerik.Windows.Controls.RadMaskedNumericInput)e.Source).Text,
+                    "AssayConcentrationParameters.ConcentrationSplittingFactor", ((Telerik.Windows.Controls.RadMaskedNumericInput)e.Source).Text,
                     "double", _oldValues[((Telerik.Windows.Controls.RadMaskedNumericInput)e.Source).Name]);
             }
 

@@ -161,11 +161,11 @@ namespace Build.Pages.Properties.KineticSizing
             {
                 if (dissOnlyIsSelected)
                 {
-                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay, "AssTime", (e.Source as RadMaskedTextInput).Text, "string", _oldValues[(e.Source as RadMaskedTextInput).Name]);
+                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay, "TimeAssociation", (e.Source as RadMaskedTextInput).Text, "string", _oldValues[(e.Source as RadMaskedTextInput).Name]);
                 }
                 else
                 {
-                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay, "AssTime", (e.Source as RadMaskedTextInput).Text, "string", _oldValues[(e.Source as RadMaskedTextInput).Name]);
+                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay, "TimeAssociation", (e.Source as RadMaskedTextInput).Text, "string", _oldValues[(e.Source as RadMaskedTextInput).Name]);
                 }
             }
         }
@@ -188,13 +188,13 @@ namespace Build.Pages.Properties.KineticSizing
             // Undo + Redo
             if (firstAssay.SelectedKit.ToLower().Contains("capture"))
             {
-                // The new value is IsChecked and the old value is its negation. The argument order
-                // is reversed compared with the AddBuffer calls.
-                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay, "IsIndividualDissociations", (!(sender as CheckBox).IsChecked).ToString(), "bool", (sender as CheckBox).IsChecked.ToString());
+                // Click fires after the box has toggled: the new value is IsChecked and the old value
+                // is its negation, as in the AddBuffer calls.
+                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay, "IsIndividualDissociations", (sender as CheckBox).IsChecked.ToString(), "bool", (!(sender as CheckBox).IsChecked).ToString());
             }
             else
             {
-                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay, "IsIndividualDissociations", (!(sender as CheckBox).IsChecked).ToString(), "bool", (sender as CheckBox).IsChecked.ToString());
+                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay, "IsIndividualDissociations", (sender as CheckBox).IsChecked.ToString(), "bool", (!(sender as CheckBox).IsChecked).ToString());
             }
 
             UpdatePlotAndAutosampler(firstAssay, true);
@@ -359,11 +359,11 @@ namespace Build.Pages.Properties.KineticSizing
                 
                 if (dissOnlyIsSelected)
                 {
-                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay, "DisTime", (e.Source as RadMaskedTextInput).Text, "string", _oldValues[(sender as RadMaskedTextInput).Name]);
+                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay, "TimeDissociation", (e.Source as RadMaskedTextInput).Text, "string", _oldValues[(sender as RadMaskedTextInput).Name]);
                 }
                 else
                 {
-                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay, "DisTime", (e.Source as RadMaskedTextInput).Text, "string", _oldValues[(sender as RadMaskedTextInput).Name]);
+                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay, "TimeDissociation", (e.Source as RadMaskedTextInput).Text, "string", _oldValues[(sender as RadMaskedTextInput).Name]);
                 }
 
             }

@@ -597,14 +597,14 @@ namespace Build.Pages.Properties.KineticSizing
                 if (numberOfInteraction == 1)
                 {
                     MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(
-                        MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay, "AssFlow",
+                        MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay, "AssociationFlow",
                         setAss.AssociationFluidicParameters.Flow.ToString(), "double",
                         _oldValues[((RadComboBox)sender).Name]);
                 }
                 else
                 {
                     MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(
-                        MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay, "AssFlow",
+                        MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay, "AssociationFlow",
                         setAss.AssociationFluidicParameters.Flow.ToString(), "double",
                         _oldValues[((RadComboBox)sender).Name]);
                 }

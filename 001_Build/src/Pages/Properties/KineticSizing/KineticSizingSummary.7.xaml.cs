@@ -49,9 +49,9 @@ namespace Build.Pages.Properties.KineticSizing
             MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SetExPoParametersForKineticSizing();
 
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
-            // The old value is IsSizing and the new value is its negation, recorded under the name
-            // IsDynamicMode.
-            MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay, "IsDynamicMode", MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.IsSizing.ToString(), "bool", (!MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.IsSizing).ToString());
+            // Click fires after the box has toggled: the new value is IsDynamicMode and the old
+            // value its negation.
+            MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay, "IsDynamicMode", MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.IsDynamicMode.ToString(), "bool", (!MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.IsDynamicMode).ToString());
         }
 
         private void PresetsButton_OnClick(object sender, RoutedEventArgs e)
