@@ -10,6 +10,7 @@ using Build.Common.PropertyClasses.Project.Size;
 using Build.Common.PropertyClasses.Project.Titration;
 using Build.Common.PropertyClasses.Project.Vent;
 using Build.Common.PropertyClasses.Project.Temperature;
+using Build.Common.PropertyClasses.Project.SampleClasses;
 using FirstFloor.ModernUI.Windows.Controls;
 
 
@@ -23,7 +24,8 @@ namespace Build.ViewModel.Commands.Project
     /// <summary>
     /// Command that rebuilds the autosampler rack from the current assays. It clears stale vials,
     /// orders the assays, fills each assay's vials, and then sets the shared passivation,
-    /// regeneration and water volumes.
+    /// regeneration and water volumes. The project's containers and the samples' positions then
+    /// follow the placed vials.
     /// </summary>
     public class CmdGoToAutosampler : ICommand
     {
@@ -626,6 +628,30 @@ namespace Build.ViewModel.Commands.Project
                 HelperForAutosampler.ResetBorderColors(MainViewModel.VMProject.ProjectSelection.VialsData);
             else
                 HelperForAutosampler.ResetBorderColors96(MainViewModel.VMProject.ProjectSelection.VialsData96);
+
+            // The rack's containers and the samples' positions follow the placed vials: each sample
+            // name is fixed at the vials that hold it, and the samples that no vial holds stay out.
+            ProjectContainer project = MainViewModel.VMProject.ProjectSelection;
+            project.AutosamplerInProject.IsWithWellplate = !project.IsAutosampler48;
+            project.AutosamplerInProject.ManualContainerPositions = project.AssayCollection.SelectMany(x => x.VialParameters)
+                .Where(x => !string.IsNullOrEmpty(x.Sample) && !string.IsNullOrEmpty(project.IsAutosampler48 ? x.VialName : x.VialName96))
+                .GroupBy(x => x.Sample)
+                .Select(x => new List<string> { x.Key }.Concat(x.Select(y => project.IsAutosampler48 ? y.VialName : y.VialName96).Distinct()).ToList())
+                .ToList();
+            project.AutosamplerInProject.FillAutosamplerContainersWithAssaySamples(
+                project.AllSamples.Where(x => project.AutosamplerInProject.ManualContainerPositions.Any(y => y[0] == x.Name)).ToList());
+            // The samples of the shared vials carry no name: waste, water, passivation solution and
+            // regeneration solution go to the vial that their solution names.
+            foreach (AssaySample sample in project.AllSamples.Where(x => x.Name == ""))
+            {
+                AutosamplerContainer container = project.AutosamplerInProject.Containers.FirstOrDefault(x => sample.Solution.Name == x.Name || sample.Solution.Name == x.Name + " solution");
+                if (container != null)
+                {
+                    container.Content.Add(sample);
+                    sample.Container = container;
+                }
+            }
+            project.AutosamplerInProject.SortAutosamplerContainers(project.AssayCollection.ToList());
 
             // The pages read this after the step: false when the samples did not fit the rack.
             MainViewModel.VMProject.ProjectSelection.ShouldSaveScript = !MainViewModel.VMProject.ProjectSelection.IsTooManySamples && MainViewModel.VMProject.ProjectSelection.IsEnough96Well;

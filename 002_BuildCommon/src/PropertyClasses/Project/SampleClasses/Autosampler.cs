@@ -64,33 +64,36 @@ namespace Build.Common.PropertyClasses.Project.SampleClasses
         }
 
         /// <summary>
-        /// Puts every sample into a container: samples of the same name share one, at the position
-        /// the user fixed for that name or else at the next free one. Returns false when the tray
-        /// has too few places.
+        /// Puts every sample into a container: each position the user fixed holds a container of
+        /// its name, and the samples of a name fixed at several positions go into them in turn (a
+        /// dilution series, one sample a vial). The samples of any other name share one container
+        /// at the next free position. Returns false when the tray has too few places.
         /// </summary>
         public bool FillAutosamplerContainersWithAssaySamples(List<AssaySample> samples)
         {
-            Containers = new List<AutosamplerContainer>();
-            var free = GetPositions(IsWithWellplate);
-            foreach (var manual in ManualContainerPositions.Where(x => x.Count > 1))
-            {
-                free.RemoveAll(manual.Skip(1).Contains);
-            }
+            Containers = ManualContainerPositions.Where(x => x.Count > 1)
+                .SelectMany(x => x.Skip(1).Select(y => new AutosamplerContainer { Name = x[0], NameForAutosampler = x[0], Position = y, Autosampler = this }))
+                .ToList();
+            var free = GetPositions(IsWithWellplate).Except(Containers.Select(x => x.Position)).ToList();
+            var turns = new Dictionary<string, int>();
 
             foreach (var sample in samples)
             {
-                var container = Containers.FirstOrDefault(x => x.Name == sample.Name);
+                var named = Containers.Where(x => x.Name == sample.Name).ToList();
+                int turn;
+                turns.TryGetValue(sample.Name, out turn);
+                turns[sample.Name] = turn + 1;
+                var container = named.Any() ? named[turn % named.Count] : null;
                 if (container == null)
                 {
-                    var manual = ManualContainerPositions.FirstOrDefault(x => x.Count > 1 && x[0] == sample.Name);
-                    string position = manual != null ? manual[1] : free.FirstOrDefault();
+                    string position = free.FirstOrDefault();
                     if (position == null)
                     {
                         return false;
                     }
 
                     free.Remove(position);
-                    container = new AutosamplerContainer { Name = sample.Name, Position = position, Autosampler = this };
+                    container = new AutosamplerContainer { Name = sample.Name, NameForAutosampler = sample.Name, Position = position, Autosampler = this };
                     Containers.Add(container);
                 }
 
