@@ -121,7 +121,7 @@ namespace Build
             container.ChannelAssayCollection.Clear();
 
             //add the setup assay and the passivation assay as an object
-            Assay setupAssay = new Assay { Name = "Common", Type = FileType.Common };
+            Assay setupAssay = new Assay { Name = "Common", Type = FileType.Common, IsDeleteable = false };
             // The load order Common, Channel 1, Passivation is also the order the assays are
             // listed in.
             MainViewModel.VMProject.CmdLoadAssay.Execute(setupAssay);
@@ -140,7 +140,7 @@ namespace Build
             // The placeholder with type AddAssayFile is added last and after the selection.
             // It stays the final entry, is never the selected assay, and
             // LoadedAssayTemplateSelector renders it with the new-assay template.
-            MainViewModel.VMProject.ProjectSelection.AssayCollection.Add(new Assay() {Name = "", Type = FileType.AddAssayFile});
+            MainViewModel.VMProject.ProjectSelection.AssayCollection.Add(new Assay() {Name = "", Type = FileType.AddAssayFile, IsDeleteable = false});
             MainViewModel.VMNavigation.CmdNavigate.Execute("/Pages/NewProjectScreen.xaml");
         }
 

@@ -70,14 +70,14 @@ namespace Build.ViewModel.Commands.Project
                 task.ContinueWith((antecedent) =>
                 {
                     MainViewModel.VMNavigation.CmdNavigate.Execute("/Pages/NewProjectScreen.xaml");
-                    // The defaults are a common entry, a non-deletable Channel 1, and Passivation.
-                    MainViewModel.VMProject.CmdLoadAssay.Execute(new Assay { Name = "Common", Type = FileType.Common });
+                    // The defaults are a common entry and Channel 1, neither deletable, and Passivation.
+                    MainViewModel.VMProject.CmdLoadAssay.Execute(new Assay { Name = "Common", Type = FileType.Common, IsDeleteable = false });
                     MainViewModel.VMProject.CmdLoadAssay.Execute(new ChannelAssay { Name = "Channel 1", Type = FileType.ChannelFile, ChannelNr = 1, IsChannel1 = true, IsChannel2 = false, IsChannel3 = false, IsChannel4 = false, IsDeleteable = false });
                     MainViewModel.VMProject.CmdLoadAssay.Execute(new PassivationAssay { Name = "Passivation", Type = FileType.PassivationFile });
                     // First throws if no channel assay was loaded.
                     project.SelectedAssay = MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.ChannelFile);
                     // The new-assay button stays the last entry.
-                    project.AssayCollection.Add(new Assay { Name = "", Type = FileType.AddAssayFile });
+                    project.AssayCollection.Add(new Assay { Name = "", Type = FileType.AddAssayFile, IsDeleteable = false });
                 }, System.Threading.CancellationToken.None, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.FromCurrentSynchronizationContext());
             }
             else
