@@ -28,14 +28,15 @@ namespace Build.Pages
         }
 
         /// <summary>
-        /// A double click on an item of the trees loads that assay (or tool) into the project.
+        /// A double click on an item of the trees adds that assay (or tool) to the project as the
+        /// new-assay menu does.
         /// </summary>
         private void AssaysTree_OnMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             var assay = (e.OriginalSource as FrameworkElement)?.DataContext as Assay;
-            if (assay != null && MainViewModel.VMProject.CmdLoadAssay.CanExecute(assay))
+            if (assay != null && MainViewModel.VMProject.CmdAddAssay.CanExecute(assay))
             {
-                MainViewModel.VMProject.CmdLoadAssay.Execute(assay);
+                MainViewModel.VMProject.CmdAddAssay.Execute(assay);
             }
         }
 

@@ -16,14 +16,16 @@ using System.Collections.Generic;
 namespace Build.ViewModel.Commands.Assays
 {
     /// <summary>
-    /// Adds an assay or tool step chosen by its header text and places it just above the last entry
-    /// of the project's assay list, recording the addition for undo.
+    /// Adds an assay or tool step chosen by its header text, or an assay of the trees as it is, and
+    /// places it just above the last entry of the project's assay list, recording the addition for
+    /// undo.
     /// </summary>
     public class CmdAddAssay : System.Windows.Input.ICommand
     {
         public void Execute(object parameter)
         {
-            string assayHeader = parameter as string;
+            Assay treeAssay = parameter as Assay;
+            string assayHeader = treeAssay != null ? "" : parameter as string;
             if (assayHeader == null)
             {
                 return;
@@ -34,7 +36,12 @@ namespace Build.ViewModel.Commands.Assays
             // Headers are matched by substring in this order, so a header containing two keywords
             // takes the first branch; a header matching none adds nothing, yet the undo step below
             // still runs.
-            if (assayHeader.Contains("Kinetics"))
+            if (treeAssay != null)
+            {
+                // A custom assay keeps its settings, so the tree's assay is loaded itself.
+                this.AddTreeAssay(project, treeAssay);
+            }
+            else if (assayHeader.Contains("Kinetics"))
             {
                 this.AddKineticsAssay(project);
             }
@@ -89,6 +96,14 @@ namespace Build.ViewModel.Commands.Assays
                 // recorded together as one undo step.
                 MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeTwoAssayInCollection(MainViewModel.VMProject.ProjectSelection, "AddAssay", new List<Assay>(){project.AssayCollection[project.AssayCollection.Count - 3], project.AssayCollection[project.AssayCollection.Count - 2]}, "Assay", null, project.AssayCollection.Count - 3);
             }
+        }
+
+        private void AddTreeAssay(ProjectContainer project, Assay assay)
+        {
+            int oldSelectedIndex = project.AssayCollection.Count - 1;
+            MainViewModel.VMProject.CmdLoadAssay.Execute(assay);
+            // Moves the former last entry to the end, leaving the new assay directly above it.
+            project.AssayCollection.Move(oldSelectedIndex, project.AssayCollection.Count - 1);
         }
 
         private void AddRegenerationTool(ProjectContainer project)
@@ -209,11 +224,11 @@ namespace Build.ViewModel.Commands.Assays
         }
 
         /// <summary>
-        /// Any string is accepted here; strings naming no known header still reach Execute.
+        /// Any string or assay is accepted here; strings naming no known header still reach Execute.
         /// </summary>
         public bool CanExecute(object parameter)
         {
-            return parameter is string;
+            return parameter is string || parameter is Assay;
         }
 
         /// <summary>
