@@ -10,6 +10,7 @@ using Build.Common.PropertyClasses.Project.Size;
 using Build.Common.PropertyClasses.Project.Temperature;
 using Build.Common.PropertyClasses.Project.Titration;
 using Build.Common.PropertyClasses.Project.Vent;
+using Build.Common.PropertyClasses.Project.Wash;
 using Build.Common.PropertyClasses.Project.ScriptClasses;
 using Build.Common.PropertyClasses.Project.ScriptClasses.Parameters;
 using Build.Common.PropertyClasses.Project.ScriptClasses.Tools;
@@ -32,8 +33,8 @@ namespace Build.XMLWorker.Writer
 	public class AssayXmlWriter
 	{
 		/// <summary>
-		/// Only kinetic, kinetic sizing, passivation, size, temperature, titration and vent assays
-		/// are written; any other type leaves the element null and nothing is saved.
+		/// Only kinetic, kinetic sizing, passivation, size, temperature, titration, vent and wash
+		/// assays are written; any other type leaves the element null and nothing is saved.
 		/// </summary>
 		public static void CreateNewAssayElement(Assay itemToSave, string folderPath)
 		{
@@ -60,6 +61,9 @@ namespace Build.XMLWorker.Writer
 					break;
 				case FileType.VentFile:
 					xElement = XMLWriter.GetVentAssayAsXElement((VentAssay)itemToSave);
+					break;
+				case FileType.WashFile:
+					xElement = XMLWriter.GetWashAssayAsXElement((WashAssay)itemToSave);
 					break;
 			}
 			if (xElement != null)

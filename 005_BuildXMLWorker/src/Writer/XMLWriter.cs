@@ -111,6 +111,11 @@ namespace Build.XMLWorker.Writer
             return GetAssayAsXElement(assay, XmlProperties.VentAssay);
         }
 
+        public static XElement GetWashAssayAsXElement(WashAssay assay)
+        {
+            return GetAssayAsXElement(assay, XmlProperties.WashAssay);
+        }
+
         /// <summary>
         /// Channel assays and the project's own items (the setup assay, the new-assay button) hold
         /// only what every assay has.
@@ -147,7 +152,7 @@ namespace Build.XMLWorker.Writer
             }
             if (assay is WashAssay)
             {
-                return GetAssayAsXElement(assay, XmlProperties.WashAssay);
+                return GetWashAssayAsXElement((WashAssay)assay);
             }
             if (assay is RegenerationAssay)
             {
