@@ -7,6 +7,7 @@ using System.Windows.Media;
 using Build.Common;
 using Build.Common.Enums;
 using Build.Common.FileAccess;
+using Build.Common.Messaging;
 using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project;
 using Build.Common.PropertyClasses.Project.Channel;
@@ -56,6 +57,11 @@ namespace Build
             // The saving folder kept in the config is where new projects are saved and the open
             // dialog starts.
             MainViewModel.VMSettings.CmdGetSavingFolder.Execute(null);
+
+            // From here on each system message (open, save, the recent projects, the settings
+            // folder, the software update) is shown to the user. The reads above find no config
+            // file on the first start; the saving folder's read has made it by now.
+            MessageHandling.SystemMessageChanged += e => Dispatcher.Invoke(() => ModernDialog.ShowMessage(e.SystemMessage, "Message", MessageBoxButton.OK));
 
             // A project file given on the command line is opened; "new" with the settings that
             // CmdNewProject passes starts a new project.
