@@ -1,3 +1,4 @@
+using System.IO;
 using System.Windows;
 using Build.Common.PropertyClasses.Project;
 
@@ -5,8 +6,33 @@ namespace Build.Common
 {
     public static class HelperForPopup
     {
+        /// <summary>
+        /// Sets every "don't show again" popup of a new or opened project as the config file keeps
+        /// it: a popup is shown unless its key says "false"; DontShowMessage, inverted, is set only
+        /// by "true".
+        /// </summary>
         public static void ShowPopup(ProjectContainer projectSelection)
         {
+            projectSelection.DontShowMessage = GetPopupParam("DontShowPopUp") == "true";
+            projectSelection.IsPassivationPopupVisible = GetPopupParam("IsPassivationPopupVisible") != "false";
+            projectSelection.IsExpertPopupVisible = GetPopupParam("IsExpertPopupVisible") != "false";
+            projectSelection.IsConcLimitPopupVisible = GetPopupParam("IsConcLimitPopupVisible") != "false";
+            projectSelection.IsHighConcVisible = GetPopupParam("IsHighConcVisible") != "false";
+            projectSelection.IsFuncTempVisible = GetPopupParam("IsFuncTempVisible") != "false";
+            projectSelection.IsAnalyteConcentrationLimitationMessageVisible = GetPopupParam("IsAnalyteConcentrationLimitationMessageVisible") != "false";
+            projectSelection.IsAnalyteConcentrationLimitationBlankMessageVisible = GetPopupParam("IsAnalyteConcentrationLimitationBlankMessageVisible") != "false";
+            projectSelection.IsDeleteAssayPopupVisible = GetPopupParam("IsDeleteAssayPopupVisible") != "false";
+            projectSelection.IsAssociationBlankMessageVisible = GetPopupParam("IsAssociationBlankMessageVisible") != "false";
+            projectSelection.IsReferenceMeltingPopupVisible = GetPopupParam("IsReferenceMeltingPopupVisible") != "false";
+            projectSelection.IsDissRatePopupVisible = GetPopupParam("IsDissRatePopupVisible") != "false";
+        }
+
+        /// <summary>
+        /// Until the first setting is saved there is no config file, and every popup is shown.
+        /// </summary>
+        private static string GetPopupParam(string parameter)
+        {
+            return File.Exists(HelperForConfigFile.GetConfigFilePath()) ? HelperForConfigFile.GetParamFromConfig(parameter) : string.Empty;
         }
 
         /// <summary>
@@ -41,6 +67,10 @@ namespace Build.Common
                 HelperForConfigFile.SaveParamInConfigFile("IsDeleteAssayPopupVisible", "true");
                 projectSelection.IsAssociationBlankMessageVisible = true;
                 HelperForConfigFile.SaveParamInConfigFile("IsAssociationBlankMessageVisible", "true");
+                projectSelection.IsReferenceMeltingPopupVisible = true;
+                HelperForConfigFile.SaveParamInConfigFile("IsReferenceMeltingPopupVisible", "true");
+                projectSelection.IsDissRatePopupVisible = true;
+                HelperForConfigFile.SaveParamInConfigFile("IsDissRatePopupVisible", "true");
             }
         }
     }

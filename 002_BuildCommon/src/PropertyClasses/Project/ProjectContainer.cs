@@ -190,6 +190,9 @@ namespace Build.Common.PropertyClasses.Project
                 project.VialsData96.Add(position, new VialData());
             }
 
+            // The popups the user chose not to see again stay hidden in every project.
+            HelperForPopup.ShowPopup(project);
+
             _currentProject = project;
             return project;
         }
