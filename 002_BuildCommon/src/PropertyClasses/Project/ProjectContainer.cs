@@ -199,11 +199,13 @@ namespace Build.Common.PropertyClasses.Project
         /// collections snap to them: 100, 200 and 500 on the 48-spot chips and ENZ801, 50, 100
         /// and 200 on the 96-spot chips, 200 and 500 on ENZ541. Each concentration gets the
         /// default hybridization time. The 48-spot chips carry the cNL-B-48 nanolevers and are the
-        /// chips a sizing runs on.
+        /// chips a sizing runs on. Every chip has the control and target nanolevers A and B and a
+        /// target ligand on each of its six spots.
         /// </summary>
         private static Chip GetChip(ChipName chipName)
         {
-            var chip = new Chip { SelectedChipName = chipName };
+            var chip = new Chip { SelectedChipName = chipName, Control = "A-48", Target = "B-48" };
+            chip.LigandTypeList = new ObservableCollection<LigandType>(Enumerable.Repeat(LigandType.Target, 6));
             switch (chipName)
             {
                 case ChipName.MPC48:
