@@ -188,7 +188,7 @@ namespace Build.ViewModel.Commands.Assays
                     // The original template is kept unchanged and only the clone is edited and
                     // added. Loading the same template twice gives two separate assays.
                     var kineticSizingAssay = (KineticSizingAssay) parameter;
-                    var kdAssay = (KineticSizingAssay) kineticSizingAssay.Clone();
+                    var kdAssay = (KineticSizingAssay) kineticSizingAssay.Clone(false);
                     // This clone does not carry Project over.
                     kdAssay.Project = MainViewModel.VMProject.ProjectSelection;
                     // The name is made unique against assays already present. It is set before any

@@ -2118,6 +2118,7 @@ namespace Build.Common.PropertyClasses.Project.KineticSizing
 
 			_selectedConcentrationLigandEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "500 nM" };
 
+			SelectedKit = "Conjugate Hybridization";
 			_selectedKitOld = "Conjugate Hybridization";
 
 			_associationDissociation = 1;
