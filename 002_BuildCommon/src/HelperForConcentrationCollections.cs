@@ -1258,7 +1258,7 @@ public static class HelperForConcentrationCollections
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "50 nM";
                     }
 
-                    assay.SampleList[i].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
+                    assay.SampleList[i + 1].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
                 }
             }
         }
@@ -1371,7 +1371,7 @@ public static class HelperForConcentrationCollections
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "200 nM";
                     }
 
-                    assay.SampleList[i].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
+                    assay.SampleList[i + 1].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
                 }
             }
 
@@ -1524,7 +1524,7 @@ public static class HelperForConcentrationCollections
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "100 nM";
                     }
 
-                    assay.SampleList[i].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
+                    assay.SampleList[i + 1].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
                 }
             }
 

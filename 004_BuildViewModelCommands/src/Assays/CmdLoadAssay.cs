@@ -12,6 +12,7 @@ using Build.Common.PropertyClasses.Project.Channel;
 using Build.Common.PropertyClasses.Project.KineticSizing;
 using Build.Common.PropertyClasses.Project.Passivation;
 using Build.Common.PropertyClasses.Project.Regeneration;
+using Build.Common.PropertyClasses.Project.SampleClasses;
 using Build.Common.PropertyClasses.Project.Size;
 using Build.Common.PropertyClasses.Project.Temperature;
 using Build.Common.PropertyClasses.Project.Titration;
@@ -653,6 +654,12 @@ namespace Build.ViewModel.Commands.Assays
                             ConcentrationType = "High"
                         });
                     }
+                    // The script reads the melting buffer and the samples from SampleList: the
+                    // buffer first, then one entry per melting sample.
+                    tempAssay.SampleList.Clear();
+                    tempAssay.SampleList.Add(AssaySample.CreateAssaySample(tempAssay.MeltingBuffer, 0, 0, 8, tempAssay));
+                    foreach (var sampleTM in tempAssay.SamplesInTemperature)
+                        tempAssay.SampleList.Add(AssaySample.CreateAssaySample(sampleTM.Sample, sampleTM.ConcentrationEdit.Concentration * 1E-9, sampleTM.MolecularWeightSample, 3, tempAssay));
                     // Run time is worked out only after the electrodes and samples above are set,
                     // since it is computed from the assay and the selected chip.
                     HelperForRunTime.GetRunTimeTemperature(tempAssay, MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
