@@ -977,6 +977,10 @@ namespace Build.ViewModel.Commands.Assays
                     var wAssay = (WashAssay) washassay.Clone();
                     wAssay.Name = HelperForAssayName.GenerateNameNumberIfAlreadyExists(commonAssay.Name);
                     wAssay.RunTime = "0:04";
+                    // The cleaning solution that the script picks up when the wash is not done
+                    // with running buffer; the page renames it with the solution.
+                    wAssay.SampleList.Clear();
+                    wAssay.SampleList.Add(AssaySample.CreateAssaySample(wAssay.SolutionName, 0, 0, 1, wAssay));
 
                     // A wash assay keeps its cloned vials and gets one more for its solution, with
                     // 200 usable volume. The dead volume is 40 on the 48-position autosampler and

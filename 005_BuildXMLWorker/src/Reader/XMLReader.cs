@@ -160,9 +160,9 @@ namespace Build.XMLWorker.Reader
         }
 
         /// <summary>
-        /// The vials, the samples of sizing and melting (and the SampleList made from them), and a
-        /// secondary kinetic assay, which kinetic and kinetic sizing assays both name
-        /// SecondaryKineticAssay.
+        /// The vials, the samples of sizing and melting (and the SampleList made from them), a
+        /// wash's cleaning solution, named after its solution, and a secondary kinetic assay, which
+        /// kinetic and kinetic sizing assays both name SecondaryKineticAssay.
         /// </summary>
         private static void ReadAssayParts(XElement element, Assay assay, ProjectContainer project)
         {
@@ -186,6 +186,10 @@ namespace Build.XMLWorker.Reader
                     sampleList.Add(sample);
                 }
                 RebuildSampleList(assay, sampleList);
+            }
+            if (assay is WashAssay)
+            {
+                assay.SampleList.Add(AssaySample.CreateAssaySample(((WashAssay)assay).SolutionName, 0, 0, 1, assay));
             }
             XElement secondary = element.Element(XmlConstants.SecondaryKinetic);
             if (secondary != null)

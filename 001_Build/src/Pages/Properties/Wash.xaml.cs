@@ -185,11 +185,10 @@ namespace Build.Pages.Properties
             var sample = MainViewModel.VMProject.ProjectSelection.SelectedAssay.SampleList.FirstOrDefault();
             WashAssay properties = MainViewModel.VMProject.ProjectSelection.SelectedWashAssay;
 
-            // An empty text first sets the default name, but the later assignment from the box
-            // text writes the empty text back over it.
+            // An empty text is replaced by the default name, which the lines below then read.
             if (string.IsNullOrEmpty(((RadComboBox) sender).Text))
             {
-                properties.SolutionName = @"Cleaning Solution";
+                ((RadComboBox) sender).Text = @"Cleaning Solution";
             }
 
             if (sample != null)
@@ -251,7 +250,7 @@ namespace Build.Pages.Properties
 
                 if (string.IsNullOrEmpty(((RadComboBox) sender).Text))
                 {
-                    properties.SolutionName = @"Cleaning Solution";
+                    ((RadComboBox) sender).Text = @"Cleaning Solution";
                 }
 
                 if (sample != null)
