@@ -1143,10 +1143,11 @@ public static class HelperForConcentrationCollections
                         }
 
                         // The existing SampleList entry is updated in place rather than rebuilt.
-                        // SampleList must already hold an entry at index i for every sample, and
-                        // each entry's Sample must be non-empty, because First() throws
-                        // InvalidOperationException on an empty sequence.
-                        sizeAssay.SampleList[i].Sample.First().Concentration =
+                        // The samples are the last entries of SampleList, behind the ligand and
+                        // helper samples that the run time puts in front, and each entry's Sample
+                        // must be non-empty, because First() throws InvalidOperationException on
+                        // an empty sequence.
+                        sizeAssay.SampleList[sizeAssay.SampleList.Count - sizeAssay.SamplesInSize.Count + i].Sample.First().Concentration =
                             sampleSize.ConcentrationEdit.Concentration * 1E-9;
                     }
                     else
@@ -1181,7 +1182,7 @@ public static class HelperForConcentrationCollections
                         //hardcoded to 100 nM
                         if (sampleSize.ConcentrationEdit.Concentration < 100)
                         {
-                            sizeAssay.SampleList[i].Sample.First().Concentration =
+                            sizeAssay.SampleList[sizeAssay.SampleList.Count - sizeAssay.SamplesInSize.Count + i].Sample.First().Concentration =
                                 sampleSize.ConcentrationEdit.Concentration * 1E-9;
                         }
                     }
@@ -1409,7 +1410,7 @@ public static class HelperForConcentrationCollections
 
                     // The value is converted from nM to molar and written into the existing entry
                     // at index i, which must already exist and hold a non-empty Sample.
-                    sizeAssay.SampleList[i].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
+                    sizeAssay.SampleList[sizeAssay.SampleList.Count - sizeAssay.SamplesInSize.Count + i].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
                 }
             }
         }
@@ -1559,7 +1560,7 @@ public static class HelperForConcentrationCollections
 
                     // The value is converted from nM to molar by the 1E-9 factor. For example, 100
                     // nM is written as 1E-7.
-                    sizeAssay.SampleList[i].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
+                    sizeAssay.SampleList[sizeAssay.SampleList.Count - sizeAssay.SamplesInSize.Count + i].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
                 }
             }
         }

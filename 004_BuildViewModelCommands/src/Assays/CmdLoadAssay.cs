@@ -864,6 +864,10 @@ namespace Build.ViewModel.Commands.Assays
                             ConcentrationType = "High"
                         });
                     }
+                    // The script reads the samples from SampleList, one entry per sample.
+                    sAssay.SampleList.Clear();
+                    foreach (var sampleSizing in sAssay.SamplesInSize)
+                        sAssay.SampleList.Add(AssaySample.CreateAssaySample(sampleSizing.Sample, sampleSizing.ConcentrationEdit.Concentration * 1E-9, sampleSizing.MolecularWeightSample, sAssay.SelectedKit == "Capture: His-tag" ? 7 : 3, sAssay));
                     // Run time is calculated after the sample list is complete, because it depends
                     // on those samples and on the chip.
                     HelperForRunTime.GetRunTimeSize(sAssay, MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
