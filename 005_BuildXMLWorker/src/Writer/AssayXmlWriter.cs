@@ -127,8 +127,9 @@ namespace Build.XMLWorker.Writer
 		}
 
 		/// <summary>
-		/// Throws on a null list. The tree must be built before the general parameters, since tree
-		/// building resets and refills the project's total time.
+		/// Throws on a null list. The script blocks are made afresh (GetNewTotalTime) before the
+		/// tree is written from them. The tree must be built before the general parameters, since
+		/// tree building resets and refills the project's total time.
 		/// </summary>
 		public static XElement AssaysAsXElement(List<Assay> assays, ProjectContainer project, string savePath)
 		{
@@ -137,6 +138,7 @@ namespace Build.XMLWorker.Writer
 				throw new ArgumentNullException("assays");
 			}
 			XElement xElement = new XElement(XmlConstants.TaskFlow);
+			GetNewTotalTime(assays, project);
 			xElement.Add(TreeAsXElement(assays, project));
 			xElement.Add(XmlAssayProvider.GeneralParametersAsXElement(project, savePath, project.TotalTimeSwitchControl));
 			return xElement;
