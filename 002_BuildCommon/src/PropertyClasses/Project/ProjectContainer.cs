@@ -198,13 +198,13 @@ namespace Build.Common.PropertyClasses.Project
         /// A chip with the ligand concentrations (nM) offered for it, as the concentration
         /// collections snap to them: 100, 200 and 500 on the 48-spot chips and ENZ801, 50, 100
         /// and 200 on the 96-spot chips, 200 and 500 on ENZ541. Each concentration gets the
-        /// default hybridization time. The 48-spot chips carry the cNL-B-48 nanolevers and are the
-        /// chips a sizing runs on. Every chip has the control and target nanolevers A and B and a
-        /// target ligand on each of its six spots.
+        /// default hybridization time. Every chip carries the cNL-B-48 nanolevers, the control and
+        /// target nanolevers A and B and a target ligand on each of its six spots; the 48-spot
+        /// chips are the chips a sizing runs on.
         /// </summary>
         private static Chip GetChip(ChipName chipName)
         {
-            var chip = new Chip { SelectedChipName = chipName, Control = "A-48", Target = "B-48" };
+            var chip = new Chip { SelectedChipName = chipName, Control = "A-48", Target = "B-48", DefaultcNL = "cNL-B-48", DefaultLigand = "cNL-B-48-Conjugate" };
             chip.LigandTypeList = new ObservableCollection<LigandType>(Enumerable.Repeat(LigandType.Target, 6));
             switch (chipName)
             {
@@ -212,8 +212,6 @@ namespace Build.Common.PropertyClasses.Project
                 case ChipName.MPC481:
                 case ChipName.MPC482:
                 case ChipName.MPC2482:
-                    chip.DefaultcNL = "cNL-B-48";
-                    chip.DefaultLigand = "cNL-B-48-Conjugate";
                     chip.Sizing = true;
                     chip.ConcentrationList = new List<string> { "100", "200", "500" };
                     break;
