@@ -12,6 +12,7 @@ using Build.Common.PropertyClasses.Project.Channel;
 using Build.Common.PropertyClasses.Project.KineticSizing;
 using Build.Common.PropertyClasses.Project.Passivation;
 using Build.Common.PropertyClasses.Project.Regeneration;
+using Build.Common.PropertyClasses.Project.SampleClasses;
 using Build.Common.PropertyClasses.Project.Size;
 using Build.Common.PropertyClasses.Project.Temperature;
 using Build.Common.PropertyClasses.Project.Titration;
@@ -188,7 +189,7 @@ namespace Build.ViewModel.Commands.Assays
                     // The original template is kept unchanged and only the clone is edited and
                     // added. Loading the same template twice gives two separate assays.
                     var kineticSizingAssay = (KineticSizingAssay) parameter;
-                    var kdAssay = (KineticSizingAssay) kineticSizingAssay.Clone();
+                    var kdAssay = (KineticSizingAssay) kineticSizingAssay.Clone(false);
                     // This clone does not carry Project over.
                     kdAssay.Project = MainViewModel.VMProject.ProjectSelection;
                     // The name is made unique against assays already present. It is set before any
@@ -653,6 +654,12 @@ namespace Build.ViewModel.Commands.Assays
                             ConcentrationType = "High"
                         });
                     }
+                    // The script reads the melting buffer and the samples from SampleList: the
+                    // buffer first, then one entry per melting sample.
+                    tempAssay.SampleList.Clear();
+                    tempAssay.SampleList.Add(AssaySample.CreateAssaySample(tempAssay.MeltingBuffer, 0, 0, 8, tempAssay));
+                    foreach (var sampleTM in tempAssay.SamplesInTemperature)
+                        tempAssay.SampleList.Add(AssaySample.CreateAssaySample(sampleTM.Sample, sampleTM.ConcentrationEdit.Concentration * 1E-9, sampleTM.MolecularWeightSample, 3, tempAssay));
                     // Run time is worked out only after the electrodes and samples above are set,
                     // since it is computed from the assay and the selected chip.
                     HelperForRunTime.GetRunTimeTemperature(tempAssay, MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
@@ -857,6 +864,10 @@ namespace Build.ViewModel.Commands.Assays
                             ConcentrationType = "High"
                         });
                     }
+                    // The script reads the samples from SampleList, one entry per sample.
+                    sAssay.SampleList.Clear();
+                    foreach (var sampleSizing in sAssay.SamplesInSize)
+                        sAssay.SampleList.Add(AssaySample.CreateAssaySample(sampleSizing.Sample, sampleSizing.ConcentrationEdit.Concentration * 1E-9, sampleSizing.MolecularWeightSample, sAssay.SelectedKit == "Capture: His-tag" ? 7 : 3, sAssay));
                     // Run time is calculated after the sample list is complete, because it depends
                     // on those samples and on the chip.
                     HelperForRunTime.GetRunTimeSize(sAssay, MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
@@ -970,6 +981,10 @@ namespace Build.ViewModel.Commands.Assays
                     var wAssay = (WashAssay) washassay.Clone();
                     wAssay.Name = HelperForAssayName.GenerateNameNumberIfAlreadyExists(commonAssay.Name);
                     wAssay.RunTime = "0:04";
+                    // The cleaning solution that the script picks up when the wash is not done
+                    // with running buffer; the page renames it with the solution.
+                    wAssay.SampleList.Clear();
+                    wAssay.SampleList.Add(AssaySample.CreateAssaySample(wAssay.SolutionName, 0, 0, 1, wAssay));
 
                     // A wash assay keeps its cloned vials and gets one more for its solution, with
                     // 200 usable volume. The dead volume is 40 on the 48-position autosampler and
