@@ -135,6 +135,7 @@ namespace Build.XMLWorker
 		public const string SelectedPumpRate = "SelectedPumpRate";
 		public const string MolecularWeight = "MolecularWeight";
 		public const string MolecularWeightLigand = "MolecularWeightLigand";
+		public const string MolecularWeightAnalyte = "MolecularWeightAnalyte";
 		public const string ConcentrationSpacing = "ConcentrationSpacing";
 		public const string AssociationDissociation = "AssociationDissociation";
 		public const string ChannelNr = "ChannelNr";

@@ -66,7 +66,7 @@ namespace Build.XMLWorker
             XmlConstants.DissocExPoValue, XmlConstants.StopFlowExPoValue, XmlConstants.AssocExPoUnit, XmlConstants.DissocExPoUnit,
             XmlConstants.StopFlowExPoUnit, XmlConstants.SelectedAssocConcOrder, XmlConstants.IsPrimaryKinetic,
             XmlConstants.IsPerformAsSizingActive, XmlConstants.IsDynamicMode, XmlConstants.SelectedStockUnit,
-            XmlConstants.StockConcentration, XmlConstants.ConcentrationMgMl, XmlConstants.CutOffConcentration,
+            XmlConstants.StockConcentration, XmlConstants.ConcentrationMgMl, XmlConstants.MolecularWeightAnalyte, XmlConstants.CutOffConcentration,
             XmlConstants.IsBufferDissociation, XmlConstants.IsIndividualDissociations, XmlConstants.IsAuto, XmlConstants.IsRegenerate,
             XmlConstants.TimeString, XmlConstants.MaxX + "=MaxX", XmlConstants.AssociationDissociation,
             XmlConstants.SelectedProtein + "=SelectedProtein", XmlConstants.SelectedTemperature, XmlConstants.SelectedPrimaryTemperature,

@@ -89,6 +89,9 @@ namespace Build.Pages
 
                 // J: kinetics
                 case FileType.KineticFile:
+                    // The page edits SelectedKineticAssay, so it follows the selected assay.
+                    if (assay is Build.Common.PropertyClasses.Project.Kinetic.KineticAssay kineticAssay)
+                        MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay = kineticAssay;
                     return new Properties.Kinetic.KineticSummary();
 
                 // K: kinetic sizing

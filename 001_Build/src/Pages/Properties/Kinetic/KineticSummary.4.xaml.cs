@@ -184,6 +184,8 @@ namespace Build.Pages.Properties.Kinetic
         private void MolecularWeight_OnLostFocus(object sender, RoutedEventArgs e)
         {
             if(!IsVisible) return;
+            // The typed weight reaches the assay through the box's binding before it is read here.
+            (sender as RadMaskedTextInput).GetBindingExpression(RadMaskedTextInput.ValueProperty)?.UpdateSource();
             // First() is used here, so a selected assay with no matching kinetic entry throws
             // instead of returning.
             var kin = MainViewModel.VMProject.ProjectSelection.KineticAssayCollection.First(x=>x.Name == MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name);
@@ -195,12 +197,12 @@ namespace Build.Pages.Properties.Kinetic
                 mw.MolecularWeightWithUnit = (e.Source as RadMaskedTextInput).Text;
                 
                 // A parsed weight of at least 0.001 causes the text to be rewritten from the
-                // assay's stored analyte weight, in its unit format. Smaller values leave the text
-                // as typed.
+                // edited (primary or secondary) assay's analyte weight, in its unit format.
+                // Smaller values leave the text as typed.
                 if (mw.MolecularWeight >= 0.001)
                 {
                     (e.Source as RadMaskedTextInput).Text =
-                        new MolecularWeightData {MolecularWeight = assay.MolecularWeightAnalyte}
+                        new MolecularWeightData {MolecularWeight = kin.MolecularWeightAnalyte}
                             .MolecularWeightWithUnit;
                 }
                 // The stock concentration is mg/ml divided by (1000 × molecular weight), formatted
