@@ -357,6 +357,9 @@ namespace Build.Pages.Properties.KineticSizing
                 return;
 
             var assay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay;
+            // The choice reaches SelectedConcentrationLigandEdit through the box's binding; the
+            // script and the vials read it in nM as SelectedConcentrationLigand.
+            assay.SelectedConcentrationLigand = assay.SelectedConcentrationLigandEdit.Concentration;
 
             // Ligand concentrations are held in M, so they are taken in nM and sorted here. The
             // lowest maps to "Low", the second to "Middle" and the third to "High". A selection
@@ -646,9 +649,9 @@ namespace Build.Pages.Properties.KineticSizing
             }
             else
             {
-                // Unparsable text is stored as is. The plot and vial recalculation below still
-                // runs.
-                MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.StockConcentration = ((TextBox)e.Source).Text;
+                // Unparsable text is put back to the stored value, which the box's binding then
+                // keeps. The plot and vial recalculation below still runs.
+                ((TextBox)e.Source).Text = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.StockConcentration;
             }
 
             // The plots are recalculated before the vials are filled, because the fill uses the
@@ -693,7 +696,7 @@ namespace Build.Pages.Properties.KineticSizing
                 }
                 else
                 {
-                    MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.StockConcentration = ((TextBox)e.Source).Text;
+                    ((TextBox)e.Source).Text = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.StockConcentration;
                 }
 
                 if (MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.IsAuto)

@@ -165,6 +165,7 @@ namespace Build.Pages.Properties.KineticSizing
             var kineticAssay = MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection.First(x =>
                 x.Name == MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name);
 
+            FillKitCollection(kineticAssay);
             UpdatePlotAndAutosampler(kineticAssay, false);
         }
 

@@ -204,6 +204,8 @@ namespace Build.Pages.Properties.KineticSizing
         {
             if (!IsVisible)
                 return;
+            // The typed weight reaches the assay through the box's binding before it is read here.
+            (sender as RadMaskedTextInput).GetBindingExpression(RadMaskedTextInput.ValueProperty)?.UpdateSource();
             //for knnectic sizing, MW is currently only for analyte -> the assay is always primary or secondary (capture kits!)
             var primaryOrSecondaryAssay = MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection.First(x => x.Name == MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name);
             if ((sender as RadMaskedTextInput).Name == "MolecularWeightSecondary")

@@ -259,6 +259,8 @@ namespace Build.Pages.Properties.KineticSizing
             {
                 return;
             }
+            // The typed weight reaches the assay through the box's binding before it is read here.
+            ((RadMaskedTextInput)sender).GetBindingExpression(RadMaskedTextInput.ValueProperty)?.UpdateSource();
             // The typed text is parsed only to check its magnitude.
             var checkMW = new MolecularWeightData { MolecularWeightWithUnit = ((RadMaskedTextInput)e.Source).Text };
             // When the parsed weight is at least 0.001, the display is reset to the stored ligand
@@ -326,6 +328,22 @@ namespace Build.Pages.Properties.KineticSizing
             }
             // First throws if no kinetic-sizing assay matches the selected name.
             var kA = MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection.First(x => x.Name == MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name);
+            FillKitCollection(kA);
+
+            // A kit that is not offered by the rebuilt list is replaced by the first entry, so the
+            // selection is always one of the listed kits.
+            if (kA.KitCollection.All(x => x != kA.SelectedKit))
+            {
+                kA.SelectedKit = kA.KitCollection.First();
+            }
+        }
+
+        /// <summary>
+        /// The kits offered for the project's chip. The page fills them when it is loaded, so the
+        /// general information's kit drop-down lists them as well.
+        /// </summary>
+        private static void FillKitCollection(KineticSizingAssay kA)
+        {
             // The two nano chips offer only the conjugate and custom-capture kits. Every other
             // chip offers the full kit list.
             if (MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.SensorChipEastNano || 
@@ -336,13 +354,6 @@ namespace Build.Pages.Properties.KineticSizing
             else
             {
                 kA.KitCollection = new ObservableCollection<string> { "Conjugate Hybridization", "Capture: His-tag", "Capture: Biotin-tag", "Capture: GFP", "Capture: GST", "Capture: Custom" };
-            }
-
-            // A kit that is not offered by the rebuilt list is replaced by the first entry, so the
-            // selection is always one of the listed kits.
-            if (kA.KitCollection.All(x => x != kA.SelectedKit))
-            {
-                kA.SelectedKit = kA.KitCollection.First();
             }
         }
 

@@ -1838,6 +1838,19 @@ namespace Build.Common.PropertyClasses.Project.KineticSizing
 			}
 		}
 
+		public string AssociationVolume
+		{
+			get { return AssociationFluidicParameters.Volume.ToString( CultureInfo.InvariantCulture ); }
+			set
+			{
+				double volume;
+				if( double.TryParse( value, NumberStyles.Float, CultureInfo.InvariantCulture, out volume ) )
+				{
+					AssociationFluidicParameters.Volume = volume;
+				}
+			}
+		}
+
 		public string DissociationVolume
 		{
 			get { return DissociationFluidicParameters.Volume.ToString( CultureInfo.InvariantCulture ); }
