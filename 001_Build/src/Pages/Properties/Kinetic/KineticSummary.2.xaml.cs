@@ -145,6 +145,8 @@ namespace Build.Pages.Properties.Kinetic
         }
         private void HighConcentration_OnLostFocus(object sender, RoutedEventArgs e)
         {
+            // The typed value reaches the assay through the box's binding before it is read here.
+            ((TextBox)sender).GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
             // The assay is looked up by the selected assay's name; First throws if no kinetic
             // assay has that name.
             KineticAssay selectedKineticAssay = MainViewModel.VMProject.ProjectSelection.KineticAssayCollection.First(x => x.Name == MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name);
@@ -187,6 +189,8 @@ namespace Build.Pages.Properties.Kinetic
         {
             if (!IsVisible)
                 return;
+            // The typed value reaches the assay through the box's binding before it is read here.
+            ((TextBox)sender).GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
 
             KineticAssay selectedKineticAssay = MainViewModel.VMProject.ProjectSelection.KineticAssayCollection.First(x => x.Name == MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name);
 
@@ -264,6 +268,8 @@ namespace Build.Pages.Properties.Kinetic
         {
             if (!IsVisible)
                 return;
+            // The typed value reaches the assay through the box's binding before it is read here.
+            ((TextBox)sender).GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
 
             // An emptied box gets back the current model value so the undo entry below never
             // records an empty string.

@@ -22,6 +22,8 @@ namespace Build.Pages.Properties.KineticSizing
         {
             if (!this.IsVisible)
                 return;
+            // The typed value reaches the assay through the box's binding before it is read here.
+            ((TextBox)sender).GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
 
             var kineticAssay = MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection.First(x =>
                 x.Name == MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name);

@@ -540,6 +540,8 @@ namespace Build.Pages.Properties.KineticSizing
         /// </param>
         private void HighConcentration_OnLostFocus(object sender, RoutedEventArgs e)
         {
+            // The typed value reaches the assay through the box's binding before it is read here.
+            ((TextBox)sender).GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
             // Throws InvalidOperationException when no assay carries the selected name.
             var kinSizing =
                 MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection.First(
