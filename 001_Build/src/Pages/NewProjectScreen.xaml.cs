@@ -3,7 +3,11 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Build.Common.Enums;
 using Build.Common.PropertyClasses;
+using Build.Common.PropertyClasses.Project.Kinetic;
+using Build.Common.PropertyClasses.Project.KineticSizing;
 using Build.Common.PropertyClasses.Project.Size;
+using Build.Common.PropertyClasses.Project.Temperature;
+using Build.Common.PropertyClasses.Project.Titration;
 using Build.ViewModel;
 
 namespace Build.Pages
@@ -76,7 +80,6 @@ namespace Build.Pages
         {
             switch (assay.Type)
             {
-                // I: channel, passivation, regeneration, wash, vent
                 case FileType.ChannelFile:
                     return new Properties.Channel();
                 case FileType.PassivationFile:
@@ -88,37 +91,32 @@ namespace Build.Pages
                 case FileType.VentFile:
                     return new Properties.Vent();
 
-                // J: kinetics
                 case FileType.KineticFile:
                     // The page edits SelectedKineticAssay, so it follows the selected assay.
-                    if (assay is Build.Common.PropertyClasses.Project.Kinetic.KineticAssay kineticAssay)
+                    if (assay is KineticAssay kineticAssay)
                         MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay = kineticAssay;
                     return new Properties.Kinetic.KineticSummary();
 
-                // K: kinetic sizing
                 case FileType.KineticSizingFile:
                     // The pages edit SelectedKineticSizingAssay, so it follows the selected assay.
-                    if (assay is Build.Common.PropertyClasses.Project.KineticSizing.KineticSizingAssay kineticSizingAssay)
+                    if (assay is KineticSizingAssay kineticSizingAssay)
                         MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay = kineticSizingAssay;
                     return new Properties.KineticSizing.KineticSizingView();
 
-                // L: conjugate sizing
                 case FileType.SizingFile:
                     // The size pages edit the project's selected size assay.
                     MainViewModel.VMProject.ProjectSelection.SelectedSizeAssay = (SizeAssay)assay;
                     return new Properties.ConjugateSizing.SizeView();
 
-                // M: thermal melting
-                case Build.Common.Enums.FileType.ThermalMeltingFile:
+                case FileType.ThermalMeltingFile:
                     // The pages edit SelectedTemperatureAssay, so it follows the selected assay.
-                    if (assay is Build.Common.PropertyClasses.Project.Temperature.TemperatureAssay temperatureAssay)
+                    if (assay is TemperatureAssay temperatureAssay)
                         MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay = temperatureAssay;
                     return new Properties.ThermalMelting.TemperatureView();
 
-                // N: titration
-                case Build.Common.Enums.FileType.TitrationFile:
+                case FileType.TitrationFile:
                     // The pages edit SelectedTitrationAssay, so it follows the selected assay.
-                    if (assay is Build.Common.PropertyClasses.Project.Titration.TitrationAssay titrationAssay)
+                    if (assay is TitrationAssay titrationAssay)
                         MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay = titrationAssay;
                     return new Properties.Titration.TitrationView();
 
