@@ -39,7 +39,7 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
             {
                 secondaryAssay = secondaryAssay.SecondaryKineticAssay;
             }
-            HelperForConcentrationCollections.UpdateConcentrationForKinetics(
+            HelperForConcentrationCollections.UpdateConcentrationForKineticSizing(
                 MainViewModel.VMProject.ProjectSelection,
                 primaryAssay.SelectedConcentrationLigandEdit.Concentration, false
                 );

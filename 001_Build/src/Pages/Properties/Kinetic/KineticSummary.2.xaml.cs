@@ -311,12 +311,12 @@ namespace Build.Pages.Properties.Kinetic
                     "AssayConcentrationParameters.ConcentrationSplittingFactor", ((TextBox)e.Source).Text, "double", _oldValues[((TextBox)e.Source).Name]);
 
             if (((TextBox)e.Source).Name == "SecondaryAssociationVolume" && _oldValues.ContainsKey(((TextBox)sender).Name))
-                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(
+                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(
                     MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay,
                     "AssVolume", ((TextBox)e.Source).Text, "string", _oldValues[((TextBox)e.Source).Name]);
 
             if (((TextBox)e.Source).Name == "SecondaryDissociationVolume" && _oldValues.ContainsKey(((TextBox)sender).Name))
-                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(
+                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(
                     MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay,
                     "DisVolume", ((TextBox)e.Source).Text, "string", _oldValues[((TextBox)e.Source).Name]);
 

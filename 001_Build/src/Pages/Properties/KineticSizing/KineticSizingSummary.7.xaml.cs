@@ -223,16 +223,16 @@ namespace Build.Pages.Properties.KineticSizing
             // The name check uses the event source, but the key lookup uses the sender; both must
             // name the same input for an entry to be recorded.
             if ((e.Source as RadMaskedTextInput).Name == "PrimaryAssociationVolume" && _oldValues.ContainsKey((sender as RadMaskedTextInput).Name))
-                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay, "AssVolume", (e.Source as RadMaskedTextInput).Text, "string", _oldValues[(e.Source as RadMaskedTextInput).Name]);
+                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay, "AssociationVolume", (e.Source as RadMaskedTextInput).Text, "string", _oldValues[(e.Source as RadMaskedTextInput).Name]);
             if ((e.Source as RadMaskedTextInput).Name == "PrimaryDissociationVolume" && _oldValues.ContainsKey((sender as RadMaskedTextInput).Name))
-                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay, "DisVolume", (e.Source as RadMaskedTextInput).Text, "string", _oldValues[(e.Source as RadMaskedTextInput).Name]);
+                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay, "DissociationVolume", (e.Source as RadMaskedTextInput).Text, "string", _oldValues[(e.Source as RadMaskedTextInput).Name]);
 
             // Secondary volumes go to the secondary interaction's undo entry rather than the
             // selected assay's.
             if ((e.Source as RadMaskedTextInput).Name == "SecondaryAssociationVolume" && _oldValues.ContainsKey((sender as RadMaskedTextInput).Name))
-                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay, "AssVolume", (e.Source as RadMaskedTextInput).Text, "string", _oldValues[(e.Source as RadMaskedTextInput).Name]);
+                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay, "AssociationVolume", (e.Source as RadMaskedTextInput).Text, "string", _oldValues[(e.Source as RadMaskedTextInput).Name]);
             if ((e.Source as RadMaskedTextInput).Name == "SecondaryDissociationVolume" && _oldValues.ContainsKey((sender as RadMaskedTextInput).Name))
-                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay, "DisVolume", (e.Source as RadMaskedTextInput).Text, "string", _oldValues[(e.Source as RadMaskedTextInput).Name]);
+                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay, "DissociationVolume", (e.Source as RadMaskedTextInput).Text, "string", _oldValues[(e.Source as RadMaskedTextInput).Name]);
         }
 
         private void RadMaskedTextInput_OnKeyDown(object sender, KeyEventArgs e)

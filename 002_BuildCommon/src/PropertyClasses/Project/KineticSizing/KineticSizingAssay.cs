@@ -2040,7 +2040,7 @@ namespace Build.Common.PropertyClasses.Project.KineticSizing
 			_concentrationSpacing = 4;
 			_ligantsTimePlotList = new ObservableCollection<LigandsTimePlot>();
 			_manualVolume = "0";
-			_manualVolumeWithoutDeadVolume = "0";
+			_manualVolumeWithoutDeadVolume = "0.";
 			_manualDeadVolume = "0";
 			_updateKdSliderValues = false;
 			_updateKonSliderValues = false;
