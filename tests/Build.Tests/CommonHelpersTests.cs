@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.Serialization;
 using Build.Common;
 using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project;
@@ -27,6 +28,36 @@ namespace Build.Tests
                 Assert.Equal("light", HelperForConfigFile.GetParamFromConfig("Theme"));
                 Assert.Equal("/data", HelperForConfigFile.GetParamFromConfig("SavingPath"));
                 Assert.Equal("", HelperForConfigFile.GetParamFromConfig("Color"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", oldDataHome);
+            }
+        }
+
+        [Fact]
+        public void ANewProjectShowsTheNoticesThatTheSettingsDoNotHide()
+        {
+            var oldDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", TestFolders.NewEmptyFolder());
+            try
+            {
+                // ProjectContainer's constructor needs WPF; the flags are plain properties.
+                var project = (ProjectContainer)FormatterServices.GetUninitializedObject(typeof(ProjectContainer));
+                HelperForPopup.ShowPopup(project);
+                Assert.True(project.IsPassivationPopupVisible && project.IsReferenceMeltingPopupVisible);
+                Assert.False(project.DontShowMessage);
+
+                HelperForConfigFile.SaveParamInConfigFile("DontShowPopUp", "true");
+                HelperForConfigFile.SaveParamInConfigFile("IsPassivationPopupVisible", "false");
+                HelperForPopup.ShowPopup(project);
+                Assert.True(project.DontShowMessage);
+                Assert.False(project.IsPassivationPopupVisible);
+                Assert.True(project.IsDeleteAssayPopupVisible);
+
+                HelperForPopup.ResetPopup(project);
+                HelperForPopup.ShowPopup(project);
+                Assert.True(project.IsPassivationPopupVisible);
             }
             finally
             {
