@@ -3059,6 +3059,17 @@ namespace Build.Common.PropertyClasses.Project.KineticSizing
 				{
 					OnPropertyChanged( e.PropertyName == "DissociationConstant" ? "Kd" : e.PropertyName == "OnRate" ? "Kon" : "Koff" );
 				}
+				// the summary's volume and time boxes are bound to the texts of the fluidic parameters
+				else if( sender == AssociationFluidicParameters )
+				{
+					OnPropertyChanged( "AssociationVolume" );
+					OnPropertyChanged( "TimeAssociation" );
+				}
+				else if( sender == DissociationFluidicParameters )
+				{
+					OnPropertyChanged( "DissociationVolume" );
+					OnPropertyChanged( "TimeDissociation" );
+				}
 
 				UpdateEverything();
 			}
