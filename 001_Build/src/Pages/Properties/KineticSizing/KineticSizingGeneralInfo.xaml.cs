@@ -61,6 +61,8 @@ namespace Build.Pages.Properties.KineticSizing
             if (selectedAssay == null || selectedAssay.Type != FileType.KineticSizingFile)
                 return;
 
+            // The typed weight reaches the assay through the box's binding before it is read here.
+            ((TextBox) e.Source).GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
             double d;
             if (double.TryParse(selectedAssay.MolecularWeight, out d))
             {
@@ -115,6 +117,9 @@ namespace Build.Pages.Properties.KineticSizing
             if (!string.IsNullOrEmpty(((TextBox) e.Source).Text))
             {
                 ((TextBox) e.Source).Text = ((TextBox) e.Source).Text.Replace(",", ".");
+                // The typed weight reaches the assay through the box's binding before it is read
+                // here; an emptied box is not written, so the branch below finds the stored weight.
+                ((TextBox) e.Source).GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
 
                 double d;
                 if (double.TryParse(selectedAssay.MolecularWeight, out d))
