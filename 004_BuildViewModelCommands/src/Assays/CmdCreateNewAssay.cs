@@ -136,6 +136,11 @@ namespace Build.ViewModel.Commands.Assays
 							}
 						}
 						break;
+					case Build.Common.Enums.FileType.RegenerationFile:
+						// A regeneration assay has no collection of its own, so the sequence entry
+						// itself is written.
+						_assays.Add(sequenceItem);
+						break;
 				}
 			}
 
