@@ -38,7 +38,7 @@ namespace Build.ViewModel.Commands.Assays
 						MainViewModel.VMProject.ProjectSelection.CopiedChannelAssay.Name = HelperForAssayName.GenerateNameNumberIfAlreadyExists(a.Name);
 						break;
 					case Build.Common.Enums.FileType.KineticSizingFile:
-						MainViewModel.VMProject.ProjectSelection.CopiedKineticSizingAssay = (Build.Common.PropertyClasses.Project.KineticSizing.KineticSizingAssay)((Build.Common.PropertyClasses.Project.KineticSizing.KineticSizingAssay)a).Clone();
+						MainViewModel.VMProject.ProjectSelection.CopiedKineticSizingAssay = (Build.Common.PropertyClasses.Project.KineticSizing.KineticSizingAssay)((Build.Common.PropertyClasses.Project.KineticSizing.KineticSizingAssay)a).Clone(false);
 						MainViewModel.VMProject.ProjectSelection.CopiedKineticSizingAssay.Name = HelperForAssayName.GenerateNameNumberIfAlreadyExists(a.Name);
 						break;
 					case Build.Common.Enums.FileType.TitrationFile:

@@ -7,6 +7,7 @@ using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project.Channel;
 using Build.Common.PropertyClasses.Project.KineticSizing;
 using Build.Common.PropertyClasses.Project.Passivation;
+using Build.Common.PropertyClasses.Project.Regeneration;
 using Build.Common.PropertyClasses.Project.Size;
 using Build.Common.PropertyClasses.Project.Temperature;
 using Build.Common.PropertyClasses.Project.Titration;
@@ -50,12 +51,12 @@ namespace Build.ViewModel.Commands.Assays
                 }
 
                 // When the selected assay is the copied instance itself, the paste goes to the end
-                // of the list instead of after the selection. With 4 items, pos becomes 3 and the
-                // insert lands at index 4.
+                // of the assays, above the new-assay entry that stays last. With 5 items, pos
+                // becomes 3 and the insert lands at index 4.
                 if (MainViewModel.VMProject.ProjectSelection.SelectedAssay == pasteassay)
                 {
-                    // last item in collection - 1 to adjust for row# 0 (assigned from index)
-                    pos = MainViewModel.VMProject.ProjectSelection.AssayCollection.Count - 1;
+                    // last assay in collection, the new-assay entry below it (assigned from index)
+                    pos = MainViewModel.VMProject.ProjectSelection.AssayCollection.Count - 2;
                 }
 
                 // Each case reads its own typed copy (CopiedKineticSizingAssay,
@@ -76,7 +77,7 @@ namespace Build.ViewModel.Commands.Assays
                             // typed copy, and it gets a generated name. With no clash the typed
                             // copy itself is inserted, so pasting twice would put the same
                             // instance in twice, but the second paste finds the name and clones.
-                            copiedKineticSizingAssay = (KineticSizingAssay) ((KineticSizingAssay) pasteassay).Clone();
+                            copiedKineticSizingAssay = (KineticSizingAssay) ((KineticSizingAssay) pasteassay).Clone(false);
                             // The new name is based on pasteassay.Name, so the rule for the number
                             // comes from HelperForAssayName.
                             copiedKineticSizingAssay.Name = HelperForAssayName.GenerateNameNumberIfAlreadyExists(pasteassay.Name);
@@ -204,13 +205,31 @@ namespace Build.ViewModel.Commands.Assays
                         // A pasted channel assay can always be deleted, whatever flag the source
                         // had.
                         copiedChannelAssay.IsDeleteable = true;
+                        // The undo steps find a channel by its Key, so the pasted one gets its own,
+                        // as a loaded one does.
+                        copiedChannelAssay.Key = MainViewModel.VMProject.ProjectSelection.ChannelAssayCollection.Count.ToString();
                         MainViewModel.VMProject.ProjectSelection.ChannelAssayCollection.Add(copiedChannelAssay);
                         MainViewModel.VMProject.ProjectSelection.SelectedChannelAssay = copiedChannelAssay;
                         MainViewModel.VMProject.ProjectSelection.AssayCollection.Insert(pos + 1, copiedChannelAssay);
                         MainViewModel.VMProject.ProjectSelection.SelectedAssay = copiedChannelAssay;
                         break;
                     }
+                    case FileType.RegenerationFile:
+                    {
+                        // A regeneration assay has no typed copy, so the copied assay is cloned
+                        // here.
+                        var copiedRegenerationAssay = (RegenerationAssay) ((RegenerationAssay) pasteassay).Clone();
+                        copiedRegenerationAssay.Name = HelperForAssayName.GenerateNameNumberIfAlreadyExists(pasteassay.Name);
+                        MainViewModel.VMProject.ProjectSelection.SelectedRegenerationAssay = copiedRegenerationAssay;
+                        MainViewModel.VMProject.ProjectSelection.AssayCollection.Insert(pos + 1, copiedRegenerationAssay);
+                        MainViewModel.VMProject.ProjectSelection.SelectedAssay = copiedRegenerationAssay;
+                        break;
+                    }
                 }
+
+                // The pasted assay is recorded for undo as the new-assay menu records an added one.
+                if (MainViewModel.VMProject.ProjectSelection.AssayCollection.IndexOf(MainViewModel.VMProject.ProjectSelection.SelectedAssay) == pos + 1)
+                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeAssayInCollection(MainViewModel.VMProject.ProjectSelection, "AddAssay", MainViewModel.VMProject.ProjectSelection.SelectedAssay, "Assay", null, pos + 1);
             }
         }
 
