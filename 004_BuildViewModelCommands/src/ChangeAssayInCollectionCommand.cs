@@ -64,18 +64,24 @@ namespace Build.ViewModel.Commands
             {
                 if (this._oldvalue.Type != Common.Enums.FileType.ChannelFile)
                 {
-                    if (this._project.AssayCollection.Any(x => x.Name == _oldvalue.Name))
+                    // The project's own assay of that name is removed: after an undo or redo it is a
+                    // copy loaded again, not the recorded one.
+                    Common.PropertyClasses.Assay current = this._project.AssayCollection.FirstOrDefault(x => x.Name == _oldvalue.Name);
+                    if (current != null)
                     {
-                        if (MainViewModel.VMProject.CmdDeleteLoadedAssay.CanExecute(_oldvalue))
-                            MainViewModel.VMProject.CmdDeleteLoadedAssay.Execute(_oldvalue);
+                        if (MainViewModel.VMProject.CmdDeleteLoadedAssay.CanExecute(current))
+                            MainViewModel.VMProject.CmdDeleteLoadedAssay.Execute(current);
                     }
                 }
                 else
                 {
-                    if (this._project.AssayCollection.Any(x => x.Key == _oldvalue.Key))
+                    // The project's own assay of that key is removed: after an undo or redo it is a
+                    // copy loaded again, not the recorded one.
+                    Common.PropertyClasses.Assay current = this._project.AssayCollection.FirstOrDefault(x => x.Key == _oldvalue.Key);
+                    if (current != null)
                     {
-                        if (MainViewModel.VMProject.CmdDeleteLoadedAssay.CanExecute(_oldvalue))
-                            MainViewModel.VMProject.CmdDeleteLoadedAssay.Execute(_oldvalue);
+                        if (MainViewModel.VMProject.CmdDeleteLoadedAssay.CanExecute(current))
+                            MainViewModel.VMProject.CmdDeleteLoadedAssay.Execute(current);
                     }
                 }
             }
@@ -125,18 +131,24 @@ namespace Build.ViewModel.Commands
                 // The assay to remove is read from _value, the one this step added.
                 if (_value.Type != Common.Enums.FileType.ChannelFile)
                 {
-                    if (this._project.AssayCollection.Any(x => x.Name == _value.Name))
+                    // The project's own assay of that name is removed: after an undo or redo it is a
+                    // copy loaded again, not the recorded one.
+                    Common.PropertyClasses.Assay current = this._project.AssayCollection.FirstOrDefault(x => x.Name == _value.Name);
+                    if (current != null)
                     {
-                        if (MainViewModel.VMProject.CmdDeleteLoadedAssay.CanExecute(_value))
-                            MainViewModel.VMProject.CmdDeleteLoadedAssay.Execute(_value);
+                        if (MainViewModel.VMProject.CmdDeleteLoadedAssay.CanExecute(current))
+                            MainViewModel.VMProject.CmdDeleteLoadedAssay.Execute(current);
                     }
                 }
                 else
                 {
-                    if (this._project.AssayCollection.Any(x => x.Key == _value.Key))
+                    // The project's own assay of that key is removed: after an undo or redo it is a
+                    // copy loaded again, not the recorded one.
+                    Common.PropertyClasses.Assay current = this._project.AssayCollection.FirstOrDefault(x => x.Key == _value.Key);
+                    if (current != null)
                     {
-                        if (MainViewModel.VMProject.CmdDeleteLoadedAssay.CanExecute(_value))
-                            MainViewModel.VMProject.CmdDeleteLoadedAssay.Execute(_value);
+                        if (MainViewModel.VMProject.CmdDeleteLoadedAssay.CanExecute(current))
+                            MainViewModel.VMProject.CmdDeleteLoadedAssay.Execute(current);
                     }
                 }
             }

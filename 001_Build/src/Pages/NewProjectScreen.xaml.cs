@@ -44,6 +44,22 @@ namespace Build.Pages
             }
         }
 
+        /// <summary>
+        /// Deletes the selected assay and, once it is gone, records the deletion for undo as Cut
+        /// does.
+        /// </summary>
+        private void DeleteMenuItem_OnClick(object sender, RoutedEventArgs e)
+        {
+            var project = MainViewModel.VMProject.ProjectSelection;
+            var assay = project.SelectedAssay;
+            int index = project.AssayCollection.IndexOf(assay);
+            if (!MainViewModel.VMProject.CmdDeleteLoadedAssay.CanExecute(assay))
+                return;
+            MainViewModel.VMProject.CmdDeleteLoadedAssay.Execute(assay);
+            if (!project.AssayCollection.Contains(assay))
+                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeAssayInCollection(project, "DeleteAssay", null, "Assay", assay, index);
+        }
+
         private void LoadedAssaysListBox_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             ShowAssayPage(MainViewModel.VMProject.ProjectSelection?.SelectedAssay);
