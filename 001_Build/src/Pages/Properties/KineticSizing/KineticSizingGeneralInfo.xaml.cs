@@ -750,8 +750,12 @@ namespace Build.Pages.Properties.KineticSizing
                 }
                 MainViewModel.VMProject.CmdIsSerialDilutionActive.Execute("");
             }
-            // The typed text is always written back, even when it did not parse. In that case no
-            // recalculation takes place.
+            else
+            {
+                // Text that does not parse is put back to the stored value, so the molecular
+                // weight handlers that convert it later do not throw; nothing is recalculated.
+                ((TextBox)e.Source).Text = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.ConcentrationMgMl;
+            }
             MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.ConcentrationMgMl = ((TextBox)e.Source).Text;
         }
 
@@ -788,6 +792,10 @@ namespace Build.Pages.Properties.KineticSizing
                         HelperForFillVialsKineticSizing.FillVialsManual(MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.ManualVolume, MainViewModel.VMProject.ProjectSelection.SelectedAssay, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.ManualVolumeWithoutDeadVolume, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.ManualDeadVolume, MainViewModel.VMProject.ProjectSelection.IsAutosampler48, MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
                     }
                     MainViewModel.VMProject.CmdIsSerialDilutionActive.Execute("");
+                }
+                else
+                {
+                    ((TextBox)e.Source).Text = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.ConcentrationMgMl;
                 }
                 // The text is stored after the stock is derived from it, so ConcentrationMgMl and
                 // StockConcentration stay paired.
