@@ -937,8 +937,8 @@ public static class HelperForConcentrationCollections
                 }
 
                 // SampleList is rebuilt in SamplesInSize order, so SampleList[i] belongs to
-                // SamplesInSize[i]. Elsewhere, SampleList[i] is written in place by that same
-                // index, which depends on this pairing.
+                // SamplesInSize[i]. Elsewhere each sample's entry is written in place, counted
+                // from the end of SampleList, as the samples are its last entries.
                 sizeAssay.SampleList.Clear();
                 // The concentration is held in nM and passed on in molar through the 1E-9 factor,
                 // so 200 nM becomes 2E-7. The 7 or the 3 is chosen from the assay's kit, so every
@@ -1409,7 +1409,7 @@ public static class HelperForConcentrationCollections
 
 
                     // The value is converted from nM to molar and written into the existing entry
-                    // at index i, which must already exist and hold a non-empty Sample.
+                    // of sample i, which must already exist and hold a non-empty Sample.
                     sizeAssay.SampleList[sizeAssay.SampleList.Count - sizeAssay.SamplesInSize.Count + i].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
                 }
             }

@@ -190,7 +190,7 @@ namespace Build.ViewModel.Commands.Assays
                     // added. Loading the same template twice gives two separate assays.
                     var kineticSizingAssay = (KineticSizingAssay) parameter;
                     var kdAssay = (KineticSizingAssay) kineticSizingAssay.Clone(false);
-                    // This clone does not carry Project over.
+                    // The clone is given the project it is loaded into.
                     kdAssay.Project = MainViewModel.VMProject.ProjectSelection;
                     // The name is made unique against assays already present. It is set before any
                     // vial registration because AssaysList entries point to the assay by this

@@ -632,26 +632,29 @@ namespace Build.ViewModel.Commands.Project
             // The rack's containers and the samples' positions follow the placed vials: each sample
             // name is fixed at the vials that hold it, and the samples that no vial holds stay out.
             ProjectContainer project = MainViewModel.VMProject.ProjectSelection;
-            project.AutosamplerInProject.IsWithWellplate = !project.IsAutosampler48;
-            project.AutosamplerInProject.ManualContainerPositions = project.AssayCollection.SelectMany(x => x.VialParameters)
+            // A new autosampler is filled and then handed to the project, so the Autosampler tab's
+            // binding, which follows the project's AutosamplerInProject, shows its containers.
+            var autosampler = new Autosampler { IsWithWellplate = !project.IsAutosampler48 };
+            autosampler.ManualContainerPositions = project.AssayCollection.SelectMany(x => x.VialParameters)
                 .Where(x => !string.IsNullOrEmpty(x.Sample) && !string.IsNullOrEmpty(project.IsAutosampler48 ? x.VialName : x.VialName96))
                 .GroupBy(x => x.Sample)
                 .Select(x => new List<string> { x.Key }.Concat(x.Select(y => project.IsAutosampler48 ? y.VialName : y.VialName96).Distinct()).ToList())
                 .ToList();
-            project.AutosamplerInProject.FillAutosamplerContainersWithAssaySamples(
-                project.AllSamples.Where(x => project.AutosamplerInProject.ManualContainerPositions.Any(y => y[0] == x.Name)).ToList());
+            autosampler.FillAutosamplerContainersWithAssaySamples(
+                project.AllSamples.Where(x => autosampler.ManualContainerPositions.Any(y => y[0] == x.Name)).ToList());
             // The samples of the shared vials carry no name: waste, water, passivation solution and
             // regeneration solution go to the vial that their solution names.
             foreach (AssaySample sample in project.AllSamples.Where(x => x.Name == ""))
             {
-                AutosamplerContainer container = project.AutosamplerInProject.Containers.FirstOrDefault(x => sample.Solution.Name == x.Name || sample.Solution.Name == x.Name + " solution");
+                AutosamplerContainer container = autosampler.Containers.FirstOrDefault(x => sample.Solution.Name == x.Name || sample.Solution.Name == x.Name + " solution");
                 if (container != null)
                 {
                     container.Content.Add(sample);
                     sample.Container = container;
                 }
             }
-            project.AutosamplerInProject.SortAutosamplerContainers(project.AssayCollection.ToList());
+            autosampler.SortAutosamplerContainers(project.AssayCollection.ToList());
+            project.AutosamplerInProject = autosampler;
 
             // The pages read this after the step: false when the samples did not fit the rack.
             MainViewModel.VMProject.ProjectSelection.ShouldSaveScript = !MainViewModel.VMProject.ProjectSelection.IsTooManySamples && MainViewModel.VMProject.ProjectSelection.IsEnough96Well;
