@@ -18,6 +18,7 @@ using Build.Common.PropertyClasses.Project.Temperature;
 using Build.Common.PropertyClasses.Project.Titration;
 using Build.Common.PropertyClasses.Project.Vent;
 using Build.Common.PropertyClasses.Project.Wash;
+using Build.ViewModel.Commands.Project;
 
 namespace Build.ViewModel.Commands.Assays
 {
@@ -514,24 +515,7 @@ namespace Build.ViewModel.Commands.Assays
                     {
                         foreach (var smpl in tempAssay.SamplesInTemperature)
                         {
-                            var newVialTemp = new VialParametersItem(tempAssay)
-                            {
-                                Concentration = (Convert.ToDouble(smpl.Concentration) * 1e-09).ToString("0.00E+00"),
-                                SelectedType = VialType.Analyte,
-                                Sample = smpl.Sample,
-                                Aos = "0.0E+00",
-                                Volume = "40",
-                                VolumeWithoutDeadVolume = "25",
-                                DeadVolume = "15",
-                                DeleteActive = false,
-                                Mass = "0.0E+00",
-                                Time = "0",
-                                Vial = MainViewModel.VMProject.ProjectSelection.IsAutosampler48 ? "small" : "",
-                                Inset = MainViewModel.VMProject.ProjectSelection.IsAutosampler48 ? "small" : "",
-                                SampleNr = smpl.SampleNr
-                            };
-
-                            tempAssay.VialParameters.Add(newVialTemp);
+                            tempAssay.VialParameters.Add(CmdAddSampleTemperature.GetSampleVial(tempAssay, smpl));
                         }
                     }
 

@@ -71,23 +71,7 @@ namespace Build.ViewModel.Commands.Project
             }
 
             // The sample's vial, as a loaded assay's samples get theirs.
-            var sampleTemperature = tempassay.SamplesInTemperature.Last();
-            selectedAssay.VialParameters.Add(new VialParametersItem(tempassay)
-            {
-                Concentration = (sampleTemperature.Concentration * 1e-09).ToString("0.00E+00"),
-                SelectedType = VialType.Analyte,
-                Sample = sampleTemperature.Sample,
-                Aos = "0.0E+00",
-                Volume = "40",
-                VolumeWithoutDeadVolume = "25",
-                DeadVolume = "15",
-                DeleteActive = false,
-                Mass = "0.0E+00",
-                Time = "0",
-                Vial = MainViewModel.VMProject.ProjectSelection.IsAutosampler48 ? "small" : "",
-                Inset = MainViewModel.VMProject.ProjectSelection.IsAutosampler48 ? "small" : "",
-                SampleNr = sampleTemperature.SampleNr
-            });
+            selectedAssay.VialParameters.Add(GetSampleVial(tempassay, tempassay.SamplesInTemperature.Last()));
 
             ObservableCollection<AssaySample> SampleCollection = selectedAssay.SampleList;
             AssaySample sampleToInsert = new AssaySample()
@@ -133,6 +117,29 @@ namespace Build.ViewModel.Commands.Project
         #endregion
 
         #endregion
+
+        /// <summary>
+        /// The analyte vial of a melting sample, for the samples of a loaded assay and an added one.
+        /// </summary>
+        internal static VialParametersItem GetSampleVial(TemperatureAssay tempAssay, SampleSize sample)
+        {
+            return new VialParametersItem(tempAssay)
+            {
+                Concentration = (sample.Concentration * 1e-09).ToString("0.00E+00"),
+                SelectedType = VialType.Analyte,
+                Sample = sample.Sample,
+                Aos = "0.0E+00",
+                Volume = "40",
+                VolumeWithoutDeadVolume = "25",
+                DeadVolume = "15",
+                DeleteActive = false,
+                Mass = "0.0E+00",
+                Time = "0",
+                Vial = MainViewModel.VMProject.ProjectSelection.IsAutosampler48 ? "small" : "",
+                Inset = MainViewModel.VMProject.ProjectSelection.IsAutosampler48 ? "small" : "",
+                SampleNr = sample.SampleNr
+            };
+        }
     }
 
 }
