@@ -5,6 +5,7 @@ using System.Windows.Media;
 using Build.Common.Enums;
 using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project;
+using Build.Common.PropertyClasses.Project.SampleClasses;
 
 namespace Build.Common
 {
@@ -130,6 +131,37 @@ namespace Build.Common
                 }
                 pair.Value.ParametersList.VolumeConsumption = consumption;
             }
+        }
+
+        /// <summary>
+        /// The rack's containers and the samples' positions follow the placed vials: each sample
+        /// name is fixed at the vials that hold it, and the samples that no vial holds stay out.
+        /// </summary>
+        public static void FillAutosamplerInProject(ProjectContainer project)
+        {
+            // A new autosampler is filled and then handed to the project, so the Autosampler tab's
+            // binding, which follows the project's AutosamplerInProject, shows its containers.
+            var autosampler = new Autosampler { IsWithWellplate = !project.IsAutosampler48 };
+            autosampler.ManualContainerPositions = project.AssayCollection.SelectMany(x => x.VialParameters)
+                .Where(x => !string.IsNullOrEmpty(x.Sample) && !string.IsNullOrEmpty(project.IsAutosampler48 ? x.VialName : x.VialName96))
+                .GroupBy(x => x.Sample)
+                .Select(x => new List<string> { x.Key }.Concat(x.Select(y => project.IsAutosampler48 ? y.VialName : y.VialName96).Distinct()).ToList())
+                .ToList();
+            autosampler.FillAutosamplerContainersWithAssaySamples(
+                project.AllSamples.Where(x => autosampler.ManualContainerPositions.Any(y => y[0] == x.Name)).ToList());
+            // The samples of the shared vials carry no name: waste, water, passivation solution and
+            // regeneration solution go to the vial that their solution names.
+            foreach (AssaySample sample in project.AllSamples.Where(x => x.Name == ""))
+            {
+                AutosamplerContainer container = autosampler.Containers.FirstOrDefault(x => sample.Solution.Name == x.Name || sample.Solution.Name == x.Name + " solution");
+                if (container != null)
+                {
+                    container.Content.Add(sample);
+                    sample.Container = container;
+                }
+            }
+            autosampler.SortAutosamplerContainers(project.AssayCollection.ToList());
+            project.AutosamplerInProject = autosampler;
         }
 
         public static void ResetBorderColors(Dictionary<string, VialData> vialsData)

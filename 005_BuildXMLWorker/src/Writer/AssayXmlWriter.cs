@@ -132,8 +132,9 @@ namespace Build.XMLWorker.Writer
 
 		/// <summary>
 		/// Throws on a null list. The script blocks are made afresh (GetNewTotalTime) before the
-		/// tree is written from them. The tree must be built before the general parameters, since
-		/// tree building resets and refills the project's total time.
+		/// tree is written from them, and their samples are put into the rack's containers again,
+		/// so the script carries their positions. The tree must be built before the general
+		/// parameters, since tree building resets and refills the project's total time.
 		/// </summary>
 		public static XElement AssaysAsXElement(List<Assay> assays, ProjectContainer project, string savePath)
 		{
@@ -143,6 +144,7 @@ namespace Build.XMLWorker.Writer
 			}
 			XElement xElement = new XElement(XmlConstants.TaskFlow);
 			GetNewTotalTime(assays, project);
+			HelperForAutosampler.FillAutosamplerInProject(project);
 			xElement.Add(TreeAsXElement(assays, project));
 			xElement.Add(XmlAssayProvider.GeneralParametersAsXElement(project, savePath, project.TotalTimeSwitchControl));
 			return xElement;
