@@ -127,7 +127,7 @@ namespace Build.Common
                 {
                     // The first vial is taken to be the kit reagent vial; with EDTA and Loading
                     // gone, sample vials start at index 1.
-                    viallist.First().Sample = "cNL A and B";
+                    viallist.First().Sample = selectedProject.SelectedChip.DefaultcNL;
                     viallist.First().Concentration = "5.00E-07";
                 }
               

@@ -5,6 +5,7 @@ using System.Linq;
 using Build.Common.Enums;
 using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project;
+using Build.Common.PropertyClasses.Project.ScriptClasses.Parameters;
 using Build.Common.PropertyClasses.Project.Titration;
 
 namespace Build.Common
@@ -137,7 +138,7 @@ namespace Build.Common
                 {
                     Concentration = "5.00E-07",
                     SelectedType = VialType.Ligand,
-                    Sample = "cNL A and B",
+                    Sample = GlobalParameters.MyProjectSettings.SelectedChip.DefaultcNL,
                     Aos = "0.0E+00",
                     Mass = "0.0E+00",
                     Time = "0",

@@ -222,7 +222,7 @@ namespace Build.ViewModel.Commands.Assays
                         {
                             Concentration = "5.00E-07",
                             SelectedType = VialType.Analyte,
-                            Sample = kineticSizingAssay.SelectedKit == "Conjugate Hybridization" || kineticSizingAssay.SelectedKit == "Sandwich Format" ? "cNL A and B" : "cNL A and B-NTA",
+                            Sample = kineticSizingAssay.SelectedKit == "Conjugate Hybridization" || kineticSizingAssay.SelectedKit == "Sandwich Format" ? MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultcNL : "cNL A and B-NTA",
                             Aos = "0.0E+00",
                             Mass = "0.0E+00",
                             Time = "0",
@@ -465,7 +465,7 @@ namespace Build.ViewModel.Commands.Assays
                     {
                         Concentration = "5.00E-07",
                         SelectedType = VialType.Ligand,
-                        Sample = "cNL A and B",
+                        Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultcNL,
                         Aos = "0.0E+00",
                         Mass = "0.0E+00",
                         Time = "0",
@@ -691,7 +691,7 @@ namespace Build.ViewModel.Commands.Assays
                     {
                         Concentration = "5.00E-07",
                         SelectedType = VialType.Ligand,
-                        Sample = "cNL A and B",
+                        Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultcNL,
                         Aos = "0.0E+00",
                         Mass = "0.0E+00",
                         Time = "0",
@@ -1019,7 +1019,7 @@ namespace Build.ViewModel.Commands.Assays
                         {
                             Concentration = "5.00E-07",
                             SelectedType = VialType.Analyte,
-                            Sample = "cNL A and B",
+                            Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultcNL,
                             Volume = "40",
                             VolumeWithoutDeadVolume = "25",
                             DeadVolume = "15",

@@ -227,6 +227,10 @@ namespace Build.Pages.Properties
                     _oldValues[((RadComboBox) sender).Name]);
             }
 
+            // The solution's vial, the last of the wash assay, takes the solution's name, so the
+            // rack holds the solution under the name the script picks it up by.
+            properties.VialParameters.Last().Sample = properties.SolutionName;
+
             // set name of substance in substance page when wash solution is changed
             if (properties.SampleList.Any())
             {
@@ -286,6 +290,10 @@ namespace Build.Pages.Properties
                         _oldValues[((RadComboBox) sender).Name]);
                 }
 
+                // The solution's vial, the last of the wash assay, takes the solution's name, so
+                // the rack holds the solution under the name the script picks it up by.
+                properties.VialParameters.Last().Sample = properties.SolutionName;
+
                 // set name of substance in substance page when wash solution is changed
                 if (properties.SampleList.Any())
                 {
@@ -343,6 +351,10 @@ namespace Build.Pages.Properties
                     MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay,
                     "SolutionName", ((RadComboBox) sender).Text, "string", _oldValues[((RadComboBox) sender).Name]);
             }
+
+            // The solution's vial, the last of the wash assay, takes the solution's name, so the
+            // rack holds the solution under the name the script picks it up by.
+            properties.VialParameters.Last().Sample = properties.SolutionName;
 
             // set name of substance in substance page when wash solution is changed
             if (properties.SampleList.Any())

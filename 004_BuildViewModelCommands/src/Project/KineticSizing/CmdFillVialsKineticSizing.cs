@@ -708,7 +708,7 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                 {
                     Concentration = "0",
                     SelectedType = VialType.Ligand,
-                    Sample = kineticSizingAssay.SelectedKit == "Conjugate Hybridization" || kineticSizingAssay.SelectedKit == "Sandwich Format" ? "cNL A and B" : "cNL A and B-NTA",
+                    Sample = kineticSizingAssay.SelectedKit == "Conjugate Hybridization" || kineticSizingAssay.SelectedKit == "Sandwich Format" ? MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultcNL : "cNL A and B-NTA",
                     Aos = "0.0E+00",
                     Mass = "0.0E+00",
                     Time = "0",

@@ -122,6 +122,11 @@ namespace Build.Pages.Properties.ConjugateSizing
             else
             { if (sampleSize != null && string.IsNullOrEmpty(sampleSize.Sample)) sampleSize.Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand; }
             var vSizeAssay = MainViewModel.VMProject.ProjectSelection.SelectedSizeAssay;
+            // The sample's vial, of the same sample number, takes the new name, so the rack holds
+            // the sample under the name the script gives it.
+            if (sampleSize != null)
+                foreach (var vial in vSizeAssay.VialParameters.Where(x => x.SampleNr == sampleSize.SampleNr))
+                    vial.Sample = sampleSize.Sample;
             vSizeAssay.SampleList.Clear();
             foreach (var newSample in vSizeAssay.SamplesInSize)
                 vSizeAssay.SampleList.Add(AssaySample.CreateAssaySample(newSample.Sample, newSample.ConcentrationEdit.Concentration * 1e-09, newSample.MolecularWeightSample,

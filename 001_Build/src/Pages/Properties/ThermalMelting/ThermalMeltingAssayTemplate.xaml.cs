@@ -195,6 +195,10 @@ namespace Build.Pages.Properties.ThermalMelting
             if (sampleSize != null && !string.IsNullOrEmpty(sampleSize.Sample))
             {
                 var temperatureAssay = MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay;
+                // The sample's vial, of the same sample number, takes the new name, so the rack
+                // holds the sample under the name the script gives it.
+                foreach (var vial in temperatureAssay.VialParameters.Where(x => x.SampleNr == sampleSize.SampleNr))
+                    vial.Sample = sampleSize.Sample;
 
                 temperatureAssay.SampleList = new ObservableCollection<AssaySample>(temperatureAssay.SampleList.Where(x => x.Type.Id == 8));
                 foreach (var sampleSize1 in temperatureAssay.SamplesInTemperature)
