@@ -76,6 +76,8 @@ namespace Build.ViewModel.Commands.Project
             {
                 project.SelectedAssay = project.AssayCollection.First();
             }
+            // The opened project shows its total time, computed as after a change of its assays.
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
             _dbsWorker.WritePathToRecentProjectsFile(path);
             MainViewModel.VMNavigation.CmdNavigate.Execute("/Pages/NewProjectScreen.xaml");
         }
