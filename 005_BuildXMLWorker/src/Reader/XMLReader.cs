@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Media;
 using System.Xml.Linq;
+using Build.Common;
 using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project;
 using Build.Common.PropertyClasses.Project.Channel;
@@ -81,12 +82,17 @@ namespace Build.XMLWorker.Reader
             ReadVials(element.Element(XmlConstants.AutoSampler), project.VialsData);
             ReadVials(element.Element(XmlConstants.AutoSampler96), project.VialsData96);
             // The simulations and the samples that the script reads follow from the saved values,
-            // once every assay (and so every channel) is read.
+            // once every assay (and so every channel) is read; a titration's series, which its
+            // vials are filled from, is made first, as loading an assay makes it.
             foreach (Assay assay in project.AssayCollection)
             {
                 if (assay is KineticAssay) ((KineticAssay)assay).UpdateEverything();
                 else if (assay is KineticSizingAssay) ((KineticSizingAssay)assay).UpdateEverything();
-                else if (assay is TitrationAssay) ((TitrationAssay)assay).UpdateEverything();
+                else if (assay is TitrationAssay)
+                {
+                    HelperForCalculateLigandsConcentrationPlots.CalculateLigandsConcentrationPlots((TitrationAssay)assay);
+                    ((TitrationAssay)assay).UpdateEverything();
+                }
             }
             return project;
         }
