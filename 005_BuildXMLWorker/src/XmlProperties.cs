@@ -129,6 +129,16 @@ namespace Build.XMLWorker
         internal static readonly string[] RegenerationAssay = { XmlConstants.WithStatus };
 
         /// <summary>
+        /// The exposure of the phases, which the kinetics, kinetic sizing and titration updates set
+        /// to their measurement mode's defaults.
+        /// </summary>
+        internal static readonly string[] Exposure =
+        {
+            XmlConstants.AssocExPoValue, XmlConstants.AssocExPoUnit, XmlConstants.DissocExPoValue, XmlConstants.DissocExPoUnit,
+            XmlConstants.StopFlowExPoValue, XmlConstants.StopFlowExPoUnit
+        };
+
+        /// <summary>
         /// The samples of a sizing or melting assay; the concentration that the page edits and the
         /// script reads is the text with unit of ConcentrationEdit.
         /// </summary>

@@ -83,7 +83,9 @@ namespace Build.XMLWorker.Reader
             ReadVials(element.Element(XmlConstants.AutoSampler96), project.VialsData96);
             // The simulations and the samples that the script reads follow from the saved values,
             // once every assay (and so every channel) is read; a titration's series, which its
-            // vials are filled from, is made first, as loading an assay makes it.
+            // vials are filled from, is made first, as loading an assay makes it. The updates set
+            // the measurement mode's exposure, so the saved exposure is read again after them.
+            List<XElement> assayElements = element.Element(XmlConstants.AssayCollection).Elements().ToList();
             foreach (Assay assay in project.AssayCollection)
             {
                 if (assay is KineticAssay) ((KineticAssay)assay).UpdateEverything();
@@ -93,6 +95,7 @@ namespace Build.XMLWorker.Reader
                     HelperForCalculateLigandsConcentrationPlots.CalculateLigandsConcentrationPlots((TitrationAssay)assay);
                     ((TitrationAssay)assay).UpdateEverything();
                 }
+                XmlProperties.Read(assayElements[project.AssayCollection.IndexOf(assay)], assay, XmlProperties.Exposure);
             }
             return project;
         }
