@@ -59,6 +59,17 @@ namespace Build.ViewModel.Commands.Assays
 							}
 						}
 						break;
+					case Build.Common.Enums.FileType.KineticFile:
+						foreach (var kineticAssay in MainViewModel.VMProject.ProjectSelection.KineticAssayCollection)
+						{
+							if (sequenceItem.Name == kineticAssay.Name)
+							{
+								kineticAssay.VialParameters = sequenceItem.VialParameters;
+								_assays.Add(kineticAssay);
+								break;
+							}
+						}
+						break;
                     case Build.Common.Enums.FileType.KineticSizingFile:
 						foreach (var kineticAssay in MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection)
 						{
