@@ -228,11 +228,12 @@ namespace Build.Pages.Properties.Kinetic
                 var s = new ConcentrationData {SelectedStandardUnit = "nM", ConcentrationWithUnit = ((RadComboBox) sender).Text};
 
                 // For empty or zero input, the box falls back to the previous value, or to the
-                // first preset if the previous value was empty. hasToChange is then false, so the
-                // update below is told the value was not really changed.
+                // stored concentration if the previous value was empty (an opened assay's list is
+                // not filled). hasToChange is then false, so the update below is told the value
+                // was not really changed.
                 if (String.IsNullOrEmpty(((RadComboBox)sender).Text) || s.Concentration == 0)
                 {
-                    ((RadComboBox)sender).Text = !String.IsNullOrEmpty(_oldValues[((RadComboBox)sender).Name]) ? _oldValues[((RadComboBox)sender).Name] : MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.ConcentrationLigandCollection.FirstOrDefault().ConcentrationWithUnit;
+                    ((RadComboBox)sender).Text = !String.IsNullOrEmpty(_oldValues[((RadComboBox)sender).Name]) ? _oldValues[((RadComboBox)sender).Name] : MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SelectedConcentrationLigandEdit.ConcentrationWithUnit;
                     hasToChange = false;
                 }
                 ((RadComboBox)sender).Text = ((RadComboBox) sender).Text.Replace(",", ".");
