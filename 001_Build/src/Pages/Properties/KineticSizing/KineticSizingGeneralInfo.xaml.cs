@@ -411,6 +411,9 @@ namespace Build.Pages.Properties.KineticSizing
             // The kinetic sizing assay is looked up by the selected assay's name. First throws if
             // no assay has that name.
             var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection.First(x => x.Name == MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name);
+            // The kit is set up as the summary's kit drop-down sets it up (a capture kit builds
+            // the secondary assay that its script needs).
+            KineticSizingSummary.SetUpKit(selectedKineticSizingAssay);
 
             // Every capture kit except "Sandwich Format" regenerates the surface.
             if (selectedKineticSizingAssay.SelectedKit != "Sandwich Format")

@@ -355,12 +355,32 @@ namespace Build.Pages.Properties.KineticSizing
             // off.
             MainViewModel.VMProject.ProjectSelection.IsRedoUndoActive = false;
             var viewModelSa = MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection.First(x => x.Name == MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name);
+            if (!SetUpKit(viewModelSa))
+            {
+                return;
+            }
+            // The sender is assumed to be a RadComboBox. Any other sender type makes the name
+            // lookup throw.
+            if (_oldValues.ContainsKey((sender as RadComboBox).Name))
+            {
+                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay, "SelectedKit", viewModelSa.SelectedKit, "string", _oldValues[(sender as RadComboBox).Name]);
+            }
+            MainViewModel.VMProject.ProjectSelection.IsRedoUndoActive = true;
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
+        }
+
+        /// <summary>
+        /// Sets the assay up for its chosen kit (the kit drop-downs of this page and of General
+        /// Information); false when the kit is the one already applied.
+        /// </summary>
+        internal static bool SetUpKit(KineticSizingAssay viewModelSa)
+        {
             // Reselecting the kit that is already applied does nothing, unless no kit was applied
             // before.
             if (!string.IsNullOrEmpty(viewModelSa.SelectedKitOld) &&
                 viewModelSa.SelectedKitOld == viewModelSa.SelectedKit)
             {
-                return;
+                return false;
             }
 
             // Interaction index mapping: "Conjugate Hybridization" gives 0, "Capture: Custom"
@@ -511,14 +531,7 @@ namespace Build.Pages.Properties.KineticSizing
 
             }
             MainViewModel.VMProject.CmdFillVialsKineticSizing.Execute(viewModelSa);
-            // The sender is assumed to be a RadComboBox. Any other sender type makes the name
-            // lookup throw.
-            if (_oldValues.ContainsKey((sender as RadComboBox).Name))
-            {
-                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay, "SelectedKit", viewModelSa.SelectedKit, "string", _oldValues[(sender as RadComboBox).Name]);
-            }
-            MainViewModel.VMProject.ProjectSelection.IsRedoUndoActive = true;
-            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
+            return true;
         }
 
         private void Next_Button_Clicked(object sender, RoutedEventArgs e)
