@@ -657,8 +657,8 @@ namespace Build.Pages.Properties.KineticSizing
             }
             else
             {
-                // Unparsable text is put back to the stored value, which the box's binding then
-                // keeps. The plot and vial recalculation below still runs.
+                // Unparsable text is put back to the stored value, which the assay keeps (the box
+                // does not write it). The plot and vial recalculation below still runs.
                 ((TextBox)e.Source).Text = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.StockConcentration;
             }
 
