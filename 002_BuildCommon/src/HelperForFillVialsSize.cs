@@ -81,6 +81,18 @@ namespace Build.Common
         }
 
         /// <summary>
+        /// Makes the script's samples again from the size assay's samples, with the type of the
+        /// assay's kit.
+        /// </summary>
+        public static void UpdateSampleList(SizeAssay vSizeAssay)
+        {
+            vSizeAssay.SampleList.Clear();
+            foreach (var newSample in vSizeAssay.SamplesInSize)
+                vSizeAssay.SampleList.Add(PropertyClasses.Project.SampleClasses.AssaySample.CreateAssaySample(newSample.Sample, newSample.ConcentrationEdit.Concentration * 1e-09, newSample.MolecularWeightSample,
+                    vSizeAssay.SelectedKit == "Capture: His-tag" ? 7 : 3, vSizeAssay));
+        }
+
+        /// <summary>
         /// Appends the ligand vial of the size assay's last sample to the assay's vial list.
         /// </summary>
         public static void AddSampleVial(Assay selectedAssay, SizeAssay selectedSizeAssay, bool isAutosampler48)

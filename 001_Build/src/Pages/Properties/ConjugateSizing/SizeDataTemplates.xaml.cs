@@ -69,10 +69,7 @@ namespace Build.Pages.Properties.ConjugateSizing
                 // follow the sample rows. The concentration is entered in nM and multiplied by
                 // 1e-09 to give mol/L. The His-tag capture kit picks 7 for every row, and any
                 // other kit picks 3.
-                vSizeAssay.SampleList.Clear();
-                foreach (var newSample in vSizeAssay.SamplesInSize)
-                    vSizeAssay.SampleList.Add(AssaySample.CreateAssaySample(newSample.Sample, newSample.ConcentrationEdit.Concentration * 1e-09, newSample.MolecularWeightSample,
-                        vSizeAssay.SelectedKit == "Capture: His-tag" ? 7 : 3, vSizeAssay));
+                HelperForFillVialsSize.UpdateSampleList(vSizeAssay);
             }
 
             // The selected sample number is decremented even when the button's DataContext is not

@@ -68,6 +68,8 @@ namespace Build.Pages.Properties.ConjugateSizing
                 return;
             ProjectContainer project = MainViewModel.VMProject.ProjectSelection;
             HelperForFillVialsSize.UpdateVialsAfterSelectedKitChanged(project.SelectedAssay, project.SelectedSizeAssay, project.IsAutosampler48, project);
+            // The script picks its samples by the kit's type, so they are made again for the new kit.
+            HelperForFillVialsSize.UpdateSampleList(project.SelectedSizeAssay);
         }
 
         private void ShowInfoConcentrationLigand(object sender, RoutedEventArgs e)
