@@ -121,8 +121,8 @@ namespace Build.Pages.Properties.ThermalMelting
 
        /// <summary>
        /// This runs on every key press as well as on LostFocus. An empty name falls back to
-       /// "Melting Buffer". The melting buffer vial's sample label is kept equal to the name, if
-       /// such a vial exists.
+       /// "Melting Buffer". The melting buffer vial's sample label and the buffer sample that the
+       /// script reads (type Id 8) are kept equal to the name, if they exist.
        /// </summary>
        private void MeltingBufferLostFocus(object sender, RoutedEventArgs e)
         {
@@ -139,6 +139,10 @@ namespace Build.Pages.Properties.ThermalMelting
                 {
                     vialParameterItem.Sample = temperature.MeltingBuffer;
                 }
+
+                var bufferName = temperature.SampleList.FirstOrDefault(x => x.Type.Id == 8);
+                if (bufferName != null)
+                    bufferName.Name = temperature.MeltingBuffer;
             }
         }
     }
