@@ -1,5 +1,6 @@
 namespace Build.Pages.Properties.ThermalMelting
 {
+	using System.ComponentModel.DataAnnotations;
 	using System.Globalization;
 	using System.Linq;
 	using System.Windows;
@@ -51,13 +52,21 @@ namespace Build.Pages.Properties.ThermalMelting
 				if (double.TryParse(((TextBox) e.Source).Text, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
 				{
 					var temperatureSelection = MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay;
-					if (((TextBox)e.Source).Name == this.StartTemperatureTextBox.Name)
+					// A temperature outside the assay's limits keeps the stored value, as the summary's
+					// binding does.
+					try
 					{
-						temperatureSelection.LowTemperature = value;
+						if (((TextBox)e.Source).Name == this.StartTemperatureTextBox.Name)
+						{
+							temperatureSelection.LowTemperature = value;
+						}
+						else if (((TextBox)e.Source).Name == this.EndTemperatureTextBox.Name)
+						{
+							temperatureSelection.HighTemperature = value;
+						}
 					}
-					else if (((TextBox)e.Source).Name == this.EndTemperatureTextBox.Name)
+					catch (ValidationException)
 					{
-						temperatureSelection.HighTemperature = value;
 					}
 					MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
 				}
@@ -101,13 +110,21 @@ namespace Build.Pages.Properties.ThermalMelting
 					if (double.TryParse(((TextBox)e.Source).Text, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
 					{
 						var temperatureSelection = MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay;
-						if (((TextBox)e.Source).Name == this.StartTemperatureTextBox.Name)
+						// A temperature outside the assay's limits keeps the stored value, as the summary's
+						// binding does.
+						try
 						{
-							temperatureSelection.LowTemperature = value;
+							if (((TextBox)e.Source).Name == this.StartTemperatureTextBox.Name)
+							{
+								temperatureSelection.LowTemperature = value;
+							}
+							else if (((TextBox)e.Source).Name == this.EndTemperatureTextBox.Name)
+							{
+								temperatureSelection.HighTemperature = value;
+							}
 						}
-						else if (((TextBox)e.Source).Name == this.EndTemperatureTextBox.Name)
+						catch (ValidationException)
 						{
-							temperatureSelection.HighTemperature = value;
 						}
 						MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
 					}
