@@ -1746,14 +1746,11 @@ namespace Build.Common.PropertyClasses.Project.Titration
             ((TitrationAssay)clonedObject)._pointsTitrationSimulation = new TitrationSimulation();
 
             // With optimizeParameters true, the clone gets fresh default kinetics and
-            // concentration parameters and fresh PropertyChanged subscriptions to its own
-            // ReactToPropertyChanged. With false, the deserialized parameter objects are kept as
-            // they are and this method does not subscribe the clone to them.
-            if (optimizeParameters)
-            {
-                ((TitrationAssay) clonedObject).InitializeKineticsParameters(optimizeParameters);
-                ((TitrationAssay)clonedObject).InitializeConcentrationParameters(optimizeParameters);
-            }
+            // concentration parameters. With false, the deserialized parameter objects are kept
+            // with their values. Either way their limits are applied and the clone subscribes its
+            // own ReactToPropertyChanged to them, as the copies come back without subscribers.
+            ((TitrationAssay) clonedObject).InitializeKineticsParameters(optimizeParameters);
+            ((TitrationAssay)clonedObject).InitializeConcentrationParameters(optimizeParameters);
 
             ((TitrationAssay)clonedObject).SetupAutomaticExperimentParameterOptimizer();
             // The optimizer is created first so that it wraps the clone's own parameter objects.
