@@ -46,6 +46,8 @@ namespace Build.Pages.Properties.Titration
             // concentration. Other assay types are left untouched.
             if (assay != null && assay.Type == Common.Enums.FileType.TitrationFile)
             {
+                // The typed weight reaches the assay through the box's binding before it is read here.
+                ((TextBox)e.Source).GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
                 double temp;
                 if (double.TryParse(assay.MolecularWeight, out temp))
                 {
@@ -92,6 +94,9 @@ namespace Build.Pages.Properties.Titration
                 if (!string.IsNullOrEmpty(((TextBox)e.Source).Text))
                 {
                     ((TextBox)e.Source).Text = ((TextBox)e.Source).Text.Replace(",", ".");
+                    // The typed weight reaches the assay through the box's binding before it is read
+                    // here; an emptied box is not written, so the branch below finds the stored weight.
+                    ((TextBox)e.Source).GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
                     double temp;
                     if (double.TryParse(assay.MolecularWeight, out temp))
                     {
