@@ -99,6 +99,10 @@ namespace Build.UserControls
             DragDropManager.AddDragOverHandler(this.CustomElementsFilesTree, OnTreeDragOver, true);
             DragDropManager.AddDragOverHandler(this.AssayElementsTreeView, OnTreeDragOver, true);
             DragDropManager.AddDragOverHandler(this.ToolsFilesTree, OnTreeDragOver, true);
+
+            // The trees are filled once the control is loaded, as a mouse entry fills them, so
+            // they show their assays before anything is hovered.
+            Loaded += (sender, e) => CallLoadTree();
         }
 
         /// <summary>
