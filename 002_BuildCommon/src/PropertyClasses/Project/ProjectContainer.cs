@@ -151,7 +151,7 @@ namespace Build.Common.PropertyClasses.Project
             _sizingToolTip1 = "";
             _sizingToolTip2 = "";
             _isNameEditable = true;
-            _isCustomNameEditable = true;
+            _isCustomNameEditable = false;
         }
 
         /// <summary>
