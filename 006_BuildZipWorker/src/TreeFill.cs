@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -53,7 +54,20 @@ namespace Build.ZipWorker
             Assay treeItem;
             if (_readAssay != null)
             {
-                treeItem = _readAssay(path, project);
+                // A file of another root element, or one that is no well-formed XML, holds no
+                // saved assay.
+                try
+                {
+                    treeItem = _readAssay(path, project);
+                }
+                catch (KeyNotFoundException)
+                {
+                    return null;
+                }
+                catch (XmlException)
+                {
+                    return null;
+                }
             }
             else
             {

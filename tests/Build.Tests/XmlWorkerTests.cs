@@ -1,9 +1,12 @@
 using System.IO;
+using System.Linq;
 using System.Xml.Linq;
 using Build.Common.Enums;
+using Build.Common.FileAccess;
 using Build.Common.PropertyClasses.Project.Passivation;
 using Build.XMLWorker.Reader;
 using Build.XMLWorker.Writer;
+using Build.ZipWorker;
 using Xunit;
 
 namespace Build.Tests
@@ -52,6 +55,22 @@ namespace Build.Tests
 
             Assert.Equal(new[] { new[] { 2, 0 }, new[] { 0, 5 } }, read.ElectrodeNr);
             Assert.Same(read.Electrode2, read.ElectrodeNr[0]);
+        }
+
+        [Fact]
+        public void CustomTreeLeavesOutFilesThatHoldNoSavedAssay()
+        {
+            var folder = TestFolders.NewEmptyFolder();
+            new XDocument(XMLWriter.GetPassivationAssayAsXElement(new PassivationAssay { Name = "My passivation", Type = FileType.PassivationFile }))
+                .Save(Path.Combine(folder, "My passivation.xml"));
+            File.WriteAllText(Path.Combine(folder, "Notes.xml"), "<Notes><Name>buffer</Name></Notes>");
+            File.WriteAllText(Path.Combine(folder, "broken.xml"), "<PassivationAssay><Name>half");
+            var treeFill = new TreeFill(new FileSystem(), XMLReader.ReadAssay);
+
+            // As the folder command fills the custom assays tree from the reader.
+            var treeItems = Directory.GetFiles(folder, "*.xml").Select(file => treeFill.GetTreeItemInfoFromXmlFile(file)).Where(assay => assay != null);
+
+            Assert.Equal("My passivation", Assert.Single(treeItems).Name);
         }
 
     }
