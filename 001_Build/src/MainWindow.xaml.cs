@@ -147,6 +147,8 @@ namespace Build
             // It stays the final entry, is never the selected assay, and
             // LoadedAssayTemplateSelector renders it with the new-assay template.
             MainViewModel.VMProject.ProjectSelection.AssayCollection.Add(new Assay() {Name = "", Type = FileType.AddAssayFile, IsDeleteable = false});
+            // The total time beside the new-assay button is that of the default assays.
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
             MainViewModel.VMNavigation.CmdNavigate.Execute("/Pages/NewProjectScreen.xaml");
         }
 

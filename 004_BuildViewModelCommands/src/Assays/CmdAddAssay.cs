@@ -96,6 +96,9 @@ namespace Build.ViewModel.Commands.Assays
                 // recorded together as one undo step.
                 MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeTwoAssayInCollection(MainViewModel.VMProject.ProjectSelection, "AddAssay", new List<Assay>(){project.AssayCollection[project.AssayCollection.Count - 3], project.AssayCollection[project.AssayCollection.Count - 2]}, "Assay", null, project.AssayCollection.Count - 3);
             }
+
+            // The total time beside the new-assay button is computed for the list as it now is.
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
         }
 
         private void AddTreeAssay(ProjectContainer project, Assay assay)

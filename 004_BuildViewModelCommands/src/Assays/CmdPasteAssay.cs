@@ -230,6 +230,8 @@ namespace Build.ViewModel.Commands.Assays
                 // The pasted assay is recorded for undo as the new-assay menu records an added one.
                 if (MainViewModel.VMProject.ProjectSelection.AssayCollection.IndexOf(MainViewModel.VMProject.ProjectSelection.SelectedAssay) == pos + 1)
                     MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeAssayInCollection(MainViewModel.VMProject.ProjectSelection, "AddAssay", MainViewModel.VMProject.ProjectSelection.SelectedAssay, "Assay", null, pos + 1);
+                // The total time beside the new-assay button is computed for the list as it now is.
+                MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
             }
         }
 

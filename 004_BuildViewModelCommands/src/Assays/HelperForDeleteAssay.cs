@@ -168,6 +168,10 @@ namespace Build.ViewModel.Commands.Assays
                     project.SelectedAssay.SelectedMainTab = "Properties";
                 }
             }
+
+            // The total time beside the new-assay button is computed for the list as it now is,
+            // after a cut as after a delete.
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
         }
         /// <summary>
         /// Resets a vial to its unused regeneration state; the key must exist in the dictionary.

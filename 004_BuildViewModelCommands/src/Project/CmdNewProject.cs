@@ -78,6 +78,8 @@ namespace Build.ViewModel.Commands.Project
                     project.SelectedAssay = MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.ChannelFile);
                     // The new-assay button stays the last entry.
                     project.AssayCollection.Add(new Assay { Name = "", Type = FileType.AddAssayFile, IsDeleteable = false });
+                    // The total time beside the new-assay button is that of the default assays.
+                    MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
                 }, System.Threading.CancellationToken.None, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.FromCurrentSynchronizationContext());
             }
             else
