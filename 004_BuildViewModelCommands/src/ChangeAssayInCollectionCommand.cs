@@ -96,6 +96,8 @@ namespace Build.ViewModel.Commands
                         // five items and _index 1, it moves from 4 to 1; _index must be below
                         // Count.
                         this._project.AssayCollection.Move(this._project.AssayCollection.Count - 1, this._index);
+                        // The load may have named it anew, so redo removes the assay put back here.
+                        this._oldvalue = this._project.AssayCollection[this._index];
                     }
                 }
                 else
@@ -104,6 +106,8 @@ namespace Build.ViewModel.Commands
                     {
                         MainViewModel.VMProject.CmdLoadAssay.Execute(value);
                         this._project.AssayCollection.Move(this._project.AssayCollection.Count - 1, this._index);
+                        // The load gives a channel a new key, so redo removes the channel put back here.
+                        this._oldvalue = this._project.AssayCollection[this._index];
                     }
                 }
             }
