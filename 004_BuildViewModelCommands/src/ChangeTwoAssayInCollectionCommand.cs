@@ -122,15 +122,19 @@ namespace Build.ViewModel.Commands
                 {
                     if (value[0].Type == Common.Enums.FileType.ChannelFile && value[1].Type == Common.Enums.FileType.PassivationFile)
                     {
+                        // The load gives the channel a new key and may name the passivation anew,
+                        // so undo removes the pair put back here.
                         if (this._project.AssayCollection.All(x => x.Key != value[0].Key))
                         {
                             MainViewModel.VMProject.CmdLoadAssay.Execute(value[0]);
                             this._project.AssayCollection.Move(this._project.AssayCollection.Count - 1, this._index);
+                            value[0] = this._project.AssayCollection[this._index];
                         }
                         if (this._project.AssayCollection.All(x => x.Name != value[1].Name))
                         {
                             MainViewModel.VMProject.CmdLoadAssay.Execute(value[1]);
                             this._project.AssayCollection.Move(this._project.AssayCollection.Count - 1, this._index + 1);
+                            value[1] = this._project.AssayCollection[this._index + 1];
                         }
                     }
                 }
@@ -143,15 +147,20 @@ namespace Build.ViewModel.Commands
                 {
                     if (_value[0].Type == Common.Enums.FileType.ChannelFile && _value[1].Type == Common.Enums.FileType.PassivationFile)
                     {
-                        if (this._project.AssayCollection.Any(x => x.Key == _value[0].Key))
+                        // The project's own channel of that key and passivation of that name are
+                        // removed: after an undo or redo they are copies loaded again, not the
+                        // recorded ones.
+                        Common.PropertyClasses.Assay channel = this._project.AssayCollection.FirstOrDefault(x => x.Key == _value[0].Key);
+                        if (channel != null)
                         {
-                            if (MainViewModel.VMProject.CmdDeleteLoadedAssay.CanExecute(_value[0]))
-                                MainViewModel.VMProject.CmdDeleteLoadedAssay.Execute(_value[0]);
+                            if (MainViewModel.VMProject.CmdDeleteLoadedAssay.CanExecute(channel))
+                                MainViewModel.VMProject.CmdDeleteLoadedAssay.Execute(channel);
                         }
-                        if (this._project.AssayCollection.Any(x => x.Name == _value[1].Name))
+                        Common.PropertyClasses.Assay passivation = this._project.AssayCollection.FirstOrDefault(x => x.Name == _value[1].Name);
+                        if (passivation != null)
                         {
-                            if (MainViewModel.VMProject.CmdDeleteLoadedAssay.CanExecute(_value[1]))
-                                MainViewModel.VMProject.CmdDeleteLoadedAssay.Execute(_value[1]);
+                            if (MainViewModel.VMProject.CmdDeleteLoadedAssay.CanExecute(passivation))
+                                MainViewModel.VMProject.CmdDeleteLoadedAssay.Execute(passivation);
                         }
                     }
                 }
