@@ -390,7 +390,7 @@ namespace Build.Pages.Properties.Titration
             }
             if (_oldValues.ContainsKey(((Telerik.Windows.Controls.RadMaskedTextInput)sender).Name))
             {
-                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay, "ConcentrationHighest",
+                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay, "AssayConcentrationParameters.ConcentrationHighest",
                     titrationAssay.AssayConcentrationParameters.ConcentrationHighest.ToString(), "double", _oldValues[((Telerik.Windows.Controls.RadMaskedTextInput)sender).Name]);
             }
         }
@@ -453,12 +453,12 @@ namespace Build.Pages.Properties.Titration
             {
                 if (((Telerik.Windows.Controls.RadMaskedNumericInput)e.Source).Name == "NumOfConcentrations")
                 {
-                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay, "ConcentrationsCount",
+                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay, "AssayConcentrationParameters.ConcentrationsCount",
                         ((Telerik.Windows.Controls.RadMaskedNumericInput)e.Source).Text, "int", _oldValues[((Telerik.Windows.Controls.RadMaskedNumericInput)sender).Name]);
                 }
                 if (((Telerik.Windows.Controls.RadMaskedNumericInput)e.Source).Name == "IncrementTextBox")
                 {
-                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay, "ConcentrationSplittingFactor",
+                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay, "AssayConcentrationParameters.ConcentrationSplittingFactor",
                         ((Telerik.Windows.Controls.RadMaskedNumericInput)e.Source).Text, "double", _oldValues[((Telerik.Windows.Controls.RadMaskedNumericInput)sender).Name]);
                 }
             }
@@ -853,7 +853,7 @@ namespace Build.Pages.Properties.Titration
                 ((Telerik.Windows.Controls.RadMaskedTextInput)e.Source).Text = new TimeData { Time = titrationAssay.IncubationTime }.TimeWithUnit;
             }
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
-            MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, titrationAssay, "IncubationTime", titrationAssay.IncubationTime.ToString(), "string", _oldValues[((Telerik.Windows.Controls.RadMaskedTextInput)sender).Name]);
+            MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, titrationAssay, "IncubationTime", titrationAssay.IncubationTime.ToString(), "double", new TimeData { TimeWithUnit = _oldValues[((Telerik.Windows.Controls.RadMaskedTextInput)sender).Name] }.Time.ToString());
         }
 
         private void ShowInfoTextAnalysisModes(object sender, RoutedEventArgs e)
