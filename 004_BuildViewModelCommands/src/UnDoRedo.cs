@@ -80,6 +80,22 @@ namespace Build.ViewModel.Commands
             }
         }
 
+        /// <summary>
+        /// Empties both stacks when a project is made or opened, so no step of another project is
+        /// undone or redone on it.
+        /// </summary>
+        public void Clear()
+        {
+            _Undocommands.Clear();
+            _Redocommands.Clear();
+            _Currentcommand = null;
+
+            if (EnableDisableUndoRedoFeature != null)
+            {
+                EnableDisableUndoRedoFeature.Invoke(null, null);
+            }
+        }
+
         #region Sample Methods
 
         #region Add Sample

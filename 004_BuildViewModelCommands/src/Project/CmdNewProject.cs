@@ -70,6 +70,7 @@ namespace Build.ViewModel.Commands.Project
                 task.ContinueWith((antecedent) =>
                 {
                     MainViewModel.VMNavigation.CmdNavigate.Execute("/Pages/NewProjectScreen.xaml");
+                    MainViewModel.VMProject.UnDoObject.Clear();
                     // The defaults are a common entry and Channel 1, neither deletable, and Passivation.
                     MainViewModel.VMProject.CmdLoadAssay.Execute(new Assay { Name = "Common", Type = FileType.Common, IsDeleteable = false });
                     MainViewModel.VMProject.CmdLoadAssay.Execute(new ChannelAssay { Name = "Channel 1", Type = FileType.ChannelFile, ChannelNr = 1, IsChannel1 = true, IsChannel2 = false, IsChannel3 = false, IsChannel4 = false, IsDeleteable = false });

@@ -70,6 +70,7 @@ namespace Build.ViewModel.Commands.Project
             project.ProjectName = Path.GetFileNameWithoutExtension(path);
             project.IsProjectSaved = true;
             MainViewModel.VMSettings.FileSaveOptions.ProjectPath = Path.GetDirectoryName(path);
+            MainViewModel.VMProject.UnDoObject.Clear();
             MainViewModel.VMProject.LoadedProjects.Add(project);
             MainViewModel.VMProject.ProjectSelection = project;
             if (project.AssayCollection.Any())
