@@ -119,6 +119,8 @@ namespace Build.ViewModel.Commands
                     {
                         MainViewModel.VMProject.CmdLoadAssay.Execute(value);
                         this._project.AssayCollection.Move(this._project.AssayCollection.Count - 1, this._index);
+                        // The load may have named it anew, so undo removes the assay put back here.
+                        this._value = this._project.AssayCollection[this._index];
                     }
                 }
                 else
@@ -127,6 +129,8 @@ namespace Build.ViewModel.Commands
                     {
                         MainViewModel.VMProject.CmdLoadAssay.Execute(value);
                         this._project.AssayCollection.Move(this._project.AssayCollection.Count - 1, this._index);
+                        // The load gives a channel a new key, so undo removes the channel put back here.
+                        this._value = this._project.AssayCollection[this._index];
                     }
                 }
             }
