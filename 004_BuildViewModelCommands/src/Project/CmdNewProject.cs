@@ -70,6 +70,7 @@ namespace Build.ViewModel.Commands.Project
                 task.ContinueWith((antecedent) =>
                 {
                     MainViewModel.VMNavigation.CmdNavigate.Execute("/Pages/NewProjectScreen.xaml");
+                    MainViewModel.VMProject.UnDoObject.Clear();
                     // The defaults are a common entry and Channel 1, neither deletable, and Passivation.
                     MainViewModel.VMProject.CmdLoadAssay.Execute(new Assay { Name = "Common", Type = FileType.Common, IsDeleteable = false });
                     MainViewModel.VMProject.CmdLoadAssay.Execute(new ChannelAssay { Name = "Channel 1", Type = FileType.ChannelFile, ChannelNr = 1, IsChannel1 = true, IsChannel2 = false, IsChannel3 = false, IsChannel4 = false, IsDeleteable = false });
@@ -78,6 +79,8 @@ namespace Build.ViewModel.Commands.Project
                     project.SelectedAssay = MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.ChannelFile);
                     // The new-assay button stays the last entry.
                     project.AssayCollection.Add(new Assay { Name = "", Type = FileType.AddAssayFile, IsDeleteable = false });
+                    // The total time beside the new-assay button is that of the default assays.
+                    MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
                 }, System.Threading.CancellationToken.None, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.FromCurrentSynchronizationContext());
             }
             else
