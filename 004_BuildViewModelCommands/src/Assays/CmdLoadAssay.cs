@@ -1228,6 +1228,11 @@ namespace Build.ViewModel.Commands.Assays
                     MainViewModel.VMProject.ProjectSelection.TitrationAssayCollection.Add(titAssay);
                     MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay = titAssay;
                     MainViewModel.VMProject.CmdCalculateLigandsConcentrationPlots.Execute(titAssay);
+                    // A new titration's incubation time, which caps the script's waits, starts as
+                    // three time constants at the lowest concentration, as the automatic mode sets
+                    // it, never below the 10 s the assay accepts.
+                    if (titAssay.IsDefaultAssay)
+                        titAssay.IncubationTime = Math.Max(TitrationAssay.TEN_SECONDS_IN_MINUTES, 3 / (titAssay.AssayKineticsParameters.OnRate * titAssay.AssayConcentrationParameters.ConcentrationLowest + titAssay.AssayKineticsParameters.OffRate) / 60);
                     MainViewModel.VMProject.CmdFillVialsTitration.Execute(titAssay);
                     HelperForRunTime.GetRunTimeTitration(MainViewModel.VMProject.ProjectSelection.SelectedAssay, titAssay, MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
                     MainViewModel.VMProject.CmdIsSerialDilutionActive.Execute("");
