@@ -116,6 +116,9 @@ namespace Build.XMLWorker.Reader
             ReadAssayParts(element, assay, project);
             RebuildElectrodeLists(assay);
             ChooseSavedTemperatures(assay);
+            // The saved kit is the one set up (the secondary assay is read with it), as the
+            // project's chip is the one chosen before.
+            assay.GetType().GetProperty("SelectedKitOld")?.SetValue(assay, assay.SelectedKit);
             return assay;
         }
 
