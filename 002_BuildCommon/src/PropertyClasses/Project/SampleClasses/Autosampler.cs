@@ -25,6 +25,8 @@ namespace Build.Common.PropertyClasses.Project.SampleClasses
         /// </summary>
         public List<List<string>> ManualContainerPositions { get; set; }
 
+        // A copied sample's container keeps the tray it is on, not the tray's other containers.
+        [field: NonSerialized]
         public List<AutosamplerContainer> Containers { get; set; }
 
         /// <summary>

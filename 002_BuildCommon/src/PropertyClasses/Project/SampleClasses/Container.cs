@@ -15,6 +15,8 @@ namespace Build.Common.PropertyClasses.Project.SampleClasses
         private string _position;
         private Autosampler _autosampler;
         private ContainerType _type;
+        // A copied sample keeps its container's place, not the other samples in it.
+        [NonSerialized]
         private List<AssaySample> _content;
         private double _volume;
         private double _concentration;
