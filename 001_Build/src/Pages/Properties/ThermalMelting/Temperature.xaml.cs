@@ -52,8 +52,8 @@ namespace Build.Pages.Properties.ThermalMelting
 				if (double.TryParse(((TextBox) e.Source).Text, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
 				{
 					var temperatureSelection = MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay;
-					// A temperature outside the assay's limits keeps the stored value, as the summary's
-					// binding does.
+					// A temperature outside the assay's limits keeps the stored value, which the box
+					// shows again, as the summary's binding keeps it.
 					try
 					{
 						if (((TextBox)e.Source).Name == this.StartTemperatureTextBox.Name)
@@ -67,6 +67,7 @@ namespace Build.Pages.Properties.ThermalMelting
 					}
 					catch (ValidationException)
 					{
+						((TextBox)e.Source).GetBindingExpression(TextBox.TextProperty)?.UpdateTarget();
 					}
 					MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
 				}
@@ -110,8 +111,8 @@ namespace Build.Pages.Properties.ThermalMelting
 					if (double.TryParse(((TextBox)e.Source).Text, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
 					{
 						var temperatureSelection = MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay;
-						// A temperature outside the assay's limits keeps the stored value, as the summary's
-						// binding does.
+						// A temperature outside the assay's limits keeps the stored value, which the box
+						// shows again, as the summary's binding keeps it.
 						try
 						{
 							if (((TextBox)e.Source).Name == this.StartTemperatureTextBox.Name)
@@ -125,6 +126,7 @@ namespace Build.Pages.Properties.ThermalMelting
 						}
 						catch (ValidationException)
 						{
+							((TextBox)e.Source).GetBindingExpression(TextBox.TextProperty)?.UpdateTarget();
 						}
 						MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
 					}
