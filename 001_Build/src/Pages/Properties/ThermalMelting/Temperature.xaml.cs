@@ -99,53 +99,11 @@ namespace Build.Pages.Properties.ThermalMelting
 				e.Handled = true;
 			}
 
-			// Return stores the value the same way as leaving the field.
+			// Return stores the value the same way as leaving the field (a key reaches only a
+			// visible box).
 			if (e.Key == System.Windows.Input.Key.Return)
 			{
-				if (string.IsNullOrEmpty(((TextBox)e.Source).Text) == false)
-				{
-					((TextBox)e.Source).Text = ((TextBox)e.Source).Text.Replace(",", ".");
-
-					double value;
-
-					if (double.TryParse(((TextBox)e.Source).Text, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
-					{
-						var temperatureSelection = MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay;
-						// A temperature outside the assay's limits keeps the stored value, which the box
-						// shows again, as the summary's binding keeps it.
-						try
-						{
-							if (((TextBox)e.Source).Name == this.StartTemperatureTextBox.Name)
-							{
-								temperatureSelection.LowTemperature = value;
-							}
-							else if (((TextBox)e.Source).Name == this.EndTemperatureTextBox.Name)
-							{
-								temperatureSelection.HighTemperature = value;
-							}
-						}
-						catch (ValidationException)
-						{
-							((TextBox)e.Source).GetBindingExpression(TextBox.TextProperty)?.UpdateTarget();
-						}
-						MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
-					}
-				}
-				else
-				{
-					var temperature = MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay;
-
-					if (((TextBox)e.Source).Name == this.StartTemperatureTextBox.Name)
-					{
-						((TextBox)e.Source).Text = "25";
-						temperature.LowTemperature = 25;
-					}
-					else if (((TextBox)e.Source).Name == this.EndTemperatureTextBox.Name)
-					{
-						((TextBox)e.Source).Text = "70";
-						temperature.HighTemperature = 70;
-					}
-				}
+				TemperatureTextBox_OnValueChanged(sender, e);
 			}
 		}
 	}
