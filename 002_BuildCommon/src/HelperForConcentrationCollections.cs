@@ -179,8 +179,9 @@ public static class HelperForConcentrationCollections
         {
             // This is an exact, case-sensitive match on the sizing kit text; any other spelling
             // takes the 50 nM ladder. Only the MPC961 group looks at the kit here. The other chip
-            // groups use one ladder whatever the kit.
-            if(project.SelectedSizeAssay.SelectedKit != "Capture: His-tag")
+            // groups use one ladder whatever the kit. With no selected sizing assay (a melting
+            // sample before one is shown) there is no kit, so the 50 nM ladder is taken too.
+            if(project.SelectedSizeAssay?.SelectedKit != "Capture: His-tag")
             {
                 // The MPC961 group's ladder is 50, 100 and 200 nM. For example, 30 becomes 50 with
                 // a notice, 80 becomes 50, and 150 becomes 100.
