@@ -42,18 +42,19 @@ namespace Build.Pages.Properties.ThermalMelting
 
 			if (string.IsNullOrEmpty(((TextBox)e.Source).Text) == false)
 			{
-				((TextBox)e.Source).Text = ((TextBox) e.Source).Text.Replace(",", ".");
+				// The text is read, not written back: a write would replace the box's one-way binding.
+				var text = ((TextBox) e.Source).Text.Replace(",", ".");
 
 				double value;
 
 				// Commas become dots before parsing with the invariant culture, so either decimal
 				// separator works: "37,5" is stored as 37.5. Text that still fails to parse
 				// changes neither the assay nor the run time.
-				if (double.TryParse(((TextBox) e.Source).Text, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+				if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
 				{
 					var temperatureSelection = MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay;
-					// A temperature outside the assay's limits keeps the stored value, which the box
-					// shows again, as the summary's binding keeps it.
+					// A temperature outside the assay's limits keeps the stored value, as the summary's
+					// binding keeps it.
 					try
 					{
 						if (((TextBox)e.Source).Name == this.StartTemperatureTextBox.Name)
@@ -67,7 +68,6 @@ namespace Build.Pages.Properties.ThermalMelting
 					}
 					catch (ValidationException)
 					{
-						((TextBox)e.Source).GetBindingExpression(TextBox.TextProperty)?.UpdateTarget();
 					}
 					MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
 				}
@@ -79,15 +79,17 @@ namespace Build.Pages.Properties.ThermalMelting
 				// An empty field resets to 25 for the start and 70 for the end temperature.
 				if (((TextBox)e.Source).Name == this.StartTemperatureTextBox.Name)
 				{
-					((TextBox)e.Source).Text = "25";
 					temperature.LowTemperature = 25;
 				}
 				else if (((TextBox) e.Source).Name == this.EndTemperatureTextBox.Name)
 				{
-					((TextBox) e.Source).Text = "70";
 					temperature.HighTemperature = 70;
 				}
 			}
+
+			// The box shows the assay's value again through its binding: the stored one where the
+			// text was refused or did not parse, and the default that an emptied box took.
+			((TextBox)e.Source).GetBindingExpression(TextBox.TextProperty)?.UpdateTarget();
 		}
 
 		private void TemperatureTextBox_OnKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
