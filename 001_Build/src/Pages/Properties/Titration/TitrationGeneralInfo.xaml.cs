@@ -46,11 +46,11 @@ namespace Build.Pages.Properties.Titration
             // concentration. Other assay types are left untouched.
             if (assay != null && assay.Type == Common.Enums.FileType.TitrationFile)
             {
-                // The typed weight reaches the assay through the box's binding before it is read here.
-                ((TextBox)e.Source).GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
                 double temp;
-                if (double.TryParse(assay.MolecularWeight, out temp))
+                if (double.TryParse(((TextBox)e.Source).Text, out temp))
                 {
+                    // Only a weight that parses reaches the assay, through the box's binding.
+                    ((TextBox)e.Source).GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
                     // Stock molarity is mg/ml divided by (1000 × molecular weight). For example, 1
                     // mg/ml at a weight of 50000 gives 1 / 50000000 = 2E-08. The "0E+00" format
                     // keeps one significant digit, so 2.5E-08 is shown as 3E-08.
@@ -75,9 +75,9 @@ namespace Build.Pages.Properties.Titration
                 }
                 else
                 {
-                    // A molecular weight that does not parse is reset to "0" rather than left as
-                    // text the later conversions cannot read.
-                    assay.MolecularWeight = "0";
+                    // A molecular weight that does not parse is not stored: the box shows the
+                    // stored weight again, which the later conversions can read.
+                    ((TextBox)e.Source).Text = assay.MolecularWeight;
                 }
             }
         }
@@ -94,12 +94,12 @@ namespace Build.Pages.Properties.Titration
                 if (!string.IsNullOrEmpty(((TextBox)e.Source).Text))
                 {
                     ((TextBox)e.Source).Text = ((TextBox)e.Source).Text.Replace(",", ".");
-                    // The typed weight reaches the assay through the box's binding before it is read
-                    // here; an emptied box is not written, so the branch below finds the stored weight.
-                    ((TextBox)e.Source).GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
                     double temp;
-                    if (double.TryParse(assay.MolecularWeight, out temp))
+                    if (double.TryParse(((TextBox)e.Source).Text, out temp))
                     {
+                        // Only a weight that parses reaches the assay, through the box's binding; an
+                        // emptied box is not written, so the branch below finds the stored weight.
+                        ((TextBox)e.Source).GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
                         titrationAssay.StockConcentration = (Convert.ToDouble(titrationAssay.ConcentrationMgMl) / (1000 * Convert.ToDouble(((TextBox)e.Source).Text))).ToString("0E+00");
                         if (MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.IsAuto)
                         {
@@ -113,6 +113,11 @@ namespace Build.Pages.Properties.Titration
                             HelperForFillVialsTitration.FillVialsManual(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.ManualVolume, MainViewModel.VMProject.ProjectSelection.SelectedAssay, MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay, MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.ManualVolumeWithoutDeadVolume, MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.DeadVolume, MainViewModel.VMProject.ProjectSelection.IsAutosampler48);
                         }
                         MainViewModel.VMProject.CmdIsSerialDilutionActive.Execute("");
+                    }
+                    else
+                    {
+                        // A weight that does not parse is not stored; the box shows the stored one again.
+                        ((TextBox)e.Source).Text = assay.MolecularWeight;
                     }
                 }
                 else
@@ -434,8 +439,12 @@ namespace Build.Pages.Properties.Titration
                 }
                 MainViewModel.VMProject.CmdIsSerialDilutionActive.Execute("");
             }
-            // The mg/ml text is stored even when it does not parse. In that case the stock
-            // concentration keeps its old value.
+            else
+            {
+                // Text that does not parse is put back to the stored value, so the molecular
+                // weight handlers that convert it later do not throw; the stock keeps its old value.
+                ((TextBox)e.Source).Text = MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.ConcentrationMgMl;
+            }
             MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.ConcentrationMgMl = ((TextBox)e.Source).Text;
         }
 
@@ -469,6 +478,10 @@ namespace Build.Pages.Properties.Titration
                         HelperForFillVialsTitration.FillVialsManual(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.ManualVolume, MainViewModel.VMProject.ProjectSelection.SelectedAssay, MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay, MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.ManualVolumeWithoutDeadVolume, MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.DeadVolume, MainViewModel.VMProject.ProjectSelection.IsAutosampler48);
                     }
                     MainViewModel.VMProject.CmdIsSerialDilutionActive.Execute("");
+                }
+                else
+                {
+                    ((TextBox)e.Source).Text = MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.ConcentrationMgMl;
                 }
                 MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.ConcentrationMgMl = ((TextBox)e.Source).Text;
             }
@@ -509,9 +522,9 @@ namespace Build.Pages.Properties.Titration
             }
             else
             {
-                // Unparsable text is stored as typed, and mg/ml and the plots are left as they
-                // were.
-                MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.StockConcentration = ((TextBox)e.Source).Text;
+                // Unparsable text is put back to the stored value, which the assay keeps (the box
+                // does not write it); mg/ml and the plots are left as they were.
+                ((TextBox)e.Source).Text = MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.StockConcentration;
             }
         }
 
@@ -548,7 +561,7 @@ namespace Build.Pages.Properties.Titration
                 }
                 else
                 {
-                    MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.StockConcentration = ((TextBox)e.Source).Text;
+                    ((TextBox)e.Source).Text = MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.StockConcentration;
                 }
             }
         }
