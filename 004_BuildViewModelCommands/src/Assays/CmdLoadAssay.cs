@@ -945,10 +945,9 @@ namespace Build.ViewModel.Commands.Assays
 
                     var channelssay = (ChannelAssay) parameter;
                     var chAssay = (ChannelAssay) channelssay.Clone();
-                    // A channel assay's Key equals the collection count before it is added, so
-                    // keys run 0, 1, 2 in the order assays are added. Later removals can make that
-                    // count collide with an existing key.
-                    chAssay.Key = MainViewModel.VMProject.ProjectSelection.ChannelAssayCollection.Count.ToString();
+                    // A channel assay gets a key that no channel of the project has, so the undo
+                    // steps, which find a channel by its key, find this one.
+                    chAssay.Key = HelperForAssayName.GenerateChannelKey();
                     MainViewModel.VMProject.ProjectSelection.ChannelAssayCollection.Add(chAssay);
                     MainViewModel.VMProject.ProjectSelection.SelectedChannelAssay = chAssay;
 

@@ -207,7 +207,7 @@ namespace Build.ViewModel.Commands.Assays
                         copiedChannelAssay.IsDeleteable = true;
                         // The undo steps find a channel by its Key, so the pasted one gets its own,
                         // as a loaded one does.
-                        copiedChannelAssay.Key = MainViewModel.VMProject.ProjectSelection.ChannelAssayCollection.Count.ToString();
+                        copiedChannelAssay.Key = HelperForAssayName.GenerateChannelKey();
                         MainViewModel.VMProject.ProjectSelection.ChannelAssayCollection.Add(copiedChannelAssay);
                         MainViewModel.VMProject.ProjectSelection.SelectedChannelAssay = copiedChannelAssay;
                         MainViewModel.VMProject.ProjectSelection.AssayCollection.Insert(pos + 1, copiedChannelAssay);

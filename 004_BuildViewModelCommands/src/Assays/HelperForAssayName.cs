@@ -24,6 +24,18 @@ namespace Build.ViewModel.Commands.Assays
             // Returned unchanged when no assay shares its text part.
             return name;
         }
+
+        /// <summary>
+        /// A key that no channel of the project has: the channel count, or the next number above
+        /// it that is free, as an opened project keeps the keys it was saved with.
+        /// </summary>
+        public static string GenerateChannelKey()
+        {
+            var key = MainViewModel.VMProject.ProjectSelection.ChannelAssayCollection.Count;
+            while (MainViewModel.VMProject.ProjectSelection.ChannelAssayCollection.Any(x => x.Key == key.ToString()))
+                key++;
+            return key.ToString();
+        }
         public static int GetNameNumber(string name)
         {
             var nameArray = name.Split(' ');
