@@ -53,6 +53,9 @@ namespace Build.ViewModel.Commands
                     _Undocommands.Push(cmd);
                 }
             }
+            // The steps restore assays through the load, which leaves the total time beside the
+            // new-assay button behind, so it is computed for the list as it now is.
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
 
             if (EnableDisableUndoRedoFeature != null)
             {
@@ -73,6 +76,8 @@ namespace Build.ViewModel.Commands
                     _Redocommands.Push(Cmd);
                 }
             }
+            // The total time beside the new-assay button is computed for the list as it now is.
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
 
             if (EnableDisableUndoRedoFeature != null)
             {
