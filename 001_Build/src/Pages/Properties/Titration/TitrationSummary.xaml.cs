@@ -447,7 +447,7 @@ namespace Build.Pages.Properties.Titration
                 {
                     titrationAssay.AssayConcentrationParameters.ConcentrationSplittingFactor = 1.01;
                 }
-                ((Telerik.Windows.Controls.RadMaskedNumericInput)e.Source).Text = titrationAssay.AssayConcentrationParameters.ConcentrationSplittingFactor.ToString(CultureInfo.InvariantCulture);
+                ((Telerik.Windows.Controls.RadMaskedNumericInput)e.Source).Text = titrationAssay.AssayConcentrationParameters.ConcentrationSplittingFactor.ToString(CultureInfo.CurrentCulture);
             }
             if (_oldValues.ContainsKey(((Telerik.Windows.Controls.RadMaskedNumericInput)sender).Name))
             {
