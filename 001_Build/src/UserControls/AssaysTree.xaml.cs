@@ -274,13 +274,15 @@ namespace Build.UserControls
         }
 
         /// <summary>
-        /// Renames the assay file when the name box loses focus after Rename was chosen, but only
-        /// if the name changed, ignoring case.
+        /// Renames the assay file when the name box of the item that Rename was chosen on loses
+        /// focus, but only if the name changed, ignoring case.
         /// </summary>
         private void CustomAssayNameTextBox_OnLostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
-            // Any other focus change of a name box leaves the files alone.
-            if (!MainViewModel.VMProject.ProjectSelection.IsCustomNameEditable)
+            // Any other focus change of a name box leaves the files alone. The box's item still
+            // has its old name here: its binding writes the edit on LostFocus, after this event.
+            if (!MainViewModel.VMProject.ProjectSelection.IsCustomNameEditable
+                || ((sender as FrameworkElement)?.DataContext as Assay)?.Name != _assayName)
                 return;
             MainViewModel.VMProject.ProjectSelection.IsCustomNameEditable = false;
 
