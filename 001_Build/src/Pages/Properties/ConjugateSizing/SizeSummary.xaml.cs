@@ -491,10 +491,12 @@ namespace Build.Pages.Properties.ConjugateSizing
 
             var project = MainViewModel.VMProject.ProjectSelection;
 
+            // The vial table follows the kit, as on the general information page. It renames each
+            // sample together with its vial, so it runs before CmdFillVialsSize, which renames the
+            // sample alone.
+            HelperForFillVialsSize.UpdateVialsAfterSelectedKitChanged(project.SelectedAssay, project.SelectedSizeAssay, project.IsAutosampler48, project);
             //Fill vials 
             MainViewModel.VMProject.CmdFillVialsSize.Execute(null);
-            // The vial table follows the kit, as on the general information page.
-            HelperForFillVialsSize.UpdateVialsAfterSelectedKitChanged(project.SelectedAssay, project.SelectedSizeAssay, project.IsAutosampler48, project);
             //update all concentrations
             HelperForConcentrationCollections.UpdateConcentrationCollections(project, Build.Common.PropertyClasses.Project.ScriptClasses.Parameters.GlobalParameters.RunningBuffer);
             //Update TotalTime
