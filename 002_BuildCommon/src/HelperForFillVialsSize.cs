@@ -82,11 +82,12 @@ namespace Build.Common
 
         /// <summary>
         /// Makes the script's samples again from the size assay's samples, with the type of the
-        /// assay's kit.
+        /// assay's kit. Only the sample entries are replaced: the chip's cNL and the kit's helper
+        /// samples stay in the list.
         /// </summary>
         public static void UpdateSampleList(SizeAssay vSizeAssay)
         {
-            vSizeAssay.SampleList.Clear();
+            vSizeAssay.SampleList = new System.Collections.ObjectModel.ObservableCollection<PropertyClasses.Project.SampleClasses.AssaySample>(vSizeAssay.SampleList.Where(x => x.Type.Id != 3 && x.Type.Id != 7));
             foreach (var newSample in vSizeAssay.SamplesInSize)
                 vSizeAssay.SampleList.Add(PropertyClasses.Project.SampleClasses.AssaySample.CreateAssaySample(newSample.Sample, newSample.ConcentrationEdit.Concentration * 1e-09, newSample.MolecularWeightSample,
                     vSizeAssay.SelectedKit == "Capture: His-tag" ? 7 : 3, vSizeAssay));

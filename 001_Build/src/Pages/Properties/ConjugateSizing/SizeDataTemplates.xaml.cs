@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 using Build.Common;
 using Build.Common.Enums;
-using Build.Common.PropertyClasses.Project.SampleClasses;
 using Build.Common.PropertyClasses.Project.Size;
 using Build.Common.PropertyClasses.Project.ValueWithUnitData;
 using Build.ViewModel;
@@ -65,10 +64,10 @@ namespace Build.Pages.Properties.ConjugateSizing
                 // removing sample 2 of 4 leaves the numbers 1, 2, 3.
                 for (var i = 0; i < vSizeAssay.SamplesInSize.Count; i++)
                     vSizeAssay.SamplesInSize[i].SampleNr = i + 1;
-                // SampleList is always rebuilt in full from SamplesInSize, so its order and count
-                // follow the sample rows. The concentration is entered in nM and multiplied by
-                // 1e-09 to give mol/L. The His-tag capture kit picks 7 for every row, and any
-                // other kit picks 3.
+                // The sample entries of SampleList are made again from SamplesInSize, so their
+                // order and count follow the sample rows. The concentration is entered in nM and
+                // multiplied by 1e-09 to give mol/L. The His-tag capture kit picks 7 for every
+                // row, and any other kit picks 3.
                 HelperForFillVialsSize.UpdateSampleList(vSizeAssay);
             }
 
@@ -90,11 +89,7 @@ namespace Build.Pages.Properties.ConjugateSizing
                 // selected. Empty names are handled on lost focus.
                 if (!string.IsNullOrEmpty(sampleSize.Sample) && MainViewModel.VMProject.ProjectSelection.SelectedAssay != null)
                 {
-                    var vSizeAssay = MainViewModel.VMProject.ProjectSelection.SelectedSizeAssay;
-                    vSizeAssay.SampleList.Clear();
-                    foreach (var newSample in vSizeAssay.SamplesInSize)
-                        vSizeAssay.SampleList.Add(AssaySample.CreateAssaySample(newSample.Sample, newSample.ConcentrationEdit.Concentration * 1e-09, newSample.MolecularWeightSample,
-                            vSizeAssay.SelectedKit == "Capture: His-tag" ? 7 : 3, vSizeAssay));
+                    HelperForFillVialsSize.UpdateSampleList(MainViewModel.VMProject.ProjectSelection.SelectedSizeAssay);
                 }
             }
         }
@@ -124,10 +119,7 @@ namespace Build.Pages.Properties.ConjugateSizing
             if (sampleSize != null)
                 foreach (var vial in vSizeAssay.VialParameters.Where(x => x.SampleNr == sampleSize.SampleNr))
                     vial.Sample = sampleSize.Sample;
-            vSizeAssay.SampleList.Clear();
-            foreach (var newSample in vSizeAssay.SamplesInSize)
-                vSizeAssay.SampleList.Add(AssaySample.CreateAssaySample(newSample.Sample, newSample.ConcentrationEdit.Concentration * 1e-09, newSample.MolecularWeightSample,
-                    vSizeAssay.SelectedKit == "Capture: His-tag" ? 7 : 3, vSizeAssay));
+            HelperForFillVialsSize.UpdateSampleList(vSizeAssay);
 
             // An undo entry is recorded only if mouse enter captured an old value for this input.
             if (_oldValues.ContainsKey(((FrameworkElement)(sender as RadMaskedTextInput)).Name))
@@ -269,12 +261,7 @@ namespace Build.Pages.Properties.ConjugateSizing
 
                     HelperForConcentrationCollections.UpdateConcentrationForSizing(vSizeInSize.ConcentrationEdit.Concentration,
                         vSizeInSize, MainViewModel.VMProject.ProjectSelection, check);
-                    vSizeAssay.SampleList.Clear();
-                    foreach (var newSample in vSizeAssay.SamplesInSize)
-                    {
-                        vSizeAssay.SampleList.Add(AssaySample.CreateAssaySample(newSample.Sample, newSample.ConcentrationEdit.Concentration * 1e-09, newSample.MolecularWeightSample,
-                            vSizeAssay.SelectedKit == "Capture: His-tag" ? 7 : 3, vSizeAssay));
-                    }
+                    HelperForFillVialsSize.UpdateSampleList(vSizeAssay);
 
                     // Undo stores the normalized text as the new value and the text captured on
                     // mouse enter as the old value.
@@ -337,11 +324,7 @@ namespace Build.Pages.Properties.ConjugateSizing
                         ((RadMaskedTextInput)(e.Source)).Text = (new MolecularWeightData
                         { MolecularWeight = vSizeInSize.MolecularWeightSample }).MolecularWeightWithUnit;
 
-                    var vSizeAssay = MainViewModel.VMProject.ProjectSelection.SelectedSizeAssay;
-                    vSizeAssay.SampleList.Clear();
-                    foreach (var newSample in vSizeAssay.SamplesInSize)
-                        vSizeAssay.SampleList.Add(AssaySample.CreateAssaySample(newSample.Sample, newSample.ConcentrationEdit.Concentration * 1e-09, newSample.MolecularWeightSample,
-                            vSizeAssay.SelectedKit == "Capture: His-tag" ? 7 : 3, vSizeAssay));
+                    HelperForFillVialsSize.UpdateSampleList(MainViewModel.VMProject.ProjectSelection.SelectedSizeAssay);
 
                     MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
                     // An undo entry is recorded only when an old value was captured on mouse enter

@@ -88,8 +88,9 @@ namespace Build.Pages.Properties.ConjugateSizing
                 MainViewModel.VMProject.ProjectSelection.IsAutosampler48,
                 MainViewModel.VMProject.ProjectSelection);
             // The run time is recomputed after the sample is added, so it already counts the new
-            // sample.
-            HelperForRunTime.GetRunTimeSize(selectedSizeResource, MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
+            // sample. As the summary's Add does, through the project's total time, which also
+            // renews the project's samples that the rack is filled from.
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
             // CanExecute is checked first, so the autosampler is only cleared when the command
             // allows it for the selected assay.
             if (MainViewModel.VMProject.CmdClearAutosamplerForAssay.CanExecute(MainViewModel.VMProject.ProjectSelection.SelectedAssay))
