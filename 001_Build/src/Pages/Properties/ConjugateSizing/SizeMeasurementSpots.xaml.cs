@@ -49,9 +49,10 @@ namespace Build.Pages.Properties.ConjugateSizing
             else if (Equals(e1.Background.ToString(), new SolidColorBrush(AppearanceManager.Current.AccentColor).ToString()) ||
                 Equals(e1.Background, Brushes.Orange) || Equals(e1.Background, Brushes.CornflowerBlue))
             {
-                // Removal happens only while more than one entry exists, so the last remaining
-                // entry cannot be cleared by a click.
-                if (assay.ElectrodeNr.Count > 1)
+                // Removal happens only while more than one non-empty entry exists, as on the
+                // summary, so the last remaining entry cannot be cleared by a click. The {0, 0}
+                // placeholders of a new assay do not count.
+                if (assay.ElectrodeNr.Count(x => x[0] != 0 || x[1] != 0) > 1)
                 {
                     for (int index = 0; index < assay.ElectrodeNr.Count; index++)
                     {
@@ -106,7 +107,7 @@ namespace Build.Pages.Properties.ConjugateSizing
             else if (Equals(e2.Background.ToString(), new SolidColorBrush(AppearanceManager.Current.AccentColor).ToString()) ||
                 Equals(e2.Background, Brushes.Orange) || Equals(e2.Background, Brushes.CornflowerBlue))
             {
-                if (assay.ElectrodeNr.Count > 1)
+                if (assay.ElectrodeNr.Count(x => x[0] != 0 || x[1] != 0) > 1)
                 {
                     for (int index = 0; index < assay.ElectrodeNr.Count; index++)
                     {
@@ -156,7 +157,7 @@ namespace Build.Pages.Properties.ConjugateSizing
             else if (Equals(e3.Background.ToString(), new SolidColorBrush(AppearanceManager.Current.AccentColor).ToString()) ||
                 Equals(e3.Background, Brushes.Orange) || Equals(e3.Background, Brushes.CornflowerBlue))
             {
-                if (assay.ElectrodeNr.Count > 1)
+                if (assay.ElectrodeNr.Count(x => x[0] != 0 || x[1] != 0) > 1)
                 {
                     for (int index = 0; index < assay.ElectrodeNr.Count; index++)
                     {
@@ -202,7 +203,7 @@ namespace Build.Pages.Properties.ConjugateSizing
             else if (Equals(e4.Background.ToString(), new SolidColorBrush(AppearanceManager.Current.AccentColor).ToString()) ||
                 Equals(e4.Background, Brushes.Orange) || Equals(e4.Background, Brushes.CornflowerBlue))
             {
-                if (assay.ElectrodeNr.Count > 1)
+                if (assay.ElectrodeNr.Count(x => x[0] != 0 || x[1] != 0) > 1)
                 {
                     for (int index = 0; index < assay.ElectrodeNr.Count; index++)
                     {
@@ -247,7 +248,7 @@ namespace Build.Pages.Properties.ConjugateSizing
             else if (Equals(e5.Background.ToString(), new SolidColorBrush(AppearanceManager.Current.AccentColor).ToString()) ||
                 Equals(e5.Background, Brushes.Orange) || Equals(e5.Background, Brushes.CornflowerBlue))
             {
-                if (assay.ElectrodeNr.Count > 1)
+                if (assay.ElectrodeNr.Count(x => x[0] != 0 || x[1] != 0) > 1)
                 {
                     for (int index = 0; index < assay.ElectrodeNr.Count; index++)
                     {
@@ -293,7 +294,7 @@ namespace Build.Pages.Properties.ConjugateSizing
             else if (Equals(e6.Background.ToString(), new SolidColorBrush(AppearanceManager.Current.AccentColor).ToString()) ||
                 Equals(e6.Background, Brushes.Orange) || Equals(e6.Background, Brushes.CornflowerBlue))
             {
-                if (assay.ElectrodeNr.Count > 1)
+                if (assay.ElectrodeNr.Count(x => x[0] != 0 || x[1] != 0) > 1)
                 {
                     for (int index = 0; index < assay.ElectrodeNr.Count; index++)
                     {
