@@ -40,11 +40,12 @@ namespace Build.Pages.Properties.ConjugateSizing
 
             if (!checkbox.IsChecked.Value)
             {
-                // Unchecking is refused when only one non-empty electrode entry is left, and the
-                // box is re-checked, so the assay always keeps at least one electrode.
+                // Unchecking is refused when only one non-empty electrode entry is left, so the
+                // assay always keeps at least one electrode. The box reads the assay's spot again
+                // through its one-way binding, which a local IsChecked would replace.
                 if (assay.ElectrodeNr.Count(x => x[0] != 0 || x[1] != 0) == 1)
                 {
-                    checkbox.IsChecked = true;
+                    checkbox.GetBindingExpression(CheckBox.IsCheckedProperty)?.UpdateTarget();
                     return;
                 }
             }
