@@ -31,8 +31,8 @@ namespace Build.Pages.Properties.ConjugateSizing
         /// <summary>
         /// Toggles electrode 1. A white background means it is not in the selection, so it is
         /// added. Accent, orange or cornflower blue means it is already in use in some role, so it
-        /// is removed. Any other background changes nothing in the assay, but the run time is still
-        /// recalculated.
+        /// is removed; a reference stays while a measured electrode still uses it. Any other
+        /// background changes nothing in the assay, but the run time is still recalculated.
         /// </summary>
         private void e1_OnClick(object sender, RoutedEventArgs e)
         {
@@ -80,9 +80,9 @@ namespace Build.Pages.Properties.ConjugateSizing
                                 }
                         }
                     }
-                    // The per-electrode property is reset to {0, 0}, the default value of a new
-                    // int[2].
-                    assay.Electrode1 = new int[2];
+                    // The per-electrode property follows the list: {0, 1} while 1 is still a
+                    // reference, otherwise {0, 0}, the default value of a new int[2].
+                    assay.Electrode1 = assay.ElectrodeNr.FirstOrDefault(x => x[0] == 0 && x[1] == 1) ?? new int[2];
                 }
 
             }
@@ -115,10 +115,9 @@ namespace Build.Pages.Properties.ConjugateSizing
                         {
                             assay.ElectrodeNr.RemoveAt(index);
                         }
-                        // This condition is true when any entry is a reference marker (first slot
-                        // 0) or names 2 as its reference. It then looks for a {0, 2} marker to
-                        // remove.
-                        if (!assay.ElectrodeNr.All(x => x[0] != 0 && !(x[1] == 2)))
+                        // When no measured electrode still uses 2 as its reference, the {0, 2}
+                        // marker is dropped as well, as in e1_OnClick.
+                        if (!assay.ElectrodeNr.Any(x => x[0] != 0 && x[1] == 2))
                         {
                             if (assay.ElectrodeNr.Any(x => x[0] == 0 && x[1] == 2))
                                 foreach (var electrode in assay.ElectrodeNr)
@@ -133,8 +132,8 @@ namespace Build.Pages.Properties.ConjugateSizing
                                 }
                         }
                     }
-                    // Electrode2 goes back to {0, 0}.
-                    assay.Electrode2 = new int[2];
+                    // Electrode2 goes back to {0, 0}, or stays {0, 2} while 2 is still a reference.
+                    assay.Electrode2 = assay.ElectrodeNr.FirstOrDefault(x => x[0] == 0 && x[1] == 2) ?? new int[2];
                 }
 
             }
@@ -165,9 +164,9 @@ namespace Build.Pages.Properties.ConjugateSizing
                         {
                             assay.ElectrodeNr.RemoveAt(index);
                         }
-                        // This is true when any entry is a reference marker or references 3, and
-                        // it leads to removing a {0, 3} marker if there is one.
-                        if (!assay.ElectrodeNr.All(x => x[0] != 0 && !(x[1] == 3)))
+                        // When no measured electrode still uses 3 as its reference, the {0, 3}
+                        // marker is dropped as well.
+                        if (!assay.ElectrodeNr.Any(x => x[0] != 0 && x[1] == 3))
                         {
                             if (assay.ElectrodeNr.Any(x => x[0] == 0 && x[1] == 3))
                                 foreach (var electrode in assay.ElectrodeNr)
@@ -181,7 +180,7 @@ namespace Build.Pages.Properties.ConjugateSizing
                                 }
                         }
                     }
-                    assay.Electrode3 = new int[2];
+                    assay.Electrode3 = assay.ElectrodeNr.FirstOrDefault(x => x[0] == 0 && x[1] == 3) ?? new int[2];
                 }
 
             }
@@ -211,8 +210,9 @@ namespace Build.Pages.Properties.ConjugateSizing
                         {
                             assay.ElectrodeNr.RemoveAt(index);
                         }
-                        // This is true when any entry is a reference marker or references 4.
-                        if (!assay.ElectrodeNr.All(x => x[0] != 0 && !(x[1] == 4)))
+                        // When no measured electrode still uses 4 as its reference, the {0, 4}
+                        // marker is dropped as well.
+                        if (!assay.ElectrodeNr.Any(x => x[0] != 0 && x[1] == 4))
                         {
                             if (assay.ElectrodeNr.Any(x => x[0] == 0 && x[1] == 4))
                                 foreach (var electrode in assay.ElectrodeNr)
@@ -226,7 +226,7 @@ namespace Build.Pages.Properties.ConjugateSizing
                                 }
                         }
                     }
-                    assay.Electrode4 = new int[2];
+                    assay.Electrode4 = assay.ElectrodeNr.FirstOrDefault(x => x[0] == 0 && x[1] == 4) ?? new int[2];
                 }
 
             }
@@ -256,8 +256,9 @@ namespace Build.Pages.Properties.ConjugateSizing
                         {
                             assay.ElectrodeNr.RemoveAt(index);
                         }
-                        // This is true when any entry is a reference marker or references 5.
-                        if (!assay.ElectrodeNr.All(x => x[0] != 0 && !(x[1] == 5)))
+                        // When no measured electrode still uses 5 as its reference, the {0, 5}
+                        // marker is dropped as well.
+                        if (!assay.ElectrodeNr.Any(x => x[0] != 0 && x[1] == 5))
                         {
                             if (assay.ElectrodeNr.Any(x => x[0] == 0 && x[1] == 5))
                                 foreach (var electrode in assay.ElectrodeNr)
@@ -271,7 +272,7 @@ namespace Build.Pages.Properties.ConjugateSizing
                                 }
                         }
                     }
-                    assay.Electrode5 = new int[2];
+                    assay.Electrode5 = assay.ElectrodeNr.FirstOrDefault(x => x[0] == 0 && x[1] == 5) ?? new int[2];
                 }
 
             }
@@ -302,8 +303,9 @@ namespace Build.Pages.Properties.ConjugateSizing
                         {
                             assay.ElectrodeNr.RemoveAt(index);
                         }
-                        // This is true when any entry is a reference marker or references 6.
-                        if (!assay.ElectrodeNr.All(x => x[0] != 0 && !(x[1] == 6)))
+                        // When no measured electrode still uses 6 as its reference, the {0, 6}
+                        // marker is dropped as well.
+                        if (!assay.ElectrodeNr.Any(x => x[0] != 0 && x[1] == 6))
                         {
                             if (assay.ElectrodeNr.Any(x => x[0] == 0 && x[1] == 6))
                                 foreach (var electrode in assay.ElectrodeNr)
@@ -317,7 +319,7 @@ namespace Build.Pages.Properties.ConjugateSizing
                                 }
                         }
                     }
-                    assay.Electrode6 = new int[2];
+                    assay.Electrode6 = assay.ElectrodeNr.FirstOrDefault(x => x[0] == 0 && x[1] == 6) ?? new int[2];
                 }
 
             }
