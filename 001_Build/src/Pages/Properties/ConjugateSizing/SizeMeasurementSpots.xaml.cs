@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using Build.Common;
 using Build.Common.Enums;
 using Build.Common.PropertyClasses;
 using Build.ViewModel;
@@ -87,9 +86,9 @@ namespace Build.Pages.Properties.ConjugateSizing
 
             }
             // This runs on every click, including clicks on a button whose background matched
-            // neither branch.
-            HelperForRunTime.GetRunTimeSize(assay,
-                                             MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
+            // neither branch. The time is computed as the summary's spot boxes compute it, through
+            // the project's total time, which also renews the samples that the rack is filled from.
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
         }
 
 
@@ -137,8 +136,7 @@ namespace Build.Pages.Properties.ConjugateSizing
                 }
 
             }
-            HelperForRunTime.GetRunTimeSize(assay,
-                                             MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
         }
 
         /// <summary>
@@ -184,8 +182,7 @@ namespace Build.Pages.Properties.ConjugateSizing
                 }
 
             }
-            HelperForRunTime.GetRunTimeSize(assay,
-                                             MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
         }
 
         /// <summary>
@@ -230,8 +227,7 @@ namespace Build.Pages.Properties.ConjugateSizing
                 }
 
             }
-            HelperForRunTime.GetRunTimeSize(assay,
-                                             MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
         }
 
         /// <summary>
@@ -277,8 +273,7 @@ namespace Build.Pages.Properties.ConjugateSizing
 
             }
 
-            HelperForRunTime.GetRunTimeSize(assay,
-                                            MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
         }
 
         /// <summary>
@@ -324,8 +319,7 @@ namespace Build.Pages.Properties.ConjugateSizing
 
             }
 
-            HelperForRunTime.GetRunTimeSize(assay,
-                                            MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
         }
 
 
