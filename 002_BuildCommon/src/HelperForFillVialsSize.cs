@@ -94,18 +94,21 @@ namespace Build.Common
         }
 
         /// <summary>
-        /// Appends the ligand vial of the size assay's last sample to the assay's vial list.
+        /// Appends the ligand vial of the size assay's last sample to the assay's vial list; a
+        /// sample that is given (one put back by an undo) gets its vial among the vials by its
+        /// number.
         /// </summary>
-        public static void AddSampleVial(Assay selectedAssay, SizeAssay selectedSizeAssay, bool isAutosampler48)
+        public static void AddSampleVial(Assay selectedAssay, SizeAssay selectedSizeAssay, bool isAutosampler48, SampleSize sample = null)
         {
+            sample = sample ?? selectedSizeAssay.SamplesInSize.Last();
             // The vial concentration is the sample's value times 1e-9 in scientific notation. For
             // example, "500" becomes "5.00E-07" and "50" becomes "5.00E-08". Both volumes include
             // the fixed dead volume of 15: for Capture: His-tag, 95 + 15 = 110, and otherwise 25 + 15 = 40.
             var vialParameterItem = new VialParametersItem(selectedSizeAssay)
             {
-                Concentration = (selectedSizeAssay.SamplesInSize.Last().Concentration * 1e-9).ToString("0.00E+00"),
+                Concentration = (sample.Concentration * 1e-9).ToString("0.00E+00"),
                 SelectedType = Enums.VialType.Ligand,
-                Sample = selectedSizeAssay.SamplesInSize.Last().Sample,
+                Sample = sample.Sample,
                 Aos = "0.0E+00",
                 Volume = selectedSizeAssay.SelectedKit == "Capture: His-tag" ? "110" : "40",
                 VolumeWithoutDeadVolume = selectedSizeAssay.SelectedKit == "Capture: His-tag" ? "95" : "25",
@@ -115,11 +118,23 @@ namespace Build.Common
                 Time = "0",
                 Vial = isAutosampler48 ? "small" : "",
                 Inset = isAutosampler48 ? "small" : "",
-                SampleNr = selectedSizeAssay.SelectedSampleNumber,
+                SampleNr = sample.SampleNr,
                 ShowLigandTooltip = selectedSizeAssay.SelectedKit == "Conjugate Hybridization"
             };
-            selectedAssay.VialParameters.Add(vialParameterItem);
+            var behind = selectedAssay.VialParameters.FirstOrDefault(x => x.SampleNr > sample.SampleNr);
+            selectedAssay.VialParameters.Insert(behind == null ? selectedAssay.VialParameters.Count : selectedAssay.VialParameters.IndexOf(behind), vialParameterItem);
     
+        }
+
+        /// <summary>
+        /// Takes a deleted sample's vial out of the assay's vial list; the vials behind it take the
+        /// new numbers of their samples, so a rename still finds its own vial.
+        /// </summary>
+        public static void RemoveSampleVial(SizeAssay selectedSizeAssay, int sampleNr)
+        {
+            selectedSizeAssay.VialParameters.Remove(selectedSizeAssay.VialParameters.FirstOrDefault(x => x.SampleNr == sampleNr));
+            foreach (var vial in selectedSizeAssay.VialParameters.Where(x => x.SampleNr > sampleNr))
+                vial.SampleNr--;
         }
 
         /// <summary>

@@ -85,6 +85,8 @@ namespace Build.ViewModel.Commands
                             {
                                 if (this._property == "DeleteSample" && (value == null))
                                 {
+                                    // The sample's vial goes with it, as on the page's delete.
+                                    Build.Common.HelperForFillVialsSize.RemoveSampleVial(list, list.SamplesInSize[_index].SampleNr);
                                     // SamplesInSize and SampleList are removed at the same index,
                                     // so both must hold an entry at _index or RemoveAt throws.
                                     list.SamplesInSize.RemoveAt(_index);
@@ -99,10 +101,17 @@ namespace Build.ViewModel.Commands
                                 }
                                 else if (this._property == "DeleteSample" && (value != null))
                                 {
-                                    // Reinsertion adds only to SamplesInSize and leaves SampleNr
-                                    // alone; the restored object keeps the number it had.
+                                    // The sample takes its place and number again, the samples and
+                                    // vials behind it move up one number, and its vial comes back.
                                     list.SamplesInSize.Insert(_index, value);                                    
                                     list.SelectedSampleNumber++;
+                                    for (int i = 0; i < list.SamplesInSize.Count; i++)
+                                    {
+                                        list.SamplesInSize[i].SampleNr = i + 1;
+                                    }
+                                    foreach (var vial in list.VialParameters.Where(x => x.SampleNr >= value.SampleNr))
+                                        vial.SampleNr++;
+                                    Build.Common.HelperForFillVialsSize.AddSampleVial(list, list, _project.IsAutosampler48, value);
                                 }
                                 else if (this._property == "AddSample" && (value != null))
                                 {

@@ -59,11 +59,8 @@ namespace Build.Pages.Properties.ConjugateSizing
                     MainViewModel.VMProject.ProjectSelection, "DeleteSample", null, vSizeAssay, sampleInSize,
                     vSizeAssay.SamplesInSize.IndexOf(sampleInSize));
                 vSizeAssay.SamplesInSize.Remove(sampleInSize);
-                // The sample's vial goes with it, and the vials behind it take the numbers of
-                // their samples, so a rename still finds its own vial.
-                vSizeAssay.VialParameters.Remove(vSizeAssay.VialParameters.FirstOrDefault(x => x.SampleNr == sampleInSize.SampleNr));
-                foreach (var vial in vSizeAssay.VialParameters.Where(x => x.SampleNr > sampleInSize.SampleNr))
-                    vial.SampleNr--;
+                // The sample's vial goes with it.
+                HelperForFillVialsSize.RemoveSampleVial(vSizeAssay, sampleInSize.SampleNr);
 
                 // Sample numbers stay 1-based and without gaps after a delete. For example,
                 // removing sample 2 of 4 leaves the numbers 1, 2, 3.
