@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using Build.Common;
 using Build.Common.Enums;
 using Build.Common.PropertyClasses;
 using Build.ViewModel;
@@ -31,8 +30,8 @@ namespace Build.Pages.Properties.ConjugateSizing
         /// <summary>
         /// Toggles electrode 1. A white background means it is not in the selection, so it is
         /// added. Accent, orange or cornflower blue means it is already in use in some role, so it
-        /// is removed. Any other background changes nothing in the assay, but the run time is still
-        /// recalculated.
+        /// is removed; a reference stays while a measured electrode still uses it. Any other
+        /// background changes nothing in the assay, but the run time is still recalculated.
         /// </summary>
         private void e1_OnClick(object sender, RoutedEventArgs e)
         {
@@ -49,9 +48,10 @@ namespace Build.Pages.Properties.ConjugateSizing
             else if (Equals(e1.Background.ToString(), new SolidColorBrush(AppearanceManager.Current.AccentColor).ToString()) ||
                 Equals(e1.Background, Brushes.Orange) || Equals(e1.Background, Brushes.CornflowerBlue))
             {
-                // Removal happens only while more than one entry exists, so the last remaining
-                // entry cannot be cleared by a click.
-                if (assay.ElectrodeNr.Count > 1)
+                // Removal happens only while more than one non-empty entry exists, as on the
+                // summary, so the last remaining entry cannot be cleared by a click. The {0, 0}
+                // placeholders of a new assay do not count.
+                if (assay.ElectrodeNr.Count(x => x[0] != 0 || x[1] != 0) > 1)
                 {
                     for (int index = 0; index < assay.ElectrodeNr.Count; index++)
                     {
@@ -79,16 +79,16 @@ namespace Build.Pages.Properties.ConjugateSizing
                                 }
                         }
                     }
-                    // The per-electrode property is reset to {0, 0}, the default value of a new
-                    // int[2].
-                    assay.Electrode1 = new int[2];
+                    // The per-electrode property follows the list: {0, 1} while 1 is still a
+                    // reference, otherwise {0, 0}, the default value of a new int[2].
+                    assay.Electrode1 = assay.ElectrodeNr.FirstOrDefault(x => x[0] == 0 && x[1] == 1) ?? new int[2];
                 }
 
             }
             // This runs on every click, including clicks on a button whose background matched
-            // neither branch.
-            HelperForRunTime.GetRunTimeSize(assay,
-                                             MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
+            // neither branch. The time is computed as the summary's spot boxes compute it, through
+            // the project's total time, which also renews the samples that the rack is filled from.
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
         }
 
 
@@ -106,7 +106,7 @@ namespace Build.Pages.Properties.ConjugateSizing
             else if (Equals(e2.Background.ToString(), new SolidColorBrush(AppearanceManager.Current.AccentColor).ToString()) ||
                 Equals(e2.Background, Brushes.Orange) || Equals(e2.Background, Brushes.CornflowerBlue))
             {
-                if (assay.ElectrodeNr.Count > 1)
+                if (assay.ElectrodeNr.Count(x => x[0] != 0 || x[1] != 0) > 1)
                 {
                     for (int index = 0; index < assay.ElectrodeNr.Count; index++)
                     {
@@ -114,10 +114,9 @@ namespace Build.Pages.Properties.ConjugateSizing
                         {
                             assay.ElectrodeNr.RemoveAt(index);
                         }
-                        // This condition is true when any entry is a reference marker (first slot
-                        // 0) or names 2 as its reference. It then looks for a {0, 2} marker to
-                        // remove.
-                        if (!assay.ElectrodeNr.All(x => x[0] != 0 && !(x[1] == 2)))
+                        // When no measured electrode still uses 2 as its reference, the {0, 2}
+                        // marker is dropped as well, as in e1_OnClick.
+                        if (!assay.ElectrodeNr.Any(x => x[0] != 0 && x[1] == 2))
                         {
                             if (assay.ElectrodeNr.Any(x => x[0] == 0 && x[1] == 2))
                                 foreach (var electrode in assay.ElectrodeNr)
@@ -132,13 +131,12 @@ namespace Build.Pages.Properties.ConjugateSizing
                                 }
                         }
                     }
-                    // Electrode2 goes back to {0, 0}.
-                    assay.Electrode2 = new int[2];
+                    // Electrode2 goes back to {0, 0}, or stays {0, 2} while 2 is still a reference.
+                    assay.Electrode2 = assay.ElectrodeNr.FirstOrDefault(x => x[0] == 0 && x[1] == 2) ?? new int[2];
                 }
 
             }
-            HelperForRunTime.GetRunTimeSize(assay,
-                                             MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
         }
 
         /// <summary>
@@ -156,7 +154,7 @@ namespace Build.Pages.Properties.ConjugateSizing
             else if (Equals(e3.Background.ToString(), new SolidColorBrush(AppearanceManager.Current.AccentColor).ToString()) ||
                 Equals(e3.Background, Brushes.Orange) || Equals(e3.Background, Brushes.CornflowerBlue))
             {
-                if (assay.ElectrodeNr.Count > 1)
+                if (assay.ElectrodeNr.Count(x => x[0] != 0 || x[1] != 0) > 1)
                 {
                     for (int index = 0; index < assay.ElectrodeNr.Count; index++)
                     {
@@ -164,9 +162,9 @@ namespace Build.Pages.Properties.ConjugateSizing
                         {
                             assay.ElectrodeNr.RemoveAt(index);
                         }
-                        // This is true when any entry is a reference marker or references 3, and
-                        // it leads to removing a {0, 3} marker if there is one.
-                        if (!assay.ElectrodeNr.All(x => x[0] != 0 && !(x[1] == 3)))
+                        // When no measured electrode still uses 3 as its reference, the {0, 3}
+                        // marker is dropped as well.
+                        if (!assay.ElectrodeNr.Any(x => x[0] != 0 && x[1] == 3))
                         {
                             if (assay.ElectrodeNr.Any(x => x[0] == 0 && x[1] == 3))
                                 foreach (var electrode in assay.ElectrodeNr)
@@ -180,12 +178,11 @@ namespace Build.Pages.Properties.ConjugateSizing
                                 }
                         }
                     }
-                    assay.Electrode3 = new int[2];
+                    assay.Electrode3 = assay.ElectrodeNr.FirstOrDefault(x => x[0] == 0 && x[1] == 3) ?? new int[2];
                 }
 
             }
-            HelperForRunTime.GetRunTimeSize(assay,
-                                             MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
         }
 
         /// <summary>
@@ -202,7 +199,7 @@ namespace Build.Pages.Properties.ConjugateSizing
             else if (Equals(e4.Background.ToString(), new SolidColorBrush(AppearanceManager.Current.AccentColor).ToString()) ||
                 Equals(e4.Background, Brushes.Orange) || Equals(e4.Background, Brushes.CornflowerBlue))
             {
-                if (assay.ElectrodeNr.Count > 1)
+                if (assay.ElectrodeNr.Count(x => x[0] != 0 || x[1] != 0) > 1)
                 {
                     for (int index = 0; index < assay.ElectrodeNr.Count; index++)
                     {
@@ -210,8 +207,9 @@ namespace Build.Pages.Properties.ConjugateSizing
                         {
                             assay.ElectrodeNr.RemoveAt(index);
                         }
-                        // This is true when any entry is a reference marker or references 4.
-                        if (!assay.ElectrodeNr.All(x => x[0] != 0 && !(x[1] == 4)))
+                        // When no measured electrode still uses 4 as its reference, the {0, 4}
+                        // marker is dropped as well.
+                        if (!assay.ElectrodeNr.Any(x => x[0] != 0 && x[1] == 4))
                         {
                             if (assay.ElectrodeNr.Any(x => x[0] == 0 && x[1] == 4))
                                 foreach (var electrode in assay.ElectrodeNr)
@@ -225,12 +223,11 @@ namespace Build.Pages.Properties.ConjugateSizing
                                 }
                         }
                     }
-                    assay.Electrode4 = new int[2];
+                    assay.Electrode4 = assay.ElectrodeNr.FirstOrDefault(x => x[0] == 0 && x[1] == 4) ?? new int[2];
                 }
 
             }
-            HelperForRunTime.GetRunTimeSize(assay,
-                                             MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
         }
 
         /// <summary>
@@ -247,7 +244,7 @@ namespace Build.Pages.Properties.ConjugateSizing
             else if (Equals(e5.Background.ToString(), new SolidColorBrush(AppearanceManager.Current.AccentColor).ToString()) ||
                 Equals(e5.Background, Brushes.Orange) || Equals(e5.Background, Brushes.CornflowerBlue))
             {
-                if (assay.ElectrodeNr.Count > 1)
+                if (assay.ElectrodeNr.Count(x => x[0] != 0 || x[1] != 0) > 1)
                 {
                     for (int index = 0; index < assay.ElectrodeNr.Count; index++)
                     {
@@ -255,8 +252,9 @@ namespace Build.Pages.Properties.ConjugateSizing
                         {
                             assay.ElectrodeNr.RemoveAt(index);
                         }
-                        // This is true when any entry is a reference marker or references 5.
-                        if (!assay.ElectrodeNr.All(x => x[0] != 0 && !(x[1] == 5)))
+                        // When no measured electrode still uses 5 as its reference, the {0, 5}
+                        // marker is dropped as well.
+                        if (!assay.ElectrodeNr.Any(x => x[0] != 0 && x[1] == 5))
                         {
                             if (assay.ElectrodeNr.Any(x => x[0] == 0 && x[1] == 5))
                                 foreach (var electrode in assay.ElectrodeNr)
@@ -270,13 +268,12 @@ namespace Build.Pages.Properties.ConjugateSizing
                                 }
                         }
                     }
-                    assay.Electrode5 = new int[2];
+                    assay.Electrode5 = assay.ElectrodeNr.FirstOrDefault(x => x[0] == 0 && x[1] == 5) ?? new int[2];
                 }
 
             }
 
-            HelperForRunTime.GetRunTimeSize(assay,
-                                            MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
         }
 
         /// <summary>
@@ -293,7 +290,7 @@ namespace Build.Pages.Properties.ConjugateSizing
             else if (Equals(e6.Background.ToString(), new SolidColorBrush(AppearanceManager.Current.AccentColor).ToString()) ||
                 Equals(e6.Background, Brushes.Orange) || Equals(e6.Background, Brushes.CornflowerBlue))
             {
-                if (assay.ElectrodeNr.Count > 1)
+                if (assay.ElectrodeNr.Count(x => x[0] != 0 || x[1] != 0) > 1)
                 {
                     for (int index = 0; index < assay.ElectrodeNr.Count; index++)
                     {
@@ -301,8 +298,9 @@ namespace Build.Pages.Properties.ConjugateSizing
                         {
                             assay.ElectrodeNr.RemoveAt(index);
                         }
-                        // This is true when any entry is a reference marker or references 6.
-                        if (!assay.ElectrodeNr.All(x => x[0] != 0 && !(x[1] == 6)))
+                        // When no measured electrode still uses 6 as its reference, the {0, 6}
+                        // marker is dropped as well.
+                        if (!assay.ElectrodeNr.Any(x => x[0] != 0 && x[1] == 6))
                         {
                             if (assay.ElectrodeNr.Any(x => x[0] == 0 && x[1] == 6))
                                 foreach (var electrode in assay.ElectrodeNr)
@@ -316,13 +314,12 @@ namespace Build.Pages.Properties.ConjugateSizing
                                 }
                         }
                     }
-                    assay.Electrode6 = new int[2];
+                    assay.Electrode6 = assay.ElectrodeNr.FirstOrDefault(x => x[0] == 0 && x[1] == 6) ?? new int[2];
                 }
 
             }
 
-            HelperForRunTime.GetRunTimeSize(assay,
-                                            MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
         }
 
 

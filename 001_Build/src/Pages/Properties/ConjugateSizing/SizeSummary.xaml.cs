@@ -40,11 +40,12 @@ namespace Build.Pages.Properties.ConjugateSizing
 
             if (!checkbox.IsChecked.Value)
             {
-                // Unchecking is refused when only one non-empty electrode entry is left, and the
-                // box is re-checked, so the assay always keeps at least one electrode.
+                // Unchecking is refused when only one non-empty electrode entry is left, so the
+                // assay always keeps at least one electrode. The box reads the assay's spot again
+                // through its one-way binding, which a local IsChecked would replace.
                 if (assay.ElectrodeNr.Count(x => x[0] != 0 || x[1] != 0) == 1)
                 {
-                    checkbox.IsChecked = true;
+                    checkbox.GetBindingExpression(CheckBox.IsCheckedProperty)?.UpdateTarget();
                     return;
                 }
             }
@@ -491,10 +492,12 @@ namespace Build.Pages.Properties.ConjugateSizing
 
             var project = MainViewModel.VMProject.ProjectSelection;
 
+            // The vial table follows the kit, as on the general information page. It renames each
+            // sample together with its vial, so it runs before CmdFillVialsSize, which renames the
+            // sample alone.
+            HelperForFillVialsSize.UpdateVialsAfterSelectedKitChanged(project.SelectedAssay, project.SelectedSizeAssay, project.IsAutosampler48, project);
             //Fill vials 
             MainViewModel.VMProject.CmdFillVialsSize.Execute(null);
-            // The vial table follows the kit, as on the general information page.
-            HelperForFillVialsSize.UpdateVialsAfterSelectedKitChanged(project.SelectedAssay, project.SelectedSizeAssay, project.IsAutosampler48, project);
             //update all concentrations
             HelperForConcentrationCollections.UpdateConcentrationCollections(project, Build.Common.PropertyClasses.Project.ScriptClasses.Parameters.GlobalParameters.RunningBuffer);
             //Update TotalTime
