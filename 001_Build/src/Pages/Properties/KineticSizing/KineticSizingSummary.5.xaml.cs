@@ -274,11 +274,11 @@ namespace Build.Pages.Properties.KineticSizing {
                 conc.ConcentrationWithUnit = ((RadComboBox)sender).Text;
 
                 // Empty text, or text whose parsed concentration is zero, falls back to the stored
-                // old value. If that is also empty, it falls back to the first entry in the
-                // collection, which then must not be empty. The fallback is not treated as a
-                // custom concentration.
+                // old value. If that is also empty (the box showed nothing), it falls back to the
+                // assay's stored concentration. The fallback is not treated as a custom
+                // concentration.
                 if (string.IsNullOrEmpty(((RadComboBox)sender).Text) || conc.Concentration == 0) {
-                    ((RadComboBox)sender).Text = !string.IsNullOrEmpty(_oldValues[((RadComboBox)sender).Name]) ? _oldValues[((RadComboBox)sender).Name] : MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.ConcentrationLigandCollection.FirstOrDefault().ConcentrationWithUnit;
+                    ((RadComboBox)sender).Text = !string.IsNullOrEmpty(_oldValues[((RadComboBox)sender).Name]) ? _oldValues[((RadComboBox)sender).Name] : MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedConcentrationLigandEdit.ConcentrationWithUnit;
                     isCustom = false;
                 }
                 ((RadComboBox)sender).Text = ((RadComboBox)sender).Text.Replace(",", ".");
