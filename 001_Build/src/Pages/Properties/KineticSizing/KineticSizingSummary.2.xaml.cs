@@ -282,10 +282,8 @@ namespace Build.Pages.Properties.KineticSizing
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
         }
 
-        private void DeselectAllDissElectrodes()
+        private void DeselectAllDissElectrodes(KineticSizingAssay kineticAssay)
         {
-            var kineticAssay = MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection.First(x =>
-                x.Name == MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name);
             kineticAssay.Electrode1Diss = new[] { 0, 0 };
             kineticAssay.Electrode2Diss = new[] { 0, 0 };
             kineticAssay.Electrode3Diss = new[] { 0, 0 };
@@ -335,7 +333,7 @@ namespace Build.Pages.Properties.KineticSizing
             // electrode pair and the list, then adds [electrode, no reference].
             if (checkBox.IsChecked.Value)
             {
-                DeselectAllDissElectrodes();
+                DeselectAllDissElectrodes(kineticAssay);
                 kineticAssay.ElectrodeNrDiss.Clear();
                 kineticAssay.ElectrodeNrDiss.Add(new[] { electrodeNr, 0 });
                 checkBoxState = new[] { electrodeNr, 0 };

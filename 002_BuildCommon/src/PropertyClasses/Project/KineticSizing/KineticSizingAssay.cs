@@ -792,6 +792,15 @@ namespace Build.Common.PropertyClasses.Project.KineticSizing
 			}
 		}
 
+		/// <summary>
+		/// The assay whose dissociation spots the summary's spot boxes show and set: the secondary
+		/// kinetic with a capture kit, this one otherwise.
+		/// </summary>
+		public KineticSizingAssay DissociationKineticAssay
+		{
+			get { return SelectedKit.ToLower().Contains( "capture" ) ? SecondaryKineticAssay : this; }
+		}
+
 		public ObservableCollection<string> StockUnitCollection
 		{
 			get
@@ -3039,6 +3048,13 @@ namespace Build.Common.PropertyClasses.Project.KineticSizing
 			else if( e.PropertyName == "DissociationFlow" || e.PropertyName == "SelectedFluidicPump" )
 			{
 				SetDissociationVolumeLimits();
+			}
+
+			// the dissociation spots are shown from the assay that kit and secondary kinetic name
+			// ====================================================================================
+			else if( e.PropertyName == "SelectedKit" || e.PropertyName == "SecondaryKineticAssay" )
+			{
+				OnPropertyChanged( "DissociationKineticAssay" );
 			}
 
 			// otherwise, the simulation and the plot have to be recalculated
