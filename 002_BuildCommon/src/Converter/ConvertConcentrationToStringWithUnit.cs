@@ -88,10 +88,12 @@ namespace Build.Common.Converter
             }
 
             // Assigning the text makes the shared instance parse it, and Concentration is then
-            // read back from that parse.
+            // read back from that parse. Text that the parse does not take leaves the NaN set
+            // first, and the bound value as it is.
+            ConcentrationData.Concentration = double.NaN;
             ConcentrationData.ConcentrationWithUnit = concentrationString;
 
-            return ConcentrationData.Concentration;
+            return double.IsNaN(ConcentrationData.Concentration) ? Binding.DoNothing : ConcentrationData.Concentration;
         }
         #endregion
     }

@@ -40,8 +40,11 @@ namespace Build.Common.Converter
                 // Only reachable with null, which the check above already rejects.
                 throw new ArgumentNullException("temperatureString");
             }
+            // Text that the parse does not take leaves the NaN set first, and the bound weight as
+            // it is.
+            MolecularWeightData.MolecularWeight = double.NaN;
             MolecularWeightData.MolecularWeightWithUnit = ratioMixingString;
-            return MolecularWeightData.MolecularWeight;
+            return double.IsNaN(MolecularWeightData.MolecularWeight) ? Binding.DoNothing : MolecularWeightData.MolecularWeight;
         }
     }
 }
