@@ -117,13 +117,15 @@ namespace Build.Pages.Properties.KineticSizing
             if (!string.IsNullOrEmpty(((TextBox) e.Source).Text))
             {
                 ((TextBox) e.Source).Text = ((TextBox) e.Source).Text.Replace(",", ".");
-                // The typed weight reaches the assay through the box's binding before it is read
-                // here; an emptied box is not written, so the branch below finds the stored weight.
-                ((TextBox) e.Source).GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
 
                 double d;
-                if (double.TryParse(selectedAssay.MolecularWeight, out d))
+                if (double.TryParse(((TextBox) e.Source).Text, out d))
                 {
+                    // The typed weight reaches the assay through the box's binding only when it
+                    // parses; an emptied box is not written, so the branch below finds the stored
+                    // weight.
+                    ((TextBox) e.Source).GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
+
                     // update stock conc.
                     selectedKineticSizingAssay.StockConcentration =
                         (Convert.ToDouble(selectedKineticSizingAssay.ConcentrationMgMl) /
@@ -150,6 +152,12 @@ namespace Build.Pages.Properties.KineticSizing
                                 MainViewModel.VMProject.ProjectSelection.SelectedChip,
                                 MainViewModel.VMProject.ProjectSelection);
                     }
+                }
+                else
+                {
+                    // Text that does not parse (dots pass the key filter) is put back to the
+                    // stored weight, which the assay keeps, as the stock boxes do.
+                    ((TextBox) e.Source).Text = selectedAssay.MolecularWeight;
                 }
             }
             else
