@@ -298,18 +298,9 @@ namespace Build.Pages.Properties.Kinetic
                 MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.OnlyFluidicParameters = true;
                 MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SetCaptureParameters();
                 // The ligand value is converted from nM to molar. For example, 500 nM becomes 5e-7
-                // M.
-                MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.AssayConcentrationParameters.ConcentrationHighest = MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SelectedConcentrationLigandEdit.Concentration * (1E-9);
-                // The result is clamped to the range 1e-14 to 10 M. The lower bound applies to
-                // values below 1e-5 nM.
-                if (MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SelectedConcentrationLigandEdit.Concentration * (1E-9) < (1E-14))
-                {
-                    MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.AssayConcentrationParameters.ConcentrationHighest =  (1E-14);
-                }
-                if (MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SelectedConcentrationLigandEdit.Concentration * (1E-9) > 10)
-                {
-                    MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.AssayConcentrationParameters.ConcentrationHighest = 10;
-                }
+                // M. It is clamped to the range 1e-14 to 10 M before it is set, which the assay
+                // requires: values below 1e-5 nM, 0 among them, set 1e-14.
+                MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.AssayConcentrationParameters.ConcentrationHighest = Math.Min(Math.Max(MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SelectedConcentrationLigandEdit.Concentration * (1E-9), 1E-14), 10);
                 // The stock concentration cap is checked last, so it overrides the bounds above.
                 // For example, 500 nM (5e-7 M) with a stock of 1e-7 gives 1e-7.
                 if (MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SelectedConcentrationLigandEdit.Concentration * (1E-9) > Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.StockConcentration))

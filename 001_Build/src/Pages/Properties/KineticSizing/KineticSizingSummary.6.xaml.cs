@@ -94,23 +94,11 @@ namespace Build.Pages.Properties.KineticSizing
             ((SandwichableAssay)MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay)
                 .SetCaptureParameters();
             // The ligand concentration is scaled by 1e-9 before it is stored as the highest
-            // concentration, so an entry of 50 gives 5e-8. The clamps that follow keep the stored
-            // value between 1e-14 and 10.
+            // concentration, so an entry of 50 gives 5e-8. It is clamped between 1e-14 and 10
+            // before it is stored, which the assay requires (an entry of 0 stores 1e-14).
             MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.AssayConcentrationParameters
-                .ConcentrationHighest = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay
-                                            .SelectedConcentrationLigandEdit.Concentration * 1e-9;
-            if (MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedConcentrationLigandEdit
-                    .Concentration * 1e-9 < 1e-14)
-            {
-                MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.AssayConcentrationParameters
-                    .ConcentrationHighest = 1e-14;
-            }
-            if (MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedConcentrationLigandEdit
-                    .Concentration * 1e-9 > 10)
-            {
-                MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.AssayConcentrationParameters
-                    .ConcentrationHighest = 10;
-            }
+                .ConcentrationHighest = Math.Min(Math.Max(MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay
+                                            .SelectedConcentrationLigandEdit.Concentration * 1e-9, 1e-14), 10);
 
             // The stock-concentration cap runs after the 1e-14/10 clamp, so it always wins. An
             // entry of 2e10 first clamps to 10, and with a stock of 5 it ends as 5. A stock below
