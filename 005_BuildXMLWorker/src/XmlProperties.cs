@@ -129,6 +129,15 @@ namespace Build.XMLWorker
         internal static readonly string[] RegenerationAssay = { XmlConstants.WithStatus };
 
         /// <summary>
+        /// The ligand concentration, which the chip's list raises to its floor.
+        /// </summary>
+        internal static readonly string[] LigandConcentration =
+        {
+            XmlConstants.SelectedConcentrationLigand,
+            XmlConstants.SelectedConcentrationLigandEdit + "=SelectedConcentrationLigandEdit.ConcentrationWithUnit"
+        };
+
+        /// <summary>
         /// The exposure of the phases, which the kinetics, kinetic sizing and titration updates set
         /// to their measurement mode's defaults.
         /// </summary>

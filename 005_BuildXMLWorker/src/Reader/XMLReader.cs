@@ -84,17 +84,17 @@ namespace Build.XMLWorker.Reader
             // The simulations and the samples that the script reads follow from the saved values,
             // once every assay (and so every channel) is read; a titration's series, which its
             // vials are filled from, is made first, as loading an assay makes it, and a kinetic
-            // sizing assay's ligand concentrations are listed from the chip as a loaded one's are
-            // (a capture kit's own list is made when the kit is chosen, not here). The updates
-            // set the measurement mode's exposure, so the saved exposure is read again after them.
+            // sizing assay's ligand concentrations are listed from the chip. The list's floor and
+            // the updates set the ligand concentration and the measurement mode's exposure, so the
+            // saved ones are read again after them.
             List<XElement> assayElements = element.Element(XmlConstants.AssayCollection).Elements().ToList();
             foreach (Assay assay in project.AssayCollection)
             {
                 if (assay is KineticAssay) ((KineticAssay)assay).UpdateEverything();
                 else if (assay is KineticSizingAssay)
                 {
-                    if (!assay.SelectedKit.ToLower().Contains("capture") || assay.SelectedKit.ToLower().Contains("custom"))
-                        HelperForConcentrationCollections.UpdateConcentrationCollections(project, assay);
+                    HelperForConcentrationCollections.UpdateConcentrationCollections(project, assay);
+                    XmlProperties.Read(assayElements[project.AssayCollection.IndexOf(assay)], assay, XmlProperties.LigandConcentration);
                     ((KineticSizingAssay)assay).UpdateEverything();
                 }
                 else if (assay is TitrationAssay)
