@@ -36,14 +36,13 @@ namespace Build.ViewModel.Commands.Project
             try
             {
                 var project = parameter as ProjectContainer;
-                // A named project is overwritten in place. An unnamed one goes through Save As,
-                // which may show a dialog.
+                // A named project is saved in place as Save does, vials placed on the autosampler
+                // first. An unnamed one goes through Save As, which may show a dialog.
                 if (project.ProjectName != "")
                 {
-                    _xmlWriter.OverwriteExistingProject(MainViewModel.VMSettings.FileSaveOptions, project);
-                    if (MainViewModel.VMProject.CmdCreateNewAssay.CanExecute(false))
+                    if (MainViewModel.VMProject.CmdSaveProject.CanExecute(project))
                     {
-                        MainViewModel.VMProject.CmdCreateNewAssay.Execute(false);
+                        MainViewModel.VMProject.CmdSaveProject.Execute(project);
                     }
                 }
                 else
