@@ -68,8 +68,10 @@ namespace Build.Common.PropertyClasses.Project.SampleClasses
         /// <summary>
         /// Puts every sample into a container: each position the user fixed holds a container of
         /// its name, and the samples of a name fixed at several positions go into them in turn (a
-        /// dilution series, one sample a vial). The samples of any other name share one container
-        /// at the next free position. Returns false when the tray has too few places.
+        /// dilution series, one sample a vial); a sample takes the positions of its own assay's
+        /// vials first, so two assays whose samples share a name each draw from their own vials.
+        /// The samples of any other name share one container at the next free position. Returns
+        /// false when the tray has too few places.
         /// </summary>
         public bool FillAutosamplerContainersWithAssaySamples(List<AssaySample> samples)
         {
@@ -82,9 +84,17 @@ namespace Build.Common.PropertyClasses.Project.SampleClasses
             foreach (var sample in samples)
             {
                 var named = Containers.Where(x => x.Name == sample.Name).ToList();
+                var own = named.Where(x => sample.SourceAssay != null && sample.SourceAssay.VialParameters.Any(y => (IsWithWellplate ? y.VialName96 : y.VialName) == x.Position)).ToList();
+                if (own.Any())
+                {
+                    named = own;
+                }
+
+                // The samples that draw from the same containers take them in turn.
+                var key = string.Join(",", named.Select(x => x.Position));
                 int turn;
-                turns.TryGetValue(sample.Name, out turn);
-                turns[sample.Name] = turn + 1;
+                turns.TryGetValue(key, out turn);
+                turns[key] = turn + 1;
                 var container = named.Any() ? named[turn % named.Count] : null;
                 if (container == null)
                 {
