@@ -171,15 +171,15 @@ namespace Build.Common.PropertyClasses.Project.ScriptClasses.Bricks
             air2.InjectionVolume = 5;
             air2.Solution = DefinedParameters.Air;
 
-            loading = AssaySample.CreateAssaySample("", 8);
+            loading = AssaySample.CreateAssaySample("Loading", 8);
             loading.InjectionVolume = 50;
             loading.Solution = DefinedParameters.LoadingSolution;
 
-            edta1 = AssaySample.CreateAssaySample("", 8);
+            edta1 = AssaySample.CreateAssaySample("EDTA", 8);
             edta1.InjectionVolume = 50;
             edta1.Solution = DefinedParameters.EdtaSolution;
 
-            edta2 = AssaySample.CreateAssaySample("", 8);
+            edta2 = AssaySample.CreateAssaySample("EDTA", 8);
             edta2.InjectionVolume = 0;
             edta2.Solution = DefinedParameters.EdtaSolution;
 
