@@ -213,7 +213,7 @@ namespace Build.Common
                 // The list is never empty here, because two items were just inserted.
                 if (viallist.Any())
                 {
-                    viallist.First().Sample = "cNL A and B-NTA";
+                    viallist.First().Sample = selectedProject.SelectedChip.DefaultLigand.Replace("-Conjugate", "-NTA");
                     viallist.First().Concentration = "2.00E-07";
                 }
 

@@ -222,7 +222,7 @@ namespace Build.ViewModel.Commands.Assays
                         {
                             Concentration = "5.00E-07",
                             SelectedType = VialType.Analyte,
-                            Sample = kineticSizingAssay.SelectedKit == "Conjugate Hybridization" || kineticSizingAssay.SelectedKit == "Sandwich Format" ? MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultcNL : "cNL A and B-NTA",
+                            Sample = kineticSizingAssay.SelectedKit == "Conjugate Hybridization" || kineticSizingAssay.SelectedKit == "Sandwich Format" ? MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultcNL : MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand.Replace("-Conjugate", "-NTA"),
                             Aos = "0.0E+00",
                             Mass = "0.0E+00",
                             Time = "0",

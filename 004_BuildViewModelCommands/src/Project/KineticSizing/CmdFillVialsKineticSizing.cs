@@ -640,92 +640,9 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                 }
             }
             
-            // Every extra vial is inserted at index 0, so the final order is the cNL vial, then
-            // ligand, then EDTA, then Loading, then the analyte vials. Changing the insert order
-            // changes the displayed order.
-            if (kineticSizingAssay.SelectedKit == "Capture: His-tag")
-            {
-                vialList.Insert(0, new VialParametersItem(kineticSizingAssay)
-                {
-                    Concentration = "",
-                    SelectedType = VialType.ProteinH,
-                    Sample = "Loading",
-                    Aos = "",
-                    Mass = "",
-                    Time = "0",
-                    Volume = volumeBuffer,
-                    DeleteActive = false,
-                    IsUsed = false,
-                    Vial = "small",
-                    Inset = "no",
-                    IsSampleNameReadOnly = true
-                });
-
-                vialList.Insert(0, new VialParametersItem(kineticSizingAssay)
-                {
-                    Concentration = "",
-                    SelectedType = VialType.ProteinH,
-                    Sample = "EDTA",
-                    Aos = "",
-                    Mass = "",
-                    Time = "0",
-                    Volume = volumeBuffer,
-                    DeleteActive = false,
-                    IsUsed = false,
-                    Vial = "small",
-                    Inset = "no",
-                    IsSampleNameReadOnly = true
-                });
-            }
-            // A "Sandwich Format" gets no separate ligand vial here. Its vial and insert size use
-            // the same 1300 and 300 limits as analyte vials.
-            if (kineticSizingAssay.SelectedKit != "Sandwich Format")
-            {
-                vialList.Insert(0, new VialParametersItem(kineticSizingAssay)
-                {
-                    Concentration = HelperForFillVialsKineticSizing.ConvertNanoMolarToMolar(kineticSizingAssay.SelectedConcentrationLigand),
-                    SelectedType = VialType.Ligand,
-                    Sample = selectedAssay.LigandSampleName,
-                    Aos = "0.0E+00",
-                    Mass = "0.0E+00",
-                    Time = "0",
-                    Volume = volumeLigant,
-                    VolumeWithoutDeadVolume = (Convert.ToDouble(volumeLigant) - Convert.ToDouble(deadVolume)).ToString(),
-                    DeadVolume = deadVolume,
-                    DeleteActive = false,
-                    IsUsed = false,
-                    Vial = Convert.ToDouble(volumeLigant) <= 1300 ? "small" : "large",
-                    Inset = Convert.ToDouble(volumeLigant) <= 300 ? "small" : "no",
-                    ShowLigandTooltip = kineticSizingAssay.SelectedKit == "Conjugate Hybridization"
-                });
-            }
-
-            // The cNL vial uses 2.00E-07 for Ni-NTA and 5.00E-07 for the covalent kit, with a
-            // fixed 40 = 25 + 15 dead volume.
-            if ((kineticSizingAssay.IsSizing && kineticSizingAssay.SelectedKit == "Conjugate Hybridization") || kineticSizingAssay.SelectedKit == "Capture: His-tag")
-            {
-                var vialParametesIemToAdd = new VialParametersItem(kineticSizingAssay)
-                {
-                    Concentration = "0",
-                    SelectedType = VialType.Ligand,
-                    Sample = kineticSizingAssay.SelectedKit == "Conjugate Hybridization" || kineticSizingAssay.SelectedKit == "Sandwich Format" ? MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultcNL : "cNL A and B-NTA",
-                    Aos = "0.0E+00",
-                    Mass = "0.0E+00",
-                    Time = "0",
-                    Volume = "40",
-                    VolumeWithoutDeadVolume = "25",
-                    DeadVolume = "15",
-                    DeleteActive = false,
-                    IsUsed = false,
-                    Vial = "small",
-                    Inset = "small"
-                };
-                if (kineticSizingAssay.SelectedKit != "Conjugate Hybridization" && kineticSizingAssay.SelectedKit != "Sandwich Format")
-                    vialParametesIemToAdd.Concentration = "2.00E-07";
-                else
-                    vialParametesIemToAdd.Concentration = "5.00E-07";
-                vialList.Insert(0, vialParametesIemToAdd);
-            }
+            // The kit's vials go before the analyte vials: the cNL vial, then ligand, then EDTA,
+            // then Loading.
+            HelperForFillVialsKineticSizing.InsertKitVials(vialList, kineticSizingAssay, selectedAssay.LigandSampleName, MainViewModel.VMProject.ProjectSelection.SelectedChip, volumeLigant, (Convert.ToDouble(volumeLigant) - Convert.ToDouble(deadVolume)).ToString(), deadVolume, volumeBuffer);
 
             // Assay-level association and dissociation times are taken from the last Unknown vial,
             // which holds the highest concentration of the ascending series. The dissociation
