@@ -144,12 +144,15 @@ namespace Build.Common
         public static void UpdateVialsAfterSelectedKitChanged(Assay selectedAssay, SizeAssay selectedSizeAssay, bool isAutosampler48, ProjectContainer selectedProject)
         {
             var viallist = selectedAssay.VialParameters;
+            // The Ni-NTA cNL, which the script names after the chip's ligand with "-NTA".
+            var ntaLigand = selectedProject.SelectedChip.DefaultLigand.Replace("-Conjugate", "-NTA");
             if (selectedSizeAssay.SelectedKit == "Conjugate Hybridization")
             {
                 // Removing a missing item passes null to Remove and leaves the list unchanged, so
-                // this step also works when the EDTA and Loading vials are absent.
+                // this step also works when the EDTA, Loading and Ni-NTA cNL vials are absent.
                 viallist.Remove(viallist.FirstOrDefault(x => x.Sample == "EDTA"));
                 viallist.Remove(viallist.FirstOrDefault(x => x.Sample == "Loading"));
+                viallist.Remove(viallist.FirstOrDefault(x => x.Sample == ntaLigand));
 
                 if (viallist.Any())
                 {
@@ -190,10 +193,12 @@ namespace Build.Common
             else if (selectedSizeAssay.SelectedKit == "Capture: His-tag")
             {
                 // EDTA and Loading are inserted straight after the reagent vial, so sample vials
-                // start at index 3 for Capture: His-tag. Ones left from an earlier call are removed first. Their
+                // start at index 3 for Capture: His-tag until the Ni-NTA cNL vial is put before
+                // them all. Ones left from an earlier call are removed first. Their
                 // volume scales with the sample count: with 4 samples, 4 * 50 + 250 = 450.
                 viallist.Remove(viallist.FirstOrDefault(x => x.Sample == "EDTA"));
                 viallist.Remove(viallist.FirstOrDefault(x => x.Sample == "Loading"));
+                viallist.Remove(viallist.FirstOrDefault(x => x.Sample == ntaLigand));
                 viallist.Insert(1,new VialParametersItem(selectedSizeAssay)
                 {
                     Concentration = "",
@@ -225,13 +230,7 @@ namespace Build.Common
                     Inset = "no",
                     IsSampleNameReadOnly = true
                 });
-                
-                // The list is never empty here, because two items were just inserted.
-                if (viallist.Any())
-                {
-                    viallist.First().Sample = selectedProject.SelectedChip.DefaultLigand.Replace("-Conjugate", "-NTA");
-                    viallist.First().Concentration = "2.00E-07";
-                }
+
 
                 // if MP48chip
                 for (var i = 0; i < selectedSizeAssay.SamplesInSize.Count; i++)
@@ -258,6 +257,25 @@ namespace Build.Common
                     selectedSizeAssay.SamplesInSize[i].ShowLigandTooltip = false;
                     selectedSizeAssay.VialParameters[3 + i].ShowLigandTooltip = false;
                 }
+
+                // The Ni-NTA cNL vial comes first, the ligand vial that Go to autosampler gives
+                // 2.00E-07; the chip's cNL vial after it stays for the sizing, which draws from it.
+                viallist.Insert(0, new VialParametersItem(selectedSizeAssay)
+                {
+                    Concentration = "2.00E-07",
+                    SelectedType = Build.Common.Enums.VialType.Ligand,
+                    Sample = ntaLigand,
+                    Aos = "0.0E+00",
+                    Mass = "0.0E+00",
+                    Time = "0",
+                    Volume = "40",
+                    VolumeWithoutDeadVolume = "25",
+                    DeadVolume = "15",
+                    DeleteActive = false,
+                    IsUsed = false,
+                    Vial = "small",
+                    Inset = "small"
+                });
             }
             // Runs for either kit so that sample vial volumes match the kit that is now selected.
             UpdateVolumesOfSamples(selectedSizeAssay,isAutosampler48);

@@ -70,6 +70,9 @@ namespace Build.Pages.Properties.ConjugateSizing
             HelperForFillVialsSize.UpdateVialsAfterSelectedKitChanged(project.SelectedAssay, project.SelectedSizeAssay, project.IsAutosampler48, project);
             // The script picks its samples by the kit's type, so they are made again for the new kit.
             HelperForFillVialsSize.UpdateSampleList(project.SelectedSizeAssay);
+            // As on the summary, the total time follows the kit, which also renews the kit's samples
+            // that the rack is filled from.
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
         }
 
         private void ShowInfoConcentrationLigand(object sender, RoutedEventArgs e)
