@@ -218,9 +218,12 @@ namespace Build.Common
                 vialList.Insert(0, GetCnlVial(kineticSizingAssay, selectedChip.DefaultcNL, "5.00E-07"));
         }
 
-        private static VialParametersItem GetCnlVial(KineticSizingAssay kineticSizingAssay, string sample, string concentration)
+        /// <summary>
+        /// A cNL vial of the assay: the given sample and concentration, 40 = 25 + 15 dead volume.
+        /// </summary>
+        public static VialParametersItem GetCnlVial(Assay assay, string sample, string concentration)
         {
-            return new VialParametersItem(kineticSizingAssay)
+            return new VialParametersItem(assay)
             {
                 Concentration = concentration,
                 SelectedType = VialType.Ligand,

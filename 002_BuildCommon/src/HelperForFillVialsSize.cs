@@ -260,22 +260,7 @@ namespace Build.Common
 
                 // The Ni-NTA cNL vial comes first, the ligand vial that Go to autosampler gives
                 // 2.00E-07; the chip's cNL vial after it stays for the sizing, which draws from it.
-                viallist.Insert(0, new VialParametersItem(selectedSizeAssay)
-                {
-                    Concentration = "2.00E-07",
-                    SelectedType = Build.Common.Enums.VialType.Ligand,
-                    Sample = ntaLigand,
-                    Aos = "0.0E+00",
-                    Mass = "0.0E+00",
-                    Time = "0",
-                    Volume = "40",
-                    VolumeWithoutDeadVolume = "25",
-                    DeadVolume = "15",
-                    DeleteActive = false,
-                    IsUsed = false,
-                    Vial = "small",
-                    Inset = "small"
-                });
+                viallist.Insert(0, HelperForFillVialsKineticSizing.GetCnlVial(selectedSizeAssay, ntaLigand, "2.00E-07"));
             }
             // Runs for either kit so that sample vial volumes match the kit that is now selected.
             UpdateVolumesOfSamples(selectedSizeAssay,isAutosampler48);
