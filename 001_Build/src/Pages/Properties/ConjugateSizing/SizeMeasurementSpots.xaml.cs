@@ -48,10 +48,10 @@ namespace Build.Pages.Properties.ConjugateSizing
             else if (Equals(e1.Background.ToString(), new SolidColorBrush(AppearanceManager.Current.AccentColor).ToString()) ||
                 Equals(e1.Background, Brushes.Orange) || Equals(e1.Background, Brushes.CornflowerBlue))
             {
-                // Removal happens only while more than one non-empty entry exists, as on the
-                // summary, so the last remaining entry cannot be cleared by a click. The {0, 0}
-                // placeholders of a new assay do not count.
-                if (assay.ElectrodeNr.Count(x => x[0] != 0 || x[1] != 0) > 1)
+                // Removal happens only while more than one measured entry exists, as on the
+                // summary, so the last measured electrode cannot be cleared by a click. The {0, r}
+                // reference markers and the {0, 0} placeholders of a new assay do not count.
+                if (assay.ElectrodeNr.Count(x => x[0] != 0) > 1)
                 {
                     for (int index = 0; index < assay.ElectrodeNr.Count; index++)
                     {
@@ -106,7 +106,7 @@ namespace Build.Pages.Properties.ConjugateSizing
             else if (Equals(e2.Background.ToString(), new SolidColorBrush(AppearanceManager.Current.AccentColor).ToString()) ||
                 Equals(e2.Background, Brushes.Orange) || Equals(e2.Background, Brushes.CornflowerBlue))
             {
-                if (assay.ElectrodeNr.Count(x => x[0] != 0 || x[1] != 0) > 1)
+                if (assay.ElectrodeNr.Count(x => x[0] != 0) > 1)
                 {
                     for (int index = 0; index < assay.ElectrodeNr.Count; index++)
                     {
@@ -154,7 +154,7 @@ namespace Build.Pages.Properties.ConjugateSizing
             else if (Equals(e3.Background.ToString(), new SolidColorBrush(AppearanceManager.Current.AccentColor).ToString()) ||
                 Equals(e3.Background, Brushes.Orange) || Equals(e3.Background, Brushes.CornflowerBlue))
             {
-                if (assay.ElectrodeNr.Count(x => x[0] != 0 || x[1] != 0) > 1)
+                if (assay.ElectrodeNr.Count(x => x[0] != 0) > 1)
                 {
                     for (int index = 0; index < assay.ElectrodeNr.Count; index++)
                     {
@@ -199,7 +199,7 @@ namespace Build.Pages.Properties.ConjugateSizing
             else if (Equals(e4.Background.ToString(), new SolidColorBrush(AppearanceManager.Current.AccentColor).ToString()) ||
                 Equals(e4.Background, Brushes.Orange) || Equals(e4.Background, Brushes.CornflowerBlue))
             {
-                if (assay.ElectrodeNr.Count(x => x[0] != 0 || x[1] != 0) > 1)
+                if (assay.ElectrodeNr.Count(x => x[0] != 0) > 1)
                 {
                     for (int index = 0; index < assay.ElectrodeNr.Count; index++)
                     {
@@ -244,7 +244,7 @@ namespace Build.Pages.Properties.ConjugateSizing
             else if (Equals(e5.Background.ToString(), new SolidColorBrush(AppearanceManager.Current.AccentColor).ToString()) ||
                 Equals(e5.Background, Brushes.Orange) || Equals(e5.Background, Brushes.CornflowerBlue))
             {
-                if (assay.ElectrodeNr.Count(x => x[0] != 0 || x[1] != 0) > 1)
+                if (assay.ElectrodeNr.Count(x => x[0] != 0) > 1)
                 {
                     for (int index = 0; index < assay.ElectrodeNr.Count; index++)
                     {
@@ -290,7 +290,7 @@ namespace Build.Pages.Properties.ConjugateSizing
             else if (Equals(e6.Background.ToString(), new SolidColorBrush(AppearanceManager.Current.AccentColor).ToString()) ||
                 Equals(e6.Background, Brushes.Orange) || Equals(e6.Background, Brushes.CornflowerBlue))
             {
-                if (assay.ElectrodeNr.Count(x => x[0] != 0 || x[1] != 0) > 1)
+                if (assay.ElectrodeNr.Count(x => x[0] != 0) > 1)
                 {
                     for (int index = 0; index < assay.ElectrodeNr.Count; index++)
                     {
