@@ -90,8 +90,9 @@ namespace Build.Pages.Properties.ThermalMelting
         }
 
         /// <summary>
-        /// Order matters: the sample is added first, then the run time is recomputed with it, then
-        /// the assay's autosampler layout is cleared.
+        /// Order matters: the sample is added first, then the run time is recomputed with it (as the
+        /// summary's Add does, through the project's total time, which also renews the samples that
+        /// the rack is filled from), then the assay's autosampler layout is cleared.
         /// </summary>
         private void AddSample(object sender, RoutedEventArgs e)
         {
@@ -99,7 +100,7 @@ namespace Build.Pages.Properties.ThermalMelting
 
             if (MainViewModel.VMProject.CmdAddSampleTemperature.CanExecute(MainViewModel.VMProject.ProjectSelection.SelectedAssay))
                 MainViewModel.VMProject.CmdAddSampleTemperature.Execute(MainViewModel.VMProject.ProjectSelection.SelectedAssay);
-            HelperForRunTime.GetRunTimeTemperature(selectedTemperature, MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
             if (MainViewModel.VMProject.CmdClearAutosamplerForAssay.CanExecute(MainViewModel.VMProject.ProjectSelection.SelectedAssay))
             {
                 MainViewModel.VMProject.CmdClearAutosamplerForAssay.Execute(MainViewModel.VMProject.ProjectSelection.SelectedAssay);

@@ -92,8 +92,9 @@ namespace Build.Pages.Properties.ThermalMelting
                     
                     }
             // Every sizing change alters how many stopped-flow measurements are made, so the run
-            // time is recalculated straight away.
-            HelperForRunTime.GetRunTimeTemperature(assay, MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
+            // time is recalculated straight away, as the summary's spot boxes do, through the
+            // project's total time, which also renews the samples that the rack is filled from.
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
         }
 
 
@@ -143,7 +144,7 @@ namespace Build.Pages.Properties.ThermalMelting
 
                   }
            
-            HelperForRunTime.GetRunTimeTemperature(assay, MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
           
         }
         /// <summary>
@@ -187,7 +188,7 @@ namespace Build.Pages.Properties.ThermalMelting
 
                   }
            
-            HelperForRunTime.GetRunTimeTemperature(assay, MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
           
         }
 
@@ -233,7 +234,7 @@ namespace Build.Pages.Properties.ThermalMelting
 
                   }
            
-            HelperForRunTime.GetRunTimeTemperature(assay, MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
           
         }
 
@@ -279,7 +280,7 @@ namespace Build.Pages.Properties.ThermalMelting
 
                   }
             
-            HelperForRunTime.GetRunTimeTemperature(assay, MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
           
         }
 
@@ -322,7 +323,7 @@ namespace Build.Pages.Properties.ThermalMelting
                       assay.Electrode6Sizing = new int[2];
 
                   }
-            HelperForRunTime.GetRunTimeTemperature(assay, MainViewModel.VMProject.ProjectSelection.SelectedChip, MainViewModel.VMProject.ProjectSelection);
+            MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
            
         }
      
