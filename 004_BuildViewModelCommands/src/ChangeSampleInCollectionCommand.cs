@@ -83,14 +83,12 @@ namespace Build.ViewModel.Commands
                             var list = assay as SizeAssay;
                             if (list != null)
                             {
-                                if (this._property == "DeleteSample" && (value == null))
+                                if ((this._property == "DeleteSample" || this._property == "AddSample") && (value == null))
                                 {
-                                    // The sample's vial goes with it, as on the page's delete.
+                                    // A delete's redo or an Add's undo: the sample goes with its
+                                    // vial, as on the page's delete.
                                     Build.Common.HelperForFillVialsSize.RemoveSampleVial(list, list.SamplesInSize[_index].SampleNr);
-                                    // SamplesInSize and SampleList are removed at the same index,
-                                    // so both must hold an entry at _index or RemoveAt throws.
                                     list.SamplesInSize.RemoveAt(_index);
-                                    list.SampleList.RemoveAt(_index);
                                     // Numbers are reassigned from 1 after a removal. Removing the
                                     // second of samples 1,2,3 leaves 1,2.
                                     for (int i = 0; i < list.SamplesInSize.Count; i++)
@@ -99,10 +97,11 @@ namespace Build.ViewModel.Commands
                                     }
                                     list.SelectedSampleNumber--;                                    
                                 }
-                                else if (this._property == "DeleteSample" && (value != null))
+                                else if ((this._property == "DeleteSample" || this._property == "AddSample") && (value != null))
                                 {
-                                    // The sample takes its place and number again, the samples and
-                                    // vials behind it move up one number, and its vial comes back.
+                                    // A delete's undo or an Add's redo: the sample takes its place
+                                    // and number again, the samples and vials behind it move up one
+                                    // number, and its vial comes back.
                                     list.SamplesInSize.Insert(_index, value);                                    
                                     list.SelectedSampleNumber++;
                                     for (int i = 0; i < list.SamplesInSize.Count; i++)
@@ -113,24 +112,10 @@ namespace Build.ViewModel.Commands
                                         vial.SampleNr++;
                                     Build.Common.HelperForFillVialsSize.AddSampleVial(list, list, _project.IsAutosampler48, value);
                                 }
-                                else if (this._property == "AddSample" && (value != null))
-                                {
-                                    list.SamplesInSize.Insert(_index, value);                                    
-                                    list.SelectedSampleNumber++;
-                                }
-                                else if (this._property == "AddSample" && (value == null))
-                                {
-                                    list.SamplesInSize.RemoveAt(_index);
-                                    list.SampleList.RemoveAt(_index);
-                                    for (int i = 0; i < list.SamplesInSize.Count; i++)
-                                    {
-                                        list.SamplesInSize[i].SampleNr = i + 1;
-                                    }
-                                    list.SelectedSampleNumber--;
-                                }
-                                // The refresh runs after every branch so the plot and autosampler
-                                // view show the changed count.
-                                MainViewModel.VMProject.CmdUpdatePlotAndAutosamplerSize.Execute(list);
+                                // The script's samples are made again from the sample rows, as the
+                                // page's delete does; the other samples keep their concentrations,
+                                // and the time is computed below through the project's total time.
+                                Build.Common.HelperForFillVialsSize.UpdateSampleList(list);
                             }
                         }
                     }

@@ -9,6 +9,7 @@ using Build.Common.PropertyClasses.Project.KineticSizing;
 using Build.Common.PropertyClasses.Project.Titration;
 using Build.Common.PropertyClasses.Project.Size;
 using Build.Common.PropertyClasses.Project.Temperature;
+using Build.Common.PropertyClasses.Project.ValueWithUnitData;
 using Build.Common;
 
 namespace Build.ViewModel.Commands
@@ -107,7 +108,9 @@ namespace Build.ViewModel.Commands
                         // change the value
                         if (_valueType == "string")
                         {
-                            prop.SetValue(((SizeAssay)_assay).SamplesInSize[_index], value, null);
+                            // The concentration is a ConcentrationData, made from the recorded text
+                            // as the page makes it from the box's text.
+                            prop.SetValue(((SizeAssay)_assay).SamplesInSize[_index], prop.PropertyType == typeof(ConcentrationData) ? (object)new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = value } : value, null);
                         }
                         else if (_valueType == "double")
                         {
@@ -126,6 +129,13 @@ namespace Build.ViewModel.Commands
                     // The concentration is recalculated from the row's edited value after every
                     // change, so derived values match the new setting.
                     HelperForConcentrationCollections.UpdateConcentrationForSizing(((SizeAssay)_assay).SamplesInSize[_index].ConcentrationEdit, ((SizeAssay)_assay).SamplesInSize[_index],_project, false);
+                    // As on the page's rename, the vial of the same sample number takes the name.
+                    if (_property == "Sample")
+                        foreach (var vial in _assay.VialParameters.Where(x => x.SampleNr == ((SizeAssay)_assay).SamplesInSize[_index].SampleNr))
+                            vial.Sample = value;
+                    // The script's samples are made again from the rows, as the page does after an
+                    // edit, so they draw the name and concentration given back.
+                    HelperForFillVialsSize.UpdateSampleList((SizeAssay)_assay);
                     _project.SelectedAssay = _assay;
                 }
             }
@@ -143,7 +153,7 @@ namespace Build.ViewModel.Commands
                         // change the value
                         if (_valueType == "string")
                         {
-                            prop.SetValue(((TemperatureAssay)_assay).SamplesInTemperature[_index], value, null);
+                            prop.SetValue(((TemperatureAssay)_assay).SamplesInTemperature[_index], prop.PropertyType == typeof(ConcentrationData) ? (object)new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = value } : value, null);
                         }
                         else if (_valueType == "double")
                         {
