@@ -106,7 +106,7 @@ namespace Build.Common
             // the fixed dead volume of 15: for Capture: His-tag, 95 + 15 = 110, and otherwise 25 + 15 = 40.
             var vialParameterItem = new VialParametersItem(selectedSizeAssay)
             {
-                Concentration = (sample.Concentration * 1e-9).ToString("0.00E+00"),
+                Concentration = (sample.ConcentrationEdit.Concentration * 1e-9).ToString("0.00E+00"),
                 SelectedType = Enums.VialType.Ligand,
                 Sample = sample.Sample,
                 Aos = "0.0E+00",

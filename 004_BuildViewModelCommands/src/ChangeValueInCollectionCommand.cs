@@ -10,6 +10,7 @@ using Build.Common.PropertyClasses.Project.Titration;
 using Build.Common.PropertyClasses.Project.Size;
 using Build.Common.PropertyClasses.Project.Temperature;
 using Build.Common.PropertyClasses.Project.ValueWithUnitData;
+using Build.Common.PropertyClasses.Project.SampleClasses;
 using Build.Common;
 
 namespace Build.ViewModel.Commands
@@ -129,10 +130,14 @@ namespace Build.ViewModel.Commands
                     // The concentration is recalculated from the row's edited value after every
                     // change, so derived values match the new setting.
                     HelperForConcentrationCollections.UpdateConcentrationForSizing(((SizeAssay)_assay).SamplesInSize[_index].ConcentrationEdit, ((SizeAssay)_assay).SamplesInSize[_index],_project, false);
-                    // As on the page's rename, the vial of the same sample number takes the name.
-                    if (_property == "Sample")
-                        foreach (var vial in _assay.VialParameters.Where(x => x.SampleNr == ((SizeAssay)_assay).SamplesInSize[_index].SampleNr))
-                            vial.Sample = value;
+                    // As on the page's rename and concentration edit, the vial of the same sample
+                    // number takes the sample's name and concentration.
+                    var sample = ((SizeAssay)_assay).SamplesInSize[_index];
+                    foreach (var vial in _assay.VialParameters.Where(x => x.SampleNr == sample.SampleNr))
+                    {
+                        vial.Sample = sample.Sample;
+                        vial.Concentration = (sample.ConcentrationEdit.Concentration * 1e-9).ToString("0.00E+00");
+                    }
                     // The script's samples are made again from the rows, as the page does after an
                     // edit, so they draw the name and concentration given back.
                     HelperForFillVialsSize.UpdateSampleList((SizeAssay)_assay);
@@ -170,6 +175,16 @@ namespace Build.ViewModel.Commands
                     }
                     // Temperature rows reuse the sizing concentration update.
                     HelperForConcentrationCollections.UpdateConcentrationForSizing(((TemperatureAssay)_assay).SamplesInTemperature[_index].ConcentrationEdit, ((TemperatureAssay)_assay).SamplesInTemperature[_index],_project, false);
+                    // The script's samples are made again from the rows, as the page does after an
+                    // edit, so they draw the concentration given back.
+                    var temperatureAssay = (TemperatureAssay)_assay;
+                    temperatureAssay.SampleList = new System.Collections.ObjectModel.ObservableCollection<AssaySample>(temperatureAssay.SampleList.Where(x => x.Type.Id == 8));
+                    foreach (var sample in temperatureAssay.SamplesInTemperature)
+                    {
+                        var assaySample = AssaySample.CreateAssaySample(sample.Sample, sample.ConcentrationEdit.Concentration * 1e-9, sample.MolecularWeightSample, 3, temperatureAssay);
+                        assaySample.IsReference = sample.IsReference;
+                        temperatureAssay.SampleList.Add(assaySample);
+                    }
                     _project.SelectedAssay = _assay;
                     _project.SelectedAssay.SelectedMainTab = "Properties";
                 }
