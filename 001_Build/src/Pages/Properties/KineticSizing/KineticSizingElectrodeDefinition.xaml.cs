@@ -343,7 +343,7 @@ namespace Build.Pages.Properties.KineticSizing
         /// </summary>
         private void UpdateIsAssocOnly()
         {
-            var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay;
+            var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.DissociationKineticAssay;
 
             if (selectedKineticSizingAssay.Electrode1Diss[0] == 0 && selectedKineticSizingAssay.Electrode2Diss[0] == 0 &&
                 selectedKineticSizingAssay.Electrode3Diss[0] == 0 && selectedKineticSizingAssay.Electrode4Diss[0] == 0 &&
@@ -401,7 +401,7 @@ namespace Build.Pages.Properties.KineticSizing
         {
             if (!IsVisible) return;
 
-            var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay;
+            var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.DissociationKineticAssay;
 
             if (Equals(E1DissButton.Background, Brushes.White))
             {
@@ -449,7 +449,7 @@ namespace Build.Pages.Properties.KineticSizing
         {
             if (!IsVisible) return;
 
-            var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay;
+            var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.DissociationKineticAssay;
 
             if (Equals(E2DissButton.Background, Brushes.White))
             {
@@ -492,7 +492,7 @@ namespace Build.Pages.Properties.KineticSizing
         {
             if (!IsVisible) return;
 
-            var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay;
+            var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.DissociationKineticAssay;
 
             if (Equals(E3DissButton.Background, Brushes.White))
             {
@@ -534,7 +534,7 @@ namespace Build.Pages.Properties.KineticSizing
         {
             if (!IsVisible) return;
 
-            var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay;
+            var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.DissociationKineticAssay;
 
             if (Equals(E4DissButton.Background, Brushes.White))
             {
@@ -576,7 +576,7 @@ namespace Build.Pages.Properties.KineticSizing
         {
             if (!IsVisible) return;
 
-            var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay;
+            var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.DissociationKineticAssay;
 
             if (Equals(E5DissButton.Background, Brushes.White))
             {
@@ -617,7 +617,7 @@ namespace Build.Pages.Properties.KineticSizing
         {
             if (!IsVisible) return;
 
-            var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay;
+            var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.DissociationKineticAssay;
 
             if (Equals(E6DissButton.Background, Brushes.White))
             {
@@ -682,7 +682,7 @@ namespace Build.Pages.Properties.KineticSizing
             var refElectrode = Convert.ToInt16(s.ToString());
             var entryFound = false;
 
-            var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay;
+            var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.DissociationKineticAssay;
             // A spot cannot be its own reference.
             if (refElectrode == 1)
                 return;
@@ -729,7 +729,7 @@ namespace Build.Pages.Properties.KineticSizing
             var refElectrode = Convert.ToInt16(s.ToString());
             var entryFound = false;
 
-            var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay;
+            var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.DissociationKineticAssay;
             if (refElectrode == 2)
                 return;
             if (selectedKineticSizingAssay.ElectrodeNrDiss.Any(x => x[0] == refElectrode && x[1] != 0))
@@ -767,7 +767,7 @@ namespace Build.Pages.Properties.KineticSizing
             var refElectrode = Convert.ToInt16(s.ToString());
             var entryFound = false;
 
-            var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay;
+            var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.DissociationKineticAssay;
             if (refElectrode == 3)
                 return;
             if (selectedKineticSizingAssay.ElectrodeNrDiss.Any(x => x[0] == refElectrode && x[1] != 0))
@@ -805,7 +805,7 @@ namespace Build.Pages.Properties.KineticSizing
             var refElectrode = Convert.ToInt16(s.ToString());
             var entryFound = false;
 
-            var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay;
+            var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.DissociationKineticAssay;
             if (refElectrode == 4)
                 return;
             if (selectedKineticSizingAssay.ElectrodeNrDiss.Any(x => x[0] == refElectrode && x[1] != 0))
@@ -842,7 +842,7 @@ namespace Build.Pages.Properties.KineticSizing
             var refElectrode = Convert.ToInt16(s.ToString());
             var entryFound = false;
 
-            var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay;
+            var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.DissociationKineticAssay;
             if (refElectrode == 5)
                 return;
             if (selectedKineticSizingAssay.ElectrodeNrDiss.Any(x => x[0] == refElectrode && x[1] != 0))
@@ -880,7 +880,7 @@ namespace Build.Pages.Properties.KineticSizing
             var refElectrode = Convert.ToInt16(s.ToString());
             var entryFound = false;
 
-            var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay;
+            var selectedKineticSizingAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.DissociationKineticAssay;
             if (refElectrode == 6)
                 return;
             if (selectedKineticSizingAssay.ElectrodeNrDiss.Any(x => x[0] == refElectrode && x[1] != 0))
