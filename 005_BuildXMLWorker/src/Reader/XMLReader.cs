@@ -84,9 +84,10 @@ namespace Build.XMLWorker.Reader
             // The simulations and the samples that the script reads follow from the saved values,
             // once every assay (and so every channel) is read; a titration's series, which its
             // vials are filled from, is made first, as loading an assay makes it, and a kinetic
-            // sizing assay's ligand concentrations are listed from the chip. The list's floor and
-            // the updates set the ligand concentration and the measurement mode's exposure, so the
-            // saved ones are read again after them.
+            // sizing assay's ligand concentrations are listed from the chip (a named capture kit's
+            // own, as choosing the kit lists them). The list's floor and the updates set the ligand
+            // concentration and the measurement mode's exposure, so the saved ones are read again
+            // after them.
             List<XElement> assayElements = element.Element(XmlConstants.AssayCollection).Elements().ToList();
             foreach (Assay assay in project.AssayCollection)
             {
@@ -94,6 +95,7 @@ namespace Build.XMLWorker.Reader
                 else if (assay is KineticSizingAssay)
                 {
                     HelperForConcentrationCollections.UpdateConcentrationCollections(project, assay);
+                    ((KineticSizingAssay)assay).ConcentrationLigandCollection = ((KineticSizingAssay)assay).GetCaptureKitConcentrations() ?? ((KineticSizingAssay)assay).ConcentrationLigandCollection;
                     XmlProperties.Read(assayElements[project.AssayCollection.IndexOf(assay)], assay, XmlProperties.LigandConcentration);
                     ((KineticSizingAssay)assay).UpdateEverything();
                 }

@@ -213,6 +213,25 @@ namespace Build.Common.PropertyClasses.Project
       }
     }
 
+    /// <summary>
+    /// The ligand concentrations that the named capture kit (SelectedKit) offers; null for any
+    /// other kit.
+    /// </summary>
+    public ObservableCollection<ConcentrationData> GetCaptureKitConcentrations()
+    {
+      string[] concentrations;
+      switch (SelectedKit)
+      {
+        case "Capture: His-tag": concentrations = new[] { "100", "200", "500" }; break;
+        case "Capture: Biotin-tag":
+        case "Capture: Streptavidin-tag": concentrations = new[] { "12.5", "50", "200" }; break;
+        case "Capture: GFP": concentrations = new[] { "1.25", "2.5", "5" }; break;
+        case "Capture: GST": concentrations = new[] { "250", "500", "1000" }; break;
+        default: return null;
+      }
+      return new ObservableCollection<ConcentrationData>(concentrations.Select(x => new ConcentrationData { ConcentrationWithUnit = x + " nM" }));
+    }
+
       // set fluidic parameters for capture assay
     public void SetCaptureParameters()
     {
@@ -235,12 +254,7 @@ namespace Build.Common.PropertyClasses.Project
           AssayKineticsParameters.DissociationConstant = 0.000000002; //2e-9M
           AssayKineticsParameters.OnRate = 500000;
 
-          ConcentrationLigandCollection = new ObservableCollection<ConcentrationData>
-          {
-            new ConcentrationData() { ConcentrationWithUnit = "100 nM" },
-            new ConcentrationData() { ConcentrationWithUnit = "200 nM" },
-            new ConcentrationData() { ConcentrationWithUnit = "500 nM" }
-          };
+          ConcentrationLigandCollection = GetCaptureKitConcentrations();
         }
 
         // These are exact double comparisons against the offered choices, in nM. Any other
@@ -277,12 +291,7 @@ namespace Build.Common.PropertyClasses.Project
           AssayKineticsParameters.DissociationConstant = 0.0000000000001; // 1e-13
           AssayKineticsParameters.OnRate = 10000000;
 
-          ConcentrationLigandCollection = new ObservableCollection<ConcentrationData>
-          {
-            new ConcentrationData() { ConcentrationWithUnit = "12.5 nM" },
-            new ConcentrationData() { ConcentrationWithUnit = "50 nM" },
-            new ConcentrationData() { ConcentrationWithUnit = "200 nM" }
-          };
+          ConcentrationLigandCollection = GetCaptureKitConcentrations();
         }
 
         // Again Volume = Flow * Time, for example 20 * 2.5 = 50 and 20 * 1.75 = 35.
@@ -316,12 +325,7 @@ namespace Build.Common.PropertyClasses.Project
           AssayKineticsParameters.DissociationConstant = 0.0000000000001; // 1e-13
           AssayKineticsParameters.OnRate = 10000000;
 
-          ConcentrationLigandCollection = new ObservableCollection<ConcentrationData>
-          {
-            new ConcentrationData() { ConcentrationWithUnit = "12.5 nM" },
-            new ConcentrationData() { ConcentrationWithUnit = "50 nM" },
-            new ConcentrationData() { ConcentrationWithUnit = "200 nM" }
-          };
+          ConcentrationLigandCollection = GetCaptureKitConcentrations();
         }
 
         if (SelectedConcentrationLigand == 12.5)
@@ -355,12 +359,7 @@ namespace Build.Common.PropertyClasses.Project
           AssayKineticsParameters.DissociationConstant = 0.0000000000011; //1.1e-12
           AssayKineticsParameters.OnRate = 27000000; //2.7e7
 
-          ConcentrationLigandCollection = new ObservableCollection<ConcentrationData>
-          {
-            new ConcentrationData() { ConcentrationWithUnit = "1.25 nM" },
-            new ConcentrationData() { ConcentrationWithUnit = "2.5 nM" },
-            new ConcentrationData() { ConcentrationWithUnit = "5 nM" }
-          };
+          ConcentrationLigandCollection = GetCaptureKitConcentrations();
         }
 
         // Again Volume = Flow * Time, for example 5 * 3 = 15.
@@ -395,12 +394,7 @@ namespace Build.Common.PropertyClasses.Project
           AssayKineticsParameters.DissociationConstant = 0.0000000062; //6.2e-9
           AssayKineticsParameters.OnRate = 58000; //5.8e4
 
-          ConcentrationLigandCollection = new ObservableCollection<ConcentrationData>
-          {
-            new ConcentrationData() { ConcentrationWithUnit = "250 nM" },
-            new ConcentrationData() { ConcentrationWithUnit = "500 nM"  },
-            new ConcentrationData() { ConcentrationWithUnit = "1000 nM"  }
-          };
+          ConcentrationLigandCollection = GetCaptureKitConcentrations();
         }
 
         // Again Volume = Flow * Time, for example 5 * 8 = 40.
