@@ -149,6 +149,8 @@ namespace Build.Common.PropertyClasses.Project.Titration
             _selectedConcentrationLigand = 500;
              _selectedConcentrationLigandEdit = new ConcentrationData() { SelectedStandardUnit = "nM", ConcentrationWithUnit = "500 nM" };
             MolecularWeightAnalyte = 50;
+            // General Information shows and computes the stock with this weight.
+            MolecularWeight = MolecularWeightAnalyte.ToString();
             MolecularWeightLigand = 20;
             _stockConcentration = "1E-03";
             _concentrationMgMl = "50";
