@@ -2,7 +2,6 @@ using System;
 using System.Windows.Input;
 using Build.Common.Messaging;
 using Build.Common.PropertyClasses.Project;
-using Build.XMLWorker.Writer;
 
 namespace Build.ViewModel.Commands.Project
 {
@@ -12,14 +11,12 @@ namespace Build.ViewModel.Commands.Project
     public class CmdSaveAndClose : ICommand
     {
         private readonly ProjectContainer _projectSelection;
-        private XMLWriter _xmlWriter;
 
-        public CmdSaveAndClose(ProjectContainer projectSelection, XMLWriter xmlWriter)
+        public CmdSaveAndClose(ProjectContainer projectSelection)
         {
             if (projectSelection == null)
                 throw new ArgumentNullException("projectSelection");
             _projectSelection = projectSelection;
-            _xmlWriter = xmlWriter;
         }
 
         public bool CanExecute(object parameter)
@@ -40,9 +37,12 @@ namespace Build.ViewModel.Commands.Project
                 // first. An unnamed one goes through Save As, which may show a dialog.
                 if (project.ProjectName != "")
                 {
-                    if (MainViewModel.VMProject.CmdSaveProject.CanExecute(project))
+                    if (MainViewModel.VMProject.CmdSaveProject.CanExecute(project) &&
+                        !((CmdSaveProject)MainViewModel.VMProject.CmdSaveProject).Save(project))
                     {
-                        MainViewModel.VMProject.CmdSaveProject.Execute(project);
+                        // The save has shown its message; shutdown is skipped, so no unsaved
+                        // work is dropped.
+                        return;
                     }
                 }
                 else
@@ -57,8 +57,7 @@ namespace Build.ViewModel.Commands.Project
             }
             catch (Exception exception)
             {
-                // On failure the message is shown and shutdown is skipped, so no unsaved work is
-                // dropped.
+                // Any other failure is shown the same way, and shutdown is skipped.
                 MessageHandling.SystemMessage = exception.Message;
                 return;
             }

@@ -33,9 +33,16 @@ namespace Build.ViewModel.Commands.Project
 
         public void Execute(object parameter)
         {
+            Save(parameter as ProjectContainer);
+        }
+
+        /// <summary>
+        /// Saves the project; false when the save failed, its message then shown.
+        /// </summary>
+        public bool Save(ProjectContainer project)
+        {
             try
             {
-                ProjectContainer project = parameter as ProjectContainer;
                 project.AssayCollection =
                     new ObservableCollection<Assay>(project.AssayCollection);
                
@@ -100,10 +107,12 @@ namespace Build.ViewModel.Commands.Project
                         MainViewModel.VMProject.CmdCreateNewAssay.Execute(false);
                     }
                 }
+                return true;
             }
             catch(Exception ex)
             {
                 MessageHandling.SystemMessage = ex.Message; 
+                return false;
             }
         }
 

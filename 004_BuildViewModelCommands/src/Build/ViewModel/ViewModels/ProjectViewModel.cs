@@ -165,7 +165,7 @@ namespace Build.ViewModel.ViewModels
             _cmdOpenProject = new CmdOpenProject(_projectSelection,_dbsWorker);
             _cmdSearchProject = new CmdSearchProject(_dbsWorker);
             _cmdSearchRecentProject = new CmdSearchRecentProject(_dbsWorker);
-            _cmdSaveAndClose = new CmdSaveAndClose(_projectSelection,_xmlWriter);
+            _cmdSaveAndClose = new CmdSaveAndClose(_projectSelection);
 
             // Unlike the commands above, these are given no shared state here.
             _cmdLoadAssay = new CmdLoadAssay();
