@@ -185,13 +185,14 @@ namespace Build.Common
                     IsSampleNameReadOnly = true
                 });
             }
-            // A "Sandwich Format" gets no separate ligand vial here. Its vial and insert size use
-            // the same 1300 and 300 limits as analyte vials.
+            // A "Sandwich Format" gets no separate ligand vial here. The ligand vial holds the
+            // edited concentration, which the script's ligand sample is made from; its vial and
+            // insert size use the same 1300 and 300 limits as analyte vials.
             if (kineticSizingAssay.SelectedKit != "Sandwich Format")
             {
                 vialList.Insert(0, new VialParametersItem(kineticSizingAssay)
                 {
-                    Concentration = ConvertNanoMolarToMolar(kineticSizingAssay.SelectedConcentrationLigand),
+                    Concentration = ConvertNanoMolarToMolar(kineticSizingAssay.SelectedConcentrationLigandEdit.Concentration),
                     SelectedType = VialType.Ligand,
                     Sample = ligandSampleName,
                     Aos = "0.0E+00",
