@@ -213,51 +213,9 @@ namespace Build.ViewModel.Commands.Assays
                     // copied from the template are never carried over.
                     kdAssay.VialParameters.Clear();
 
-                    // && binds tighter than ||, so this reads as (IsSizing && kit is Conjugate
-                    // Hybridization) || kit is Capture: His-tag. With the His-tag kit the sample vial
-                    // is added whether or not sizing is on.
-                    if (kineticSizingAssay.IsSizing && kineticSizingAssay.SelectedKit == "Conjugate Hybridization" || kineticSizingAssay.SelectedKit == "Capture: His-tag")
-                    {
-                        kdAssay.VialParameters.Add(new VialParametersItem(kdAssay)
-                        {
-                            Concentration = "5.00E-07",
-                            SelectedType = VialType.Analyte,
-                            Sample = kineticSizingAssay.SelectedKit == "Conjugate Hybridization" || kineticSizingAssay.SelectedKit == "Sandwich Format" ? MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultcNL : MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand.Replace("-Conjugate", "-NTA"),
-                            Aos = "0.0E+00",
-                            Mass = "0.0E+00",
-                            Time = "0",
-                            Volume = "40",
-                            VolumeWithoutDeadVolume = "25",
-                            DeadVolume = "15",
-                            IsUsed = false,
-                            DeleteActive = false,
-                            Vial = "small",
-                            Inset = "small"
-                        });
-                    }
-
-                    // The Sandwich kit gets no ligand vial. Every other kit gets one whose molar
-                    // concentration is converted from the nanomolar ligand choice.
-                    if (kineticSizingAssay.SelectedKit != "Sandwich Format")
-                    {
-                        kdAssay.VialParameters.Add(new VialParametersItem(kdAssay) {
-                        Concentration =
-                            HelperForFillVialsKineticSizing.ConvertNanoMolarToMolar(kdAssay.SelectedConcentrationLigand.ToString(System.Globalization.CultureInfo.InvariantCulture)),
-                        SelectedType = VialType.Analyte,
-                        Sample = kdAssay.LigandSampleName,
-                        Aos = "0.0E+00",
-                        Mass = "0.0E+00",
-                        Time = "0",
-                        Volume = "40",
-                        VolumeWithoutDeadVolume = "25",
-                        DeadVolume = "15",
-                        IsUsed = false,
-                        DeleteActive = false,
-                        Vial = "small",
-                        Inset = "small",
-                        ShowLigandTooltip = kineticSizingAssay.SelectedKit != "Conjugate Hybridization" ? false : true
-                    });
-                    }
+                    // The kit's vials, as both fills make them: the ligand vial of 40 = 25 + 15, and
+                    // EDTA and Loading of 50 for one analyte vial.
+                    HelperForFillVialsKineticSizing.InsertKitVials(kdAssay.VialParameters, kdAssay, kdAssay.LigandSampleName, MainViewModel.VMProject.ProjectSelection.SelectedChip, "40", "25", "15", "50");
 
                     // The shared regeneration vial belongs to the Common assay and sits at A5 (48
                     // positions) and a15 (96 positions). It is added only if the Common assay has
