@@ -696,7 +696,7 @@ namespace Build.Pages.Properties
                         }
                     }
 
-                    UpdateSampleListForSizing(assay);
+                    HelperForFillVialsSize.UpdateSampleList(assay);
 
                     ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay =
                     ViewModel.MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.ChannelFile);
@@ -776,7 +776,7 @@ namespace Build.Pages.Properties
                             }
                         }
 
-                        UpdateSampleListForSizing(assay);
+                        HelperForFillVialsSize.UpdateSampleList(assay);
 
                         ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay =
                         ViewModel.MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.ChannelFile);
@@ -835,25 +835,6 @@ namespace Build.Pages.Properties
             // Set last so that later chip changes may remap ligands, even when the first call ran
             // before a project was open.
             ViewModel.MainViewModel.VMProject.ProjectSelection.IsProjectOpen = true;
-        }
-
-        /// <summary>
-        /// Rebuilds SampleList from SamplesInSize. Concentrations are multiplied by 1e-9, so 50
-        /// (nM) becomes 5e-8. The His-tag capture kit uses sample type 7 and every other kit uses
-        /// 3.
-        /// </summary>
-        private void UpdateSampleListForSizing(SizeAssay assay)
-        {
-            assay.SampleList.Clear();
-            foreach (var sample in assay.SamplesInSize)
-            {
-                assay.SampleList.Add(
-                    AssaySample.CreateAssaySample(sample.Sample,
-                        sample.ConcentrationEdit.Concentration * 1e-9,
-                        sample.MolecularWeightSample,
-                        assay.SelectedKit == "Capture: His-tag" ? 7 : 3,
-                        assay));
-            }
         }
 
         /// <summary>
