@@ -63,44 +63,6 @@ namespace Build.Common
         }
 
         /// <summary>
-        /// Adds the manual vials of one assay's concentration series (a buffer vial first when the
-        /// assay has the extra buffer) to the vial list of the assay that owns it; returns how many.
-        /// </summary>
-        private static int AddAnalyteVialsManual(ObservableCollection<VialParametersItem> vialList, KineticSizingAssay kineticSizingAssayOwner, KineticSizingAssay kineticSizingAssay, string manualVolume, string manualVolumeWithoutDeadVolume, string manualDeadVolume)
-        {
-            var concentrations = kineticSizingAssay.AssayConcentrationParameters.ConcentrationRange();
-            if (kineticSizingAssay.AddExtraBufferAssociation)
-                concentrations.Insert(0, 0);
-
-            for (var i = 0; i < concentrations.Count; i++)
-            {
-                var isBuffer = kineticSizingAssay.AddExtraBufferAssociation && i == 0;
-                vialList.Add(new VialParametersItem(kineticSizingAssayOwner)
-                {
-                    Concentration = isBuffer ? "0" : concentrations[i].ToString("0.00E+00", CultureInfo.InvariantCulture),
-                    ConcentrationAnalyte = isBuffer ? "0" : concentrations[i].ToString("0.00E+00", CultureInfo.InvariantCulture),
-                    SelectedType = isBuffer ? VialType.Buffer : VialType.Analyte,
-                    Sample = kineticSizingAssay.AnalyteSampleName,
-                    Aos = "0.0E+00",
-                    Mass = "0.0E+00",
-                    TimeAssociation = kineticSizingAssay.TimeAssociation,
-                    TimeDissociation = kineticSizingAssay.TimeDissociation,
-                    Time = (Convert.ToDouble(kineticSizingAssay.TimeAssociation, CultureInfo.InvariantCulture) + Convert.ToDouble(kineticSizingAssay.TimeDissociation, CultureInfo.InvariantCulture)).ToString("0.#####", CultureInfo.InvariantCulture),
-                    Volume = manualVolume,
-                    VolumeWithoutDeadVolume = manualVolumeWithoutDeadVolume,
-                    DeadVolume = manualDeadVolume,
-                    DeleteActive = false,
-                    IsUsed = false,
-                    ColorForOverlay = ColorsPaletteForOverlay.GetColor(i).ToString(),
-                    Vial = Convert.ToDouble(manualVolume) <= 1300 ? "small" : "large",
-                    Inset = Convert.ToDouble(manualVolume) <= 300 ? "small" : "no"
-                });
-            }
-
-            return concentrations.Count;
-        }
-
-        /// <summary>
         /// Fills the vials of a kinetic sizing assay from the volumes the user typed in manual mode:
         /// every analyte vial of the concentration series gets the same volume, volume without dead
         /// volume and dead volume, and the association and dissociation times of the assay; a
@@ -240,6 +202,48 @@ namespace Build.Common
                 Vial = "small",
                 Inset = "small"
             };
+        }
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// Adds the manual vials of one assay's concentration series (a buffer vial first when the
+        /// assay has the extra buffer) to the vial list of the assay that owns it; returns how many.
+        /// </summary>
+        private static int AddAnalyteVialsManual(ObservableCollection<VialParametersItem> vialList, KineticSizingAssay kineticSizingAssayOwner, KineticSizingAssay kineticSizingAssay, string manualVolume, string manualVolumeWithoutDeadVolume, string manualDeadVolume)
+        {
+            var concentrations = kineticSizingAssay.AssayConcentrationParameters.ConcentrationRange();
+            if (kineticSizingAssay.AddExtraBufferAssociation)
+                concentrations.Insert(0, 0);
+
+            for (var i = 0; i < concentrations.Count; i++)
+            {
+                var isBuffer = kineticSizingAssay.AddExtraBufferAssociation && i == 0;
+                vialList.Add(new VialParametersItem(kineticSizingAssayOwner)
+                {
+                    Concentration = isBuffer ? "0" : concentrations[i].ToString("0.00E+00", CultureInfo.InvariantCulture),
+                    ConcentrationAnalyte = isBuffer ? "0" : concentrations[i].ToString("0.00E+00", CultureInfo.InvariantCulture),
+                    SelectedType = isBuffer ? VialType.Buffer : VialType.Analyte,
+                    Sample = kineticSizingAssay.AnalyteSampleName,
+                    Aos = "0.0E+00",
+                    Mass = "0.0E+00",
+                    TimeAssociation = kineticSizingAssay.TimeAssociation,
+                    TimeDissociation = kineticSizingAssay.TimeDissociation,
+                    Time = (Convert.ToDouble(kineticSizingAssay.TimeAssociation, CultureInfo.InvariantCulture) + Convert.ToDouble(kineticSizingAssay.TimeDissociation, CultureInfo.InvariantCulture)).ToString("0.#####", CultureInfo.InvariantCulture),
+                    Volume = manualVolume,
+                    VolumeWithoutDeadVolume = manualVolumeWithoutDeadVolume,
+                    DeadVolume = manualDeadVolume,
+                    DeleteActive = false,
+                    IsUsed = false,
+                    ColorForOverlay = ColorsPaletteForOverlay.GetColor(i).ToString(),
+                    Vial = Convert.ToDouble(manualVolume) <= 1300 ? "small" : "large",
+                    Inset = Convert.ToDouble(manualVolume) <= 300 ? "small" : "no"
+                });
+            }
+
+            return concentrations.Count;
         }
 
         #endregion

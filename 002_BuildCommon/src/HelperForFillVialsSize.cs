@@ -83,7 +83,8 @@ namespace Build.Common
         /// <summary>
         /// Makes the script's samples again from the size assay's samples, with the type of the
         /// assay's kit. Only the sample entries are replaced: the chip's cNL and the kit's helper
-        /// samples stay in the list.
+        /// samples stay in the list. A His-tag sizing's Ni-NTA entry, of type 3 too, goes with them
+        /// and comes back at the next total time.
         /// </summary>
         public static void UpdateSampleList(SizeAssay vSizeAssay)
         {
@@ -230,7 +231,6 @@ namespace Build.Common
                     Inset = "no",
                     IsSampleNameReadOnly = true
                 });
-
 
                 // if MP48chip
                 for (var i = 0; i < selectedSizeAssay.SamplesInSize.Count; i++)

@@ -640,8 +640,8 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                 }
             }
             
-            // The kit's vials go before the analyte vials: the cNL vial, then ligand, then EDTA,
-            // then Loading.
+            // The kit's vials go before the analyte vials: the cNL vial of a sizing, the Ni-NTA
+            // vial of Capture: His-tag, then ligand, then EDTA, then Loading.
             HelperForFillVialsKineticSizing.InsertKitVials(vialList, kineticSizingAssay, selectedAssay.LigandSampleName, MainViewModel.VMProject.ProjectSelection.SelectedChip, volumeLigant, (Convert.ToDouble(volumeLigant) - Convert.ToDouble(deadVolume)).ToString(), deadVolume, volumeBuffer);
 
             // Assay-level association and dissociation times are taken from the last Unknown vial,
