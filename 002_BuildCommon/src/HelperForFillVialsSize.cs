@@ -54,8 +54,8 @@ namespace Build.Common
                     selectedSizeAssay.SamplesInSize.Add(new SampleSize
                     {
                         Sample = "His-tagged protein",
-                        Concentration = 50,
-                        ConcentrationEdit = NanoMolar(50),
+                        Concentration = 100,
+                        ConcentrationEdit = NanoMolar(100),
                         SampleNr = selectedSizeAssay.SelectedSampleNumber,
                         ShowLigandTooltip = false
                     });
@@ -232,21 +232,13 @@ namespace Build.Common
                     IsSampleNameReadOnly = true
                 });
 
-                // if MP48chip
+                // A His-tag sample is 100 nM on every chip, as CmdFillVialsSize sets it and as the
+                // MPC96 chips' His-tag floor (HelperForConcentrationCollections) needs.
                 for (var i = 0; i < selectedSizeAssay.SamplesInSize.Count; i++)
                 {
-                    if (selectedProject.SelectedChip.SelectedChipName == Enums.ChipName.MPC481 || selectedProject.SelectedChip.SelectedChipName == Enums.ChipName.MPC482 || selectedProject.SelectedChip.SelectedChipName == Enums.ChipName.MPC2482)
-                    {
-                        selectedSizeAssay.SamplesInSize[i].Concentration = 100;
-                        selectedSizeAssay.SamplesInSize[i].ConcentrationEdit = NanoMolar(100);
-                        selectedSizeAssay.VialParameters[3+i].Concentration = "1.00E-07";
-                    }
-                    else
-                    {
-                        selectedSizeAssay.SamplesInSize[i].Concentration = 50;
-                        selectedSizeAssay.SamplesInSize[i].ConcentrationEdit = NanoMolar(50);
-                        selectedSizeAssay.VialParameters[3+i].Concentration = "5.00E-8";
-                    }
+                    selectedSizeAssay.SamplesInSize[i].Concentration = 100;
+                    selectedSizeAssay.SamplesInSize[i].ConcentrationEdit = NanoMolar(100);
+                    selectedSizeAssay.VialParameters[3+i].Concentration = "1.00E-07";
                    
                     // Sample name from "Conjugate cNL" to "His-tagged protein"
                     if (selectedSizeAssay.SamplesInSize[i].Sample == "Conjugate cNL")

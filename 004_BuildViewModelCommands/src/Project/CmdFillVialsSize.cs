@@ -89,13 +89,8 @@ namespace Build.ViewModel.Commands.Project
             {
                 for (int i = 0; i < assay.SamplesInSize.Count; i++)
                 {
-                    // As the kit change gives the sample and its vial: 100 on the three 48 chips,
-                    // 50 on every other chip.
-                    var concentration = ps.SelectedChip.SelectedChipName == ChipName.MPC481 ||
-                                        ps.SelectedChip.SelectedChipName == ChipName.MPC482 ||
-                                        ps.SelectedChip.SelectedChipName == ChipName.MPC2482 ? 100 : 50;
-                    assay.SamplesInSize[i].Concentration = concentration;
-                    assay.SamplesInSize[i].ConcentrationEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = concentration + " nM" };
+                    assay.SamplesInSize[i].Concentration = 100;
+                    assay.SamplesInSize[i].ConcentrationEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = "100 nM" };
                     if (assay.SamplesInSize[i].Sample == "Conjugate cNL")
                     {
                         assay.SamplesInSize[i].Sample = "His-tagged protein";
