@@ -54,8 +54,8 @@ namespace Build.Common
                     selectedSizeAssay.SamplesInSize.Add(new SampleSize
                     {
                         Sample = "His-tagged protein",
-                        Concentration = 50,
-                        ConcentrationEdit = NanoMolar(50),
+                        Concentration = 100,
+                        ConcentrationEdit = NanoMolar(100),
                         SampleNr = selectedSizeAssay.SelectedSampleNumber,
                         ShowLigandTooltip = false
                     });
@@ -83,7 +83,8 @@ namespace Build.Common
         /// <summary>
         /// Makes the script's samples again from the size assay's samples, with the type of the
         /// assay's kit. Only the sample entries are replaced: the chip's cNL and the kit's helper
-        /// samples stay in the list.
+        /// samples stay in the list. A His-tag sizing's Ni-NTA entry, of type 3 too, goes with them
+        /// and comes back at the next total time.
         /// </summary>
         public static void UpdateSampleList(SizeAssay vSizeAssay)
         {
@@ -231,22 +232,13 @@ namespace Build.Common
                     IsSampleNameReadOnly = true
                 });
 
-
-                // if MP48chip
+                // A His-tag sample is 100 nM on every chip, as CmdFillVialsSize sets it and as the
+                // MPC96 chips' His-tag floor (HelperForConcentrationCollections) needs.
                 for (var i = 0; i < selectedSizeAssay.SamplesInSize.Count; i++)
                 {
-                    if (selectedProject.SelectedChip.SelectedChipName == Enums.ChipName.MPC481 || selectedProject.SelectedChip.SelectedChipName == Enums.ChipName.MPC482 || selectedProject.SelectedChip.SelectedChipName == Enums.ChipName.MPC2482)
-                    {
-                        selectedSizeAssay.SamplesInSize[i].Concentration = 100;
-                        selectedSizeAssay.SamplesInSize[i].ConcentrationEdit = NanoMolar(100);
-                        selectedSizeAssay.VialParameters[3+i].Concentration = "1.00E-07";
-                    }
-                    else
-                    {
-                        selectedSizeAssay.SamplesInSize[i].Concentration = 50;
-                        selectedSizeAssay.SamplesInSize[i].ConcentrationEdit = NanoMolar(50);
-                        selectedSizeAssay.VialParameters[3+i].Concentration = "5.00E-8";
-                    }
+                    selectedSizeAssay.SamplesInSize[i].Concentration = 100;
+                    selectedSizeAssay.SamplesInSize[i].ConcentrationEdit = NanoMolar(100);
+                    selectedSizeAssay.VialParameters[3+i].Concentration = "1.00E-07";
                    
                     // Sample name from "Conjugate cNL" to "His-tagged protein"
                     if (selectedSizeAssay.SamplesInSize[i].Sample == "Conjugate cNL")
