@@ -953,9 +953,8 @@ namespace Build.ViewModel.Commands.Assays
 
                     MainViewModel.VMProject.ProjectSelection.AssayCollection.Add(chAssay);
                     MainViewModel.VMProject.ProjectSelection.SelectedAssay = chAssay;
-                    // Every channel assay is named "Channel 1", with no uniqueness check and no
-                    // vial registration.
-                    chAssay.Name = "Channel 1";
+                    // A channel assay keeps the name it comes with, so an undo step gives it back
+                    // with the name it had; no uniqueness check and no vial registration.
 
                     break;
 

@@ -2,6 +2,7 @@ using Build.Common;
 using Build.Common.Enums;
 using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project;
+using Build.Common.PropertyClasses.Project.Channel;
 using Build.Common.PropertyClasses.Project.KineticSizing;
 using Build.Common.PropertyClasses.Project.Passivation;
 using Build.Common.PropertyClasses.Project.Size;
@@ -108,6 +109,12 @@ namespace Build.ViewModel.Commands.Assays
                         break;
                     }
                 }
+            }
+            else if (assay.Type == FileType.ChannelFile)
+            {
+                // A channel is taken out by itself, as channels may share a name, so the script no
+                // longer finds it by the name of a channel of the list.
+                project.ChannelAssayCollection.Remove((ChannelAssay)assay);
             }
             else if (assay.Type == FileType.WashFile)
             {
