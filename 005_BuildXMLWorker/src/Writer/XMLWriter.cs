@@ -57,25 +57,26 @@ namespace Build.XMLWorker.Writer
         }
 
         /// <summary>
-        /// A secondary kinetic assay is written inside its primary one when withSecondaryAssay is
-        /// set, as in a project; a saved single assay goes without it.
+        /// A secondary kinetic assay is written inside its primary one, in a project and in a saved
+        /// single assay alike, so that a capture kit's assay loaded from either has it; the
+        /// secondary itself (isSecondaryAssay) is written without one.
         /// </summary>
-        public static XElement GetKineticAssayAsXElement(KineticAssay assay, bool withSecondaryAssay)
+        public static XElement GetKineticAssayAsXElement(KineticAssay assay, bool isSecondaryAssay)
         {
             XElement element = GetAssayAsXElement(assay, XmlProperties.KineticAssay);
-            if (withSecondaryAssay && assay.SecondaryKineticAssay != null)
+            if (!isSecondaryAssay && assay.SecondaryKineticAssay != null)
             {
-                element.Add(new XElement(XmlConstants.SecondaryKinetic, GetKineticAssayAsXElement(assay.SecondaryKineticAssay, false)));
+                element.Add(new XElement(XmlConstants.SecondaryKinetic, GetKineticAssayAsXElement(assay.SecondaryKineticAssay, true)));
             }
             return element;
         }
 
-        public static XElement GetKineticSizingAssayAsXElement(KineticSizingAssay assay, bool withSecondaryAssay)
+        public static XElement GetKineticSizingAssayAsXElement(KineticSizingAssay assay, bool isSecondaryAssay)
         {
             XElement element = GetAssayAsXElement(assay, XmlProperties.KineticSizingAssay);
-            if (withSecondaryAssay && assay.SecondaryKineticAssay != null)
+            if (!isSecondaryAssay && assay.SecondaryKineticAssay != null)
             {
-                element.Add(new XElement(XmlConstants.SecondaryKinetic, GetKineticSizingAssayAsXElement(assay.SecondaryKineticAssay, false)));
+                element.Add(new XElement(XmlConstants.SecondaryKinetic, GetKineticSizingAssayAsXElement(assay.SecondaryKineticAssay, true)));
             }
             return element;
         }
@@ -124,11 +125,11 @@ namespace Build.XMLWorker.Writer
         {
             if (assay is KineticAssay)
             {
-                return GetKineticAssayAsXElement((KineticAssay)assay, true);
+                return GetKineticAssayAsXElement((KineticAssay)assay, false);
             }
             if (assay is KineticSizingAssay)
             {
-                return GetKineticSizingAssayAsXElement((KineticSizingAssay)assay, true);
+                return GetKineticSizingAssayAsXElement((KineticSizingAssay)assay, false);
             }
             if (assay is SizeAssay)
             {
