@@ -89,10 +89,11 @@ namespace Build.ViewModel.Commands.Project
             else
             {
                 // The instrument's MPC and ENZ chips take the sample that the general information
-                // page adds: 500 (His-tag 100) on the 48 chips, 50 on the others.
+                // page adds: a His-tag sample 100 on every chip, else 500 on the 48 chips and 50 on
+                // the others.
                 bool isHisTag = sizeassy.SelectedKit == "Capture: His-tag";
                 ChipName chipName = MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName;
-                double concentration = chipName == ChipName.MPC481 || chipName == ChipName.MPC482 || chipName == ChipName.MPC2482 ? (isHisTag ? 100 : 500) : 50;
+                double concentration = isHisTag ? 100 : chipName == ChipName.MPC481 || chipName == ChipName.MPC482 || chipName == ChipName.MPC2482 ? 500 : 50;
                 sizeassy.SamplesInSize.Add(new SampleSize { Sample = isHisTag ? "His-tagged protein" : "Conjugate cNL", ConcentrationEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = concentration + " nM" }, Concentration = concentration, SampleNr = sizeassy.SelectedSampleNumber, ShowLigandTooltip = !isHisTag });
             }
 
