@@ -118,7 +118,7 @@ namespace Build.Common
         {
             vialParameters.Insert(0, new VialParametersItem(titrationAssay)
             {
-                Concentration = ConvertNanoMolarToMolar(titrationAssay.SelectedConcentrationLigand),
+                Concentration = ConvertNanoMolarToMolar(titrationAssay.SelectedConcentrationLigandEdit.Concentration),
                 SelectedType = VialType.Ligand,
                 Sample = selectedAssay.LigandSampleName,
                 Aos = "0.0E+00",
