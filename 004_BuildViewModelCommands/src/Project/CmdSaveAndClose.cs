@@ -41,7 +41,8 @@ namespace Build.ViewModel.Commands.Project
                         !((CmdSaveProject)MainViewModel.VMProject.CmdSaveProject).Save(project))
                     {
                         // The save has shown its message; shutdown is skipped, so no unsaved
-                        // work is dropped.
+                        // work is dropped, and the next close asks again.
+                        MainViewModel.VMProject.CloseRequested = false;
                         return;
                     }
                 }
@@ -59,6 +60,7 @@ namespace Build.ViewModel.Commands.Project
             {
                 // Any other failure is shown the same way, and shutdown is skipped.
                 MessageHandling.SystemMessage = exception.Message;
+                MainViewModel.VMProject.CloseRequested = false;
                 return;
             }
             // Shutdown also runs if the Save As dialog was cancelled.
