@@ -132,7 +132,6 @@ namespace Build.ViewModel.Commands
                                 if (this._property == "DeleteSample" && (value == null))
                                 {
                                     list.SamplesInTemperature.RemoveAt(_index);
-                                    list.SampleList.RemoveAt(_index);
                                     for (int i = 0; i < list.SamplesInTemperature.Count; i++)
                                     {
                                         list.SamplesInTemperature[i].SampleNr = i + 1;
@@ -141,9 +140,11 @@ namespace Build.ViewModel.Commands
                                 }
                                 else if (this._property == "DeleteSample" && (value != null))
                                 {
-                                    // Unlike the other branches, this reinsertion leaves
-                                    // SelectedSampleNumber unchanged.
+                                    // The count comes back as the page's delete took it off, for
+                                    // a sample that is no reference.
                                     list.SamplesInTemperature.Insert(_index, value);
+                                    if (!value.IsReference)
+                                        list.SelectedSampleNumber++;
                                 }
                                 else if (this._property == "AddSample" && (value != null))
                                 {
@@ -153,13 +154,15 @@ namespace Build.ViewModel.Commands
                                 else if (this._property == "AddSample" && (value == null))
                                 {
                                     list.SamplesInTemperature.RemoveAt(_index);
-                                    list.SampleList.RemoveAt(_index);
                                     for (int i = 0; i < list.SamplesInTemperature.Count; i++)
                                     {
                                         list.SamplesInTemperature[i].SampleNr = i + 1;
                                     }
                                     list.SelectedSampleNumber--;
                                 }
+                                // The script's samples are made again from the rows, as the page's
+                                // delete does, behind the melting buffer's entry.
+                                ChangeValueInCollectionCommand.UpdateTemperatureSampleList(list);
                                 MainViewModel.VMProject.CmdUpdatePlotAndAutosamplerSize.Execute(list);
                             }
                         }

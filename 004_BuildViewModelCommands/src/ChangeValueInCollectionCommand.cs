@@ -177,17 +177,25 @@ namespace Build.ViewModel.Commands
                     HelperForConcentrationCollections.UpdateConcentrationForSizing(((TemperatureAssay)_assay).SamplesInTemperature[_index].ConcentrationEdit, ((TemperatureAssay)_assay).SamplesInTemperature[_index],_project, false);
                     // The script's samples are made again from the rows, as the page does after an
                     // edit, so they draw the concentration given back.
-                    var temperatureAssay = (TemperatureAssay)_assay;
-                    temperatureAssay.SampleList = new System.Collections.ObjectModel.ObservableCollection<AssaySample>(temperatureAssay.SampleList.Where(x => x.Type.Id == 8));
-                    foreach (var sample in temperatureAssay.SamplesInTemperature)
-                    {
-                        var assaySample = AssaySample.CreateAssaySample(sample.Sample, sample.ConcentrationEdit.Concentration * 1e-9, sample.MolecularWeightSample, 3, temperatureAssay);
-                        assaySample.IsReference = sample.IsReference;
-                        temperatureAssay.SampleList.Add(assaySample);
-                    }
+                    UpdateTemperatureSampleList((TemperatureAssay)_assay);
                     _project.SelectedAssay = _assay;
                     _project.SelectedAssay.SelectedMainTab = "Properties";
                 }
+            }
+        }
+
+        /// <summary>
+        /// The melting pages' rebuild of the script's samples: the melting buffer's entry (type 8)
+        /// stays, then one sample per row with its concentration in nM as molar.
+        /// </summary>
+        internal static void UpdateTemperatureSampleList(TemperatureAssay temperatureAssay)
+        {
+            temperatureAssay.SampleList = new System.Collections.ObjectModel.ObservableCollection<AssaySample>(temperatureAssay.SampleList.Where(x => x.Type.Id == 8));
+            foreach (var sample in temperatureAssay.SamplesInTemperature)
+            {
+                var assaySample = AssaySample.CreateAssaySample(sample.Sample, sample.ConcentrationEdit.Concentration * 1e-9, sample.MolecularWeightSample, 3, temperatureAssay);
+                assaySample.IsReference = sample.IsReference;
+                temperatureAssay.SampleList.Add(assaySample);
             }
         }
     }
