@@ -128,10 +128,11 @@ namespace Build.Common
         }
 
         /// <summary>
-        /// Takes a deleted sample's vial out of the assay's vial list; the vials behind it take the
-        /// new numbers of their samples, so a rename still finds its own vial.
+        /// Takes a deleted sample's vial out of the assay's vial list (a sizing or a melting assay);
+        /// the vials behind it take the new numbers of their samples, so a rename still finds its
+        /// own vial.
         /// </summary>
-        public static void RemoveSampleVial(SizeAssay selectedSizeAssay, int sampleNr)
+        public static void RemoveSampleVial(Assay selectedSizeAssay, int sampleNr)
         {
             selectedSizeAssay.VialParameters.Remove(selectedSizeAssay.VialParameters.FirstOrDefault(x => x.SampleNr == sampleNr));
             foreach (var vial in selectedSizeAssay.VialParameters.Where(x => x.SampleNr > sampleNr))

@@ -129,36 +129,40 @@ namespace Build.ViewModel.Commands
                             var list = assay as TemperatureAssay;
                             if (list != null)
                             {
-                                if (this._property == "DeleteSample" && (value == null))
+                                if ((this._property == "DeleteSample" || this._property == "AddSample") && (value == null))
                                 {
+                                    // A delete's redo or an Add's undo: the sample goes, with its
+                                    // vial and its count unless it is a reference, as on the page.
+                                    var removed = list.SamplesInTemperature[_index];
                                     list.SamplesInTemperature.RemoveAt(_index);
-                                    for (int i = 0; i < list.SamplesInTemperature.Count; i++)
+                                    if (!removed.IsReference)
                                     {
-                                        list.SamplesInTemperature[i].SampleNr = i + 1;
+                                        Build.Common.HelperForFillVialsSize.RemoveSampleVial(list, removed.SampleNr);
+                                        list.SelectedSampleNumber--;
                                     }
-                                    list.SelectedSampleNumber--;
                                 }
-                                else if (this._property == "DeleteSample" && (value != null))
+                                else if ((this._property == "DeleteSample" || this._property == "AddSample") && (value != null))
                                 {
-                                    // The count comes back as the page's delete took it off, for
-                                    // a sample that is no reference.
+                                    // A delete's undo or an Add's redo: the sample takes its place
+                                    // again; a sample that is no reference gets its count and its
+                                    // vial back, and the vials behind it move up one number.
                                     list.SamplesInTemperature.Insert(_index, value);
                                     if (!value.IsReference)
-                                        list.SelectedSampleNumber++;
-                                }
-                                else if (this._property == "AddSample" && (value != null))
-                                {
-                                    list.SamplesInTemperature.Insert(_index, value);
-                                    list.SelectedSampleNumber++;
-                                }
-                                else if (this._property == "AddSample" && (value == null))
-                                {
-                                    list.SamplesInTemperature.RemoveAt(_index);
-                                    for (int i = 0; i < list.SamplesInTemperature.Count; i++)
                                     {
-                                        list.SamplesInTemperature[i].SampleNr = i + 1;
+                                        list.SelectedSampleNumber++;
+                                        foreach (var vial in list.VialParameters.Where(x => x.SampleNr >= value.SampleNr))
+                                            vial.SampleNr++;
+                                        var behind = list.VialParameters.FirstOrDefault(x => x.SampleNr > value.SampleNr);
+                                        list.VialParameters.Insert(behind == null ? list.VialParameters.Count : list.VialParameters.IndexOf(behind), Build.ViewModel.Commands.Project.CmdAddSampleTemperature.GetSampleVial(list, value));
                                     }
-                                    list.SelectedSampleNumber--;
+                                }
+                                // Samples that are no reference are numbered 1, 2, 3... in list
+                                // order, as the page numbers them; a reference keeps none.
+                                var numberOfSample = 1;
+                                foreach (var sample in list.SamplesInTemperature.Where(x => !x.IsReference))
+                                {
+                                    sample.SampleNr = numberOfSample;
+                                    numberOfSample++;
                                 }
                                 // The script's samples are made again from the rows, as the page's
                                 // delete does, behind the melting buffer's entry.

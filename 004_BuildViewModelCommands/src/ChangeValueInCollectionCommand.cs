@@ -175,6 +175,15 @@ namespace Build.ViewModel.Commands
                     }
                     // Temperature rows reuse the sizing concentration update.
                     HelperForConcentrationCollections.UpdateConcentrationForSizing(((TemperatureAssay)_assay).SamplesInTemperature[_index].ConcentrationEdit, ((TemperatureAssay)_assay).SamplesInTemperature[_index],_project, false);
+                    // As on the page, the vial of the same sample number takes the sample's name
+                    // and concentration; a reference has none of its own.
+                    var meltingSample = ((TemperatureAssay)_assay).SamplesInTemperature[_index];
+                    if (!meltingSample.IsReference)
+                        foreach (var vial in _assay.VialParameters.Where(x => x.SampleNr == meltingSample.SampleNr))
+                        {
+                            vial.Sample = meltingSample.Sample;
+                            vial.Concentration = (meltingSample.ConcentrationEdit.Concentration * 1e-9).ToString("0.00E+00");
+                        }
                     // The script's samples are made again from the rows, as the page does after an
                     // edit, so they draw the concentration given back.
                     UpdateTemperatureSampleList((TemperatureAssay)_assay);

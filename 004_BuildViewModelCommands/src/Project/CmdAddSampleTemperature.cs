@@ -119,13 +119,14 @@ namespace Build.ViewModel.Commands.Project
         #endregion
 
         /// <summary>
-        /// The analyte vial of a melting sample, for the samples of a loaded assay and an added one.
+        /// The analyte vial of a melting sample, for the samples of a loaded assay, an added one and
+        /// one put back by undo, at the concentration that the script draws (ConcentrationEdit).
         /// </summary>
         internal static VialParametersItem GetSampleVial(TemperatureAssay tempAssay, SampleSize sample)
         {
             return new VialParametersItem(tempAssay)
             {
-                Concentration = (sample.Concentration * 1e-09).ToString("0.00E+00"),
+                Concentration = (sample.ConcentrationEdit.Concentration * 1e-09).ToString("0.00E+00"),
                 SelectedType = VialType.Analyte,
                 Sample = sample.Sample,
                 Aos = "0.0E+00",

@@ -87,6 +87,9 @@ namespace Build.Pages.Properties.ThermalMelting
                     // sample's position. After removal IndexOf would return -1.
                     MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeSampleInCollection(MainViewModel.VMProject.ProjectSelection, "DeleteSample", null, temperatureAssay, selectedSample, temperatureAssay.SamplesInTemperature.IndexOf(selectedSample));
                     temperatureAssay.SamplesInTemperature.Remove(selectedSample);
+                    // The sample's vial goes with it; a reference has none of its own.
+                    if (!selectedSample.IsReference)
+                        HelperForFillVialsSize.RemoveSampleVial(temperatureAssay, selectedSample.SampleNr);
 
                     // Keeps only the entries with type id 8 and regenerates every other entry from
                     // SamplesInTemperature. This pattern recurs in every handler below, so each
@@ -196,9 +199,11 @@ namespace Build.Pages.Properties.ThermalMelting
             {
                 var temperatureAssay = MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay;
                 // The sample's vial, of the same sample number, takes the new name, so the rack
-                // holds the sample under the name the script gives it.
-                foreach (var vial in temperatureAssay.VialParameters.Where(x => x.SampleNr == sampleSize.SampleNr))
-                    vial.Sample = sampleSize.Sample;
+                // holds the sample under the name the script gives it; a reference (number 0, as
+                // the buffer's and the chip's vials) has none of its own.
+                if (!sampleSize.IsReference)
+                    foreach (var vial in temperatureAssay.VialParameters.Where(x => x.SampleNr == sampleSize.SampleNr))
+                        vial.Sample = sampleSize.Sample;
 
                 temperatureAssay.SampleList = new ObservableCollection<AssaySample>(temperatureAssay.SampleList.Where(x => x.Type.Id == 8));
                 foreach (var sampleSize1 in temperatureAssay.SamplesInTemperature)
@@ -290,6 +295,10 @@ namespace Build.Pages.Properties.ThermalMelting
                 ((RadComboBox)sender).Text = concentration.ConcentrationWithUnit;
 
                 HelperForConcentrationCollections.UpdateConcentrationForSizing(selectedSample.ConcentrationEdit.Concentration, selectedSample, MainViewModel.VMProject.ProjectSelection, selectedSampleChanged);
+                // The vial of the same sample number takes the concentration that the script draws.
+                if (!selectedSample.IsReference)
+                    foreach (var vial in temperatureAssay.VialParameters.Where(x => x.SampleNr == selectedSample.SampleNr))
+                        vial.Concentration = (selectedSample.ConcentrationEdit.Concentration * 1e-9).ToString("0.00E+00");
 
                 if (!string.IsNullOrEmpty(selectedSample.ConcentrationEdit.ConcentrationWithUnit))
                 {
