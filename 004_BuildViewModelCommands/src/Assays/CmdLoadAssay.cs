@@ -953,6 +953,9 @@ namespace Build.ViewModel.Commands.Assays
                 case FileType.RegenerationFile:
                     var regenerationAssay = (RegenerationAssay) ((RegenerationAssay) parameter).Clone();
                     regenerationAssay.Name = HelperForAssayName.GenerateNameNumberIfAlreadyExists(commonAssay.Name);
+                    // A Reset functionalizes with the chip's cNL and regenerates, as a Vent with
+                    // regeneration does.
+                    AddCnlAndRegenerationVials(regenerationAssay, cmdRegenerationVialItem);
 
                     MainViewModel.VMProject.ProjectSelection.SelectedRegenerationAssay = regenerationAssay;
                     MainViewModel.VMProject.ProjectSelection.AssayCollection.Add(regenerationAssay);
@@ -970,64 +973,7 @@ namespace Build.ViewModel.Commands.Assays
                     // touches no shared vials.
                     if (!commonAssay.IsDefaultAssay && vAssay.IsRegeneration)
                     {
-
-                        vAssay.VialParameters.Add(new VialParametersItem(vAssay)
-                        {
-                            Concentration = "5.00E-07",
-                            SelectedType = VialType.Analyte,
-                            Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultcNL,
-                            Volume = "40",
-                            VolumeWithoutDeadVolume = "25",
-                            DeadVolume = "15",
-                            Aos = "0.0E+00",
-                            Mass = "0.0E+00",
-                            Time = "0",
-                            IsUsed = false,
-                            DeleteActive = false,
-                            Vial = "small",
-                            Inset = "small",
-                        });
-
-                        var cmdVentRegenerationVial = GetRegenerationVialItem(
-                            MainViewModel.VMProject.ProjectSelection.AssayCollection.First(
-                                x => x.Type == FileType.Common));
-                        cmdVentRegenerationVial.SelectedType = VialType.DefaultRegeneration;
-                        cmdVentRegenerationVial.VialName = "A5";
-                        cmdVentRegenerationVial.VialName96 = "a15";
-
-                        if (MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.Common).VialParameters.All(x => x.Sample != "Regeneration"))
-                        {
-                            MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.Common).VialParameters.Add(cmdVentRegenerationVial);
-                        }
-
-                        if (
-                            !MainViewModel.VMProject.ProjectSelection.VialsData["A5"].ParametersList.AssaysList.Any())
-                        {
-                            // A5 and a15 are seeded from cmdRegenerationVialItem, a template with
-                            // no parent assay. The parented copy made just above is added only to
-                            // the Common assay's vial list.
-                            MainViewModel.VMProject.ProjectSelection.VialsData["A5"] =
-                                HelperForAutosampler.GetVialDataFromTable(cmdRegenerationVialItem);
-                        }
-
-                        if (
-                            !MainViewModel.VMProject.ProjectSelection.VialsData96["a15"].ParametersList.AssaysList
-                                .Any())
-                        {
-                            MainViewModel.VMProject.ProjectSelection.VialsData96["a15"] =
-                                HelperForAutosampler.GetVialDataFromTable(cmdRegenerationVialItem);
-                        }
-
-
-                        MainViewModel.VMProject.ProjectSelection.VialsData["A5"].ParametersList.AssaysList.Add(
-                            vAssay.Name);
-                        MainViewModel.VMProject.ProjectSelection.VialsData =
-                            new Dictionary<string, VialData>(MainViewModel.VMProject.ProjectSelection.VialsData);
-
-                        MainViewModel.VMProject.ProjectSelection.VialsData96["a15"].ParametersList.AssaysList.Add(
-                            vAssay.Name);
-                        MainViewModel.VMProject.ProjectSelection.VialsData96 =
-                            new Dictionary<string, VialData>(MainViewModel.VMProject.ProjectSelection.VialsData96);
+                        AddCnlAndRegenerationVials(vAssay, cmdRegenerationVialItem);
                     }
            
                     
@@ -1242,6 +1188,73 @@ namespace Build.ViewModel.Commands.Assays
             // added with its fixed or calculated RunTime.
             MainViewModel.VMProject.ProjectSelection.TotalTime =
                 HelperForRunTime.GetTotalTime(MainViewModel.VMProject.ProjectSelection.AssayCollection);
+        }
+
+        /// <summary>
+        /// The chip's cNL vial of an assay that functionalizes and regenerates (a Vent with
+        /// regeneration, a Reset), unless it holds one already, as one put back by undo does, and
+        /// the shared A5 and a15 regeneration slots with Common's Regeneration vial.
+        /// </summary>
+        private static void AddCnlAndRegenerationVials(Assay vAssay, VialParametersItem cmdRegenerationVialItem)
+        {
+            if (vAssay.VialParameters.All(x => x.Sample != MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultcNL))
+            vAssay.VialParameters.Add(new VialParametersItem(vAssay)
+            {
+                Concentration = "5.00E-07",
+                SelectedType = VialType.Analyte,
+                Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultcNL,
+                Volume = "40",
+                VolumeWithoutDeadVolume = "25",
+                DeadVolume = "15",
+                Aos = "0.0E+00",
+                Mass = "0.0E+00",
+                Time = "0",
+                IsUsed = false,
+                DeleteActive = false,
+                Vial = "small",
+                Inset = "small",
+            });
+
+            var cmdVentRegenerationVial = GetRegenerationVialItem(
+                MainViewModel.VMProject.ProjectSelection.AssayCollection.First(
+                    x => x.Type == FileType.Common));
+            cmdVentRegenerationVial.SelectedType = VialType.DefaultRegeneration;
+            cmdVentRegenerationVial.VialName = "A5";
+            cmdVentRegenerationVial.VialName96 = "a15";
+
+            if (MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.Common).VialParameters.All(x => x.Sample != "Regeneration"))
+            {
+                MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.Common).VialParameters.Add(cmdVentRegenerationVial);
+            }
+
+            if (
+                !MainViewModel.VMProject.ProjectSelection.VialsData["A5"].ParametersList.AssaysList.Any())
+            {
+                // A5 and a15 are seeded from cmdRegenerationVialItem, a template with
+                // no parent assay. The parented copy made just above is added only to
+                // the Common assay's vial list.
+                MainViewModel.VMProject.ProjectSelection.VialsData["A5"] =
+                    HelperForAutosampler.GetVialDataFromTable(cmdRegenerationVialItem);
+            }
+
+            if (
+                !MainViewModel.VMProject.ProjectSelection.VialsData96["a15"].ParametersList.AssaysList
+                    .Any())
+            {
+                MainViewModel.VMProject.ProjectSelection.VialsData96["a15"] =
+                    HelperForAutosampler.GetVialDataFromTable(cmdRegenerationVialItem);
+            }
+
+
+            MainViewModel.VMProject.ProjectSelection.VialsData["A5"].ParametersList.AssaysList.Add(
+                vAssay.Name);
+            MainViewModel.VMProject.ProjectSelection.VialsData =
+                new Dictionary<string, VialData>(MainViewModel.VMProject.ProjectSelection.VialsData);
+
+            MainViewModel.VMProject.ProjectSelection.VialsData96["a15"].ParametersList.AssaysList.Add(
+                vAssay.Name);
+            MainViewModel.VMProject.ProjectSelection.VialsData96 =
+                new Dictionary<string, VialData>(MainViewModel.VMProject.ProjectSelection.VialsData96);
         }
 
         /// <summary>
