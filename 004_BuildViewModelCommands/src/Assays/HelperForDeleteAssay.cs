@@ -134,8 +134,9 @@ namespace Build.ViewModel.Commands.Assays
             MainViewModel.VMProject.ProjectSelection.VialsData["A5"].ParametersList.AssaysList.Remove(assay.Name);
             MainViewModel.VMProject.ProjectSelection.VialsData96["a15"].ParametersList.AssaysList.Remove(assay.Name);
             // Only the 48-rack list decides whether any assay still uses regeneration, so the
-            // 96-rack list is assumed to stay in step.
-            if (!MainViewModel.VMProject.ProjectSelection.VialsData["A5"].ParametersList.AssaysList.Any()) // there are no assays left
+            // 96-rack list is assumed to stay in step; the first assay (Common), listed there once
+            // its regeneration vial is placed, holds the vial and is no assay that uses it.
+            if (!MainViewModel.VMProject.ProjectSelection.VialsData["A5"].ParametersList.AssaysList.Any(x => x != project.AssayCollection.First().Name)) // there are no assays left
             {
                 // First() throws when the collection is empty, which happens after the last assay
                 // is deleted.
@@ -194,6 +195,8 @@ namespace Build.ViewModel.Commands.Assays
             vialsData[vialName].Tooltip = "";
             vialsData[vialName].Color = Brushes.White;
             vialsData[vialName].ParametersList.IsUsed = false;
+            // Emptied, so that the next assay that regenerates places the vial here again.
+            vialsData[vialName].ParametersList.AssaysList.Clear();
             vialsData[vialName].IsOnlyForSerialDilution = false;
         }
     }
