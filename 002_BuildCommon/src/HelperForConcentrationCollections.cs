@@ -27,6 +27,18 @@ namespace Build.Common;
 public static class HelperForConcentrationCollections
 {
     /// <summary>
+    /// A sample raised to the chip's lowest concentration: its vial (of the same sample number; a
+    /// melting reference has none of its own) holds what the script now draws.
+    /// </summary>
+    private static void SetSampleVialConcentration(Assay assay, SampleSize sampleSize)
+    {
+        if (sampleSize.IsReference)
+            return;
+        foreach (var vial in assay.VialParameters.Where(x => x.SampleNr == sampleSize.SampleNr))
+            vial.Concentration = (sampleSize.ConcentrationEdit.Concentration * 1e-9).ToString("0.00E+00");
+    }
+
+    /// <summary>
     /// Shows the below-minimum notice with a "Don't show again" check box and stores the result as
     /// the flag that gates later notices. This method does not check that flag itself, so it shows
     /// the dialog every time it is called.
@@ -934,6 +946,7 @@ public static class HelperForConcentrationCollections
                     if (sampleSize.ConcentrationEdit.Concentration < 100)
                     {
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "100 nM";
+                        SetSampleVialConcentration(sizeAssay, sampleSize);
                     }
                 }
 
@@ -1020,6 +1033,7 @@ public static class HelperForConcentrationCollections
                     if (sampleSize.ConcentrationEdit.Concentration < 100)
                     {
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "100 nM";
+                        SetSampleVialConcentration(assay, sampleSize);
                     }
                 }
 
@@ -1141,6 +1155,7 @@ public static class HelperForConcentrationCollections
                         if (sampleSize.ConcentrationEdit.Concentration < 50)
                         {
                             sampleSize.ConcentrationEdit.ConcentrationWithUnit = "50 nM";
+                            SetSampleVialConcentration(sizeAssay, sampleSize);
                         }
 
                         // The existing SampleList entry is updated in place rather than rebuilt.
@@ -1178,6 +1193,7 @@ public static class HelperForConcentrationCollections
                         if (sampleSize.ConcentrationEdit.Concentration < 100)
                         {
                             sampleSize.ConcentrationEdit.ConcentrationWithUnit = "100 nM";
+                            SetSampleVialConcentration(sizeAssay, sampleSize);
                         }
 
                         //hardcoded to 100 nM
@@ -1258,6 +1274,7 @@ public static class HelperForConcentrationCollections
                     if (sampleSize.ConcentrationEdit.Concentration < 50)
                     {
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "50 nM";
+                        SetSampleVialConcentration(assay, sampleSize);
                     }
 
                     assay.SampleList[i + 1].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
@@ -1371,6 +1388,7 @@ public static class HelperForConcentrationCollections
                     if (sampleSize.ConcentrationEdit.Concentration < 200)
                     {
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "200 nM";
+                        SetSampleVialConcentration(assay, sampleSize);
                     }
 
                     assay.SampleList[i + 1].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
@@ -1406,6 +1424,7 @@ public static class HelperForConcentrationCollections
                     if (sampleSize.ConcentrationEdit.Concentration < 200)
                     {
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "200 nM";
+                        SetSampleVialConcentration(sizeAssay, sampleSize);
                     }
 
 
@@ -1524,6 +1543,7 @@ public static class HelperForConcentrationCollections
                     if (sampleSize.ConcentrationEdit.Concentration < 100)
                     {
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "100 nM";
+                        SetSampleVialConcentration(assay, sampleSize);
                     }
 
                     assay.SampleList[i + 1].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
@@ -1556,6 +1576,7 @@ public static class HelperForConcentrationCollections
                     if (sampleSize.ConcentrationEdit.Concentration < 100)
                     {
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "100 nM";
+                        SetSampleVialConcentration(sizeAssay, sampleSize);
                     }
 
 
@@ -1663,6 +1684,7 @@ public static class HelperForConcentrationCollections
                     if (sampleSize.ConcentrationEdit.Concentration < 100)
                     {
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "100 nM";
+                        SetSampleVialConcentration(myAssay, sampleSize);
                     }
 
                     // The entry is written in place, so SampleList must hold an entry with a
@@ -1726,6 +1748,7 @@ public static class HelperForConcentrationCollections
                     if (sampleSize.ConcentrationEdit.Concentration < 100)
                     {
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "100 nM";
+                        SetSampleVialConcentration(myAssay, sampleSize);
                     }
 
                     myAssay.SampleList[i].Sample.First().Concentration =
@@ -1885,6 +1908,7 @@ public static class HelperForConcentrationCollections
                         if (sampleSize.ConcentrationEdit.Concentration < 50)
                         {
                             sampleSize.ConcentrationEdit.ConcentrationWithUnit = "50 nM";
+                            SetSampleVialConcentration(myAssay, sampleSize);
                         }
 
                         myAssay.SampleList[i].Sample.First().Concentration =
@@ -1985,6 +2009,7 @@ public static class HelperForConcentrationCollections
                     if (sampleSize.ConcentrationEdit.Concentration < 50)
                     {
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "50 nM";
+                        SetSampleVialConcentration(myAssay, sampleSize);
                     }
 
                     assay.SampleList[i].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
@@ -2095,6 +2120,7 @@ public static class HelperForConcentrationCollections
                     if (sampleSize.ConcentrationEdit.Concentration < 200)
                     {
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "200 nM";
+                        SetSampleVialConcentration(myAssay, sampleSize);
                     }
 
                     myAssay.SampleList[i].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
@@ -2128,6 +2154,7 @@ public static class HelperForConcentrationCollections
                     if (sampleSize.ConcentrationEdit.Concentration < 200)
                     {
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "200 nM";
+                        SetSampleVialConcentration(myAssay, sampleSize);
                     }
 
 
@@ -2239,6 +2266,7 @@ public static class HelperForConcentrationCollections
                     if (sampleSize.ConcentrationEdit.Concentration < 100)
                     {
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "100 nM";
+                        SetSampleVialConcentration(myAssay, sampleSize);
                     }
 
                     myAssay.SampleList[i].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
@@ -2273,6 +2301,7 @@ public static class HelperForConcentrationCollections
                     if (sampleSize.ConcentrationEdit.Concentration < 100)
                     {
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "100 nM";
+                        SetSampleVialConcentration(myAssay, sampleSize);
                     }
 
 
