@@ -27,18 +27,6 @@ namespace Build.Common;
 public static class HelperForConcentrationCollections
 {
     /// <summary>
-    /// A sample raised to the chip's lowest concentration: its vial (of the same sample number; a
-    /// melting reference has none of its own) holds what the script now draws.
-    /// </summary>
-    private static void SetSampleVialConcentration(Assay assay, SampleSize sampleSize)
-    {
-        if (sampleSize.IsReference)
-            return;
-        foreach (var vial in assay.VialParameters.Where(x => x.SampleNr == sampleSize.SampleNr))
-            vial.Concentration = (sampleSize.ConcentrationEdit.Concentration * 1e-9).ToString("0.00E+00");
-    }
-
-    /// <summary>
     /// Shows the below-minimum notice with a "Don't show again" check box and stores the result as
     /// the flag that gates later notices. This method does not check that flag itself, so it shows
     /// the dialog every time it is called.
@@ -946,7 +934,7 @@ public static class HelperForConcentrationCollections
                     if (sampleSize.ConcentrationEdit.Concentration < 100)
                     {
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "100 nM";
-                        SetSampleVialConcentration(sizeAssay, sampleSize);
+                        HelperForFillVialsSize.SetSampleVialConcentration(sizeAssay, sampleSize);
                     }
                 }
 
@@ -1033,7 +1021,7 @@ public static class HelperForConcentrationCollections
                     if (sampleSize.ConcentrationEdit.Concentration < 100)
                     {
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "100 nM";
-                        SetSampleVialConcentration(assay, sampleSize);
+                        HelperForFillVialsSize.SetSampleVialConcentration(assay, sampleSize);
                     }
                 }
 
@@ -1155,7 +1143,7 @@ public static class HelperForConcentrationCollections
                         if (sampleSize.ConcentrationEdit.Concentration < 50)
                         {
                             sampleSize.ConcentrationEdit.ConcentrationWithUnit = "50 nM";
-                            SetSampleVialConcentration(sizeAssay, sampleSize);
+                            HelperForFillVialsSize.SetSampleVialConcentration(sizeAssay, sampleSize);
                         }
 
                         // The existing SampleList entry is updated in place rather than rebuilt.
@@ -1193,7 +1181,7 @@ public static class HelperForConcentrationCollections
                         if (sampleSize.ConcentrationEdit.Concentration < 100)
                         {
                             sampleSize.ConcentrationEdit.ConcentrationWithUnit = "100 nM";
-                            SetSampleVialConcentration(sizeAssay, sampleSize);
+                            HelperForFillVialsSize.SetSampleVialConcentration(sizeAssay, sampleSize);
                         }
 
                         //hardcoded to 100 nM
@@ -1274,7 +1262,7 @@ public static class HelperForConcentrationCollections
                     if (sampleSize.ConcentrationEdit.Concentration < 50)
                     {
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "50 nM";
-                        SetSampleVialConcentration(assay, sampleSize);
+                        HelperForFillVialsSize.SetSampleVialConcentration(assay, sampleSize);
                     }
 
                     assay.SampleList[i + 1].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
@@ -1388,7 +1376,7 @@ public static class HelperForConcentrationCollections
                     if (sampleSize.ConcentrationEdit.Concentration < 200)
                     {
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "200 nM";
-                        SetSampleVialConcentration(assay, sampleSize);
+                        HelperForFillVialsSize.SetSampleVialConcentration(assay, sampleSize);
                     }
 
                     assay.SampleList[i + 1].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
@@ -1424,7 +1412,7 @@ public static class HelperForConcentrationCollections
                     if (sampleSize.ConcentrationEdit.Concentration < 200)
                     {
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "200 nM";
-                        SetSampleVialConcentration(sizeAssay, sampleSize);
+                        HelperForFillVialsSize.SetSampleVialConcentration(sizeAssay, sampleSize);
                     }
 
 
@@ -1543,7 +1531,7 @@ public static class HelperForConcentrationCollections
                     if (sampleSize.ConcentrationEdit.Concentration < 100)
                     {
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "100 nM";
-                        SetSampleVialConcentration(assay, sampleSize);
+                        HelperForFillVialsSize.SetSampleVialConcentration(assay, sampleSize);
                     }
 
                     assay.SampleList[i + 1].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
@@ -1576,7 +1564,7 @@ public static class HelperForConcentrationCollections
                     if (sampleSize.ConcentrationEdit.Concentration < 100)
                     {
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "100 nM";
-                        SetSampleVialConcentration(sizeAssay, sampleSize);
+                        HelperForFillVialsSize.SetSampleVialConcentration(sizeAssay, sampleSize);
                     }
 
 
@@ -1684,7 +1672,7 @@ public static class HelperForConcentrationCollections
                     if (sampleSize.ConcentrationEdit.Concentration < 100)
                     {
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "100 nM";
-                        SetSampleVialConcentration(myAssay, sampleSize);
+                        HelperForFillVialsSize.SetSampleVialConcentration(myAssay, sampleSize);
                     }
 
                     // The entry is written in place, so SampleList must hold an entry with a
@@ -1748,7 +1736,7 @@ public static class HelperForConcentrationCollections
                     if (sampleSize.ConcentrationEdit.Concentration < 100)
                     {
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "100 nM";
-                        SetSampleVialConcentration(myAssay, sampleSize);
+                        HelperForFillVialsSize.SetSampleVialConcentration(myAssay, sampleSize);
                     }
 
                     myAssay.SampleList[i].Sample.First().Concentration =
@@ -1908,7 +1896,7 @@ public static class HelperForConcentrationCollections
                         if (sampleSize.ConcentrationEdit.Concentration < 50)
                         {
                             sampleSize.ConcentrationEdit.ConcentrationWithUnit = "50 nM";
-                            SetSampleVialConcentration(myAssay, sampleSize);
+                            HelperForFillVialsSize.SetSampleVialConcentration(myAssay, sampleSize);
                         }
 
                         myAssay.SampleList[i].Sample.First().Concentration =
@@ -2009,7 +1997,7 @@ public static class HelperForConcentrationCollections
                     if (sampleSize.ConcentrationEdit.Concentration < 50)
                     {
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "50 nM";
-                        SetSampleVialConcentration(myAssay, sampleSize);
+                        HelperForFillVialsSize.SetSampleVialConcentration(myAssay, sampleSize);
                     }
 
                     assay.SampleList[i].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
@@ -2120,7 +2108,7 @@ public static class HelperForConcentrationCollections
                     if (sampleSize.ConcentrationEdit.Concentration < 200)
                     {
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "200 nM";
-                        SetSampleVialConcentration(myAssay, sampleSize);
+                        HelperForFillVialsSize.SetSampleVialConcentration(myAssay, sampleSize);
                     }
 
                     myAssay.SampleList[i].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
@@ -2154,7 +2142,7 @@ public static class HelperForConcentrationCollections
                     if (sampleSize.ConcentrationEdit.Concentration < 200)
                     {
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "200 nM";
-                        SetSampleVialConcentration(myAssay, sampleSize);
+                        HelperForFillVialsSize.SetSampleVialConcentration(myAssay, sampleSize);
                     }
 
 
@@ -2266,7 +2254,7 @@ public static class HelperForConcentrationCollections
                     if (sampleSize.ConcentrationEdit.Concentration < 100)
                     {
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "100 nM";
-                        SetSampleVialConcentration(myAssay, sampleSize);
+                        HelperForFillVialsSize.SetSampleVialConcentration(myAssay, sampleSize);
                     }
 
                     myAssay.SampleList[i].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
@@ -2301,7 +2289,7 @@ public static class HelperForConcentrationCollections
                     if (sampleSize.ConcentrationEdit.Concentration < 100)
                     {
                         sampleSize.ConcentrationEdit.ConcentrationWithUnit = "100 nM";
-                        SetSampleVialConcentration(myAssay, sampleSize);
+                        HelperForFillVialsSize.SetSampleVialConcentration(myAssay, sampleSize);
                     }
 
 

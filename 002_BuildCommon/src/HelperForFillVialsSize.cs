@@ -140,6 +140,18 @@ namespace Build.Common
         }
 
         /// <summary>
+        /// The vial of a sizing or melting sample (of the same sample number; a melting reference
+        /// has none of its own) takes the concentration that the script draws (ConcentrationEdit).
+        /// </summary>
+        public static void SetSampleVialConcentration(Assay assay, SampleSize sampleSize)
+        {
+            if (sampleSize.IsReference)
+                return;
+            foreach (var vial in assay.VialParameters.Where(x => x.SampleNr == sampleSize.SampleNr))
+                vial.Concentration = (sampleSize.ConcentrationEdit.Concentration * 1e-9).ToString("0.00E+00");
+        }
+
+        /// <summary>
         /// Switches the vial list and the sample list between the Conjugate Hybridization and
         /// Capture: His-tag kits. Any other kit value changes nothing except the final volume update.
         /// </summary>

@@ -134,10 +134,8 @@ namespace Build.ViewModel.Commands
                     // number takes the sample's name and concentration.
                     var sample = ((SizeAssay)_assay).SamplesInSize[_index];
                     foreach (var vial in _assay.VialParameters.Where(x => x.SampleNr == sample.SampleNr))
-                    {
                         vial.Sample = sample.Sample;
-                        vial.Concentration = (sample.ConcentrationEdit.Concentration * 1e-9).ToString("0.00E+00");
-                    }
+                    HelperForFillVialsSize.SetSampleVialConcentration(_assay, sample);
                     // The script's samples are made again from the rows, as the page does after an
                     // edit, so they draw the name and concentration given back.
                     HelperForFillVialsSize.UpdateSampleList((SizeAssay)_assay);
@@ -180,10 +178,8 @@ namespace Build.ViewModel.Commands
                     var meltingSample = ((TemperatureAssay)_assay).SamplesInTemperature[_index];
                     if (!meltingSample.IsReference)
                         foreach (var vial in _assay.VialParameters.Where(x => x.SampleNr == meltingSample.SampleNr))
-                        {
                             vial.Sample = meltingSample.Sample;
-                            vial.Concentration = (meltingSample.ConcentrationEdit.Concentration * 1e-9).ToString("0.00E+00");
-                        }
+                    HelperForFillVialsSize.SetSampleVialConcentration(_assay, meltingSample);
                     // The script's samples are made again from the rows, as the page does after an
                     // edit, so they draw the concentration given back.
                     UpdateTemperatureSampleList((TemperatureAssay)_assay);

@@ -1195,36 +1195,38 @@ namespace Build.ViewModel.Commands.Assays
         /// regeneration, a Reset), unless it holds one already, as one put back by undo does, and
         /// the shared A5 and a15 regeneration slots with Common's Regeneration vial.
         /// </summary>
-        private static void AddCnlAndRegenerationVials(Assay vAssay, VialParametersItem cmdRegenerationVialItem)
+        private static void AddCnlAndRegenerationVials(Assay assay, VialParametersItem cmdRegenerationVialItem)
         {
-            if (vAssay.VialParameters.All(x => x.Sample != MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultcNL))
-            vAssay.VialParameters.Add(new VialParametersItem(vAssay)
+            if (assay.VialParameters.All(x => x.Sample != MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultcNL))
             {
-                Concentration = "5.00E-07",
-                SelectedType = VialType.Analyte,
-                Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultcNL,
-                Volume = "40",
-                VolumeWithoutDeadVolume = "25",
-                DeadVolume = "15",
-                Aos = "0.0E+00",
-                Mass = "0.0E+00",
-                Time = "0",
-                IsUsed = false,
-                DeleteActive = false,
-                Vial = "small",
-                Inset = "small",
-            });
+                assay.VialParameters.Add(new VialParametersItem(assay)
+                {
+                    Concentration = "5.00E-07",
+                    SelectedType = VialType.Analyte,
+                    Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultcNL,
+                    Volume = "40",
+                    VolumeWithoutDeadVolume = "25",
+                    DeadVolume = "15",
+                    Aos = "0.0E+00",
+                    Mass = "0.0E+00",
+                    Time = "0",
+                    IsUsed = false,
+                    DeleteActive = false,
+                    Vial = "small",
+                    Inset = "small",
+                });
+            }
 
-            var cmdVentRegenerationVial = GetRegenerationVialItem(
+            var regenerationVial = GetRegenerationVialItem(
                 MainViewModel.VMProject.ProjectSelection.AssayCollection.First(
                     x => x.Type == FileType.Common));
-            cmdVentRegenerationVial.SelectedType = VialType.DefaultRegeneration;
-            cmdVentRegenerationVial.VialName = "A5";
-            cmdVentRegenerationVial.VialName96 = "a15";
+            regenerationVial.SelectedType = VialType.DefaultRegeneration;
+            regenerationVial.VialName = "A5";
+            regenerationVial.VialName96 = "a15";
 
             if (MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.Common).VialParameters.All(x => x.Sample != "Regeneration"))
             {
-                MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.Common).VialParameters.Add(cmdVentRegenerationVial);
+                MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.Common).VialParameters.Add(regenerationVial);
             }
 
             if (
@@ -1247,12 +1249,12 @@ namespace Build.ViewModel.Commands.Assays
 
 
             MainViewModel.VMProject.ProjectSelection.VialsData["A5"].ParametersList.AssaysList.Add(
-                vAssay.Name);
+                assay.Name);
             MainViewModel.VMProject.ProjectSelection.VialsData =
                 new Dictionary<string, VialData>(MainViewModel.VMProject.ProjectSelection.VialsData);
 
             MainViewModel.VMProject.ProjectSelection.VialsData96["a15"].ParametersList.AssaysList.Add(
-                vAssay.Name);
+                assay.Name);
             MainViewModel.VMProject.ProjectSelection.VialsData96 =
                 new Dictionary<string, VialData>(MainViewModel.VMProject.ProjectSelection.VialsData96);
         }

@@ -265,8 +265,7 @@ namespace Build.Pages.Properties.ConjugateSizing
                         vSizeInSize, MainViewModel.VMProject.ProjectSelection, check);
                     HelperForFillVialsSize.UpdateSampleList(vSizeAssay);
                     // The vial of the same sample number takes the concentration that the script draws.
-                    foreach (var vial in vSizeAssay.VialParameters.Where(x => x.SampleNr == vSizeInSize.SampleNr))
-                        vial.Concentration = (vSizeInSize.ConcentrationEdit.Concentration * 1e-9).ToString("0.00E+00");
+                    HelperForFillVialsSize.SetSampleVialConcentration(vSizeAssay, vSizeInSize);
 
                     // Undo stores the normalized text as the new value and the text captured on
                     // mouse enter as the old value.

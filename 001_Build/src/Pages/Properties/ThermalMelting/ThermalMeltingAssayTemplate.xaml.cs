@@ -296,9 +296,7 @@ namespace Build.Pages.Properties.ThermalMelting
 
                 HelperForConcentrationCollections.UpdateConcentrationForSizing(selectedSample.ConcentrationEdit.Concentration, selectedSample, MainViewModel.VMProject.ProjectSelection, selectedSampleChanged);
                 // The vial of the same sample number takes the concentration that the script draws.
-                if (!selectedSample.IsReference)
-                    foreach (var vial in temperatureAssay.VialParameters.Where(x => x.SampleNr == selectedSample.SampleNr))
-                        vial.Concentration = (selectedSample.ConcentrationEdit.Concentration * 1e-9).ToString("0.00E+00");
+                HelperForFillVialsSize.SetSampleVialConcentration(temperatureAssay, selectedSample);
 
                 if (!string.IsNullOrEmpty(selectedSample.ConcentrationEdit.ConcentrationWithUnit))
                 {
