@@ -95,6 +95,22 @@ namespace Build.Common
         }
 
         /// <summary>
+        /// Makes a melting assay's script samples again from its rows: the melting buffer's entry
+        /// (type 8) stays, then one sample per row, in the rows' order, with its concentration in
+        /// nM as molar.
+        /// </summary>
+        public static void UpdateTemperatureSampleList(PropertyClasses.Project.Temperature.TemperatureAssay temperatureAssay)
+        {
+            temperatureAssay.SampleList = new System.Collections.ObjectModel.ObservableCollection<PropertyClasses.Project.SampleClasses.AssaySample>(temperatureAssay.SampleList.Where(x => x.Type.Id == 8));
+            foreach (var sample in temperatureAssay.SamplesInTemperature)
+            {
+                var assaySample = PropertyClasses.Project.SampleClasses.AssaySample.CreateAssaySample(sample.Sample, sample.ConcentrationEdit.Concentration * 1e-9, sample.MolecularWeightSample, 3, temperatureAssay);
+                assaySample.IsReference = sample.IsReference;
+                temperatureAssay.SampleList.Add(assaySample);
+            }
+        }
+
+        /// <summary>
         /// Appends the ligand vial of the size assay's last sample to the assay's vial list; a
         /// sample that is given (one put back by an undo) gets its vial among the vials by its
         /// number.

@@ -166,7 +166,7 @@ namespace Build.ViewModel.Commands
                                 }
                                 // The script's samples are made again from the rows, as the page's
                                 // delete does, behind the melting buffer's entry.
-                                ChangeValueInCollectionCommand.UpdateTemperatureSampleList(list);
+                                Build.Common.HelperForFillVialsSize.UpdateTemperatureSampleList(list);
                                 MainViewModel.VMProject.CmdUpdatePlotAndAutosamplerSize.Execute(list);
                             }
                         }

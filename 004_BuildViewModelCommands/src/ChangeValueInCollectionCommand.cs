@@ -10,7 +10,6 @@ using Build.Common.PropertyClasses.Project.Titration;
 using Build.Common.PropertyClasses.Project.Size;
 using Build.Common.PropertyClasses.Project.Temperature;
 using Build.Common.PropertyClasses.Project.ValueWithUnitData;
-using Build.Common.PropertyClasses.Project.SampleClasses;
 using Build.Common;
 
 namespace Build.ViewModel.Commands
@@ -109,9 +108,7 @@ namespace Build.ViewModel.Commands
                         // change the value
                         if (_valueType == "string")
                         {
-                            // The concentration is a ConcentrationData, made from the recorded text
-                            // as the page makes it from the box's text.
-                            prop.SetValue(((SizeAssay)_assay).SamplesInSize[_index], prop.PropertyType == typeof(ConcentrationData) ? (object)new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = value } : value, null);
+                            prop.SetValue(((SizeAssay)_assay).SamplesInSize[_index], FromRecordedText(prop, value), null);
                         }
                         else if (_valueType == "double")
                         {
@@ -156,7 +153,7 @@ namespace Build.ViewModel.Commands
                         // change the value
                         if (_valueType == "string")
                         {
-                            prop.SetValue(((TemperatureAssay)_assay).SamplesInTemperature[_index], prop.PropertyType == typeof(ConcentrationData) ? (object)new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = value } : value, null);
+                            prop.SetValue(((TemperatureAssay)_assay).SamplesInTemperature[_index], FromRecordedText(prop, value), null);
                         }
                         else if (_valueType == "double")
                         {
@@ -182,7 +179,7 @@ namespace Build.ViewModel.Commands
                     HelperForFillVialsSize.SetSampleVialConcentration(_assay, meltingSample);
                     // The script's samples are made again from the rows, as the page does after an
                     // edit, so they draw the concentration given back.
-                    UpdateTemperatureSampleList((TemperatureAssay)_assay);
+                    HelperForFillVialsSize.UpdateTemperatureSampleList((TemperatureAssay)_assay);
                     _project.SelectedAssay = _assay;
                     _project.SelectedAssay.SelectedMainTab = "Properties";
                 }
@@ -190,18 +187,17 @@ namespace Build.ViewModel.Commands
         }
 
         /// <summary>
-        /// The melting pages' rebuild of the script's samples: the melting buffer's entry (type 8)
-        /// stays, then one sample per row with its concentration in nM as molar.
+        /// The recorded text of a page's box as the property's type, read as the page reads it: a
+        /// concentration in nM, a molecular weight with its unit (kDa when none is given), or the
+        /// text itself.
         /// </summary>
-        internal static void UpdateTemperatureSampleList(TemperatureAssay temperatureAssay)
+        private static object FromRecordedText(PropertyInfo prop, string value)
         {
-            temperatureAssay.SampleList = new System.Collections.ObjectModel.ObservableCollection<AssaySample>(temperatureAssay.SampleList.Where(x => x.Type.Id == 8));
-            foreach (var sample in temperatureAssay.SamplesInTemperature)
-            {
-                var assaySample = AssaySample.CreateAssaySample(sample.Sample, sample.ConcentrationEdit.Concentration * 1e-9, sample.MolecularWeightSample, 3, temperatureAssay);
-                assaySample.IsReference = sample.IsReference;
-                temperatureAssay.SampleList.Add(assaySample);
-            }
+            if (prop.PropertyType == typeof(ConcentrationData))
+                return new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = value };
+            if (prop.PropertyType == typeof(double))
+                return new MolecularWeightData { MolecularWeightWithUnit = value }.MolecularWeight;
+            return value;
         }
     }
 }

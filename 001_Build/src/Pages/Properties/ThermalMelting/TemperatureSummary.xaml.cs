@@ -9,7 +9,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 
 using Build.Common.PropertyClasses.Project.ValueWithUnitData;
-using Build.Common.PropertyClasses.Project.SampleClasses;
 using Build.Common.PropertyClasses.Project;
 using Build.Common.PropertyClasses.Project.Size;
 using Build.Common;
@@ -714,8 +713,7 @@ namespace Build.Pages.Properties.ThermalMelting
         private void AddReferenceButton_OnClick(object sender, RoutedEventArgs e)
         {
             var currentAssay = MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay;
-            // The chips GpArX, GpCXL and MPArX use 500, all others 200. These numbers match the
-            // 0.5e-6 and 0.2e-6 passed to CreateAssaySample below, i.e. 500 nM = 0.5e-6 M.
+            // The chips GpArX, GpCXL and MPArX use 500, all others 200.
             currentAssay.SamplesInTemperature.Insert(0, new SampleSize()
             {
                 Sample = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultcNL,
@@ -724,15 +722,13 @@ namespace Build.Pages.Properties.ThermalMelting
                 ConcentrationType = "High",
                 IsReference = true,
             });
-            // The reference's molecular weight is fixed at 20, matching the 20 passed to
-            // CreateAssaySample.
+            // The reference's molecular weight is fixed at 20.
             currentAssay.SamplesInTemperature.First().MolecularWeightSample = 20;
-            var newRefSample = AssaySample.CreateAssaySample(MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultcNL, MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.GpArX || MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.GpCXL || MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.MPArX ? 0.5e-6 : 0.2e-6, 20, 3, currentAssay);
-            newRefSample.IsReference = true;
 
-            // The same reference is kept in both SamplesInTemperature and SampleList. Undo is
-            // recorded only for the SamplesInTemperature entry.
-            currentAssay.SampleList.Add(newRefSample);
+            // The script's samples are made again from the rows, so the reference comes first there
+            // too, as the page's other edits and the undo make them. Undo is recorded only for the
+            // SamplesInTemperature entry.
+            HelperForFillVialsSize.UpdateTemperatureSampleList(currentAssay);
 
             MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeSampleInCollection(MainViewModel.VMProject.ProjectSelection, "AddSample", currentAssay.SamplesInTemperature.First(), currentAssay, null, 0);
 

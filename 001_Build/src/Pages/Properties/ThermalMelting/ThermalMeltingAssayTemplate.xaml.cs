@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Input;
 using Build.Common;
 using Build.Common.Enums;
-using Build.Common.PropertyClasses.Project.SampleClasses;
 using Build.Common.PropertyClasses.Project.Size;
 using Build.Common.PropertyClasses.Project.ValueWithUnitData;
 using Build.ViewModel;
@@ -92,16 +91,10 @@ namespace Build.Pages.Properties.ThermalMelting
                         HelperForFillVialsSize.RemoveSampleVial(temperatureAssay, selectedSample.SampleNr);
 
                     // Keeps only the entries with type id 8 and regenerates every other entry from
-                    // SamplesInTemperature. This pattern recurs in every handler below, so each
-                    // edit gives the same list. Concentration is multiplied by 1e-9, so 250 (nM)
-                    // is passed as 2.5e-7.
-                    temperatureAssay.SampleList = new ObservableCollection<AssaySample>(temperatureAssay.SampleList.Where(x => x.Type.Id == 8));
-                    foreach (var sample in temperatureAssay.SamplesInTemperature)
-                    {
-                        var assaySample = AssaySample.CreateAssaySample(sample.Sample, sample.ConcentrationEdit.Concentration * 1e-9, sample.MolecularWeightSample, 3, temperatureAssay);
-                        assaySample.IsReference = sample.IsReference;
-                        temperatureAssay.SampleList.Add(assaySample);
-                    }
+                    // SamplesInTemperature. Every handler below does the same, so each edit gives
+                    // the same list. Concentration is multiplied by 1e-9, so 250 (nM) is passed as
+                    // 2.5e-7.
+                    HelperForFillVialsSize.UpdateTemperatureSampleList(temperatureAssay);
 
                     // Non-reference samples are renumbered 1, 2, 3… in list order and references
                     // get no number. Deleting sample 2 of three turns the old 3 into 2.
@@ -173,14 +166,7 @@ namespace Build.Pages.Properties.ThermalMelting
                 {
                     var temperatureAssay = MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay;
 
-                    temperatureAssay.SampleList = new ObservableCollection<AssaySample>(temperatureAssay.SampleList.Where(x => x.Type.Id == 8));
-
-                    foreach (var sampleSize in temperatureAssay.SamplesInTemperature)
-                    {
-                        var assaySample = AssaySample.CreateAssaySample(sampleSize.Sample, sampleSize.ConcentrationEdit.Concentration * 1e-9, sampleSize.MolecularWeightSample, 3, temperatureAssay);
-                        assaySample.IsReference = sampleSize.IsReference;
-                        temperatureAssay.SampleList.Add(assaySample);
-                    }
+                    HelperForFillVialsSize.UpdateTemperatureSampleList(temperatureAssay);
                 }
             }
         }
@@ -205,13 +191,7 @@ namespace Build.Pages.Properties.ThermalMelting
                     foreach (var vial in temperatureAssay.VialParameters.Where(x => x.SampleNr == sampleSize.SampleNr))
                         vial.Sample = sampleSize.Sample;
 
-                temperatureAssay.SampleList = new ObservableCollection<AssaySample>(temperatureAssay.SampleList.Where(x => x.Type.Id == 8));
-                foreach (var sampleSize1 in temperatureAssay.SamplesInTemperature)
-                {
-                    var assaySample = AssaySample.CreateAssaySample(sampleSize1.Sample, sampleSize1.ConcentrationEdit.Concentration * 1e-9, sampleSize1.MolecularWeightSample, 3, temperatureAssay);
-                    assaySample.IsReference = sampleSize1.IsReference;
-                    temperatureAssay.SampleList.Add(assaySample);
-                }
+                HelperForFillVialsSize.UpdateTemperatureSampleList(temperatureAssay);
             }
 
             // The sender must be a RadMaskedTextInput, including when called from SampleKeyDown.
@@ -300,13 +280,7 @@ namespace Build.Pages.Properties.ThermalMelting
 
                 if (!string.IsNullOrEmpty(selectedSample.ConcentrationEdit.ConcentrationWithUnit))
                 {
-                    temperatureAssay.SampleList = new ObservableCollection<AssaySample>(temperatureAssay.SampleList.Where(x => x.Type.Id == 8));
-                    foreach (var sample in temperatureAssay.SamplesInTemperature)
-                    {
-                        var assaySample = AssaySample.CreateAssaySample(sample.Sample, sample.ConcentrationEdit.Concentration * 1e-9, sample.MolecularWeightSample, 3, temperatureAssay);
-                        assaySample.IsReference = sample.IsReference;
-                        temperatureAssay.SampleList.Add(assaySample);
-                    }
+                    HelperForFillVialsSize.UpdateTemperatureSampleList(temperatureAssay);
                 }
 
                 MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
@@ -375,13 +349,7 @@ namespace Build.Pages.Properties.ThermalMelting
 
                 var temperatureAssay = MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay;
 
-                temperatureAssay.SampleList = new ObservableCollection<AssaySample>(temperatureAssay.SampleList.Where(x => x.Type.Id == 8));
-                foreach (var sample in temperatureAssay.SamplesInTemperature)
-                {
-                    var assaySample = AssaySample.CreateAssaySample(sample.Sample, sample.ConcentrationEdit.Concentration * 1e-9, sample.MolecularWeightSample, 3, temperatureAssay);
-                    assaySample.IsReference = sample.IsReference;
-                    temperatureAssay.SampleList.Add(assaySample);
-                }
+                HelperForFillVialsSize.UpdateTemperatureSampleList(temperatureAssay);
 
                 MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
 

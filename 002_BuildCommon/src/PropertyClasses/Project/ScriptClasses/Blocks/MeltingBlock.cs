@@ -153,8 +153,11 @@ namespace Build.Common.PropertyClasses.Project.ScriptClasses.Blocks
             // Recreating the instances here resets their state, so the estimate never carries over
             // samples from an earlier call.
             CreateScriptInstances();
-            // Fixed 150 µl, overwriting any volume set on the shared MeltingBuffer object.
+            // Fixed 150 µl, overwriting any volume set on the shared MeltingBuffer object: the
+            // dead volume that a 48 rack's Add or delete gives it is the vial's, not the pickup's,
+            // and an opened project's buffer has none.
             MeltingBuffer.InjectionVolume = 150;
+            MeltingBuffer.DeadVolume = 0;
             meltingBufferPickup.Samples.Clear();
             meltingBufferPickup.SamplesList = new List<AssaySample>() { MeltingBuffer };
             meltingBufferPickup.SetSampleConsumptionValues();
