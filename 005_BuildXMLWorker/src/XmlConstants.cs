@@ -32,6 +32,8 @@ namespace Build.XMLWorker
 		public const string ManualNewPosition = "ManualNewPosition";
 		public const string ManualVolume = "ManualVolume";
 		public const string ManualDeadVolume = "ManualDeadVolume";
+		public const string ManualVolumeWithoutDeadVolume = "ManualVolumeWithoutDeadVolume";
+		public const string IsPrimaryInteraction = "IsPrimaryInteraction";
 		public const string ConcentrationEdit = "ConcentrationEdit";
 		public const string SelectedConcentrationLigandEdit = "SelectedConcentrationLigandEdit";
 		public const string IsBareDna = "IsBareDna";

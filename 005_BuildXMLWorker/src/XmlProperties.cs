@@ -85,7 +85,8 @@ namespace Build.XMLWorker
             XmlConstants.MinDissociationX, XmlConstants.Electrode1Diss, XmlConstants.Electrode2Diss, XmlConstants.Electrode3Diss,
             XmlConstants.Electrode4Diss, XmlConstants.Electrode5Diss, XmlConstants.Electrode6Diss, XmlConstants.Electrode1Size,
             XmlConstants.Electrode2Size, XmlConstants.Electrode3Size, XmlConstants.Electrode4Size, XmlConstants.Electrode5Size,
-            XmlConstants.Electrode6Size, XmlConstants.ConcentrationSpacing
+            XmlConstants.Electrode6Size, XmlConstants.ConcentrationSpacing, XmlConstants.ManualVolume,
+            XmlConstants.ManualVolumeWithoutDeadVolume, XmlConstants.ManualDeadVolume, XmlConstants.IsPrimaryInteraction
         }).ToArray();
 
         internal static readonly string[] SizeAssay =

@@ -685,14 +685,15 @@ namespace Build.ViewModel.Commands.Assays
                     }
                     else
                     {
-                        // Non-default size samples take the same nM-to-M conversion, for example
-                        // 500 becomes 5.00E-07. With the His-tag capture kit each vial is larger,
+                        // Non-default size samples take the same nM-to-M conversion of the
+                        // concentration that the script draws (ConcentrationEdit), for example 500
+                        // becomes 5.00E-07. With the His-tag capture kit each vial is larger,
                         // 110 = 95 usable + 15 dead, instead of 40 = 25 + 15.
                         foreach (var smpl in sAssay.SamplesInSize)
                         {
                             var newVialDt = new VialParametersItem(sAssay)
                             {
-                                Concentration = (Convert.ToDouble(smpl.Concentration) * 1e-09).ToString("0.00E+00"),
+                                Concentration = (smpl.ConcentrationEdit.Concentration * 1e-09).ToString("0.00E+00"),
                                 SelectedType = VialType.Analyte,
                                 Sample = smpl.Sample,
                                 Aos = "0.0E+00",
@@ -1246,7 +1247,6 @@ namespace Build.ViewModel.Commands.Assays
                 MainViewModel.VMProject.ProjectSelection.VialsData96["a15"] =
                     HelperForAutosampler.GetVialDataFromTable(cmdRegenerationVialItem);
             }
-
 
             MainViewModel.VMProject.ProjectSelection.VialsData["A5"].ParametersList.AssaysList.Add(
                 assay.Name);

@@ -133,10 +133,10 @@ namespace Build.ViewModel.Commands.Assays
             // vial; both must exist as keys or the indexer throws.
             MainViewModel.VMProject.ProjectSelection.VialsData["A5"].ParametersList.AssaysList.Remove(assay.Name);
             MainViewModel.VMProject.ProjectSelection.VialsData96["a15"].ParametersList.AssaysList.Remove(assay.Name);
-            // Only the 48-rack list decides whether any assay still uses regeneration, so the
-            // 96-rack list is assumed to stay in step; the first assay (Common), listed there once
-            // its regeneration vial is placed, holds the vial and is no assay that uses it.
-            if (!MainViewModel.VMProject.ProjectSelection.VialsData["A5"].ParametersList.AssaysList.Any(x => x != project.AssayCollection.First().Name)) // there are no assays left
+            // The assays left in the project decide whether any still uses regeneration, not the
+            // names in the lists, which miss a pasted assay, one renamed on the Channel page and
+            // those of a project saved with only Common listed.
+            if (!project.AssayCollection.Any(UsesRegeneration)) // no assay that regenerates is left
             {
                 // First() throws when the collection is empty, which happens after the last assay
                 // is deleted.
@@ -181,6 +181,17 @@ namespace Build.ViewModel.Commands.Assays
             // after a cut as after a delete.
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
         }
+        /// <summary>
+        /// An assay that CmdLoadAssay gives the shared regeneration slot (A5 / a15): a titration,
+        /// a kinetic sizing, a sizing, a melting, a Reset, or a Vent with regeneration.
+        /// </summary>
+        private static bool UsesRegeneration(Assay assay)
+        {
+            return assay.Type == FileType.TitrationFile || assay.Type == FileType.KineticSizingFile || assay.Type == FileType.SizingFile
+                || assay.Type == FileType.ThermalMeltingFile || assay.Type == FileType.RegenerationFile
+                || (assay is VentAssay && !assay.IsDefaultAssay && ((VentAssay)assay).IsRegeneration);
+        }
+
         /// <summary>
         /// Resets a vial to its unused regeneration state; the key must exist in the dictionary.
         /// </summary>

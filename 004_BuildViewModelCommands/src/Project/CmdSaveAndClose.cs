@@ -33,8 +33,9 @@ namespace Build.ViewModel.Commands.Project
             try
             {
                 var project = parameter as ProjectContainer;
-                // A named project is saved in place as Save does, vials placed on the autosampler
-                // first. An unnamed one goes through Save As, which may show a dialog.
+                // A named project is saved in place as Save does: the project's XML first, then
+                // the vials are placed and the script follows them. An unnamed one goes through
+                // Save As, which may show a dialog.
                 if (project.ProjectName != "")
                 {
                     if (MainViewModel.VMProject.CmdSaveProject.CanExecute(project) &&

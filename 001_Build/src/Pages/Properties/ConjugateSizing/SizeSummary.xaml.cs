@@ -41,8 +41,9 @@ namespace Build.Pages.Properties.ConjugateSizing
             if (!checkbox.IsChecked.Value)
             {
                 // Unchecking is refused when only one measured electrode entry is left (a {0, r}
-                // reference entry does not count), so the assay always keeps one measured electrode. The box reads the assay's spot again
-                // through its one-way binding, which a local IsChecked would replace.
+                // reference entry does not count), so the assay always keeps one measured
+                // electrode. The box reads the assay's spot again through its one-way binding,
+                // which a local IsChecked would replace.
                 if (assay.ElectrodeNr.Count(x => x[0] != 0) == 1)
                 {
                     checkbox.GetBindingExpression(CheckBox.IsCheckedProperty)?.UpdateTarget();
