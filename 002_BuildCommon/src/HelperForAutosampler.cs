@@ -52,9 +52,7 @@ namespace Build.Common
         }
 
         /// <summary>
-        /// Takes the assay off both racks of the project before it is placed again; a null assay
-        /// changes nothing. The shared vials keep the assay in their lists, as it still uses them,
-        /// so a delete removes the regeneration vial only when no assay is left that uses it.
+        /// Takes the assay off both racks of the project; a null assay changes nothing.
         /// </summary>
         public static void DeleteUsagesOfAssayInAutoSampler(Assay assay, ProjectContainer project)
         {
@@ -62,17 +60,22 @@ namespace Build.Common
             {
                 return;
             }
-            project.VialsData = DeleteUsages(assay, project.VialsData, SharedVials48, true);
-            project.VialsData96 = DeleteUsages(assay, project.VialsData96, SharedVials96, true);
+            project.VialsData = DeleteUsagesOfAssayInAutoSampler48(assay, project.VialsData, project);
+            project.VialsData96 = DeleteUsagesOfAssayInAutoSampler96(assay, project.VialsData96, project);
         }
 
         /// <summary>
-        /// As DeleteUsagesOfAssayInAutoSampler, for each assay before the whole rack is filled
-        /// again from the vial tables.
+        /// As DeleteUsagesOfAssayInAutoSampler, but the shared vials are emptied too once no assay
+        /// uses them, so the whole rack can be filled again from the vial tables.
         /// </summary>
         public static void DeleteWholeUsagesOfAssayInAutoSampler(Assay assay, ProjectContainer project)
         {
-            DeleteUsagesOfAssayInAutoSampler(assay, project);
+            if (assay == null)
+            {
+                return;
+            }
+            project.VialsData = DeleteUsages(assay, project.VialsData, new string[0]);
+            project.VialsData96 = DeleteUsages(assay, project.VialsData96, new string[0]);
         }
 
         /// <summary>
@@ -175,11 +178,11 @@ namespace Build.Common
             ResetBorderColors(vialsData96);
         }
 
-        private static Dictionary<string, VialData> DeleteUsages(Assay assay, Dictionary<string, VialData> vialsData, string[] sharedVials, bool keepShared = false)
+        private static Dictionary<string, VialData> DeleteUsages(Assay assay, Dictionary<string, VialData> vialsData, string[] sharedVials)
         {
             foreach (KeyValuePair<string, VialData> pair in vialsData)
             {
-                if ((keepShared && sharedVials.Contains(pair.Key)) || !pair.Value.ParametersList.AssaysList.Remove(assay.Name))
+                if (!pair.Value.ParametersList.AssaysList.Remove(assay.Name))
                 {
                     continue;
                 }
