@@ -108,7 +108,7 @@ namespace Build.ViewModel.Commands
                         // change the value
                         if (_valueType == "string")
                         {
-                            prop.SetValue(((SizeAssay)_assay).SamplesInSize[_index], FromRecordedText(prop, value), null);
+                            prop.SetValue(((SizeAssay)_assay).SamplesInSize[_index], FromRecordedText(prop, ((SizeAssay)_assay).SamplesInSize[_index], value), null);
                         }
                         else if (_valueType == "double")
                         {
@@ -153,7 +153,7 @@ namespace Build.ViewModel.Commands
                         // change the value
                         if (_valueType == "string")
                         {
-                            prop.SetValue(((TemperatureAssay)_assay).SamplesInTemperature[_index], FromRecordedText(prop, value), null);
+                            prop.SetValue(((TemperatureAssay)_assay).SamplesInTemperature[_index], FromRecordedText(prop, ((TemperatureAssay)_assay).SamplesInTemperature[_index], value), null);
                         }
                         else if (_valueType == "double")
                         {
@@ -189,14 +189,18 @@ namespace Build.ViewModel.Commands
         /// <summary>
         /// The recorded text of a page's box as the property's type, read as the page reads it: a
         /// concentration in nM, a molecular weight with its unit (kDa when none is given), or the
-        /// text itself.
+        /// text itself. A text that gives a weight below 0.001 (none, 0, a word) was refused by the
+        /// box's binding, which left the row's weight as it was, so the row's weight is kept.
         /// </summary>
-        private static object FromRecordedText(PropertyInfo prop, string value)
+        private static object FromRecordedText(PropertyInfo prop, object row, string value)
         {
             if (prop.PropertyType == typeof(ConcentrationData))
                 return new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = value };
             if (prop.PropertyType == typeof(double))
-                return new MolecularWeightData { MolecularWeightWithUnit = value }.MolecularWeight;
+            {
+                var weight = new MolecularWeightData { MolecularWeightWithUnit = value }.MolecularWeight;
+                return weight >= 0.001 ? weight : prop.GetValue(row, null);
+            }
             return value;
         }
     }

@@ -956,7 +956,7 @@ namespace Build.ViewModel.Commands.Assays
                     regenerationAssay.Name = HelperForAssayName.GenerateNameNumberIfAlreadyExists(commonAssay.Name);
                     // A Reset functionalizes with the chip's cNL and regenerates, as a Vent with
                     // regeneration does.
-                    AddCnlAndRegenerationVials(regenerationAssay, cmdRegenerationVialItem);
+                    AddCnlAndRegenerationVials(regenerationAssay);
 
                     MainViewModel.VMProject.ProjectSelection.SelectedRegenerationAssay = regenerationAssay;
                     MainViewModel.VMProject.ProjectSelection.AssayCollection.Add(regenerationAssay);
@@ -974,7 +974,7 @@ namespace Build.ViewModel.Commands.Assays
                     // touches no shared vials.
                     if (!commonAssay.IsDefaultAssay && vAssay.IsRegeneration)
                     {
-                        AddCnlAndRegenerationVials(vAssay, cmdRegenerationVialItem);
+                        AddCnlAndRegenerationVials(vAssay);
                     }
            
                     
@@ -1196,7 +1196,7 @@ namespace Build.ViewModel.Commands.Assays
         /// regeneration, a Reset), unless it holds one already, as one put back by undo does, and
         /// the shared A5 and a15 regeneration slots with Common's Regeneration vial.
         /// </summary>
-        private static void AddCnlAndRegenerationVials(Assay assay, VialParametersItem cmdRegenerationVialItem)
+        private static void AddCnlAndRegenerationVials(Assay assay)
         {
             if (assay.VialParameters.All(x => x.Sample != MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultcNL))
             {
@@ -1218,6 +1218,17 @@ namespace Build.ViewModel.Commands.Assays
                 });
             }
 
+            AddRegenerationVial(assay);
+        }
+
+        /// <summary>
+        /// Common's Regeneration vial, unless it holds one already, and the shared A5 and a15
+        /// regeneration slots, seeded when empty, listing the assay: for an assay that regenerates
+        /// when it is loaded, pasted, or when a Vent's reset box is ticked.
+        /// </summary>
+        internal static void AddRegenerationVial(Assay assay)
+        {
+            var cmdRegenerationVialItem = GetRegenerationVialItem(null);
             var regenerationVial = GetRegenerationVialItem(
                 MainViewModel.VMProject.ProjectSelection.AssayCollection.First(
                     x => x.Type == FileType.Common));

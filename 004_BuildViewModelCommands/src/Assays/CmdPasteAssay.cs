@@ -228,8 +228,16 @@ namespace Build.ViewModel.Commands.Assays
                 }
 
                 // The pasted assay is recorded for undo as the new-assay menu records an added one.
+                // One that regenerates takes back Common's Regeneration vial and the shared slot, as
+                // a loaded one does, when a cut or delete took them with the last such assay.
                 if (MainViewModel.VMProject.ProjectSelection.AssayCollection.IndexOf(MainViewModel.VMProject.ProjectSelection.SelectedAssay) == pos + 1)
+                {
+                    if (HelperForDeleteAssay.UsesRegeneration(MainViewModel.VMProject.ProjectSelection.SelectedAssay))
+                    {
+                        CmdLoadAssay.AddRegenerationVial(MainViewModel.VMProject.ProjectSelection.SelectedAssay);
+                    }
                     MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeAssayInCollection(MainViewModel.VMProject.ProjectSelection, "AddAssay", MainViewModel.VMProject.ProjectSelection.SelectedAssay, "Assay", null, pos + 1);
+                }
                 // The total time beside the new-assay button is computed for the list as it now is.
                 MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
             }

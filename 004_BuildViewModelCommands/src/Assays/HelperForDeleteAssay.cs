@@ -181,11 +181,12 @@ namespace Build.ViewModel.Commands.Assays
             // after a cut as after a delete.
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
         }
+
         /// <summary>
         /// An assay that CmdLoadAssay gives the shared regeneration slot (A5 / a15): a titration,
         /// a kinetic sizing, a sizing, a melting, a Reset, or a Vent with regeneration.
         /// </summary>
-        private static bool UsesRegeneration(Assay assay)
+        internal static bool UsesRegeneration(Assay assay)
         {
             return assay.Type == FileType.TitrationFile || assay.Type == FileType.KineticSizingFile || assay.Type == FileType.SizingFile
                 || assay.Type == FileType.ThermalMeltingFile || assay.Type == FileType.RegenerationFile

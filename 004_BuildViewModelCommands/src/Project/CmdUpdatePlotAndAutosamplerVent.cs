@@ -8,6 +8,7 @@ using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project;
 using Build.Common.PropertyClasses.Project.SampleClasses;
 using Build.Common.PropertyClasses.Project.Vent;
+using Build.ViewModel.Commands.Assays;
 
 namespace Build.ViewModel.Commands.Project
 {
@@ -46,6 +47,13 @@ namespace Build.ViewModel.Commands.Project
                 {
                     MainViewModel.VMProject.ProjectSelection.AssayCollection.First(x => x.Type == FileType.Common).SampleList.Add(regenerationSolution);
 
+                }
+
+                // The solution is drawn from Common's Regeneration vial, which a delete took away
+                // while the box was clear, so a Vent that regenerates takes it back as when loaded.
+                if (HelperForDeleteAssay.UsesRegeneration(assay))
+                {
+                    CmdLoadAssay.AddRegenerationVial(assay);
                 }
             }
         }
