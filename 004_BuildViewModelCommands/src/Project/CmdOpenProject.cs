@@ -77,6 +77,13 @@ namespace Build.ViewModel.Commands.Project
             {
                 project.SelectedAssay = project.AssayCollection.First();
             }
+            // An automatic kinetic sizing's plots are computed, not saved, and Save and Next fill
+            // its vials from them: they are made again as CmdLoadAssay makes them. A manual one
+            // fills its vials without them, and its update would reset its excitation powers.
+            foreach (var kineticSizingAssay in project.KineticSizingAssayCollection.Where(x => x.IsAuto))
+            {
+                MainViewModel.VMProject.CmdCalculateLigandsTimePlotsSizing.Execute(kineticSizingAssay);
+            }
             // The opened project shows its total time, computed as after a change of its assays.
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
             _dbsWorker.WritePathToRecentProjectsFile(path);
