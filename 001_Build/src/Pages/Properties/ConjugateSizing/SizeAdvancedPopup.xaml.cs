@@ -205,9 +205,9 @@ namespace Build.Pages.Properties.ConjugateSizing
                 
             }
 
-            // Only the digits are kept and the unit is re-appended. For example "30 °C" becomes
-            // "30" and then "30°C".
-            var selectedTemp = new string(((RadComboBox) sender).Text.Where(char.IsDigit).ToArray());
+            // Only the digits and the decimal point are kept and the unit is re-appended. For
+            // example "30.5 °C" becomes "30.5" and then "30.5°C".
+            var selectedTemp = new string(((RadComboBox) sender).Text.Where(c => char.IsDigit(c) || c == '.' || c == ',').ToArray()).Replace(",", ".");
             ((RadComboBox) sender).Text = selectedTemp + "°C";
             
             MainViewModel.VMProject.ProjectSelection.SelectedSizeAssay.SelectedTemperatureFunctionalization = ((RadComboBox)sender).Text;
@@ -228,9 +228,9 @@ namespace Build.Pages.Properties.ConjugateSizing
             if (!IsVisible)
                 return;
 
-            // The unit is stripped so the remaining text can be parsed as a number. Empty text is
-            // then replaced by the hovered value, or by "25°C".
-            var selectedTemp = new string(((RadComboBox) sender).Text.Where(char.IsDigit).ToArray());
+            // The unit is stripped, with a comma read as a decimal point, so the remaining text can
+            // be parsed as a number. Empty text is then replaced by the hovered value, or by "25°C".
+            var selectedTemp = new string(((RadComboBox) sender).Text.Where(c => char.IsDigit(c) || c == '.' || c == ',').ToArray()).Replace(",", ".");
             ((RadComboBox) sender).Text = selectedTemp;
             if (((RadComboBox) sender).Text != null)
             {
