@@ -229,7 +229,7 @@ namespace Build.Pages.Properties.ConjugateSizing
         private void ConcentrationLigandComboBox_OnLostFocus(object sender, RoutedEventArgs e)
         {
             if (((RadComboBox)sender).DataContext is SampleSize vSizeInSize)
-                if (((RadComboBox)sender).Text != _oldValues[((FrameworkElement)(sender as RadComboBox)).Name])
+                if (_oldValues.ContainsKey(((FrameworkElement)(sender as RadComboBox)).Name) && ((RadComboBox)sender).Text != _oldValues[((FrameworkElement)(sender as RadComboBox)).Name])
                 {
                     var vSizeAssay = MainViewModel.VMProject.ProjectSelection.SelectedSizeAssay;
                     var oldConcentrationLigandWithUnit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = ((RadComboBox)sender).Text };
