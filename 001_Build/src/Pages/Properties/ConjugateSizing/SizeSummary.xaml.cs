@@ -124,8 +124,9 @@ namespace Build.Pages.Properties.ConjugateSizing
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
 
             // Records the new list together with the snapshot taken in GetOldElectrodeValue when
-            // the mouse entered the checkbox.
+            // the mouse entered the checkbox, or after the previous click.
             MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeElectrodeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay, "Electrode", MainViewModel.VMProject.ProjectSelection.SelectedSizeAssay.ElectrodeNr, "listarrayint", _oldElectrodeValue);
+            _oldElectrodeValue = new List<int[]>(MainViewModel.VMProject.ProjectSelection.SelectedSizeAssay.ElectrodeNr.Select(x => (int[])x.Clone()));
         }
 
         /// <summary>
@@ -545,10 +546,12 @@ namespace Build.Pages.Properties.ConjugateSizing
 
             //Add a Sample
             if (MainViewModel.VMProject.CmdAddSampleSize.CanExecute(MainViewModel.VMProject.ProjectSelection.SelectedAssay))
+            {
                 MainViewModel.VMProject.CmdAddSampleSize.Execute(MainViewModel.VMProject.ProjectSelection.SelectedAssay);
 
-            //Undo redo
-            MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeSampleInCollection(MainViewModel.VMProject.ProjectSelection, "AddSample", assay.SamplesInSize.Last(), assay, null, assay.SamplesInSize.Count - 1);
+                //Undo redo
+                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeSampleInCollection(MainViewModel.VMProject.ProjectSelection, "AddSample", assay.SamplesInSize.Last(), assay, null, assay.SamplesInSize.Count - 1);
+            }
 
             //Update the time
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
@@ -604,6 +607,7 @@ namespace Build.Pages.Properties.ConjugateSizing
 
             //hide kit have
             var assay = MainViewModel.VMProject.ProjectSelection.SizeAssayCollection.First(x => x.Name == MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name);
+            _oldValues[((RadComboBox)sender).Name] = assay.SelectedKit;
             // ReSharper disable once ConvertIfStatementToConditional
             if (MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.Sample_A ||
                 MainViewModel.VMProject.ProjectSelection.SelectedChip.SelectedChipName == ChipName.Sample_B)
@@ -634,12 +638,12 @@ namespace Build.Pages.Properties.ConjugateSizing
         }
 
         /// <summary>
-        /// Takes the undo snapshot on MouseEnter, before any click. Only the list is copied; the
-        /// pair arrays inside it are the same instances as in the assay.
+        /// Takes the undo snapshot on MouseEnter, before any click. The list and the pair arrays
+        /// inside it are copied, so in-place changes to the assay do not reach the snapshot.
         /// </summary>
         private void GetOldElectrodeValue(object sender, MouseEventArgs e)
         {
-            _oldElectrodeValue = new List<int[]>(MainViewModel.VMProject.ProjectSelection.SelectedSizeAssay.ElectrodeNr);
+            _oldElectrodeValue = new List<int[]>(MainViewModel.VMProject.ProjectSelection.SelectedSizeAssay.ElectrodeNr.Select(x => (int[])x.Clone()));
         }
 
         private void AdvancedButton_OnClick(object sender, RoutedEventArgs e)
