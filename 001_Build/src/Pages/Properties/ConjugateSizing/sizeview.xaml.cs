@@ -84,7 +84,7 @@ namespace Build.Pages.Properties.ConjugateSizing
                 case "SizeSummaryView":
                     MainViewModel.VMProject.ProjectSelection.SelectedAssay.IsSaveable = true;
                     MainViewModel.VMProject.ProjectSelection.SelectedSizeAssay.SelectedTab = "SizeMeasurementSpotsView";
-                    MainViewModel.VMProject.ProjectSelection.SelectedSizeAssay.TabsIsClickedCollection[3] = true;
+                    MainViewModel.VMProject.ProjectSelection.SelectedSizeAssay.TabsIsClickedCollection[1] = true;
                     MainViewModel.VMProject.ProjectSelection.SelectedSizeAssay.GridHeight = GridUnitType.Auto;
                     break;
             }
