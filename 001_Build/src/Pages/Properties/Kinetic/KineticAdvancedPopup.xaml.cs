@@ -20,7 +20,7 @@ namespace Build.Pages.Properties.Kinetic
         /// Value each control showed when the pointer last entered it, keyed by control name.
         /// Handlers read it as the "before" value for undo entries and as the fallback when input
         /// is rejected. The entry is written on MouseEnter, so a control never hovered has no
-        /// entry, and the handlers that index it directly then throw KeyNotFoundException.
+        /// entry; the handlers then record no undo entry and fall back to the stored value.
         /// </summary>
         private readonly Dictionary<string, string> _oldValues;
         /// <summary>
@@ -301,10 +301,10 @@ namespace Build.Pages.Properties.Kinetic
                 // rounding can decide cases right at the limit.
                 if (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.StockConcentration) < Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.AssayConcentrationParameters.ConcentrationHighest))
                 {
-                    ((TextBox)e.Source).Text = _oldValues[((TextBox) sender).Name];
-                    // On rejection the molar value is derived again from the hovered mg/ml value,
+                    ((TextBox)e.Source).Text = _oldValues.ContainsKey(((TextBox) sender).Name) ? _oldValues[((TextBox) sender).Name] : MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.ConcentrationMgMl;
+                    // On rejection the molar value is derived again from the restored mg/ml value,
                     // so molar and mg/ml describe the same restored amount.
-                    MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.StockConcentration = (Convert.ToDouble(_oldValues[((TextBox) sender).Name]) / (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.MolecularWeightAnalyte) * 1000)).ToString("0.##E+00");
+                    MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.StockConcentration = (Convert.ToDouble(((TextBox) e.Source).Text) / (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.MolecularWeightAnalyte) * 1000)).ToString("0.##E+00");
                     if (MainViewModel.VMProject.ProjectSelection.IsHighConcVisible)
                     {
                         var messageBoxText = "The stock concentration can not be below the highest analyte concentration used in your assay (" + MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.AssayConcentrationParameters.ConcentrationHighest + "M).\nIf the highest analyte concentration is higher than your analyte stock concentration, please adjust it in your assay";
@@ -322,7 +322,7 @@ namespace Build.Pages.Properties.Kinetic
             // to ConcentrationMgMl and recorded in undo as it stands.
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
             MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.ConcentrationMgMl = ((TextBox)e.Source).Text;
-            MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay, "ConcentrationMgMl", ((TextBox) e.Source).Text, "string", _oldValues[((TextBox) sender).Name]);
+            if (_oldValues.ContainsKey(((TextBox) sender).Name)) MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay, "ConcentrationMgMl", ((TextBox) e.Source).Text, "string", _oldValues[((TextBox) sender).Name]);
         }
 
         /// <summary>
@@ -596,7 +596,7 @@ namespace Build.Pages.Properties.Kinetic
                     }
                     // The undo entry records the raw text the user typed, not the clamped value
                     // written to the model.
-                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, kineticAssay, "AssocExPoValue", ((TextBox)sender).Text, "string", _oldValues[((TextBox)sender).Name]);
+                    if (_oldValues.ContainsKey(((TextBox)sender).Name)) MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, kineticAssay, "AssocExPoValue", ((TextBox)sender).Text, "string", _oldValues[((TextBox)sender).Name]);
                 }
                 else if (((TextBox)sender).Name == "DissocExpoValueTextBox")
                 {
@@ -606,16 +606,19 @@ namespace Build.Pages.Properties.Kinetic
                         kineticAssay.AssocExPoValue = kineticAssay.DissocExPoValue;
                         kineticAssay.AssocExPoUnit = kineticAssay.DissocExPoUnit;
                     }
-                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, kineticAssay, "DissocExPoValue", ((TextBox)sender).Text, "string", _oldValues[((TextBox)sender).Name]);
+                    if (_oldValues.ContainsKey(((TextBox)sender).Name)) MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, kineticAssay, "DissocExPoValue", ((TextBox)sender).Text, "string", _oldValues[((TextBox)sender).Name]);
                 }
                 else if (((TextBox)sender).Name == "StopFlowExpoValueTextBox")
                 {
                     kineticAssay.StopFlowExPoValue = temp.ToString("0.#");
-                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, kineticAssay, "StopFlowExPoValue", ((TextBox)sender).Text, "string", _oldValues[((TextBox)sender).Name]);
+                    if (_oldValues.ContainsKey(((TextBox)sender).Name)) MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, kineticAssay, "StopFlowExPoValue", ((TextBox)sender).Text, "string", _oldValues[((TextBox)sender).Name]);
                 }
             }
-            else
+            else if (_oldValues.ContainsKey(((TextBox)sender).Name))
                 ((TextBox)sender).Text = _oldValues[((TextBox)sender).Name];
+            else if (((TextBox)sender).Name == "AssocExpoValueTextBox") ((TextBox)sender).Text = kineticAssay.AssocExPoValue;
+            else if (((TextBox)sender).Name == "DissocExpoValueTextBox") ((TextBox)sender).Text = kineticAssay.DissocExPoValue;
+            else if (((TextBox)sender).Name == "StopFlowExpoValueTextBox") ((TextBox)sender).Text = kineticAssay.StopFlowExPoValue;
         }
 
         /// <summary>
@@ -731,9 +734,9 @@ namespace Build.Pages.Properties.Kinetic
             ((RadComboBox)sender).Text = removedText + "°C";
             MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SelectedTemperatureFunctionalization = ((RadComboBox)sender).Text;
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
-            // Indexing here assumes the combo box was hovered before it was opened, since the
+            // Undo is recorded only if the combo box was hovered before it was opened, since the
             // entry is written on MouseEnter.
-            MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay, "SelectedTemperatureFunctionalization", MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SelectedTemperatureFunctionalization, "string", _oldValues[((RadComboBox)sender).Name]);
+            if (_oldValues.ContainsKey(((RadComboBox)sender).Name)) MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay, "SelectedTemperatureFunctionalization", MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SelectedTemperatureFunctionalization, "string", _oldValues[((RadComboBox)sender).Name]);
         }
 
         /// <summary>
@@ -859,9 +862,9 @@ namespace Build.Pages.Properties.Kinetic
             // SamplingRate being 0 when the text yields no rate.
             var temp = new SamplingRateData { SamplingRateWithUnit = ((TextBox)e.Source).Text };
 
-            // This fallback indexes the hovered value without checking for it, so it needs an
-            // earlier MouseEnter on this box.
-            if (temp.SamplingRate == 0) temp = new SamplingRateData { SamplingRateWithUnit = _oldValues[((TextBox)sender).Name] };
+            // This fallback uses the hovered value only when an earlier MouseEnter on this box
+            // recorded one.
+            if (temp.SamplingRate == 0 && _oldValues.ContainsKey(((TextBox)sender).Name)) temp = new SamplingRateData { SamplingRateWithUnit = _oldValues[((TextBox)sender).Name] };
             if (temp.SamplingRate == 0) temp = new SamplingRateData { SamplingRateWithUnit = "1 Hz" };
             if (temp.SamplingRate < 0.01)
             {
