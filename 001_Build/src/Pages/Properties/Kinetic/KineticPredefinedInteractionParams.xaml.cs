@@ -25,6 +25,15 @@ namespace Build.Pages.Properties.Kinetic
         /// step can record the value being replaced.
         /// </summary>
         private string _oldValue;
+
+        /// <summary>
+        /// Dissociation constants set by the presets below, used to tell preset values from custom ones.
+        /// </summary>
+        private static readonly double[] PresetDissociationConstants =
+        {
+            0.0000000000000714, 0.00000000000133, 0.0000000005, 0.00000000125,
+            0.00000000508, 0.0000000263, 0.000000968, 0.0000475
+        };
         public KineticPredefinedInteractionParams()
         {
             InitializeComponent();
@@ -58,12 +67,18 @@ namespace Build.Pages.Properties.Kinetic
             // Each case label must match the combo box item text exactly, spacing and dash
             // characters included; any other text falls through with no parameter change, yet an
             // undo step is still recorded.
+            // Values that already come from a preset are not custom, so the saved custom set is kept.
+            bool keepCustom = PresetDissociationConstants.Contains(kineticAssay.AssayKineticsParameters.DissociationConstant);
+            var kdCustom = kineticAssay.KdCustom;
+            var konCustom = kineticAssay.KonCustom;
+            var koffCustom = kineticAssay.KoffCustom;
+
             switch (kineticAssay.SelectedProtein)
             {
                 case "Kd =  50 fM | Biotin <-> Streptavidin":
             // Stores the current values as the custom set before the preset overwrites them, so a
-            // later "Custom..." pick brings them back. Choosing a second preset in a row stores
-            // the first preset's values as custom.
+            // later "Custom..." pick brings them back. When the current values come from a preset,
+            // the earlier custom set is put back after the switch.
             kineticAssay.KdCustom = kineticAssay.AssayKineticsParameters.DissociationConstant;
             kineticAssay.KonCustom = kineticAssay.AssayKineticsParameters.OnRate;
             kineticAssay.KoffCustom = kineticAssay.AssayKineticsParameters.OffRate;
@@ -152,6 +167,13 @@ namespace Build.Pages.Properties.Kinetic
             kineticAssay.AssayKineticsParameters.OnRate = kineticAssay.KonCustom;
             RecalculatePlotsFillVialsAndSerialDilution(kineticAssay);
                     break;
+            }
+
+            if (keepCustom)
+            {
+                kineticAssay.KdCustom = kdCustom;
+                kineticAssay.KonCustom = konCustom;
+                kineticAssay.KoffCustom = koffCustom;
             }
 
             // Records the change against SelectedKineticAssay, while the edit above was found by
