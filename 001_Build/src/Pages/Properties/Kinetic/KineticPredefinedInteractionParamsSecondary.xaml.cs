@@ -53,14 +53,21 @@ namespace Build.Pages.Properties.Kinetic
                 return;
             }
 
+            // When the previous selection was a preset, the current parameters are preset numbers,
+            // so the saved custom set is kept as it is.
+            bool previousWasPreset = _oldValue != null && _oldValue.StartsWith("Kd =", StringComparison.Ordinal);
+            var kdCustomKept = kineticAssay.SecondaryKineticAssay.KdCustom;
+            var konCustomKept = kineticAssay.SecondaryKineticAssay.KonCustom;
+            var koffCustomKept = kineticAssay.SecondaryKineticAssay.KoffCustom;
+
             // Case labels must equal the combo box item text character for character. Unmatched
             // text changes no parameters, but an undo step is still recorded.
             switch (kineticAssay.SecondaryKineticAssay.SelectedProtein)
             {
                 case "Kd =  50 fM | Biotin <-> Streptavidin":
                     // Saves the secondary assay's current values as its custom set before the
-                    // preset replaces them. A second preset pick in a row overwrites the custom
-                    // set with the first preset's numbers.
+                    // preset replaces them. When the previous pick was a preset, the earlier
+                    // custom set is put back after the switch.
                     kineticAssay.SecondaryKineticAssay.KdCustom = kineticAssay.SecondaryKineticAssay.AssayKineticsParameters.DissociationConstant;
                     kineticAssay.SecondaryKineticAssay.KonCustom = kineticAssay.SecondaryKineticAssay.AssayKineticsParameters.OnRate;
                     kineticAssay.SecondaryKineticAssay.KoffCustom = kineticAssay.SecondaryKineticAssay.AssayKineticsParameters.OffRate;
@@ -150,6 +157,13 @@ namespace Build.Pages.Properties.Kinetic
                     kineticAssay.SecondaryKineticAssay.AssayKineticsParameters.OnRate = kineticAssay.SecondaryKineticAssay.KonCustom;
                     RecalculatePlotsFillVialsAndSerialDilution(kineticAssay.SecondaryKineticAssay);
                     break;
+            }
+
+            if (previousWasPreset)
+            {
+                kineticAssay.SecondaryKineticAssay.KdCustom = kdCustomKept;
+                kineticAssay.SecondaryKineticAssay.KonCustom = konCustomKept;
+                kineticAssay.SecondaryKineticAssay.KoffCustom = koffCustomKept;
             }
 
             // Uses the secondary-specific undo entry with the secondary assay object, so undo
