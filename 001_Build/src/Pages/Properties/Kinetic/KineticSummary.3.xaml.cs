@@ -300,6 +300,7 @@ namespace Build.Pages.Properties.Kinetic
             // edited parameters.
             if (!string.IsNullOrEmpty(selectedKineticAssay.SelectedKitOld) && selectedKineticAssay.SelectedKitOld == selectedKineticAssay.SelectedKit)
             {
+                MainViewModel.VMProject.ProjectSelection.IsRedoUndoActive = true;
                 return;
             }
             // Undo recording stays suspended while the kit defaults are applied. This keeps the
