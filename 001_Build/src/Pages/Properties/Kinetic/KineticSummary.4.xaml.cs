@@ -36,10 +36,8 @@ namespace Build.Pages.Properties.Kinetic
             var isSecondaryInteraction = !kin.IsPrimaryInteraction;
             if(!kin.IsPrimaryInteraction)
                 kin = kin.SecondaryKineticAssay;
-            // The dissociation blank always follows the association flag, so one is never set
-            // without the other. AddBuffer below may then ask the user and change both flags
-            // together.
-            kin.AddExtraBufferDissociation = kin.AddExtraBufferAssociation;
+            // The two blank flags are reconciled in AddBuffer below, which may ask the user and
+            // change both flags together.
             // Once the association blank is off, at least one concentration must remain. A count
             // of 0 is raised to 1 here.
             if (!kin.AddExtraBufferAssociation && kin.AssayConcentrationParameters.ConcentrationsCount == 0)
