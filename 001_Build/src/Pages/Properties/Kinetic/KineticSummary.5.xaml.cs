@@ -334,9 +334,9 @@ namespace Build.Pages.Properties.Kinetic
             if (!IsVisible)
                 return;
             // Keys that fail the temperature-field character check are swallowed. So is any key
-            // once the text holds more than four characters, which caps input at five characters,
-            // for example "12.55".
-            if (HelperForCheckUserInput.CheckCharIsValidForTemperatureField(e) || (((RadComboBox)e.Source).Text != null && ((RadComboBox)e.Source).Text.Count() > 4))
+            // other than Backspace, Delete and Return once the text holds more than four
+            // characters, which caps input at five characters, for example "12.55".
+            if (HelperForCheckUserInput.CheckCharIsValidForTemperatureField(e) || (((RadComboBox)e.Source).Text != null && ((RadComboBox)e.Source).Text.Count() > 4 && e.Key != Key.Back && e.Key != Key.Delete && e.Key != Key.Return))
             {
                 e.Handled = true;
                 return;
