@@ -255,13 +255,13 @@ namespace Build.Pages.Properties.Kinetic
       kineticAssay.IsPrimaryInteraction = false;
       if (kineticAssay.SelectedKit.ToLower().Contains("capture") && !kineticAssay.SelectedKit.ToLower().Contains("custom"))
       {
-        // Tag capture kits go to tab 2 and custom capture goes to tab 1. Non-capture kits only get
+        // Tag capture kits and custom capture both go to tab 2. Non-capture kits only get
         // the flag cleared, without a tab change.
         InteractionTabControl.SelectedIndex = 2;
       }
       else if (kineticAssay.SelectedKit == "Capture: Custom")
       {
-        InteractionTabControl.SelectedIndex = 1;
+        InteractionTabControl.SelectedIndex = 2;
       }
     }
 
