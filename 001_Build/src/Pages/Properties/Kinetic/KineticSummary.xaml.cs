@@ -429,9 +429,9 @@ namespace Build.Pages.Properties.Kinetic
             else if (checkBox.Name.Contains("6")) 
                 electrodeNr = 6;
 
-            // Checking an electrode while any are selected replaces the whole selection. Only one
+            // Checking an electrode replaces the whole selection, even an empty one. Only one
             // electrode is kept, as {electrodeNr, 0}.
-            if (checkBox.IsChecked.Value && kineticAssay.ElectrodeNr.Any())
+            if (checkBox.IsChecked.Value)
             {
                 DeselectAllElectrodes();
                 kineticAssay.ElectrodeNr.Clear();
