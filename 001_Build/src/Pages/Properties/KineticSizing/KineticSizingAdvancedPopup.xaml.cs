@@ -99,24 +99,23 @@ namespace Build.Pages.Properties.KineticSizing
         #region Concentration
 
         /// <summary>
-        /// Routes a lost focus to the molar or mg/ml handler. For both boxes, the route is chosen
-        /// by the primary assay's unit, not the secondary's.
+        /// Routes a lost focus to the molar or mg/ml handler. Each box's route is chosen by the
+        /// unit of its own assay.
         /// </summary>
         private void StockConcentrationTextBox_OnLostFocus(object sender, System.Windows.RoutedEventArgs e)
         {
             if (((TextBox) sender).Name == "StockConcentrationSecondaryTextBox" )
             {
-                // The secondary box uses the primary's stock unit to choose its handler. A
-                // secondary unit set differently from the primary's does not change which handler
-                // runs.
-                if (
-                    MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedStockUnit ==
+                // The secondary box uses the secondary's stock unit to choose its handler.
+                var secondaryAssay = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay;
+                if (secondaryAssay != null &&
+                    secondaryAssay.SelectedStockUnit ==
                     "mg/ml")
                 {
                     ConcentrationMgMlSecondary_OnLostFocus(sender, e);
                 }
-                else if (
-                    MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedStockUnit == "M")
+                else if (secondaryAssay != null &&
+                    secondaryAssay.SelectedStockUnit == "M")
                 {
                     StockConcentration_OnLostFocus(sender, e);
                 }
@@ -188,8 +187,8 @@ namespace Build.Pages.Properties.KineticSizing
         /// <summary>
         /// Commits a stock concentration typed in molar, for either the primary or the secondary
         /// text box. A value below the assay's highest concentration is rejected: the text reverts
-        /// to the value captured on mouse enter, and the mg/ml figure is rebuilt from that reverted
-        /// value.
+        /// to the value captured on mouse enter, or to the stored stock when none was captured, and
+        /// the mg/ml figure is rebuilt from that reverted value.
         /// </summary>
         private void StockConcentration_OnLostFocus(object sender, System.Windows.RoutedEventArgs e)
         {
@@ -201,6 +200,12 @@ namespace Build.Pages.Properties.KineticSizing
             if (((TextBox)sender).Name == "StockConcentrationSecondaryTextBox")
             {
                 assay = assay.SecondaryKineticAssay;
+            }
+
+            string oldStockConcentration;
+            if (!_oldValues.TryGetValue(((TextBox)sender).Name, out oldStockConcentration))
+            {
+                oldStockConcentration = assay.StockConcentration;
             }
 
             // An empty box takes the stored value, so clearing the field never commits an empty
@@ -220,7 +225,7 @@ namespace Build.Pages.Properties.KineticSizing
                 // the highest concentration is accepted.
                 if (dStockConcentration < assay.AssayConcentrationParameters.ConcentrationHighest)
                 {
-                    ((TextBox) e.Source).Text = _oldValues[((TextBox) sender).Name];
+                    ((TextBox) e.Source).Text = oldStockConcentration;
                     // The mg/ml value is derived as molecular weight × 1000 × molar stock. For
                     // example, a weight of 150 with 2E-06 M gives 150 × 1000 × 2E-06 = 0.3.
                     assay.ConcentrationMgMl = (Convert.ToDouble(assay.MolecularWeightAnalyte)*1000*
@@ -263,11 +268,11 @@ namespace Build.Pages.Properties.KineticSizing
             // wrong assay.
             if (((TextBox)sender).Name == "StockConcentrationSecondaryTextBox")
             {
-                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(MainViewModel.VMProject.ProjectSelection, assay, "StockConcentration",((TextBox) e.Source).Text, "string", _oldValues[((TextBox) sender).Name]);
+                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(MainViewModel.VMProject.ProjectSelection, assay, "StockConcentration",((TextBox) e.Source).Text, "string", oldStockConcentration);
             }
             else
             {
-                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, assay, "StockConcentration", ((TextBox) e.Source).Text, "string", _oldValues[((TextBox) sender).Name]);
+                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, assay, "StockConcentration", ((TextBox) e.Source).Text, "string", oldStockConcentration);
             }
             UpdatePlotAndAutosampler(assay);
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
@@ -409,9 +414,13 @@ namespace Build.Pages.Properties.KineticSizing
                 }
                 UpdatePlotAndAutosampler(MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay);
             }
+            else
+            {
+                ((TextBox) e.Source).Text = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.ConcentrationMgMl;
+            }
 
-            // These steps run even when parsing failed. An unparsable text is then stored as the
-            // mg/ml value and recorded for undo as typed.
+            // These steps run even when parsing failed. An unparsable text is then replaced by the
+            // stored mg/ml value before it is stored and recorded for undo.
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
             MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.ConcentrationMgMl = ((TextBox) e.Source).Text;
             MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection,
@@ -781,6 +790,11 @@ namespace Build.Pages.Properties.KineticSizing
                 {
                     // With the lock on, dissociation copies both the value and the unit from
                     // association, so the two stay identical.
+                    string oldAssocExPoValue;
+                    if (!_oldValues.TryGetValue(((TextBox)sender).Name, out oldAssocExPoValue))
+                    {
+                        oldAssocExPoValue = kineticSizingAssay.AssocExPoValue;
+                    }
                     kineticSizingAssay.AssocExPoValue = dInput.ToString("0.#");
                     if (kineticSizingAssay.AssocDissocLocked)
                     {
@@ -790,7 +804,7 @@ namespace Build.Pages.Properties.KineticSizing
                     // The undo entry records the box text as typed, not the clamped value that was
                     // stored in the assay.
                     MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection,
-                        kineticSizingAssay, "AssocExPoValue", ((TextBox)sender).Text, "string", _oldValues[((TextBox)sender).Name]);
+                        kineticSizingAssay, "AssocExPoValue", ((TextBox)sender).Text, "string", oldAssocExPoValue);
                 }
                 else if (((TextBox)sender).Name == "DissocExpoValueTextBox")
                 {
