@@ -46,11 +46,14 @@ namespace Build.Pages.Properties.KineticSizing
             {
                 case "Kd =  50 fM | Biotin <-> Streptavidin":
                     //store custom kinetics (kd, kon, koff)
-                    kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
-                    // The current values are saved as the custom set before the preset overwrites
-                    // them, so "Custom..." can restore them later.
-                    kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
-                    kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
+                    if (_oldValue == null || !_oldValue.StartsWith("Kd =", StringComparison.Ordinal))
+                    {
+                        kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
+                        // Unless coming from a preset, the current values are saved as the custom set
+                        // before the preset overwrites them, so "Custom..." can restore them later.
+                        kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
+                        kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
+                    }
                     //set new kinetics
                     kineticSizingAssay.AssayKineticsParameters.DissociationConstant = 7.14e-14;
                     // Only the dissociation constant and on-rate are set here. The off-rate keeps
@@ -61,9 +64,12 @@ namespace Build.Pages.Properties.KineticSizing
 
                 case "Kd =   1 pM | Adalimumab <–> Human TNF alpha":
                     //store custom kinetics (kd, kon, koff)
-                    kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
-                    kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
-                    kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
+                    if (_oldValue == null || !_oldValue.StartsWith("Kd =", StringComparison.Ordinal))
+                    {
+                        kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
+                        kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
+                        kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
+                    }
                     //set new kinetics
                     kineticSizingAssay.AssayKineticsParameters.DissociationConstant = 1.33e-12;
                     kineticSizingAssay.AssayKineticsParameters.OnRate = 30000000;
@@ -72,9 +78,12 @@ namespace Build.Pages.Properties.KineticSizing
 
                 case "Kd = 500 pM | Human carbonic anhydrase 1 <-> Anti-human carbonic anhydrase 1":
                     //store custom kinetics (kd, kon, koff)
-                    kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
-                    kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
-                    kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
+                    if (_oldValue == null || !_oldValue.StartsWith("Kd =", StringComparison.Ordinal))
+                    {
+                        kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
+                        kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
+                        kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
+                    }
                     //set new kinetics
                     kineticSizingAssay.AssayKineticsParameters.DissociationConstant = 5.00e-10;
                     kineticSizingAssay.AssayKineticsParameters.OnRate = 6000000;
@@ -83,9 +92,12 @@ namespace Build.Pages.Properties.KineticSizing
 
                 case "Kd =   1 nM | Monoclonal antibody <–> Prostate specific antigen":
                     //store custom kinetics (kd, kon, koff)
-                    kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
-                    kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
-                    kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
+                    if (_oldValue == null || !_oldValue.StartsWith("Kd =", StringComparison.Ordinal))
+                    {
+                        kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
+                        kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
+                        kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
+                    }
                     //set new kinetics
                     kineticSizingAssay.AssayKineticsParameters.DissociationConstant = 1.25e-9;
                     kineticSizingAssay.AssayKineticsParameters.OnRate = 40000;
@@ -94,9 +106,12 @@ namespace Build.Pages.Properties.KineticSizing
 
                 case "Kd =   5 nM | Polymerase 1 <–> DNA":
                     //store custom kinetics (kd, kon, koff)
-                    kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
-                    kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
-                    kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
+                    if (_oldValue == null || !_oldValue.StartsWith("Kd =", StringComparison.Ordinal))
+                    {
+                        kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
+                        kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
+                        kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
+                    }
                     //set new kinetics
                     kineticSizingAssay.AssayKineticsParameters.DissociationConstant = 5.08e-9;
                     kineticSizingAssay.AssayKineticsParameters.OnRate = 12000000;
@@ -105,9 +120,12 @@ namespace Build.Pages.Properties.KineticSizing
 
                 case "Kd =  25 nM | Acetazolamide <–> Human carbonic anhydrase 2":
                     //store custom kinetics (kd, kon, koff)
-                    kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
-                    kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
-                    kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
+                    if (_oldValue == null || !_oldValue.StartsWith("Kd =", StringComparison.Ordinal))
+                    {
+                        kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
+                        kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
+                        kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
+                    }
                     //set new kinetics
                     kineticSizingAssay.AssayKineticsParameters.DissociationConstant = 2.63e-8;
                     kineticSizingAssay.AssayKineticsParameters.OnRate = 3000000;
@@ -116,9 +134,12 @@ namespace Build.Pages.Properties.KineticSizing
 
                 case "Kd =   1 µM | Furosemide <–> Human carbonic anhydrase 2":
                     //store custom kinetics (kd, kon, koff)
-                    kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
-                    kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
-                    kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
+                    if (_oldValue == null || !_oldValue.StartsWith("Kd =", StringComparison.Ordinal))
+                    {
+                        kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
+                        kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
+                        kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
+                    }
                     //set new kinetics
                     kineticSizingAssay.AssayKineticsParameters.DissociationConstant = 9.68e-7;
                     kineticSizingAssay.AssayKineticsParameters.OnRate = 63000;
@@ -127,16 +148,19 @@ namespace Build.Pages.Properties.KineticSizing
 
                 case "Kd =  50 µM | Sulpiride <–> Human carbonic anhydrase 2":
                     //store custom kinetics (kd, kon, koff)
-                    kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
-                    kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
-                    kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
+                    if (_oldValue == null || !_oldValue.StartsWith("Kd =", StringComparison.Ordinal))
+                    {
+                        kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
+                        kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
+                        kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
+                    }
                     //set new kinetics
                     kineticSizingAssay.AssayKineticsParameters.DissociationConstant = 4.75e-5;
                     kineticSizingAssay.AssayKineticsParameters.OnRate = 8000;
                     RecalculatePlotsFillVialsAndSerialDilution(kineticSizingAssay);
                     break;
                 // Restores the dissociation constant and on-rate saved the last time a preset was
-                // chosen.
+                // chosen in place of custom values.
                 case "Custom...":
                     kineticSizingAssay.AssayKineticsParameters.DissociationConstant = kineticSizingAssay.KdCustom;
                     kineticSizingAssay.AssayKineticsParameters.OnRate = kineticSizingAssay.KonCustom;
