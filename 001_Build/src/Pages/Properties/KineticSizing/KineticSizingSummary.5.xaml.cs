@@ -102,10 +102,11 @@ namespace Build.Pages.Properties.KineticSizing {
             if (isSec)
             {
                 // For a secondary interaction, the parent assay's sample list loses every sample
-                // of type 5. It then gets every sample from the secondary assay appended. The
+                // of type 5 and every sample of the secondary assay. It then gets every sample
+                // from the secondary assay appended. The
                 // collection is looked up again by the selected assay's name each time.
                 ViewModel.MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection.FirstOrDefault(x => x.Name == ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name).SampleList = 
-                    new System.Collections.ObjectModel.ObservableCollection<Common.PropertyClasses.Project.SampleClasses.AssaySample>(ViewModel.MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection.FirstOrDefault(x => x.Name == ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name).SampleList.Where(x => x.Type.Id != 5));
+                    new System.Collections.ObjectModel.ObservableCollection<Common.PropertyClasses.Project.SampleClasses.AssaySample>(ViewModel.MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection.FirstOrDefault(x => x.Name == ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name).SampleList.Where(x => x.Type.Id != 5 && !ViewModel.MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection.FirstOrDefault(y => y.Name == ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name).SecondaryKineticAssay.SampleList.Contains(x)));
 
                 foreach (var samp in ViewModel.MainViewModel.VMProject.ProjectSelection.KineticSizingAssayCollection.FirstOrDefault(x => x.Name == ViewModel.MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name).SecondaryKineticAssay.SampleList)
                 {
