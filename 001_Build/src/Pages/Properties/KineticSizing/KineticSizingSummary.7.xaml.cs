@@ -101,8 +101,8 @@ namespace Build.Pages.Properties.KineticSizing
             UpdatePlotAndAutosampler(primaryInteraction, true);
 
 
-            // If neither kit condition matches, this stays empty while the old snapshot keeps
-            // whatever an earlier click left, and both are still passed to undo.
+            // If neither kit condition matches, this stays empty and no undo entry is recorded,
+            // since the old snapshot would still hold whatever an earlier click left.
             var manualValue = new List<string>();
             if ((isPrimary && primaryInteraction.SelectedKit == "Conjugate Hybridization") || (!isPrimary && primaryInteraction.SelectedKit.ToLower().Contains("capture")))
             {
@@ -115,6 +115,8 @@ namespace Build.Pages.Properties.KineticSizing
                 manualValue = new List<string> { primaryInteraction.IsAuto.ToString(), primaryInteraction.AssayConcentrationParameters.ConcentrationHighest.ToString(), ((SandwichableAssay)primaryInteraction).AssociationFluidicParameters.Volume.ToString(),
                     ((SandwichableAssay)primaryInteraction).AssociationFluidicParameters.Time.ToString(), "", "", "", ""};
             }
+            if (manualValue.Count == 0)
+                return;
             if (isAuto)
                 MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeToAutoValueSecondary(MainViewModel.VMProject.ProjectSelection, primaryInteraction, "IsAuto", manualValue, "bool", _oldManualValues);
             else MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeToAutoValue(MainViewModel.VMProject.ProjectSelection, primaryInteraction, "IsAuto", manualValue, "bool", _oldManualValues);
