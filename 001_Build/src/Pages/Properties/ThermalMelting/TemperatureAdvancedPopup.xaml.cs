@@ -133,13 +133,13 @@ namespace Build.Pages.Properties.ThermalMelting
                 if (((TextBox)sender).Name == "StopFlowExpoValueTextBox")
                 {
                     assay.StopFlowExPoValue = value.ToString("0.#");
-                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, assay, "StopFlowExPoValue", ((TextBox)sender).Text, "string", _oldValues[((TextBox)sender).Name]);
+                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, assay, "StopFlowExPoValue", assay.StopFlowExPoValue, "string", _oldValues[((TextBox)sender).Name]);
 
                 }
                 else if (((TextBox)sender).Name == "MeltingExpoValueTextBox")
                 {
                     assay.MeltingExPoValue = value.ToString("0.#");
-                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, assay, "MeltingExPoValue", ((TextBox)sender).Text, "string", _oldValues[((TextBox)sender).Name]);
+                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, assay, "MeltingExPoValue", assay.MeltingExPoValue, "string", _oldValues[((TextBox)sender).Name]);
                 }
             }
             else
@@ -261,9 +261,10 @@ namespace Build.Pages.Properties.ThermalMelting
             MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.SelectedTemperatureFunctionalization =
                 ((RadComboBox)sender).Text;
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
-            // The undo entry indexes _oldValues directly, so it requires a prior mouse enter on
-            // this combo box to have stored its old value.
-            MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay, "SelectedTemperatureFunctionalization", MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.SelectedTemperatureFunctionalization, "string", _oldValues[((RadComboBox)sender).Name]);
+            // The undo entry is recorded only if a prior mouse enter on this combo box stored its
+            // old value.
+            if (_oldValues.ContainsKey(((RadComboBox)sender).Name))
+                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay, "SelectedTemperatureFunctionalization", MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.SelectedTemperatureFunctionalization, "string", _oldValues[((RadComboBox)sender).Name]);
         }
 
         private void RadComboBox_OnLostFocus(object sender, RoutedEventArgs e)
@@ -272,10 +273,13 @@ namespace Build.Pages.Properties.ThermalMelting
             {
                 return;
             }
-            // The text is stripped to digits before the range checks, so a typed "30,5" becomes
-            // "305" and is then clamped to the chip maximum. The comma replacement further down
-            // only sees digit strings.
-            string result = new string(((RadComboBox)sender).Text.Where(char.IsDigit).ToArray());
+            // The text is stripped to digits and decimal separators before the range checks, with
+            // a comma read as a decimal point, so a typed "30,5" becomes "30.5".
+            if (((RadComboBox)sender).Text == null)
+            {
+                return;
+            }
+            string result = new string(((RadComboBox)sender).Text.Where(c => char.IsDigit(c) || c == '.' || c == ',').ToArray()).Replace(",", ".");
             ((RadComboBox)sender).Text = result;
             if (((RadComboBox)sender).Text != null)
             {
