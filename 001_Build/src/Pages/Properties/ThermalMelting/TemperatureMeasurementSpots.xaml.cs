@@ -120,7 +120,7 @@ namespace Build.Pages.Properties.ThermalMelting
                       {
                           if (assay.ElectrodeNrSizing[i][0] == 2)
                               assay.ElectrodeNrSizing.RemoveAt(i);
-                          if (!(assay.ElectrodeNrSizing.All(x => x[0] != 0 && x[1] !=2)))
+                          if (!assay.ElectrodeNrSizing.Any(x => x[0] != 0 && x[1] == 2))
                           {
                               // Looks for the reference marker {0, 2} so that it can be removed.
                               if (assay.ElectrodeNrSizing.Any(x => x[0] == 0 && x[1] == 2))
@@ -168,7 +168,7 @@ namespace Build.Pages.Properties.ThermalMelting
                       {
                           if (assay.ElectrodeNrSizing[i][0] == 3)
                               assay.ElectrodeNrSizing.RemoveAt(i);
-                          if (!(assay.ElectrodeNrSizing.All(x => x[0] != 0 && x[1] !=3)))
+                          if (!assay.ElectrodeNrSizing.Any(x => x[0] != 0 && x[1] == 3))
                           {
                               if (assay.ElectrodeNrSizing.Any(x => x[0] == 0 && x[1] == 3))
                               {
@@ -214,7 +214,7 @@ namespace Build.Pages.Properties.ThermalMelting
                       {
                           if (assay.ElectrodeNrSizing[i][0] == 4)
                               assay.ElectrodeNrSizing.RemoveAt(i);
-                          if (!(assay.ElectrodeNrSizing.All(x => x[0] != 0 && x[1] !=4)))
+                          if (!assay.ElectrodeNrSizing.Any(x => x[0] != 0 && x[1] == 4))
                           {
                               if (assay.ElectrodeNrSizing.Any(x => x[0] == 0 && x[1] == 4))
                               {
@@ -260,7 +260,7 @@ namespace Build.Pages.Properties.ThermalMelting
                       {
                           if (assay.ElectrodeNrSizing[i][0] == 5)
                               assay.ElectrodeNrSizing.RemoveAt(i);
-                          if (!(assay.ElectrodeNrSizing.All(x => x[0] != 0 && x[1] !=5)))
+                          if (!assay.ElectrodeNrSizing.Any(x => x[0] != 0 && x[1] == 5))
                           {
                               if (assay.ElectrodeNrSizing.Any(x => x[0] == 0 && x[1] == 5))
                               {
@@ -304,7 +304,7 @@ namespace Build.Pages.Properties.ThermalMelting
                       {
                           if (assay.ElectrodeNrSizing[i][0] == 6)
                               assay.ElectrodeNrSizing.RemoveAt(i);
-                          if (!(assay.ElectrodeNrSizing.All(x => x[0] != 0 && x[1] !=6)))
+                          if (!assay.ElectrodeNrSizing.Any(x => x[0] != 0 && x[1] == 6))
                           {
                               if (assay.ElectrodeNrSizing.Any(x => x[0] == 0 && x[1] == 6))
                               {
