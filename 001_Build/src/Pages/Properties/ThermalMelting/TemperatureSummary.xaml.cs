@@ -57,6 +57,8 @@ namespace Build.Pages.Properties.ThermalMelting
             // matches, so the null check below never returns.
             var assay = MainViewModel.VMProject.ProjectSelection.TemperatureAssayCollection.First(x => x.Name == MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name);
             if (assay == null) return;
+            if (_oldElectrodeValue == null)
+                _oldElectrodeValue = new List<int[]>(assay.ElectrodeNr);
 
             // Each electrode entry is a pair {electrode, reference}. {n,0} is measurement
             // electrode n with no reference, {0,n} marks n as a reference, and {0,0} means unused.
@@ -132,8 +134,8 @@ namespace Build.Pages.Properties.ThermalMelting
             // The snapshot from MouseEnter is filtered the same way, so undo swaps lists of the
             // same shape.
             _oldElectrodeValue = new List<int[]>(_oldElectrodeValue.Where(x => x[0] != 0 || x[1] != 0));
-            // Recorded before the total time is recomputed. _oldElectrodeValue must have been
-            // filled by GetOldElectrodeValue, or the Where call throws.
+            // Recorded before the total time is recomputed. _oldElectrodeValue is filled by
+            // GetOldElectrodeValue, or from the list at the start of this click.
             MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeElectrodeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay, "Electrode", assay.ElectrodeNr, "listarrayint", _oldElectrodeValue);
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
         }
@@ -421,13 +423,13 @@ namespace Build.Pages.Properties.ThermalMelting
             // electrode.
             if (MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.ElectrodeNrSizing.All(x => x[1] != 1))
             {
-                // An existing entry for electrode 1 has its reference rewritten in place. The
-                // array is shared with the list, so the list sees the change.
+                // An existing entry for electrode 1 is replaced by a new pair, so earlier
+                // snapshots of the list keep the old pair.
                 for (var i = 0; i < MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.ElectrodeNrSizing.Count; i++)
                     if (MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.ElectrodeNrSizing[i][0] == 1)
                     {
                         addElectrode = true;
-                        MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.ElectrodeNrSizing[i][1] = refElectrode;
+                        MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.ElectrodeNrSizing[i] = new[] { 1, refElectrode };
                         MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.Electrode1Sizing = new[] { 1, refElectrode };
                     }
                 // If electrode 1 had no entry yet, it is added already paired with the reference.
@@ -466,7 +468,7 @@ namespace Build.Pages.Properties.ThermalMelting
                     if (MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.ElectrodeNrSizing[i][0] == 2)
                     {
                         addElectrode = true;
-                        MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.ElectrodeNrSizing[i][1] = refElectrode;
+                        MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.ElectrodeNrSizing[i] = new[] { 2, refElectrode };
                         MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.Electrode2Sizing = new[] { 2, refElectrode };
                     }
 
@@ -498,7 +500,7 @@ namespace Build.Pages.Properties.ThermalMelting
                     if (MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.ElectrodeNrSizing[i][0] == 3)
                     {
                         addElectrode = true;
-                        MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.ElectrodeNrSizing[i][1] = refElectrode;
+                        MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.ElectrodeNrSizing[i] = new[] { 3, refElectrode };
                         MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.Electrode3Sizing = new[] { 3, refElectrode };
                     }
 
@@ -530,7 +532,7 @@ namespace Build.Pages.Properties.ThermalMelting
                     if (MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.ElectrodeNrSizing[i][0] == 4)
                     {
                         addElectrode = true;
-                        MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.ElectrodeNrSizing[i][1] = refElectrode;
+                        MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.ElectrodeNrSizing[i] = new[] { 4, refElectrode };
                         MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.Electrode4Sizing = new[] { 4, refElectrode };
                     }
                 if (!addElectrode)
@@ -561,7 +563,7 @@ namespace Build.Pages.Properties.ThermalMelting
                     if (MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.ElectrodeNrSizing[i][0] == 5)
                     {
                         addElectrode = true;
-                        MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.ElectrodeNrSizing[i][1] = refElectrode;
+                        MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.ElectrodeNrSizing[i] = new[] { 5, refElectrode };
                         MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.Electrode5Sizing = new[] { 5, refElectrode };
                     }
                 if (!addElectrode)
@@ -592,7 +594,7 @@ namespace Build.Pages.Properties.ThermalMelting
                     if (MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.ElectrodeNrSizing[i][0] == 6)
                     {
                         addElectrode = true;
-                        MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.ElectrodeNrSizing[i][1] = refElectrode;
+                        MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.ElectrodeNrSizing[i] = new[] { 6, refElectrode };
                         MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.Electrode6Sizing = new[] { 6, refElectrode };
                     }
                 if (!addElectrode)
@@ -701,8 +703,10 @@ namespace Build.Pages.Properties.ThermalMelting
         {
             var currentAssay = MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay;
             if (MainViewModel.VMProject.CmdAddSampleTemperature.CanExecute(MainViewModel.VMProject.ProjectSelection.SelectedAssay))
+            {
                 MainViewModel.VMProject.CmdAddSampleTemperature.Execute(MainViewModel.VMProject.ProjectSelection.SelectedAssay);
-            MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeSampleInCollection(MainViewModel.VMProject.ProjectSelection, "AddSample", currentAssay.SamplesInTemperature.Last(), currentAssay, null, currentAssay.SamplesInTemperature.Count - 1);
+                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeSampleInCollection(MainViewModel.VMProject.ProjectSelection, "AddSample", currentAssay.SamplesInTemperature.Last(), currentAssay, null, currentAssay.SamplesInTemperature.Count - 1);
+            }
 
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
         }
@@ -763,8 +767,9 @@ namespace Build.Pages.Properties.ThermalMelting
                 if (((RadMaskedTextInput)e.Source).Name == "StartTemperatureRadMaskedTextInput")
                 {
                     // _oldValues is keyed by control name and filled on MouseEnter. If the pointer
-                    // never entered the input, this lookup throws KeyNotFoundException.
-                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay, "LowTemperature", tempWithUnit.TemperatureWithUnit, "string", _oldValues[((RadMaskedTextInput)e.Source).Name]);
+                    // never entered the input, no undo entry is recorded.
+                    if (_oldValues.ContainsKey(((RadMaskedTextInput)e.Source).Name))
+                        MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay, "LowTemperature", tempWithUnit.TemperatureWithUnit, "string", _oldValues[((RadMaskedTextInput)e.Source).Name]);
                 }
                 else if (((RadMaskedTextInput)e.Source).Name == "EndTemperatureRadMaskedTextInput")
                 {
@@ -896,7 +901,8 @@ namespace Build.Pages.Properties.ThermalMelting
         private void RampSpeedComboBox_OnDropDownClosed(object sender, EventArgs e)
         {
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
-            MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay, "SelectedRampSpeed", MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.SelectedRampSpeed.ToString(), "int", _oldValues[((RadComboBox)sender).Name]);
+            if (_oldValues.ContainsKey(((RadComboBox)sender).Name))
+                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay, "SelectedRampSpeed", MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.SelectedRampSpeed.ToString(), "int", _oldValues[((RadComboBox)sender).Name]);
         }
 
         private void MeasurementComboBox_OnDropDownClosed(object sender, EventArgs e)
