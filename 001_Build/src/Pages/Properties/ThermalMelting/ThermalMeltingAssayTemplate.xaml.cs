@@ -239,9 +239,10 @@ namespace Build.Pages.Properties.ThermalMelting
 
             var temperatureAssay = MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay;
 
-            // Expects an old value captured on mouse enter, because the indexer throws when the
-            // name is missing. Nothing is committed if the text equals that old value.
-            if (selectedSample != null && ((RadComboBox)sender).Text != _oldValues[(sender as RadComboBox).Name])
+            // Uses the old value captured on mouse enter, if any. Nothing is committed if the text
+            // equals that old value, and no undo entry is recorded when none was captured.
+            _oldValues.TryGetValue((sender as RadComboBox).Name, out var oldConcentration);
+            if (selectedSample != null && ((RadComboBox)sender).Text != oldConcentration)
             {
                 var selectedSampleChanged = true;
                 var oldConcentrationRadDrop = new ConcentrationData
@@ -253,7 +254,7 @@ namespace Build.Pages.Properties.ThermalMelting
                 // there is none. The change is then reported as not a changed selection.
                 if (string.IsNullOrEmpty(((RadComboBox)sender).Text) || oldConcentrationRadDrop.Concentration == 0)
                 {
-                    ((RadComboBox)sender).Text = !string.IsNullOrEmpty(_oldValues[((RadComboBox)sender).Name]) ? _oldValues[((RadComboBox)sender).Name] : selectedSample.ConcentrationLigandCollection.FirstOrDefault().ConcentrationWithUnit;
+                    ((RadComboBox)sender).Text = !string.IsNullOrEmpty(oldConcentration) ? oldConcentration : selectedSample.ConcentrationLigandCollection.FirstOrDefault().ConcentrationWithUnit;
 
                     selectedSampleChanged = false;
                 }
@@ -286,12 +287,15 @@ namespace Build.Pages.Properties.ThermalMelting
                 MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
 
                 // Records the normalized text as the new value, not what was typed.
-                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInCollection(
-                    MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay,
-                    "ConcentrationEdit",
-                    ((RadComboBox)sender).Text, "string",
-                    _oldValues[(sender as RadComboBox).Name],
-                    MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.SamplesInTemperature.IndexOf(selectedSample));
+                if (oldConcentration != null)
+                {
+                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInCollection(
+                        MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay,
+                        "ConcentrationEdit",
+                        ((RadComboBox)sender).Text, "string",
+                        oldConcentration,
+                        MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.SamplesInTemperature.IndexOf(selectedSample));
+                }
             }
 
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
