@@ -115,6 +115,10 @@ namespace Build.Pages.Properties.Titration
             if (!IsVisible)
                 return;
 
+            var oldValue = _oldValues.TryGetValue(((TextBox) sender).Name, out var capturedValue)
+                ? capturedValue
+                : MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.ConcentrationMgMl;
+
             if (String.IsNullOrEmpty(((TextBox) e.Source).Text))
                 ((TextBox) e.Source).Text = MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.ConcentrationMgMl;
 
@@ -130,8 +134,8 @@ namespace Build.Pages.Properties.Titration
                 // assay concentration can still be rejected after rounding.
                 if (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.StockConcentration) < Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.AssayConcentrationParameters.ConcentrationHighest))
                 {
-                    ((TextBox)e.Source).Text = _oldValues[((TextBox)sender).Name];
-                    // The text has just been reset to the value captured on mouse enter, and the
+                    ((TextBox)e.Source).Text = oldValue;
+                    // The text has just been reset to the old value, and the
                     // molar value is rebuilt from that same text so the two fields stay
                     // consistent.
                     MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.StockConcentration = (Convert.ToDouble(((TextBox)e.Source).Text) / (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.MolecularWeightAnalyte) * 1000)).ToString("0E+00");
@@ -151,6 +155,9 @@ namespace Build.Pages.Properties.Titration
                 UpdatePlotAndAutosampler(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay);
             }
 
+            else
+                ((TextBox) e.Source).Text = MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.ConcentrationMgMl;
+
             MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.ConcentrationMgMl =
                 ((TextBox) e.Source).Text;
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
@@ -158,7 +165,7 @@ namespace Build.Pages.Properties.Titration
                 MainViewModel.VMProject.ProjectSelection,
                 MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay,
                 "ConcentrationMgMl", ((TextBox) e.Source).Text, "string",
-                _oldValues[((TextBox) sender).Name]);
+                oldValue);
         }
 
         private void ConcentrationMgMl_OnKeyDown(object sender, KeyEventArgs e)
