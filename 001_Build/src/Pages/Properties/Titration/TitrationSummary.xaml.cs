@@ -482,6 +482,10 @@ namespace Build.Pages.Properties.Titration
             {
                 return;
             }
+            if (_oldElectrodeSizingValue == null)
+            {
+                _oldElectrodeSizingValue = new List<int[]>(selectedAssay.ElectrodeNrSize);
+            }
             // User cann`t remove last electrode
             if (!send.IsChecked.Value)
             {
@@ -812,7 +816,10 @@ namespace Build.Pages.Properties.Titration
         private void LigandNameLostFocus(object sender, RoutedEventArgs e)
         {
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
-            MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay, "LigandSampleName", ((Telerik.Windows.Controls.RadMaskedTextInput)sender).Text, "string", _oldValues[((Telerik.Windows.Controls.RadMaskedTextInput)sender).Name]);
+            if (_oldValues.ContainsKey(((Telerik.Windows.Controls.RadMaskedTextInput)sender).Name))
+            {
+                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay, "LigandSampleName", ((Telerik.Windows.Controls.RadMaskedTextInput)sender).Text, "string", _oldValues[((Telerik.Windows.Controls.RadMaskedTextInput)sender).Name]);
+            }
         }
 
         private void AnalyteLostFocus(object sender, RoutedEventArgs e)
@@ -1070,7 +1077,7 @@ namespace Build.Pages.Properties.Titration
                 ((TextBox)e.Source).Text = MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.ConcentrationMgMl;
             }
             ((TextBox)e.Source).Text = ((TextBox)e.Source).Text.Replace(",", @".");
-            if (double.TryParse(((TextBox)e.Source).Text, out var valueInMg))
+            if (double.TryParse(((TextBox)e.Source).Text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var valueInMg))
             {
                 // "0E+00" keeps a single significant digit of the molarity. Example: 0.0000234
                 // becomes 2E-05.
@@ -1130,7 +1137,10 @@ namespace Build.Pages.Properties.Titration
                 ((TextBox)e.Source).Text = MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.StockConcentration;
             }
             UpdatePlotAndAutosampler(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay);
-            MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay, "StockConcentration", ((TextBox)e.Source).Text, "string", _oldValues[((TextBox)sender).Name]);
+            if (_oldValues.ContainsKey(((TextBox)sender).Name))
+            {
+                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay, "StockConcentration", ((TextBox)e.Source).Text, "string", _oldValues[((TextBox)sender).Name]);
+            }
         }
 
         private void StockConcentration_OnKeyDown(object sender, KeyEventArgs e)
