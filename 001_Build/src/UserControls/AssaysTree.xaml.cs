@@ -53,8 +53,8 @@ namespace Build.UserControls
             //при работе по VPN запрещаем понимать локальный адрес для сетевого диска UNC путио
              if (Directory.Exists(HelperForPaths.GetCustomItemsFolder()))
              {
-                 // Set only when the folder exists; otherwise Path stays empty and enabling events
-                 // below can throw.
+                 // Set only when the folder exists; otherwise Path stays empty and events are not
+                 // enabled below.
                  _watcher.Path = HelperForPaths.GetCustomItemsFolder();
 
                  foreach (DriveInfo drive in DriveInfo.GetDrives())
@@ -92,7 +92,7 @@ namespace Build.UserControls
             _watcher.Deleted += OnFilesStructureChanged;
             _watcher.Renamed += OnFilesStructureChanged;
 
-            _watcher.EnableRaisingEvents = true;
+            _watcher.EnableRaisingEvents = !string.IsNullOrEmpty(_watcher.Path);
 
             // Each handler is registered with handledEventsToo set to true, so it also runs when
             // the tree has already handled the drag.
@@ -299,7 +299,8 @@ namespace Build.UserControls
 
                 // An existing file with the new name is deleted first, so File.Move does not fail;
                 // that assay is overwritten.
-                if (File.Exists(assayFolder + "//" + assayName + ".xml"))
+                if (File.Exists(assayFolder + "//" + assayName + ".xml") &&
+                    File.Exists(assayFolder + "//" + _assayName + ".xml"))
                     File.Delete(assayFolder + "//" + assayName + ".xml");
 
                 if (File.Exists(assayFolder + "//" + _assayName + ".xml"))
