@@ -101,12 +101,19 @@ namespace Build.Common.Converter
         /// </summary>
         private string FromEngineeringToDouble(string valueString, string unit)
         {
+            // With no unit there is nothing to strip, so a character that never appears in the
+            // text stands in for it.
+            if (string.IsNullOrEmpty(unit))
+            {
+                unit = "\0";
+            }
+
             // The prefix is removed first and then the unit. For example, "2.5kg" with unit "g"
             // gives 2500.
             if (valueString.Contains("k"))
             {
                 valueString = valueString.Replace("k", "").Replace(unit, "");
-                return double.TryParse(valueString, out double value) ? (value * 1e3).ToString() : "-1";
+                return double.TryParse(valueString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double value) ? (value * 1e3).ToString() : "-1";
             }
 
             // With unit "M", only a doubled "MM" means mega. Replace removes both letters, so
@@ -114,32 +121,32 @@ namespace Build.Common.Converter
             if (valueString.Contains("MM") && unit == "M")
             {
                 valueString = valueString.Replace(unit, "");
-                return double.TryParse(valueString, out double value) ? (value * 1e6).ToString() : "-1";
+                return double.TryParse(valueString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double value) ? (value * 1e6).ToString() : "-1";
             }
 
             // For any unit other than "M", a bare "M" is mega.
             if (valueString.Contains("M") && unit != "M")
             {
                 valueString = valueString.Replace("M", "").Replace(unit, "");
-                return double.TryParse(valueString, out double value) ? (value * 1e6).ToString() : "-1";
+                return double.TryParse(valueString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double value) ? (value * 1e6).ToString() : "-1";
             }
 
             if (valueString.Contains("G"))
             {
                 valueString = valueString.Replace("G", "").Replace(unit, "");
-                return double.TryParse(valueString, out double value) ? (value * 1e9).ToString() : "-1";
+                return double.TryParse(valueString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double value) ? (value * 1e9).ToString() : "-1";
             }
 
             if (valueString.Contains("T"))
             {
                 valueString = valueString.Replace("T", "").Replace(unit, "");
-                return double.TryParse(valueString, out double value) ? (value * 1e12).ToString() : "-1";
+                return double.TryParse(valueString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double value) ? (value * 1e12).ToString() : "-1";
             }
 
             if (valueString.Contains("P"))
             {
                 valueString = valueString.Replace("P", "").Replace(unit, "");
-                return double.TryParse(valueString, out double value) ? (value * 1e15).ToString() : "-1";
+                return double.TryParse(valueString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double value) ? (value * 1e15).ToString() : "-1";
             }
 
             // Only "E" followed by "M" is read as exa. A bare "E", as in "1E-09", is left for
@@ -147,19 +154,19 @@ namespace Build.Common.Converter
             if (valueString.Contains("EM"))
             {
                 valueString = valueString.Replace("E", "").Replace(unit, "");
-                return double.TryParse(valueString, out double value) ? (value * 1e18).ToString() : "-1";
+                return double.TryParse(valueString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double value) ? (value * 1e18).ToString() : "-1";
             }
 
             if (valueString.Contains("Z"))
             {
                 valueString = valueString.Replace("Z", "").Replace(unit, "");
-                return double.TryParse(valueString, out double value) ? (value * 1e21).ToString() : "-1";
+                return double.TryParse(valueString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double value) ? (value * 1e21).ToString() : "-1";
             }
 
             if (valueString.Contains("Y"))
             {
                 valueString = valueString.Replace("Y", "").Replace(unit, "");
-                return double.TryParse(valueString, out double value) ? (value * 1e24).ToString() : "-1";
+                return double.TryParse(valueString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double value) ? (value * 1e24).ToString() : "-1";
             }
 
             // Lowercase m is milli. It is checked after all larger prefixes, so a string holding
@@ -167,7 +174,7 @@ namespace Build.Common.Converter
             if (valueString.Contains("m"))
             {
                 valueString = valueString.Replace("m", "").Replace(unit, "");
-                return double.TryParse(valueString, out double value) ? (value * 1e-3).ToString() : "-1";
+                return double.TryParse(valueString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double value) ? (value * 1e-3).ToString() : "-1";
             }
 
             // The Greek small mu, the micro sign and "u" are all accepted as micro.
@@ -175,37 +182,37 @@ namespace Build.Common.Converter
             if (valueString.Contains("μ"))
             {
                 valueString = valueString.Replace("μ", "").Replace(unit, "");
-                return double.TryParse(valueString, out double value) ? (value * 1e-6).ToString() : "-1";
+                return double.TryParse(valueString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double value) ? (value * 1e-6).ToString() : "-1";
             }
 
             if (valueString.Contains("µ"))
             {
                 valueString = valueString.Replace("µ", "").Replace(unit, "");
-                return double.TryParse(valueString, out double value) ? (value * 1e-6).ToString() : "-1";
+                return double.TryParse(valueString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double value) ? (value * 1e-6).ToString() : "-1";
             }
 
             if (valueString.Contains("u"))
             {
                 valueString = valueString.Replace("u", "").Replace(unit, "");
-                return double.TryParse(valueString, out double value) ? (value * 1e-6).ToString() : "-1";
+                return double.TryParse(valueString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double value) ? (value * 1e-6).ToString() : "-1";
             }
 
             if (valueString.Contains("n"))
             {
                 valueString = valueString.Replace("n", "").Replace(unit, "");
-                return double.TryParse(valueString, out double value) ? (value * 1e-9).ToString() : "-1";
+                return double.TryParse(valueString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double value) ? (value * 1e-9).ToString() : "-1";
             }
 
             if (valueString.Contains("p"))
             {
                 valueString = valueString.Replace("p", "").Replace(unit, "");
-                return double.TryParse(valueString, out double value) ? (value * 1e-12).ToString() : "-1";
+                return double.TryParse(valueString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double value) ? (value * 1e-12).ToString() : "-1";
             }
 
             if (valueString.Contains("f"))
             {
                 valueString = valueString.Replace("f", "").Replace(unit, "");
-                return double.TryParse(valueString, out double value) ? (value * 1e-15).ToString() : "-1";
+                return double.TryParse(valueString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double value) ? (value * 1e-15).ToString() : "-1";
             }
 
             // Atto is skipped when the unit itself contains an "a", so that the unit's own letter
@@ -213,30 +220,30 @@ namespace Build.Common.Converter
             if (valueString.Contains("a") && !unit.Contains("a"))
             {
                 valueString = valueString.Replace("a", "").Replace(unit, "");
-                return double.TryParse(valueString, out double value) ? (value * 1e-18).ToString() : "-1";
+                return double.TryParse(valueString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double value) ? (value * 1e-18).ToString() : "-1";
             }
 
             if (valueString.Contains("aDa") && unit == "Da")
             {
                 valueString = valueString.Replace("aDa", "");
-                return double.TryParse(valueString, out double value) ? (value * 1e-18).ToString() : "-1";
+                return double.TryParse(valueString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double value) ? (value * 1e-18).ToString() : "-1";
             }
 
             if (valueString.Contains("z"))
             {
                 valueString = valueString.Replace("z", "").Replace(unit, "");
-                return double.TryParse(valueString, out double value) ? (value * 1e-21).ToString() : "-1";
+                return double.TryParse(valueString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double value) ? (value * 1e-21).ToString() : "-1";
             }
 
             if (valueString.Contains("y"))
             {
                 valueString = valueString.Replace("y", "").Replace(unit, "");
-                return double.TryParse(valueString, out double value) ? (value * 1e-24).ToString() : "-1";
+                return double.TryParse(valueString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double value) ? (value * 1e-24).ToString() : "-1";
             }
 
             // No prefix was found, so only the unit is stripped before parsing.
             valueString = valueString.Replace(unit, "");
-            return double.TryParse(valueString, out double valueWithoutUnit) ? valueWithoutUnit.ToString() : "-1";
+            return double.TryParse(valueString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double valueWithoutUnit) ? valueWithoutUnit.ToString() : "-1";
         }
 
         private string ToEngineeringUnitNotation(double d, string unit)
