@@ -19,11 +19,11 @@ namespace Build.Common.Converter
             }
             var strValue = (string)value;
             // A trailing '.' is kept as typed so the user can continue entering decimals. Zero and
-            // negatives are also left untouched. Parsing uses the current culture but output is
-            // invariant, for example 3.14159 becomes "3.14".
+            // negatives are also left untouched. Parsing and output both use the current culture,
+            // for example 3.14159 becomes "3.14".
             if (double.TryParse(strValue, out var d) && strValue.Last() != '.' && d > 0d)
             {
-                return d.ToString("0.##", CultureInfo.InvariantCulture);
+                return d.ToString("0.##", CultureInfo.CurrentCulture);
             }
             return strValue;
         }
@@ -37,7 +37,7 @@ namespace Build.Common.Converter
             var strValue = (string)value;
             if (double.TryParse(strValue, out var d) && strValue.Last() != '.' && d > 0d)
             {
-                return d.ToString("0.##", CultureInfo.InvariantCulture);
+                return d.ToString("0.##", CultureInfo.CurrentCulture);
             }
             return strValue;
         }
