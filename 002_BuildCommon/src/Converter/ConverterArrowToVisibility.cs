@@ -59,9 +59,15 @@ namespace Build.Common.Converter
             }
 
             // The arrow is visible only on the last entry that is not an AddAssayFile. Names are
-            // compared, so an earlier entry with the same name also shows. Last throws
-            // InvalidOperationException if every entry is an AddAssayFile.
-            return arrow.Name == Assays.Last(x => x.Type != FileType.AddAssayFile).Name ? Visibility.Visible : Visibility.Collapsed;
+            // compared, so an earlier entry with the same name also shows. If every entry is an
+            // AddAssayFile, the arrow is hidden.
+            var lastAssay = Assays.LastOrDefault(x => x.Type != FileType.AddAssayFile);
+            if (lastAssay == null)
+            {
+                return Visibility.Collapsed;
+            }
+
+            return arrow.Name == lastAssay.Name ? Visibility.Visible : Visibility.Collapsed;
         }
 
         /// <summary>Converts a binding target value to the source binding values.</summary>
