@@ -54,9 +54,10 @@ namespace Build.Common.Converter
 
             var concentrationString = (string)value;
 
-            // This is the same rule as Convert, so edited text is normalised before it reaches the
-            // source, which stays a string.
-            return double.TryParse(concentrationString, out double concentration) && concentration > 0 ? concentration.ToString("0.00E+00", CultureInfo.InvariantCulture) : concentrationString;
+            // This mirrors Convert, so edited text is normalised before it reaches the source,
+            // which stays a string. The text is shown in the invariant culture and parsed with it;
+            // the source is written in the current culture, which Convert parses it with.
+            return double.TryParse(concentrationString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double concentration) && concentration > 0 ? concentration.ToString("0.00E+00", CultureInfo.CurrentCulture) : concentrationString;
         }
         #endregion
     }
