@@ -41,6 +41,11 @@ namespace Build.Common.Converter
                 return new object[] {Binding.DoNothing, Binding.DoNothing, Binding.DoNothing};
             }
 
+            if (!PumpFlowStringRegex.IsMatch((string) value))
+            {
+                return new object[] {Binding.DoNothing, Binding.DoNothing, Binding.DoNothing};
+            }
+
             // The pump is only written back when the text carries a prefix; a bare number leaves
             // the pump binding untouched. Editing always passes through.
             return new object[]
@@ -56,7 +61,7 @@ namespace Build.Common.Converter
 
         private static double ExtractFlowFromPumpFlowString(string pumpFlowString)
         {
-            // With no digits in the text the group value is empty, and the conversion throws.
+            // ConvertBack calls this only on text that matches, so the flow group holds digits.
             return System.Convert.ToDouble(PumpFlowStringRegex.Match(pumpFlowString).Groups["flow"].Value);
         }
 
