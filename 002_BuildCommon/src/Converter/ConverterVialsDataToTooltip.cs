@@ -52,7 +52,8 @@ namespace Build.Common.Converter
                 : (autosamplerVialContent.Name != "" && Double.IsNaN(autosamplerVialContent.Concentration)
                     ? "Sample: " + autosamplerVialContent.Name + "\nConcentration: " +
                       String.Format(CultureInfo.InvariantCulture, "{0:0.00E+00}", "") + "\nVolume: " +
-                      autosamplerVialContent.Volume + "\nType: " + autosamplerVialContent.Content.First().Type.Name
+                      autosamplerVialContent.Volume + "\nType: " +
+                      (autosamplerVialContent.Content.Any() ? autosamplerVialContent.Content.First().Type.Name : "")
                     : "");
         }
 
