@@ -20,12 +20,11 @@ namespace Build.Common.Converter
             // The value must be a string, or the cast throws.
             string stringVolume = (string) value;
             double volume;
-            // Parsing uses the current culture, but output uses the invariant culture. Zero,
-            // negative and non-numeric text pass through unchanged. Example: "2.50000" becomes
-            // "2.5".
+            // Parsing and output both use the current culture. Zero, negative and non-numeric
+            // text pass through unchanged. Example: "2.50000" becomes "2.5".
             if (double.TryParse(stringVolume, out volume) && volume > 0)
             {
-                return volume.ToString("0.####", CultureInfo.InvariantCulture);
+                return volume.ToString("0.####", CultureInfo.CurrentCulture);
             }
 
             return stringVolume;
@@ -42,7 +41,7 @@ namespace Build.Common.Converter
             double volume;
             if (double.TryParse(stringVolume, out volume) && volume > 0)
             {
-                return volume.ToString("0.####", CultureInfo.InvariantCulture);
+                return volume.ToString("0.####", CultureInfo.CurrentCulture);
             }
 
             return stringVolume;
