@@ -100,13 +100,13 @@ namespace Build.Common
                             // ConcNumber still shows the reduced count.
                             if (numberOfPoints > 1)
                             {
+                                highestConcentratoin = concentrationList[(int)numberOfPoints - 1];
                                 concentrationList.Clear();
 
                                 for (int count = 1; count <= numberOfPoints; count++)
                                 {
 
-                                    // Rebuilt from the same top value, so the first point above 10
-                                    // may remain in the list.
+                                    // Rebuilt from the last kept point, so the series ends below 10.
                                     concentrationList.Add(highestConcentratoin * Math.Pow(factor, (-numberOfPoints + count)));
                                 }
                             }
@@ -203,11 +203,11 @@ namespace Build.Common
                     {
                         titrationAssay.SampleList.Add(new AssaySample { Name = titrationAssay.AnalyteSampleName, Sample = new List<Ingredient>() { new Ingredient { Concentration = 0, MolecularWeight = Convert.ToDouble(titrationAssay.MolecularWeight) } }, Solution = runningBuffer, SourceAssay = titrationAssay, Type = DefinedParameters.SampleTypeList[6] });
                     }
-                    // Reads the plot list, so if it was not rebuilt above, samples come from the
-                    // previous series.
-                    for (int i = 0; i < titrationAssay.LigandsConcentrationPlotList.LigandsConcentrationList.Count; i++)
+                    // Reads the current series, so samples always match the concentrations
+                    // computed above.
+                    for (int i = 0; i < concentrationList.Count; i++)
                     {
-                        titrationAssay.SampleList.Add(new AssaySample { Name = titrationAssay.AnalyteSampleName, Sample = new List<Ingredient>() { new Ingredient { Concentration = titrationAssay.LigandsConcentrationPlotList.LigandsConcentrationList[i].Concentration, MolecularWeight = Convert.ToDouble(titrationAssay.MolecularWeight) } }, Solution = runningBuffer, SourceAssay = titrationAssay, Type = DefinedParameters.SampleTypeList[5] });
+                        titrationAssay.SampleList.Add(new AssaySample { Name = titrationAssay.AnalyteSampleName, Sample = new List<Ingredient>() { new Ingredient { Concentration = concentrationList[i], MolecularWeight = Convert.ToDouble(titrationAssay.MolecularWeight) } }, Solution = runningBuffer, SourceAssay = titrationAssay, Type = DefinedParameters.SampleTypeList[5] });
 
                     }
                 }
