@@ -288,9 +288,9 @@ namespace Build.Common
             else if (sender is ToggleButton)
                 oldValue = (sender as ToggleButton).IsChecked.ToString();
             else if (sender is ListBox)
-                oldValue = (sender as ListBox).SelectedItem.ToString();
+                oldValue = Convert.ToString((sender as ListBox).SelectedItem);
             else if (sender is ComboBox)
-                oldValue = (sender as ComboBox).SelectedItem.ToString();
+                oldValue = Convert.ToString((sender as ComboBox).SelectedItem);
             //Radio Button
             if (sender is RadioButton)
                 oldValue = (sender as RadioButton).IsChecked.ToString();
