@@ -622,9 +622,9 @@ namespace Build.Common.PropertyClasses.Project.Kinetic
             {
                 Vr = "-0.3",
                 Va = "0.5",
-                LedGreen = AssocExPoValue,
-                LedRed = AssocExPoValue,
-                AutoExcPo = AssocExPoUnit == "Mcps",
+                LedGreen = DissocExPoValue,
+                LedRed = DissocExPoValue,
+                AutoExcPo = DissocExPoUnit == "Mcps",
                 ParametersVr = false
             };
 
@@ -632,9 +632,9 @@ namespace Build.Common.PropertyClasses.Project.Kinetic
             {
                 Vr = "-0.1",
                 Va = "-0.1",
-                LedGreen = AssocExPoValue,
-                LedRed = AssocExPoValue,
-                AutoExcPo = AssocExPoUnit == "Mcps",
+                LedGreen = StopFlowExPoValue,
+                LedRed = StopFlowExPoValue,
+                AutoExcPo = StopFlowExPoUnit == "Mcps",
                 ParametersVr = false
             };
 
@@ -1227,8 +1227,8 @@ namespace Build.Common.PropertyClasses.Project.Kinetic
                     CalculateAosMassForAnalytes(kineticAssay, isSandwich, isPrimaryKinetic,
                         kineticAssay.AssociationFluidicParameters.Volume, isAutosampler48, samplesCount,
                         out volume, out mass, kineticAssay.KineticSimulationList[i].Concentration);
-                    kineticAssay.AosTotal = (Convert.ToDouble(kineticAssay.AosTotal) + Convert.ToDouble(volume)).ToString("0.0E+00", CultureInfo.InvariantCulture);
-                    kineticAssay.MassTotal = (Convert.ToDouble(kineticAssay.MassTotal) + Convert.ToDouble(mass)).ToString("0.0E+00", CultureInfo.InvariantCulture);
+                    kineticAssay.AosTotal = (Convert.ToDouble(kineticAssay.AosTotal, CultureInfo.InvariantCulture) + Convert.ToDouble(volume, CultureInfo.InvariantCulture)).ToString("0.0E+00", CultureInfo.InvariantCulture);
+                    kineticAssay.MassTotal = (Convert.ToDouble(kineticAssay.MassTotal, CultureInfo.InvariantCulture) + Convert.ToDouble(mass, CultureInfo.InvariantCulture)).ToString("0.0E+00", CultureInfo.InvariantCulture);
                 }
 
                 kineticAssay.InteractionMode = isPrimaryKinetic ? InteractionMode.Primary : InteractionMode.Secondary;
