@@ -3657,12 +3657,12 @@ namespace Build.Common.PropertyClasses.Project.KineticSizing
 				for( int i = 0; i < association.Count; i++ )
 				{
 					// calculate consumption of sample in [nl] out of flow, assay data and position
-					CalculateAosMassForAnalytes( kineticSizingAssay, isSandwich, isPrimaryKinetic, kineticSizingAssay.AssociationFluidicParameters.Volume, isAutosampler48, samplesCount, out string sampleNeed, out string massNeed, kineticSizingAssay.AssociationSimulationList[i].Concentration );
+					CalculateAosMassForAnalytes( kineticSizingAssay, isSandwich, isPrimaryKinetic, kineticSizingAssay.AssociationFluidicParameters.Volume, isAutosampler48, samplesCount, out string sampleNeed, out string massNeed, kineticSizingAssay.AssociationSimulationList[i + kineticSizingAssay.AssociationSimulationList.Count - association.Count].Concentration );
 
 					// Each step parses the running total back from its string form before adding
 					// the next value.
-					kineticSizingAssay.AosTotal = (Convert.ToDouble( kineticSizingAssay.AosTotal ) + Convert.ToDouble( sampleNeed )).ToString( "0.0E+00", CultureInfo.InvariantCulture );
-					kineticSizingAssay.MassTotal = (Convert.ToDouble( kineticSizingAssay.MassTotal ) + Convert.ToDouble( massNeed )).ToString( "0.0E+00", CultureInfo.InvariantCulture );
+					kineticSizingAssay.AosTotal = (Convert.ToDouble( kineticSizingAssay.AosTotal, CultureInfo.InvariantCulture ) + Convert.ToDouble( sampleNeed, CultureInfo.InvariantCulture )).ToString( "0.0E+00", CultureInfo.InvariantCulture );
+					kineticSizingAssay.MassTotal = (Convert.ToDouble( kineticSizingAssay.MassTotal, CultureInfo.InvariantCulture ) + Convert.ToDouble( massNeed, CultureInfo.InvariantCulture )).ToString( "0.0E+00", CultureInfo.InvariantCulture );
 				}
 			}
 		}
