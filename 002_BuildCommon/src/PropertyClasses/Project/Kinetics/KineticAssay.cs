@@ -233,6 +233,7 @@ namespace Build.Common.PropertyClasses.Project.Kinetics
                 ConcentrationTickCount = 8;
             }
 
+            double associationDuration = timeDissociation;
             int i = 0;
             for (i = 0; i < concentrations.Count; i++)
             {
@@ -245,6 +246,7 @@ namespace Build.Common.PropertyClasses.Project.Kinetics
                 ligandsTimePlot.ColorForOverlayAss = ColorsPaletteForOverlay.GetColor(i);
                 ligandsTimePlot.ColorForOverlayDis = ColorsPaletteForOverlay.GetColor(i);
                 double x = 0; //t in  1 - Math.Exp(k * t)
+                timeDissociation = associationDuration;
                 // timeStep is 0 if timeDissociation is 0 or the width is 0, and the while loop
                 // below would then never end. Koff and Kd must stay positive and finite.
                 double timeStep = (timeDissociation / PWidth) * 2;
