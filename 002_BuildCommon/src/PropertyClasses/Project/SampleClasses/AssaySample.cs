@@ -362,7 +362,7 @@ namespace Build.Common.PropertyClasses.Project.SampleClasses
                 int hashCode = base.GetHashCode();
                 hashCode = (hashCode * 397) ^ _injectionVolume.GetHashCode();
                 hashCode = (hashCode * 397) ^ _deadVolume.GetHashCode();
-                hashCode = (hashCode * 397) ^ _volume.GetHashCode();
+                hashCode = (hashCode * 397) ^ Volume.GetHashCode();
                 hashCode = (hashCode * 397) ^ (Type != null ? Type.GetHashCode() : 0);
                 return hashCode;
             }
