@@ -174,8 +174,8 @@ namespace Build.Common.PropertyClasses.Project.SampleClasses
 
         public string PredictedSampleDestination
         {
-            get => RawAssaySample.TransferVolume;
-            set => RawAssaySample.TransferVolume = value;
+            get => RawAssaySample.PredictedSampleDestination;
+            set => RawAssaySample.PredictedSampleDestination = value;
         }
 
         public Container Container
