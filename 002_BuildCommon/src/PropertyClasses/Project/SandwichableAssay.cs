@@ -461,9 +461,8 @@ namespace Build.Common.PropertyClasses.Project
 
         if (clone != null)
         {
-          // Replaces the cloned kinetics with fresh defaults, so the clone does not keep custom
-          // kinetic values, and reattaches the change handler.
-          clone.InitializeKineticsParameters(true);
+          // Keeps the cloned kinetic values and reapplies the limits and the change handler.
+          clone.InitializeKineticsParameters(false);
         }
 
         return clone;
