@@ -450,16 +450,18 @@ namespace Build.Common.PropertyClasses.Project.ScriptClasses.Assays {
                         }
 
                         this.Samples.AddRange(this.association2[i].Samples);
-                        // stoppedFlow2 is recalculated for every sandwich sample, so its samples
-                        // are added once per capture.
-                        this.stoppedFlow2.Samples.Clear();
-                        this.stoppedFlow2.SetSampleConsumptionValues();
-                        this.TimeConsumption += this.FuncSampleList.Count * this.stoppedFlow2.TimeConsumption;
-                        foreach (AssaySample sample in this.stoppedFlow2.Samples) {
-                            sample.RepeatedPickup = this.FuncSampleList.Count;
-                        }
+                        // With stopped flow enabled, stoppedFlow2 is recalculated for every
+                        // sandwich sample, so its samples are added once per capture.
+                        if (this.WithStoppedFlow) {
+                            this.stoppedFlow2.Samples.Clear();
+                            this.stoppedFlow2.SetSampleConsumptionValues();
+                            this.TimeConsumption += this.FuncSampleList.Count * this.stoppedFlow2.TimeConsumption;
+                            foreach (AssaySample sample in this.stoppedFlow2.Samples) {
+                                sample.RepeatedPickup = this.FuncSampleList.Count;
+                            }
 
-                        this.Samples.AddRange(this.stoppedFlow2.Samples);
+                            this.Samples.AddRange(this.stoppedFlow2.Samples);
+                        }
                     }
                 }
 
