@@ -663,18 +663,21 @@ namespace Build.Common.PropertyClasses.Project.ScriptClasses.Assays
 
                         Samples.AddRange(association2[i].Samples);
 
-                        // stoppedFlow2 is estimated once per sandwich sample here, whether or not
+                        // stoppedFlow2 is estimated once per sandwich sample here, only when
                         // WithStoppedFlow is set. CreateSandwichScript emits it only when the flag
                         // is on.
-                        stoppedFlow2.Samples.Clear();
-                        stoppedFlow2.SetSampleConsumptionValues();
-                        TimeConsumption += FuncSampleList.Count * stoppedFlow2.TimeConsumption;
-                        foreach (var sample in stoppedFlow2.Samples)
+                        if (WithStoppedFlow)
                         {
-                            sample.RepeatedPickup = FuncSampleList.Count;
-                        }
+                            stoppedFlow2.Samples.Clear();
+                            stoppedFlow2.SetSampleConsumptionValues();
+                            TimeConsumption += FuncSampleList.Count * stoppedFlow2.TimeConsumption;
+                            foreach (var sample in stoppedFlow2.Samples)
+                            {
+                                sample.RepeatedPickup = FuncSampleList.Count;
+                            }
 
-                        Samples.AddRange(stoppedFlow2.Samples);
+                            Samples.AddRange(stoppedFlow2.Samples);
+                        }
                     }
                 }
 
