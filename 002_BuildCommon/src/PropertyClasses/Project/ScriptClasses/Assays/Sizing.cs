@@ -174,9 +174,9 @@ namespace Build.Common.PropertyClasses.Project.ScriptClasses.Assays
                     associationHisTag[i].Sample = item;
                     associationHisTag[i].Temperature = FuncTemperature;
                     associationHisTag[i].TrmMeasParameters = TrmFunctionalizationParametersForAssociationNta;
-                    // Exact comparison: only a main concentration of exactly 100 gives flow 10.
+                    // A main concentration within 1E-10 of 1E-07 (100 nM) gives flow 10.
                     // Any other value gives 20.
-                    associationHisTag[i].Flow = item.Sample[item.MainSampleIndex].Concentration == 100 ? 10 : 20;
+                    associationHisTag[i].Flow = Math.Abs(item.Sample[item.MainSampleIndex].Concentration - 1E-07) < 1E-10 ? 10 : 20;
                     // The script takes the volume from InjectionVolume, while
                     // SetSampleConsumptionValues derives it from the concentration.
                     associationHisTag[i].Volume = item.InjectionVolume;
@@ -324,8 +324,8 @@ namespace Build.Common.PropertyClasses.Project.ScriptClasses.Assays
                     associationHisTag[i].Sample = item;
                     associationHisTag[i].Temperature = FuncTemperature;
                     associationHisTag[i].TrmMeasParameters = TrmFunctionalizationParametersForAssociationNta;
-                    // Same flow rule as the script: exactly 100 gives 10, anything else gives 20.
-                    associationHisTag[i].Flow = item.Sample[item.MainSampleIndex].Concentration == 100 ? 10 : 20;
+                    // Same flow rule as the script: within 1E-10 of 1E-07 gives 10, anything else gives 20.
+                    associationHisTag[i].Flow = Math.Abs(item.Sample[item.MainSampleIndex].Concentration - 1E-07) < 1E-10 ? 10 : 20;
                     // Reads the first entry of Sample, not MainSampleIndex. A concentration within
                     // 1E-10 of 5E-07 gives volume 40, anything else gives 70.
                     associationHisTag[i].Volume = Math.Abs(item.Sample.First().Concentration - 5.000000000000001E-07) < 1E-10 ? 40 : 70;
