@@ -51,10 +51,11 @@ namespace Build.Common.PropertyClasses.Project.ScriptClasses.Blocks
 
             // Indexes the VRM power list by the TRM count, so VRM ExcitationPower must hold at
             // least as many entries as TRM's. A channel switched off in TRM is also switched off
-            // for calibration; non-zero powers keep the VRM value.
+            // for calibration; non-zero powers take the VRM template value.
             for (int i = 0; i < TrmMeasParameters.ExcitationPower.Count; i++)
             {
                 if (TrmMeasParameters.ExcitationPower[i] == 0) VrmMeasParameters.ExcitationPower[i] = 0;
+                else VrmMeasParameters.ExcitationPower[i] = GlobalParameters.VrmParametersTemplate.ExcitationPower[i];
             }
 
             // Node names come from a sequential counter, so the order of these calls fixes the
@@ -96,6 +97,7 @@ namespace Build.Common.PropertyClasses.Project.ScriptClasses.Blocks
                 for (int i = 0; i < TrmMeasParameters.ExcitationPower.Count; i++)
                 {
                     if (TrmMeasParameters.ExcitationPower[i] == 0) VrmMeasParameters.ExcitationPower[i] = 0;
+                    else VrmMeasParameters.ExcitationPower[i] = GlobalParameters.VrmParametersTemplate.ExcitationPower[i];
                 }
 
                 // Seconds: 30 per observed electrode, plus 60 per electrode with calibration or a
