@@ -163,6 +163,7 @@ namespace Build.Common.PropertyClasses.Project.Simulations
             _simulationTimes.TimeKinetics = base.TimeSimulation;
             // Association gets half of the base default simulation time by default.
             _simulationTimes.TimeAssociation = base.TimeSimulation * DEFAULT_RELATIVE_TIME_ASSOCIATION;
+            SetChildSimulationTimes();
         }
 
         #endregion
