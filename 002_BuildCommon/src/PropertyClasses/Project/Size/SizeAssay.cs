@@ -325,9 +325,9 @@ namespace Build.Common.PropertyClasses.Project.Size
             script.TrmParametersForRegenerationNta.SetExcitationPowerValue(this.Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, 1, 1);
             script.TrmFunctionalizationParametersForAssociationNta.SetExcitationPowerValue(this.Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, 1, 1);
             script.TrmFunctionalizationParametersForSizing.SetExcitationPowerValue(this.Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, 1, 1);
-            script.TrmStatusParametersForSizing.SetExcitationPowerValue(this.Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, Convert.ToDouble(StopFlowExPoValue), Convert.ToDouble(StopFlowExPoValue));
+            script.TrmStatusParametersForSizing.SetExcitationPowerValue(this.Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, Convert.ToDouble(StopFlowExPoValue.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture), Convert.ToDouble(StopFlowExPoValue.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture));
             script.TrmFunctionalizationParametersForLigands.SetExcitationPowerValue(this.Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, 1, 1);
-            script.TrmStatusParametersForLigands.SetExcitationPowerValue(this.Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, Convert.ToDouble(StopFlowExPoValue), Convert.ToDouble(StopFlowExPoValue));
+            script.TrmStatusParametersForLigands.SetExcitationPowerValue(this.Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, Convert.ToDouble(StopFlowExPoValue.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture), Convert.ToDouble(StopFlowExPoValue.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture));
 
 
 
