@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel.DataAnnotations;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows;
@@ -348,16 +349,16 @@ namespace Build.Common.PropertyClasses.Project.Temperature
                 Convert.ToDouble(1), Convert.ToDouble(1));
             scriptClass.TrmStatusParametersForSizing.SetExcitationPowerValue(Project.SelectedDevice.IsDualColor(),
                 MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode,
-                Convert.ToDouble(StopFlowExPoValue), Convert.ToDouble(StopFlowExPoValue));
+                Convert.ToDouble(StopFlowExPoValue.Replace(',', '.'), CultureInfo.InvariantCulture), Convert.ToDouble(StopFlowExPoValue.Replace(',', '.'), CultureInfo.InvariantCulture));
             scriptClass.TrmFunctionalizationParametersForLigands.SetExcitationPowerValue(Project.SelectedDevice.IsDualColor(),
                 MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode,
                 Convert.ToDouble(1), Convert.ToDouble(1));
             scriptClass.TrmStatusParametersForLigands.SetExcitationPowerValue(Project.SelectedDevice.IsDualColor(),
                 MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode,
-                Convert.ToDouble(StopFlowExPoValue), Convert.ToDouble(StopFlowExPoValue));
+                Convert.ToDouble(StopFlowExPoValue.Replace(',', '.'), CultureInfo.InvariantCulture), Convert.ToDouble(StopFlowExPoValue.Replace(',', '.'), CultureInfo.InvariantCulture));
             scriptClass.TrmMeltParameters.SetExcitationPowerValue(Project.SelectedDevice.IsDualColor(),
                 MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode,
-                Convert.ToDouble(MeltingExPoValue), Convert.ToDouble(MeltingExPoValue));
+                Convert.ToDouble(MeltingExPoValue.Replace(',', '.'), CultureInfo.InvariantCulture), Convert.ToDouble(MeltingExPoValue.Replace(',', '.'), CultureInfo.InvariantCulture));
 
             // The script's samples are cleared before CreateScriptInstances so that samples from
             // an earlier call are not kept alongside the new ones.
