@@ -839,11 +839,12 @@ namespace Build.Common.PropertyClasses.Project.Titration
 
             scriptClass.TrmFunctionalizationParametersForSizing.SetExcitationPowerValue(Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, 1, 1);
             // The sizing status and analyte runs use StopFlowExPoValue as excitation power. The
-            // functionalization runs use 1. The value is parsed with the current culture.
-            scriptClass.TrmStatusParametersForSizing.SetExcitationPowerValue(Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, Convert.ToDouble(StopFlowExPoValue), Convert.ToDouble(StopFlowExPoValue));
+            // functionalization runs use 1. The value is parsed with a point or a comma as decimal
+            // separator.
+            scriptClass.TrmStatusParametersForSizing.SetExcitationPowerValue(Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, Convert.ToDouble(StopFlowExPoValue.Replace(',', '.'), CultureInfo.InvariantCulture), Convert.ToDouble(StopFlowExPoValue.Replace(',', '.'), CultureInfo.InvariantCulture));
 
             scriptClass.TrmFunctionalizationParametersForLigand.SetExcitationPowerValue(Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, 1, 1);
-            scriptClass.TrmStatusParametersForAnalyte.SetExcitationPowerValue(Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, Convert.ToDouble(StopFlowExPoValue), Convert.ToDouble(StopFlowExPoValue));
+            scriptClass.TrmStatusParametersForAnalyte.SetExcitationPowerValue(Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, Convert.ToDouble(StopFlowExPoValue.Replace(',', '.'), CultureInfo.InvariantCulture), Convert.ToDouble(StopFlowExPoValue.Replace(',', '.'), CultureInfo.InvariantCulture));
                   
 
             //Important to fill the sample-property of the new scriptinstance, otherwise the sample consumption gets calculated wrongly
