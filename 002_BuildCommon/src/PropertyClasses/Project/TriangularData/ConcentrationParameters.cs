@@ -175,11 +175,16 @@ namespace Build.Common.PropertyClasses.Project.TriangularData
             // The series is first extended by one step at each end, so the count is kept. Its
             // inner points then become the new lowest and highest. For example, lowest 1, factor 2
             // and count 3 extend to 1, 2, 4, 8, 16, so the new bounds are 2 and 8.
+            int minimumCount = concentrationParameters.GetMinimumConcentrationCount();
+            int maximumCount = concentrationParameters.GetMaximumConcentrationCount();
+            concentrationParameters.SetLimitsConcentrationsCount(minimumCount,
+                Math.Max(maximumCount, concentrationParameters.ConcentrationsCount + 2));
             concentrationParameters.ConcentrationsCount += 2;
             List<double> concentrationRange = concentrationParameters.ConcentrationRange();
             concentrationParameters.ConcentrationLowest = concentrationRange[1];
             concentrationParameters.ConcentrationHighest = concentrationRange[concentrationRange.Count-2];
             concentrationParameters.ConcentrationsCount -= 2;
+            concentrationParameters.SetLimitsConcentrationsCount(minimumCount, maximumCount);
         }
 
         /// <summary>
