@@ -78,7 +78,7 @@ namespace Build.Common.PropertyClasses.Project.ValueWithUnitData
         public static string GetBestPrefixFromValue(double value, out double adjustedValue)
         {
             // Log10 needs a positive value to give a usable power.
-            int potency = (int)Math.Floor(Math.Log10(value));
+            int potency = value == 0 ? 0 : (int)Math.Floor(Math.Log10(Math.Abs(value)));
             KeyValuePair<string, int> prefixData = PrefixDictionary
                 .OrderBy(x => Math.Abs(x.Value - potency + 1))
                 .FirstOrDefault();
