@@ -24,6 +24,8 @@ namespace Build.DataAccessLayer
             // No external entities or DTDs are resolved while reading the file.
             installationXmlReader.XmlResolver = null;
             int headerFoundItr = 0;
+            using (fileReader)
+            using (installationXmlReader)
             while (installationXmlReader.Read())
             {
 
