@@ -34,8 +34,8 @@ namespace Build.ViewModel.Commands.Assays
             ProjectContainer project = MainViewModel.VMProject.ProjectSelection;
 
             // Headers are matched by substring in this order, so a header containing two keywords
-            // takes the first branch; a header matching none adds nothing, yet the undo step below
-            // still runs.
+            // takes the first branch; a header matching none adds nothing and records no undo
+            // step.
             if (treeAssay != null)
             {
                 // A custom assay keeps its settings, so the tree's assay is loaded itself.
@@ -79,6 +79,10 @@ namespace Build.ViewModel.Commands.Assays
             else if (assayHeader.Contains("Regeneration"))
             {
                 this.AddRegenerationTool(project);
+            }
+            else
+            {
+                return;
             }
             
             // Each helper moves the former last entry back to the bottom, so the newly added assay
