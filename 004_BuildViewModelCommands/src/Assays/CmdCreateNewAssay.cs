@@ -187,7 +187,10 @@ namespace Build.ViewModel.Commands.Assays
 													   directory,
 													   "Choose Directory",
 													   defaultFileName);
-				XDocument doc = XDocument.Load(System.Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\EvteVik\switchBUILD" + @"\ConfigurationFileBuilder.xml");
+				if (folder == string.Empty) return;
+				XDocument doc = File.Exists(System.Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\EvteVik\switchBUILD" + @"\ConfigurationFileBuilder.xml")
+					? XDocument.Load(System.Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\EvteVik\switchBUILD" + @"\ConfigurationFileBuilder.xml")
+					: new XDocument(new XElement("ConfigurationParameters"));
 				List<XElement> root = doc.Elements().ToList();
 				// Stores the chosen directory as AssayPath, updating the element if present or
 				// adding it under ConfigurationParameters if the file exists.
@@ -222,8 +225,8 @@ namespace Build.ViewModel.Commands.Assays
 		}
 
 		/// <summary>
-		/// Returns the dialog's FileName whether or not the user confirmed, so a cancel returns the
-		/// default name or an empty string.
+		/// Returns the dialog's FileName when the user confirms, and an empty string when the
+		/// dialog is cancelled.
 		/// </summary>
 		public string GetFilePathFromSaveDialog(string defaultExt, string filter, string initialDirectory, string title, string defaultFileName)
 		{
@@ -234,7 +237,8 @@ namespace Build.ViewModel.Commands.Assays
 			saveFileDialog.InitialDirectory = initialDirectory;
 			saveFileDialog.Title = title;
 			saveFileDialog.FileName = defaultFileName;
-			saveFileDialog.ShowDialog();
+			if (saveFileDialog.ShowDialog() != true)
+				return string.Empty;
 
             string path = saveFileDialog.FileName;
 
