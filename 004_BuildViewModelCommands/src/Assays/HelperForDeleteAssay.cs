@@ -138,9 +138,8 @@ namespace Build.ViewModel.Commands.Assays
             // those of a project saved with only Common listed.
             if (!project.AssayCollection.Any(UsesRegeneration)) // no assay that regenerates is left
             {
-                // First() throws when the collection is empty, which happens after the last assay
-                // is deleted.
-                if (project.AssayCollection.First().VialParameters.Where(x => x.Sample == "Regeneration").Any()) // if refrac assay has regeneration buffer added
+                // First() is only reached when the collection still holds an assay.
+                if (project.AssayCollection.Any() && project.AssayCollection.First().VialParameters.Where(x => x.Sample == "Regeneration").Any()) // if refrac assay has regeneration buffer added
                 {
                     // Only the first "Regeneration" entry is removed from the first assay's vial
                     // parameters, then both racks' regeneration vials are reset.
