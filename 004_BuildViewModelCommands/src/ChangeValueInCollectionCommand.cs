@@ -95,9 +95,10 @@ namespace Build.ViewModel.Commands
             if (_assay.GetType() == typeof(SizeAssay))
             {
                 // search for the assay in the project
-                _assay = _project.AssayCollection.FirstOrDefault(x => x.Name == _assay.Name);
-                if (_assay != null)
+                var assay = _project.AssayCollection.FirstOrDefault(x => x.Name == _assay.Name);
+                if (assay != null)
                 {
+                    _assay = assay;
                     // search for the property
                     PropertyInfo prop = ((SizeAssay)_assay).SamplesInSize[_index].GetType().GetProperty(_property, BindingFlags.Public | BindingFlags.Instance);
 
@@ -142,9 +143,10 @@ namespace Build.ViewModel.Commands
             else if (_assay.GetType() == typeof(TemperatureAssay))
             {
                 // search for the assay in the project
-                _assay = _project.AssayCollection.First(x => x.Name == _assay.Name);
-                if (_assay != null)
+                var assay = _project.AssayCollection.FirstOrDefault(x => x.Name == _assay.Name);
+                if (assay != null)
                 {
+                    _assay = assay;
                     // search for the property
                     PropertyInfo prop = ((TemperatureAssay)_assay).SamplesInTemperature[_index].GetType().GetProperty(_property, BindingFlags.Public | BindingFlags.Instance);
 
