@@ -258,11 +258,11 @@ namespace Build.ViewModel.Commands.Project
                     // before the next addition; for example 1.23E+05 + 4.56E+04 gives 168600,
                     // written as "1.7E+05".
                     MainViewModel.VMProject.ProjectSelection.SelectedAssay.AosTotal =
-                        (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.AosTotal) +
-                         Convert.ToDouble(allVials[i].Aos)).ToString("0.0E+00", CultureInfo.InvariantCulture);
+                        (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.AosTotal, CultureInfo.InvariantCulture) +
+                         Convert.ToDouble(allVials[i].Aos, CultureInfo.InvariantCulture)).ToString("0.0E+00", CultureInfo.InvariantCulture);
                     MainViewModel.VMProject.ProjectSelection.SelectedAssay.MassTotal =
-                        (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.MassTotal) +
-                         Convert.ToDouble(allVials[i].Mass)).ToString("0.0E+00", CultureInfo.InvariantCulture);
+                        (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.MassTotal, CultureInfo.InvariantCulture) +
+                         Convert.ToDouble(allVials[i].Mass, CultureInfo.InvariantCulture)).ToString("0.0E+00", CultureInfo.InvariantCulture);
                 }
                 // Total time is the sum of the two rounded totals; for example association "120"
                 // and dissociation "300" give "420".
