@@ -171,7 +171,7 @@ namespace Build.ViewModel.Commands.Project
             #endregion
 
             // Keep the selected assay to restore the vial selection after filling. If no assay is
-            // selected, it is null and the later access throws.
+            // selected, it is null and the vial selection is skipped.
             Assay selectedAssay = MainViewModel.VMProject.ProjectSelection.SelectedAssay;
 
             foreach(Assay assay in MainViewModel.VMProject.ProjectSelection.IsAutosampler48 ? MainViewModel.VMProject.ProjectSelection.AssayCollection : tmpAssayCollection)
@@ -501,7 +501,7 @@ namespace Build.ViewModel.Commands.Project
             if (!MainViewModel.VMProject.ProjectSelection.IsTooManySamples)
             {
                 // select first vial in vial table for user convenience
-                if (selectedAssay.VialParameters.Any()) selectedAssay.SelectedVialParameters = selectedAssay.VialParameters.First();
+                if (selectedAssay != null && selectedAssay.VialParameters.Any()) selectedAssay.SelectedVialParameters = selectedAssay.VialParameters.First();
 
                 #region Add passivation
                 int volumeInTotal = 0;
