@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 using Build.Common.PropertyClasses.Project.Passivation;
 using Build.Common.PropertyClasses.Project.Channel;
 using Build.Common.Enums;
+using Build.Common.Messaging;
 
 namespace Build.ViewModel.Commands.Project
 {
@@ -66,7 +67,7 @@ namespace Build.ViewModel.Commands.Project
                     MainViewModel.VMVisualStates.VisualStates.IsBusy = false;
                 });
                 // Navigation and loading of default assays must run on the UI thread, and only
-                // after the task succeeds. If the task faults, IsBusy is never reset.
+                // after the task succeeds. If the task faults, IsBusy is reset and the error is shown.
                 task.ContinueWith((antecedent) =>
                 {
                     MainViewModel.VMNavigation.CmdNavigate.Execute("/Pages/NewProjectScreen.xaml");
@@ -82,6 +83,11 @@ namespace Build.ViewModel.Commands.Project
                     // The total time beside the new-assay button is that of the default assays.
                     MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
                 }, System.Threading.CancellationToken.None, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.FromCurrentSynchronizationContext());
+                task.ContinueWith((antecedent) =>
+                {
+                    MainViewModel.VMVisualStates.VisualStates.IsBusy = false;
+                    MessageHandling.SystemMessage = antecedent.Exception.GetBaseException().Message;
+                }, System.Threading.CancellationToken.None, TaskContinuationOptions.OnlyOnFaulted, TaskScheduler.FromCurrentSynchronizationContext());
             }
             else
             {
