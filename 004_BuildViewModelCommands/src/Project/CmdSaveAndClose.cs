@@ -55,6 +55,11 @@ namespace Build.ViewModel.Commands.Project
                         MainViewModel.VMProject.CmdSaveAsProject.Execute(
                             MainViewModel.VMProject.ProjectSelection);
                     }
+                    if (project.ProjectName == "")
+                    {
+                        MainViewModel.VMProject.CloseRequested = false;
+                        return;
+                    }
                 }
             }
             catch (Exception exception)
@@ -64,7 +69,8 @@ namespace Build.ViewModel.Commands.Project
                 MainViewModel.VMProject.CloseRequested = false;
                 return;
             }
-            // Shutdown also runs if the Save As dialog was cancelled.
+            // Shutdown is skipped if the Save As dialog was cancelled and the project stays unnamed;
+            // the next close asks again.
             System.Windows.Application.Current.Shutdown();
         }
 
