@@ -105,7 +105,7 @@ namespace Build.ViewModel.Commands.Project
                                 try
                                 {
                                     // Delete failures are ignored. File.Copy then throws if the
-                                    // target still exists, and the outer catch swallows it.
+                                    // target still exists, and the outer catch reports it.
                                     File.Delete(dlg.FileName);
                                 }
                                 catch
@@ -153,9 +153,9 @@ namespace Build.ViewModel.Commands.Project
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                MessageHandling.SystemMessage = ex.Message;
             }
         }
 
