@@ -206,17 +206,18 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                     }
                 }
 
+                kineticSizingAssay.CheckRecalculateAffinity = true;
             }
         }
 
         /// <summary>
-        /// CanExecuteChanged is never raised, so the UI checks CanExecute only when it requeries on
-        /// its own.
+        /// CanExecuteChanged is linked to CommandManager.RequerySuggested, so the UI checks
+        /// CanExecute whenever it requeries.
         /// </summary>
         public event EventHandler CanExecuteChanged
         {
-            add { _canExecuteChanged += value; }
-            remove { _canExecuteChanged -= value; }
+            add { _canExecuteChanged += value; CommandManager.RequerySuggested += value; }
+            remove { _canExecuteChanged -= value; CommandManager.RequerySuggested -= value; }
         }
 
         private EventHandler _canExecuteChanged;
