@@ -185,10 +185,12 @@ namespace Build.ViewModel.Commands.Project.Kinetics
                     double f;
                     // The manual series is a*f^(i-m) for i = 1..m, so the last value equals Chigh
                     // and each earlier value is divided by f. For example, m = 4, a = 1e-6 and f =
-                    // 2 give 1.25e-7, 2.5e-7, 5e-7 and 1e-6. Parsing uses the current culture. If
-                    // any field fails to parse, values11 stays empty and no curves are drawn.
+                    // 2 give 1.25e-7, 2.5e-7, 5e-7 and 1e-6. Chigh is read in invariant format
+                    // first, then in the current culture; the other fields use the current culture.
+                    // If any field fails to parse, values11 stays empty and no curves are drawn.
                     if ((int.TryParse((MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay).ConcNumber, out m)) &&
-                    (double.TryParse((MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay).Chigh, out a)) &&
+                    (double.TryParse((MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay).Chigh, NumberStyles.Float, CultureInfo.InvariantCulture, out a) ||
+                     double.TryParse((MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay).Chigh, out a)) &&
                     (double.TryParse((MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay).ConcFactor, out f)))
                     {
                         for (int i = 1; i <= m; i++)
@@ -198,15 +200,16 @@ namespace Build.ViewModel.Commands.Project.Kinetics
 
                         if (values11.Count > 0)
                         {
-                            // When any value exceeds 10, m becomes the index of the first value >=
-                            // 10, minus one. The series is rebuilt only when that m is above 1,
+                            // When any value exceeds 10, m becomes the number of values below 10.
+                            // The series is rebuilt from those values only when that m is above 1,
                             // and the new m is written back to ConcNumber.
                             if (values11.Max() > 10)
                             {
-                                m = values11.FindIndex(x => x >= 10) - 1;
+                                m = values11.FindIndex(x => x >= 10);
 
                                 if (m > 1)
                                 {
+                                    a = values11[m - 1];
                                     values11.Clear();
 
                                     for (int i = 1; i <= m; i++)
@@ -441,7 +444,8 @@ namespace Build.ViewModel.Commands.Project.Kinetics
                         // only when f2 > 1; otherwise values11 stays empty, and the tick count is
                         // still set to (int)m2 - 3.
                         if ((double.TryParse((MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay).ConcNumber2, out m2)) &&
-                            (double.TryParse((MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay).Chigh2, out a2)) &&
+                            (double.TryParse((MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay).Chigh2, NumberStyles.Float, CultureInfo.InvariantCulture, out a2) ||
+                             double.TryParse((MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay).Chigh2, out a2)) &&
                             (double.TryParse((MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay).ConcFactor2, out f2)) && a2 != 0)
                         {
                             if (f2 > 1)
@@ -485,10 +489,11 @@ namespace Build.ViewModel.Commands.Project.Kinetics
 
                                 if (values11.Max() > 10)
                                 {
-                                    m2 = values11.FindIndex(x => x >= 10) - 1;
+                                    m2 = values11.FindIndex(x => x >= 10);
 
                                     if (m2 > 1)
                                     {
+                                        a2 = values11[(int) m2 - 1];
                                         values11.Clear();
 
                                         for (int i = 1; i <= (int) m2; i++)
