@@ -188,18 +188,18 @@ namespace Build.ViewModel.Commands.Project.Kinetics
 						// Re-rounds the sub-minute value to its first significant decimal, so
 						// 0.00347 minutes is stored as "0.003". Times, volume and totals on this
 						// branch all go through the same two-step rounding.
-						vp[i].TimeAssociation = Math.Round(Convert.ToDouble(vp[i].TimeAssociation), ControlDecimalNumber(vp[i].TimeAssociation)).ToString("0.#####", CultureInfo.InvariantCulture);
+						vp[i].TimeAssociation = Math.Round(Convert.ToDouble(vp[i].TimeAssociation, CultureInfo.InvariantCulture), ControlDecimalNumber(vp[i].TimeAssociation)).ToString("0.#####", CultureInfo.InvariantCulture);
 						vp[i].TimeDissociation = (Math.Round(MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.LigantsTimePlotList[i].LigantsTimeListDis.Max(x => x.Time) / 60, 5) - Math.Round(MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.LigantsTimePlotList[i].LigantsTimeListAss.Max(x => x.Time) / 60, 5)).ToString("0.#####", CultureInfo.InvariantCulture);
-						vp[i].TimeDissociation = Math.Round(Convert.ToDouble(vp[i].TimeDissociation), ControlDecimalNumber(vp[i].TimeDissociation)).ToString("0.#####", CultureInfo.InvariantCulture);
-						vp[i].Time = (Convert.ToDouble(vp[i].TimeAssociation) + Convert.ToDouble(vp[i].TimeDissociation)).ToString("0.#####", CultureInfo.InvariantCulture);
-						vp[i].Volume = (Convert.ToDouble(vp[i].TimeAssociation) * Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.SelectedPumpRate)).ToString("0.#####", CultureInfo.InvariantCulture);
-						vp[i].Volume = Math.Round(Convert.ToDouble(vp[i].Volume), ControlDecimalNumber(vp[i].Volume)).ToString("0.#####", CultureInfo.InvariantCulture);
+						vp[i].TimeDissociation = Math.Round(Convert.ToDouble(vp[i].TimeDissociation, CultureInfo.InvariantCulture), ControlDecimalNumber(vp[i].TimeDissociation)).ToString("0.#####", CultureInfo.InvariantCulture);
+						vp[i].Time = (Convert.ToDouble(vp[i].TimeAssociation, CultureInfo.InvariantCulture) + Convert.ToDouble(vp[i].TimeDissociation, CultureInfo.InvariantCulture)).ToString("0.#####", CultureInfo.InvariantCulture);
+						vp[i].Volume = (Convert.ToDouble(vp[i].TimeAssociation, CultureInfo.InvariantCulture) * Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.SelectedPumpRate)).ToString("0.#####", CultureInfo.InvariantCulture);
+						vp[i].Volume = Math.Round(Convert.ToDouble(vp[i].Volume, CultureInfo.InvariantCulture), ControlDecimalNumber(vp[i].Volume)).ToString("0.#####", CultureInfo.InvariantCulture);
 					}
 					// Volume / 1,000,000 times concentration gives the amount. Mass multiplies
 					// that by 1000 * MolecularWeight * 1000. Example: volume 300, concentration
 					// 1.00E-08, MW 50000 gives Aos 3.0E-12 and Mass 1.5E-01.
-					vp[i].Aos = (Convert.ToDouble(vp[i].Volume) / 1000000 * Convert.ToDouble(vp[i].Concentration)).ToString("0.0E+00", CultureInfo.InvariantCulture);
-					vp[i].Mass = (Convert.ToDouble(vp[i].Volume) / 1000000 * Convert.ToDouble(vp[i].Concentration) * 1000 * Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.MolecularWeight) * 1000).ToString("0.0E+00", CultureInfo.InvariantCulture);
+					vp[i].Aos = (Convert.ToDouble(vp[i].Volume, CultureInfo.InvariantCulture) / 1000000 * Convert.ToDouble(vp[i].Concentration, CultureInfo.InvariantCulture)).ToString("0.0E+00", CultureInfo.InvariantCulture);
+					vp[i].Mass = (Convert.ToDouble(vp[i].Volume, CultureInfo.InvariantCulture) / 1000000 * Convert.ToDouble(vp[i].Concentration, CultureInfo.InvariantCulture) * 1000 * Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.MolecularWeight) * 1000).ToString("0.0E+00", CultureInfo.InvariantCulture);
 					// Totals use the same whole-versus-fractional choice as this vial. A run can
 					// mix branches per vial, so the per-vial totals may be formatted with
 					// different precision.
@@ -210,13 +210,13 @@ namespace Build.ViewModel.Commands.Project.Kinetics
 					}
 					else
 					{
-						MainViewModel.VMProject.ProjectSelection.SelectedAssay.TimeTotalAssociation = (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.TimeTotalAssociation) + Convert.ToDouble(vp[i].TimeAssociation)).ToString("0.#####", CultureInfo.InvariantCulture);
-						MainViewModel.VMProject.ProjectSelection.SelectedAssay.TimeTotalAssociation = Math.Round(Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.TimeTotalAssociation), ControlDecimalNumber(MainViewModel.VMProject.ProjectSelection.SelectedAssay.TimeTotalAssociation)).ToString("0.#####", CultureInfo.InvariantCulture);
-						MainViewModel.VMProject.ProjectSelection.SelectedAssay.TimeTotalDissociation = (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.TimeTotalDissociation) + Convert.ToDouble(vp[i].TimeDissociation)).ToString("0.#####", CultureInfo.InvariantCulture);
-						MainViewModel.VMProject.ProjectSelection.SelectedAssay.TimeTotalDissociation = Math.Round(Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.TimeTotalDissociation), ControlDecimalNumber(MainViewModel.VMProject.ProjectSelection.SelectedAssay.TimeTotalDissociation)).ToString("0.#####", CultureInfo.InvariantCulture);
+						MainViewModel.VMProject.ProjectSelection.SelectedAssay.TimeTotalAssociation = (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.TimeTotalAssociation, CultureInfo.InvariantCulture) + Convert.ToDouble(vp[i].TimeAssociation, CultureInfo.InvariantCulture)).ToString("0.#####", CultureInfo.InvariantCulture);
+						MainViewModel.VMProject.ProjectSelection.SelectedAssay.TimeTotalAssociation = Math.Round(Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.TimeTotalAssociation, CultureInfo.InvariantCulture), ControlDecimalNumber(MainViewModel.VMProject.ProjectSelection.SelectedAssay.TimeTotalAssociation)).ToString("0.#####", CultureInfo.InvariantCulture);
+						MainViewModel.VMProject.ProjectSelection.SelectedAssay.TimeTotalDissociation = (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.TimeTotalDissociation, CultureInfo.InvariantCulture) + Convert.ToDouble(vp[i].TimeDissociation, CultureInfo.InvariantCulture)).ToString("0.#####", CultureInfo.InvariantCulture);
+						MainViewModel.VMProject.ProjectSelection.SelectedAssay.TimeTotalDissociation = Math.Round(Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.TimeTotalDissociation, CultureInfo.InvariantCulture), ControlDecimalNumber(MainViewModel.VMProject.ProjectSelection.SelectedAssay.TimeTotalDissociation)).ToString("0.#####", CultureInfo.InvariantCulture);
 					}
-					MainViewModel.VMProject.ProjectSelection.SelectedAssay.AosTotal = (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.AosTotal) + Convert.ToDouble(vp[i].Aos)).ToString("0.0E+00", CultureInfo.InvariantCulture);
-					MainViewModel.VMProject.ProjectSelection.SelectedAssay.MassTotal = (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.MassTotal) + Convert.ToDouble(vp[i].Mass)).ToString("0.0E+00", CultureInfo.InvariantCulture);
+					MainViewModel.VMProject.ProjectSelection.SelectedAssay.AosTotal = (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.AosTotal, CultureInfo.InvariantCulture) + Convert.ToDouble(vp[i].Aos, CultureInfo.InvariantCulture)).ToString("0.0E+00", CultureInfo.InvariantCulture);
+					MainViewModel.VMProject.ProjectSelection.SelectedAssay.MassTotal = (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.MassTotal, CultureInfo.InvariantCulture) + Convert.ToDouble(vp[i].Mass, CultureInfo.InvariantCulture)).ToString("0.0E+00", CultureInfo.InvariantCulture);
 				}
 				if (vp.Count > 0)
 				{
@@ -234,14 +234,14 @@ namespace Build.ViewModel.Commands.Project.Kinetics
 					}
 					else
 					{
-						MainViewModel.VMProject.ProjectSelection.SelectedAssay.TimeTotal = (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.TimeTotalAssociation) + Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.TimeTotalDissociation)).ToString("0.#####", CultureInfo.InvariantCulture);
+						MainViewModel.VMProject.ProjectSelection.SelectedAssay.TimeTotal = (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.TimeTotalAssociation, CultureInfo.InvariantCulture) + Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.TimeTotalDissociation, CultureInfo.InvariantCulture)).ToString("0.#####", CultureInfo.InvariantCulture);
 						double maxConc = vp.Max(x => Convert.ToDouble(x.Concentration));
-						MainViewModel.VMProject.ProjectSelection.SelectedAssay.VolumeTotal = Convert.ToDouble(vp.Where(y => Convert.ToDouble(y.Concentration) == maxConc).Select(x => x.Volume).First()).ToString("0.#####", CultureInfo.InvariantCulture);
-						MainViewModel.VMProject.ProjectSelection.SelectedAssay.VolumeTotal = Math.Round(Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.VolumeTotal), ControlDecimalNumber(MainViewModel.VMProject.ProjectSelection.SelectedAssay.VolumeTotal)).ToString("0.#####", CultureInfo.InvariantCulture);
+						MainViewModel.VMProject.ProjectSelection.SelectedAssay.VolumeTotal = Convert.ToDouble(vp.Where(y => Convert.ToDouble(y.Concentration) == maxConc).Select(x => x.Volume).First(), CultureInfo.InvariantCulture).ToString("0.#####", CultureInfo.InvariantCulture);
+						MainViewModel.VMProject.ProjectSelection.SelectedAssay.VolumeTotal = Math.Round(Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.VolumeTotal, CultureInfo.InvariantCulture), ControlDecimalNumber(MainViewModel.VMProject.ProjectSelection.SelectedAssay.VolumeTotal)).ToString("0.#####", CultureInfo.InvariantCulture);
 					}
 					// Sets or clears the flag on every fill with vials and plot data, so a stale
 					// flag does not remain after recalculation.
-					if (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.VolumeTotal) > 5000)
+					if (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.VolumeTotal, CultureInfo.InvariantCulture) > 5000)
 					{
 						MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.IsVolumeOver5000 = true;
 					}
