@@ -131,16 +131,17 @@ namespace Build.ViewModel.Commands.Project.Titration
                 double concNumber;
                 double concCHigh;
                 double concFactor;
-                // Parsing uses the current culture. Where the decimal separator is a comma,
-                // "0.0E+00" text can fail to parse and the range check is skipped.
-                if (Double.TryParse(titrationAssay.ConcNumber, out concNumber) && Double.TryParse(titrationAssay.Chigh, out concCHigh) && Double.TryParse(titrationAssay.ConcFactor, out concFactor))
+                double stockConcentration;
+                // Chigh is written in invariant culture and is read back the same way. The other
+                // values are parsed with the current culture.
+                if (Double.TryParse(titrationAssay.ConcNumber, out concNumber) && Double.TryParse(titrationAssay.Chigh, NumberStyles.Float, CultureInfo.InvariantCulture, out concCHigh) && Double.TryParse(titrationAssay.ConcFactor, out concFactor))
                 {
                     // The series is rebuilt only when the highest value is above the stock
                     // concentration. The top point is pinned to the stock and the rest step down
                     // by the factor.
-                    if (concCHigh!=0 && concFactor>1 && concCHigh>Convert.ToDouble(titrationAssay.StockConcentration))
+                    if (concCHigh!=0 && concFactor>1 && Double.TryParse(titrationAssay.StockConcentration, out stockConcentration) && concCHigh>stockConcentration)
                     {
-                        concCHigh = Convert.ToDouble(titrationAssay.StockConcentration);
+                        concCHigh = stockConcentration;
                         titrationAssay.Chigh = titrationAssay.StockConcentration;
                         concentrations.Clear();
                         for (int i = 1; i <= concNumber; i++)
@@ -186,11 +187,12 @@ namespace Build.ViewModel.Commands.Project.Titration
                                 concNumber = concentrations.FindIndex(x => x >= 10.0) - 1;
                                 if (concNumber > 1)
                                 {
+                                    concCHigh = concentrations[(int)concNumber];
                                     concentrations.Clear();
                                     for (int i = 1; i <= concNumber; i++)
                                     {
-                                        // This rebuild still ends at concCHigh, so the top point
-                                        // stays equal to the stock.
+                                        // This rebuild ends at concCHigh, the highest point below
+                                        // 10 M.
                                         concentrations.Add(concCHigh * Math.Pow(concFactor, -concNumber + i));
                                     }
                                 }
