@@ -6,6 +6,7 @@ using Build.Common;
 using Build.Common.PropertyClasses;
 using Build.Common.PropertyClasses.Project;
 using Build.XMLWorker.Writer;
+using FirstFloor.ModernUI.Windows.Controls;
 using Microsoft.Win32;
 using Ionic.Zip;
 using System.Collections.Generic;
@@ -211,7 +212,17 @@ namespace Build.ViewModel.Commands.Assays
 			// A cancelled dialog gives an empty file name, and in that case nothing is written.
 			if (Path.GetFileNameWithoutExtension(folder) != string.Empty)
 			{
-				AssayXmlWriter.CreateScriptForSwitchControl(_assays, MainViewModel.VMProject.ProjectSelection, folder);
+				// A script that could not be written is reported, and nothing is marked as created or
+				// copied into the project archive.
+				try
+				{
+					AssayXmlWriter.CreateScriptForSwitchControl(_assays, MainViewModel.VMProject.ProjectSelection, folder);
+				}
+				catch (Exception ex)
+				{
+					ModernDialog.ShowMessage(ex.Message, "Info", "OK");
+					return;
+				}
 				MainViewModel.VMProject.ProjectSelection.NewAssayCreated = true;
 				if (MainViewModel.VMProject.ProjectSelection.ProjectName != "")
 				{

@@ -120,13 +120,15 @@ namespace Build.XMLWorker.Writer
 			zipFile.AddEntry("tempscript", (Stream)memoryStream);
 			try
 			{
-				// Any save error is swallowed, so the caller gets no sign that the file was not
-				// written.
+				// Any save error is passed on to the caller, so a file that was not written is
+				// reported.
 				zipFile.Save(savePath);
 				zipFile.Dispose();
 			}
 			catch
 			{
+				zipFile.Dispose();
+				throw;
 			}
 		}
 
