@@ -68,14 +68,17 @@ namespace Build.ZipWorker
                 throw new InvalidOperationException(string.Format("File:\n{0}\ndoesn't exist !", projectFilePath));
             }
             MemoryStream projectStream = new MemoryStream();
-            // The ZipFile returned by Read is never disposed here, so the archive stays open until
-            // it is collected.
-            foreach (ZipEntry entry in ZipFile.Read(projectFilePath))
+            // The ZipFile returned by Read is disposed once the loop ends, so the archive is closed
+            // before returning.
+            using (ZipFile archiveZip = ZipFile.Read(projectFilePath))
             {
-                if (entry.FileName.EndsWith("xml"))
+                foreach (ZipEntry entry in archiveZip)
                 {
-                    entry.Extract(projectStream);
-                    break;
+                    if (entry.FileName.EndsWith("xml"))
+                    {
+                        entry.Extract(projectStream);
+                        break;
+                    }
                 }
             }
             return projectStream;
