@@ -721,16 +721,16 @@ namespace Build.Pages.Properties.Kinetic
         }
 
         /// <summary>
-        /// Normalises the functionalization temperature picked from the list to "&lt;digits&gt;°C".
+        /// Normalises the functionalization temperature picked from the list to "&lt;number&gt;°C".
         /// A null text falls back to the hovered value, or to "25°C" if nothing was hovered.
         /// </summary>
         private void RadComboBox_OnDropDownClosed(object sender, System.EventArgs e)
         {
             if (((RadComboBox)sender).Text == null && _oldValues.ContainsKey(((RadComboBox)sender).Name)) ((RadComboBox)sender).Text = _oldValues[((RadComboBox)sender).Name];
             if (((RadComboBox)sender).Text == null && !_oldValues.ContainsKey(((RadComboBox)sender).Name)) ((RadComboBox)sender).Text = "25°C";
-            // Only digits are kept, so the unit is stripped before it is put back. For example,
-            // "37°C" becomes "37", then "37°C".
-            var removedText = new string(((RadComboBox)sender).Text.Where(char.IsDigit).ToArray());
+            // Only digits and the decimal point are kept, so the unit is stripped before it is put
+            // back. For example, "37°C" becomes "37", then "37°C".
+            var removedText = new string(((RadComboBox)sender).Text.Where(c => char.IsDigit(c) || c == '.' || c == ',').ToArray()).Replace(",", ".");
             ((RadComboBox)sender).Text = removedText + "°C";
             MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SelectedTemperatureFunctionalization = ((RadComboBox)sender).Text;
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
@@ -740,15 +740,15 @@ namespace Build.Pages.Properties.Kinetic
         }
 
         /// <summary>
-        /// Commits a typed functionalization temperature. It strips everything but digits, clamps
-        /// the value to the chip's minimum and maximum, appends "°C", and warns when the result is
-        /// above 37 or below 25.
+        /// Commits a typed functionalization temperature. It strips everything but digits and the
+        /// decimal point (a comma is read as one), clamps the value to the chip's minimum and
+        /// maximum, appends "°C", and warns when the result is above 37 or below 25.
         /// </summary>
         private void RadComboBox_OnLostFocus(object sender, RoutedEventArgs e)
         {
             if (!IsVisible) return;
             // Stripping runs before the null check, so a null Text would already fail here.
-            var removedText = new string(((RadComboBox) sender).Text.Where(char.IsDigit).ToArray());
+            var removedText = new string(((RadComboBox) sender).Text.Where(c => char.IsDigit(c) || c == '.' || c == ',').ToArray()).Replace(",", ".");
             ((RadComboBox) sender).Text = removedText;
             if (((RadComboBox)sender).Text != null)
             {
@@ -760,7 +760,7 @@ namespace Build.Pages.Properties.Kinetic
                 ((RadComboBox)e.Source).Text = ((RadComboBox)e.Source).Text.Replace(",", ".");
                 // be carefull with NaNs, use temp variable
                 double temp;
-                // The parse runs on the digits-only text, or on the fallback text when the box was
+                // The parse runs on the stripped text, or on the fallback text when the box was
                 // empty.
                 if (double.TryParse(((RadComboBox)sender).Text, out temp))
                 {
