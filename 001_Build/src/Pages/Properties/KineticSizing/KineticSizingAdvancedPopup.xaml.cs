@@ -984,7 +984,7 @@ namespace Build.Pages.Properties.KineticSizing
         }
 
         /// <summary>
-        /// Normalizes a temperature picked from the list to digits followed by "°C", for example
+        /// Normalizes a temperature picked from the list to a number followed by "°C", for example
         /// "37°C" → "37" → "37°C". A null text falls back to the captured value, or to 25°C when
         /// nothing was captured.
         /// </summary>
@@ -1000,9 +1000,9 @@ namespace Build.Pages.Properties.KineticSizing
                 ((RadComboBox)sender).Text = "25°C";
             }
 
-            // Every non-digit, including a decimal point or a minus sign, is dropped before the
-            // unit is appended.
-            string sTemp = new string(((RadComboBox)sender).Text.Where(char.IsDigit).ToArray());
+            // Every non-digit except the decimal point, a comma being read as one, is dropped
+            // before the unit is appended.
+            string sTemp = new string(((RadComboBox)sender).Text.Where(c => char.IsDigit(c) || c == '.' || c == ',').ToArray()).Replace(",", ".");
             ((RadComboBox)sender).Text = sTemp + "°C";
             MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedTemperatureFunctionalization = ((RadComboBox)sender).Text;
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
@@ -1012,13 +1012,13 @@ namespace Build.Pages.Properties.KineticSizing
         }
 
         /// <summary>
-        /// Commits a typed temperature. The text is stripped to digits, clamped to the chip's
-        /// minimum and maximum, and stored with "°C".
+        /// Commits a typed temperature. The text is stripped to digits and the decimal point,
+        /// clamped to the chip's minimum and maximum, and stored with "°C".
         /// </summary>
         private void RadComboBox_OnLostFocus(object sender, System.Windows.RoutedEventArgs e)
         {
             if (!IsVisible) return;
-            string sTemp = new string(((RadComboBox)sender).Text.Where(char.IsDigit).ToArray());
+            string sTemp = new string(((RadComboBox)sender).Text.Where(c => char.IsDigit(c) || c == '.' || c == ',').ToArray()).Replace(",", ".");
             ((RadComboBox)sender).Text = sTemp;
 
             if (((RadComboBox)sender).Text != null)
@@ -1085,7 +1085,7 @@ namespace Build.Pages.Properties.KineticSizing
                                 MainViewModel.VMProject.ProjectSelection.IsFuncTempVisible ? "true" : "false");
                     }
                 }
-                // The text is parsed after "°C" is removed, so it must hold only digits at this
+                // The text is parsed after "°C" is removed, so it must hold only a number at this
                 // point.
                 if (Convert.ToDouble(((RadComboBox)sender).Text.Replace("°C", "")) < 25)
                 {
