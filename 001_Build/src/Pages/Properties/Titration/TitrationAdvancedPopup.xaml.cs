@@ -518,9 +518,9 @@ namespace Build.Pages.Properties.Titration
                 }
             }
 
-            // Only digits are kept and "°C" is reattached. For example, "37 °C" stays "37°C", and
-            // "37.5°C" becomes "375°C".
-            var temp = new string(((RadComboBox) sender).Text.Where(char.IsDigit).ToArray());
+            // Only digits and the decimal point are kept and "°C" is reattached. For example,
+            // "37 °C" stays "37°C", and "37,5°C" becomes "37.5°C".
+            var temp = new string(((RadComboBox) sender).Text.Where(c => char.IsDigit(c) || c == '.' || c == ',').ToArray()).Replace(",", ".");
             ((RadComboBox) sender).Text = temp + "°C";
 
             MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.SelectedTemperatureFunctionalization = ((RadComboBox) sender).Text;
@@ -539,10 +539,10 @@ namespace Build.Pages.Properties.Titration
             if (!IsVisible)
                 return;
 
-            // Every non-digit is stripped before parsing, including "°C", the minus sign and the
-            // decimal point. For example, "12.5°C" becomes "125", and negative values cannot be
-            // entered.
-            var temp = new string(((RadComboBox) sender).Text.Where(char.IsDigit).ToArray());
+            // Every non-digit but the decimal point is stripped before parsing, including "°C" and
+            // the minus sign, and a comma is read as a decimal point. For example, "12,5°C"
+            // becomes "12.5", and negative values cannot be entered.
+            var temp = new string(((RadComboBox) sender).Text.Where(c => char.IsDigit(c) || c == '.' || c == ',').ToArray()).Replace(",", ".");
             ((RadComboBox) sender).Text = temp;
                 if (((RadComboBox) sender).Text != null)
             {
@@ -562,7 +562,7 @@ namespace Build.Pages.Properties.Titration
                 if (double.TryParse(((RadComboBox) sender).Text, out var tempValue))
                 {
                     // Out-of-range input is replaced by the chip minimum or maximum, while
-                    // in-range input keeps its digit-only text.
+                    // in-range input keeps its stripped text.
                     if (tempValue < MainViewModel.VMProject.ProjectSelection.SelectedAssay.ChipTemperatureMinimum)
                     {
                         temp = MainViewModel.VMProject.ProjectSelection.SelectedAssay.ChipTemperatureMinimum.ToString();
