@@ -253,10 +253,10 @@ namespace Build.Pages.Properties.ThermalMelting
 
                 ((RadComboBox)sender).Text = @"25°C";
             }
-            // Only digits are kept, so any minus sign, decimal separator or unit text is dropped
-            // before "°C" is appended. For example, "37.5°C" becomes "375°C" and "-5" becomes
-            // "5°C".
-            string result = new string(((RadComboBox)sender).Text.Where(char.IsDigit).ToArray());
+            // Only digits and the decimal point are kept, so any minus sign or unit text is
+            // dropped before "°C" is appended, and a comma is read as a decimal point. For
+            // example, "37,5°C" becomes "37.5°C" and "-5" becomes "5°C".
+            string result = new string(((RadComboBox)sender).Text.Where(c => char.IsDigit(c) || c == '.' || c == ',').ToArray()).Replace(",", ".");
             ((RadComboBox)sender).Text = result + "°C";
             MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay.SelectedTemperatureFunctionalization =
                 ((RadComboBox)sender).Text;
