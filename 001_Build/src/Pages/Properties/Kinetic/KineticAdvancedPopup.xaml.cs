@@ -185,7 +185,7 @@ namespace Build.Pages.Properties.Kinetic
                 // equal to the highest concentration is accepted.
                 if (temp < Convert.ToDouble(kineticAssay.AssayConcentrationParameters.ConcentrationHighest))
                 { 
-                    ((TextBox)e.Source).Text = _oldValues[((TextBox) sender).Name];
+                    ((TextBox)e.Source).Text = _oldValues.ContainsKey(((TextBox) sender).Name) ? _oldValues[((TextBox) sender).Name] : kineticAssay.StockConcentration;
                     // mg/ml = molecular weight × 1000 × molar concentration. For example, a
                     // molecular weight of 50 and 0.001 M give 50 × 1000 × 0.001 = 50. On rejection
                     // it is recomputed from the restored text, so the two fields stay consistent.
@@ -217,8 +217,11 @@ namespace Build.Pages.Properties.Kinetic
 
             // The secondary assay needs its own undo call, so undo can find the nested object
             // again.
-            if ((sender as TextBox).Name == "StockConcentrationSecondaryTextBox") MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(MainViewModel.VMProject.ProjectSelection, kineticAssay, "StockConcentration", ((TextBox)e.Source).Text, "string", _oldValues[((TextBox)sender).Name]);
-            else MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, kineticAssay, "StockConcentration", ((TextBox)e.Source).Text, "string", _oldValues[((TextBox)sender).Name]);
+            if (_oldValues.ContainsKey(((TextBox)sender).Name))
+            {
+                if ((sender as TextBox).Name == "StockConcentrationSecondaryTextBox") MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(MainViewModel.VMProject.ProjectSelection, kineticAssay, "StockConcentration", ((TextBox)e.Source).Text, "string", _oldValues[((TextBox)sender).Name]);
+                else MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, kineticAssay, "StockConcentration", ((TextBox)e.Source).Text, "string", _oldValues[((TextBox)sender).Name]);
+            }
             // Stock concentration feeds the ligand time plots and the vial fill, so both are
             // rebuilt after any commit.
             UpdatePlotAndAutosampler(kineticAssay);
@@ -248,7 +251,7 @@ namespace Build.Pages.Properties.Kinetic
                 // highest concentration in M.
                 if (temp < Convert.ToDouble(kineticAssay.AssayConcentrationParameters.ConcentrationHighest)) 
                 { 
-                    ((TextBox)e.Source).Text = _oldValues[((TextBox) sender).Name];
+                    ((TextBox)e.Source).Text = _oldValues.ContainsKey(((TextBox) sender).Name) ? _oldValues[((TextBox) sender).Name] : kineticAssay.StockConcentration;
                     // mg/ml = molecular weight × 1000 × M, recomputed from the restored text.
                     kineticAssay.ConcentrationMgMl = (Convert.ToDouble(kineticAssay.MolecularWeightAnalyte) * 1000 * Convert.ToDouble(((TextBox)e.Source).Text)).ToString();
                     kineticAssay.StockConcentration = ((TextBox) e.Source).Text;
@@ -274,8 +277,11 @@ namespace Build.Pages.Properties.Kinetic
             else
                 ((TextBox)e.Source).Text = kineticAssay.StockConcentration;
 
-            if ((sender as TextBox).Name == "StockConcentrationSecondaryTextBox") MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(MainViewModel.VMProject.ProjectSelection, kineticAssay, "StockConcentration", ((TextBox)e.Source).Text, "string", _oldValues[((TextBox)sender).Name]);
-            else MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, kineticAssay, "StockConcentration", ((TextBox)e.Source).Text, "string", _oldValues[((TextBox)sender).Name]);
+            if (_oldValues.ContainsKey(((TextBox)sender).Name))
+            {
+                if ((sender as TextBox).Name == "StockConcentrationSecondaryTextBox") MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(MainViewModel.VMProject.ProjectSelection, kineticAssay, "StockConcentration", ((TextBox)e.Source).Text, "string", _oldValues[((TextBox)sender).Name]);
+                else MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, kineticAssay, "StockConcentration", ((TextBox)e.Source).Text, "string", _oldValues[((TextBox)sender).Name]);
+            }
             UpdatePlotAndAutosampler(kineticAssay);
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
         }
@@ -343,10 +349,10 @@ namespace Build.Pages.Properties.Kinetic
                 MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay.StockConcentration = (temp / (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay.MolecularWeightAnalyte) * 1000)).ToString("0.##E+00");
                 if (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay.StockConcentration) < Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay.AssayConcentrationParameters.ConcentrationHighest))
                 {
-                    ((TextBox)e.Source).Text = _oldValues[((TextBox) sender).Name];
-                    // On rejection the molar value is recomputed from the hovered mg/ml value,
+                    ((TextBox)e.Source).Text = _oldValues.ContainsKey(((TextBox) sender).Name) ? _oldValues[((TextBox) sender).Name] : MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay.ConcentrationMgMl;
+                    // On rejection the molar value is recomputed from the restored mg/ml value,
                     // using the secondary molecular weight.
-                    MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay.StockConcentration = (Convert.ToDouble(_oldValues[((TextBox) sender).Name]) / (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay.MolecularWeightAnalyte) * 1000)).ToString("0.##E+00");
+                    MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay.StockConcentration = (Convert.ToDouble(((TextBox) e.Source).Text) / (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay.MolecularWeightAnalyte) * 1000)).ToString("0.##E+00");
                     if (MainViewModel.VMProject.ProjectSelection.IsHighConcVisible)
                     {
                         var messageBoxText = "The stock concentration can not be below the highest analyte concentration used in your assay (" + MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay.AssayConcentrationParameters.ConcentrationHighest + "M).\nIf the highest analyte concentration is higher than your analyte stock concentration, please adjust it in your assay";
@@ -364,7 +370,7 @@ namespace Build.Pages.Properties.Kinetic
             }
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
             MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay.ConcentrationMgMl = ((TextBox)e.Source).Text;
-            MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay, "ConcentrationMgMl", ((TextBox) e.Source).Text, "string", _oldValues[((TextBox) sender).Name]);
+            if (_oldValues.ContainsKey(((TextBox) sender).Name)) MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay, "ConcentrationMgMl", ((TextBox) e.Source).Text, "string", _oldValues[((TextBox) sender).Name]);
         }
 
         /// <summary>
@@ -389,8 +395,8 @@ namespace Build.Pages.Properties.Kinetic
                 MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay.StockConcentration = (temp / (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay.MolecularWeightAnalyte) * 1000)).ToString("0.##E+00");
                 if (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay.StockConcentration) < Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay.AssayConcentrationParameters.ConcentrationHighest))
                 {
-                    ((TextBox)e.Source).Text = _oldValues[((TextBox) sender).Name];
-                    MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay.StockConcentration = (Convert.ToDouble(_oldValues[((TextBox) sender).Name]) / (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay.MolecularWeightAnalyte) * 1000)).ToString("0.##E+00");
+                    ((TextBox)e.Source).Text = _oldValues.ContainsKey(((TextBox) sender).Name) ? _oldValues[((TextBox) sender).Name] : MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay.ConcentrationMgMl;
+                    MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay.StockConcentration = (Convert.ToDouble(((TextBox) e.Source).Text) / (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay.MolecularWeightAnalyte) * 1000)).ToString("0.##E+00");
                     if (MainViewModel.VMProject.ProjectSelection.IsHighConcVisible)
                     {
                         var messageBoxText = "The stock concentration can not be below the highest analyte concentration used in your assay (" + MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay.AssayConcentrationParameters.ConcentrationHighest + "M).\nIf the highest analyte concentration is higher than your analyte stock concentration, please adjust it in your assay";
@@ -406,7 +412,7 @@ namespace Build.Pages.Properties.Kinetic
             }
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
             MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay.ConcentrationMgMl = ((TextBox)e.Source).Text;
-            MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay, "ConcentrationMgMl", ((TextBox) e.Source).Text, "string", _oldValues[((TextBox) sender).Name]);
+            if (_oldValues.ContainsKey(((TextBox) sender).Name)) MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SecondaryKineticAssay, "ConcentrationMgMl", ((TextBox) e.Source).Text, "string", _oldValues[((TextBox) sender).Name]);
         }
 
         /// <summary>
@@ -427,9 +433,9 @@ namespace Build.Pages.Properties.Kinetic
                 MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.StockConcentration = (temp / (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.MolecularWeightAnalyte) * 1000)).ToString("0.##E+00");
                 if (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.StockConcentration) < Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.AssayConcentrationParameters.ConcentrationHighest))
                 {
-                    ((TextBox)e.Source).Text = _oldValues[((TextBox) sender).Name];
+                    ((TextBox)e.Source).Text = _oldValues.ContainsKey(((TextBox) sender).Name) ? _oldValues[((TextBox) sender).Name] : MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.ConcentrationMgMl;
                     // On rejection the molar value is derived from the restored text, which at
-                    // this point equals the hovered value.
+                    // this point equals the hovered value, or the stored one when none was hovered.
                     MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.StockConcentration = (Convert.ToDouble(((TextBox) e.Source).Text) / (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.MolecularWeightAnalyte) * 1000)).ToString("0.##E+00");
                     if (MainViewModel.VMProject.ProjectSelection.IsHighConcVisible)
                     {
@@ -446,7 +452,7 @@ namespace Build.Pages.Properties.Kinetic
             }
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
             MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.ConcentrationMgMl = ((TextBox)e.Source).Text;
-            MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay, "ConcentrationMgMl", ((TextBox) e.Source).Text, "string", _oldValues[((TextBox) sender).Name]);
+            if (_oldValues.ContainsKey(((TextBox) sender).Name)) MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay, "ConcentrationMgMl", ((TextBox) e.Source).Text, "string", _oldValues[((TextBox) sender).Name]);
         }
 
         /// <summary>
@@ -652,7 +658,7 @@ namespace Build.Pages.Properties.Kinetic
                     kineticAssay.DissocExPoValue = kineticAssay.AssocExPoValue;
                     kineticAssay.DissocExPoUnit = kineticAssay.AssocExPoUnit;
                 }
-                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, kineticAssay, "AssocExPoValue", ((RadComboBox)sender).Text, "string", _oldValues[((RadComboBox)sender).Name]);
+                if (_oldValues.ContainsKey(((RadComboBox)sender).Name)) MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, kineticAssay, "AssocExPoValue", ((RadComboBox)sender).Text, "string", _oldValues[((RadComboBox)sender).Name]);
             }
             else if (((RadComboBox) sender).Name == "DissocExpoValueRadComboBox")
             {
@@ -662,12 +668,12 @@ namespace Build.Pages.Properties.Kinetic
                     kineticAssay.AssocExPoValue = kineticAssay.DissocExPoValue;
                     kineticAssay.AssocExPoUnit = kineticAssay.DissocExPoUnit;
                 }
-                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, kineticAssay, "DissocExPoValue", ((RadComboBox)sender).Text, "string", _oldValues[((RadComboBox)sender).Name]);
+                if (_oldValues.ContainsKey(((RadComboBox)sender).Name)) MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, kineticAssay, "DissocExPoValue", ((RadComboBox)sender).Text, "string", _oldValues[((RadComboBox)sender).Name]);
             }
             else if (((RadComboBox)sender).Name == "StopFlowExpoValueRadComboBox")
             {
                 kineticAssay.StopFlowExPoValue = ((RadComboBox)sender).Text;
-                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, kineticAssay, "StopFlowExPoValue", ((RadComboBox)sender).Text, "string", _oldValues[((RadComboBox)sender).Name]);
+                if (_oldValues.ContainsKey(((RadComboBox)sender).Name)) MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, kineticAssay, "StopFlowExPoValue", ((RadComboBox)sender).Text, "string", _oldValues[((RadComboBox)sender).Name]);
             }
         }
 
