@@ -154,9 +154,9 @@ namespace Build.Pages.Properties.KineticSizing
             {
                 return;
             }
-            // Keys are swallowed when the helper check returns true, and also whenever the text is
-            // already longer than 4 characters. From that length on, Return is swallowed as well.
-            if (HelperForCheckUserInput.CheckCharIsValidForTemperatureField(e) || (((RadComboBox)e.Source).Text != null && ((RadComboBox)e.Source).Text.Count() > 4))
+            // Keys are swallowed when the helper check returns true, and also, except Backspace,
+            // Delete and Return, whenever the text is already longer than 4 characters.
+            if (HelperForCheckUserInput.CheckCharIsValidForTemperatureField(e) || (((RadComboBox)e.Source).Text != null && ((RadComboBox)e.Source).Text.Count() > 4 && e.Key != Key.Back && e.Key != Key.Delete && e.Key != Key.Return))
             {
                 e.Handled = true;
                 return;
