@@ -161,13 +161,13 @@ namespace Build.Pages.Properties.KineticSizing
                 if (((TextBox)sender).Name == "StockConcentrationSecondaryTextBox")
                 {
                     if (
-                        MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedStockUnit ==
+                        MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay?.SelectedStockUnit ==
                         "mg/ml")
                     {
                         ConcentrationMgMlSecondary_OnKeyDown(sender, e);
                     }
                     else if (
-                        MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedStockUnit == "M")
+                        MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay?.SelectedStockUnit == "M")
                     {
                         StockConcentration_OnKeyDown(sender, e);
                     }
