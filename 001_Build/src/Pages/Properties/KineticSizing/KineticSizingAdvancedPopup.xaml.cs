@@ -365,6 +365,11 @@ namespace Build.Pages.Properties.KineticSizing
         private void ConcentrationMgMl_OnLostFocus(object sender, System.Windows.RoutedEventArgs e)
         {
             if (!IsVisible) return;
+            string oldConcentrationMgMl;
+            if (!_oldValues.TryGetValue(((TextBox)sender).Name, out oldConcentrationMgMl))
+            {
+                oldConcentrationMgMl = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.ConcentrationMgMl;
+            }
             if (string.IsNullOrEmpty(((TextBox) e.Source).Text))
             {
                 ((TextBox) e.Source).Text = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.ConcentrationMgMl;
@@ -389,12 +394,12 @@ namespace Build.Pages.Properties.KineticSizing
                     Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.StockConcentration) <
                     MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.AssayConcentrationParameters.ConcentrationHighest)
                 {
-                    ((TextBox) e.Source).Text = _oldValues[((TextBox) sender).Name];
+                    ((TextBox) e.Source).Text = oldConcentrationMgMl;
                     // The old value stored for this box is in mg/ml, because the box shows mg/ml
                     // while this unit is selected. Dividing it the same way restores the molar
                     // figure.
                     MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.StockConcentration =
-                        (Convert.ToDouble(_oldValues[((TextBox) sender).Name])/
+                        (Convert.ToDouble(oldConcentrationMgMl)/
                          (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.
                                            MolecularWeightAnalyte)*
                           1000)).ToString("0.##E+00");
@@ -425,7 +430,7 @@ namespace Build.Pages.Properties.KineticSizing
             MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.ConcentrationMgMl = ((TextBox) e.Source).Text;
             MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection,
                 MainViewModel.VMProject.ProjectSelection.SelectedAssay,
-                "ConcentrationMgMl", ((TextBox) e.Source).Text, "string", _oldValues[((TextBox) sender).Name]);
+                "ConcentrationMgMl", ((TextBox) e.Source).Text, "string", oldConcentrationMgMl);
         }
 
         /// <summary>
@@ -436,6 +441,11 @@ namespace Build.Pages.Properties.KineticSizing
         {
             if (!IsVisible) return;
             if (MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay == null) return;
+            string oldConcentrationMgMl;
+            if (!_oldValues.TryGetValue(((TextBox)sender).Name, out oldConcentrationMgMl))
+            {
+                oldConcentrationMgMl = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay.ConcentrationMgMl;
+            }
             if (string.IsNullOrEmpty(((TextBox)e.Source).Text))
             {
                 ((TextBox)e.Source).Text = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay.ConcentrationMgMl;
@@ -455,9 +465,9 @@ namespace Build.Pages.Properties.KineticSizing
                 Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay.StockConcentration) <
                 Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay.AssayConcentrationParameters.ConcentrationHighest))
                 {
-                    ((TextBox)e.Source).Text = _oldValues[((TextBox)sender).Name];
+                    ((TextBox)e.Source).Text = oldConcentrationMgMl;
                     MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay.StockConcentration =
-                        (Convert.ToDouble(_oldValues[((TextBox)sender).Name]) /
+                        (Convert.ToDouble(oldConcentrationMgMl) /
                          (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay.MolecularWeightAnalyte) *
                           1000)).ToString("0.##E+00");
                     if (MainViewModel.VMProject.ProjectSelection.IsHighConcVisible)
@@ -481,7 +491,7 @@ namespace Build.Pages.Properties.KineticSizing
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
             MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay.ConcentrationMgMl = ((TextBox)e.Source).Text;
             MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(MainViewModel.VMProject.ProjectSelection,
-                        MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay, "ConcentrationMgMl", ((TextBox)e.Source).Text, "string", _oldValues[((TextBox)sender).Name]);
+                        MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay, "ConcentrationMgMl", ((TextBox)e.Source).Text, "string", oldConcentrationMgMl);
         }
 
         /// <summary>
