@@ -487,6 +487,10 @@ namespace Build.Pages.Properties.KineticSizing
                 }
                 UpdatePlotAndAutosampler(MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay);
             }
+            else
+            {
+                ((TextBox)e.Source).Text = MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay.ConcentrationMgMl;
+            }
 
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
             MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay.ConcentrationMgMl = ((TextBox)e.Source).Text;
