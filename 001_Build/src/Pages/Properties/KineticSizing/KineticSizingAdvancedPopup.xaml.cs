@@ -815,33 +815,45 @@ namespace Build.Pages.Properties.KineticSizing
                         kineticSizingAssay.DissocExPoValue = kineticSizingAssay.AssocExPoValue;
                         kineticSizingAssay.DissocExPoUnit = kineticSizingAssay.AssocExPoUnit;
                     }
-                    // The undo entry records the box text as typed, not the clamped value that was
-                    // stored in the assay.
+                    // The undo entry records the clamped value that was stored in the assay.
                     MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection,
-                        kineticSizingAssay, "AssocExPoValue", ((TextBox)sender).Text, "string", oldAssocExPoValue);
+                        kineticSizingAssay, "AssocExPoValue", kineticSizingAssay.AssocExPoValue, "string", oldAssocExPoValue);
                 }
                 else if (((TextBox)sender).Name == "DissocExpoValueTextBox")
                 {
+                    string oldDissocExPoValue;
+                    if (!_oldValues.TryGetValue(((TextBox)sender).Name, out oldDissocExPoValue))
+                    {
+                        oldDissocExPoValue = kineticSizingAssay.DissocExPoValue;
+                    }
                     kineticSizingAssay.DissocExPoValue = dInput.ToString("0.#");
                     if (kineticSizingAssay.AssocDissocLocked)
                     {
                         kineticSizingAssay.AssocExPoValue = kineticSizingAssay.DissocExPoValue;
                         kineticSizingAssay.AssocExPoUnit = kineticSizingAssay.DissocExPoUnit;
                     }
-                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, kineticSizingAssay, "DissocExPoValue", ((TextBox)sender).Text, "string", _oldValues[((TextBox)sender).Name]);
+                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, kineticSizingAssay, "DissocExPoValue", kineticSizingAssay.DissocExPoValue, "string", oldDissocExPoValue);
                 }
                 else if (((TextBox) sender).Name == "StopFlowExpoValueTextBox")
                 {
+                    string oldStopFlowExPoValue;
+                    if (!_oldValues.TryGetValue(((TextBox)sender).Name, out oldStopFlowExPoValue))
+                    {
+                        oldStopFlowExPoValue = kineticSizingAssay.StopFlowExPoValue;
+                    }
                     // Stop-flow exposure has no lock partner, so only its own value changes.
                     kineticSizingAssay.StopFlowExPoValue = dInput.ToString("0.#");
-                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, kineticSizingAssay, "StopFlowExPoValue", ((TextBox)sender).Text, "string", _oldValues[((TextBox)sender).Name]);
+                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, kineticSizingAssay, "StopFlowExPoValue", kineticSizingAssay.StopFlowExPoValue, "string", oldStopFlowExPoValue);
         
                 }
             }
-            else
+            else if (_oldValues.ContainsKey(((TextBox) sender).Name))
             {
                 ((TextBox) sender).Text = _oldValues[((TextBox) sender).Name];
             }
+            else if (((TextBox)sender).Name == "AssocExpoValueTextBox") ((TextBox)sender).Text = kineticSizingAssay.AssocExPoValue;
+            else if (((TextBox)sender).Name == "DissocExpoValueTextBox") ((TextBox)sender).Text = kineticSizingAssay.DissocExPoValue;
+            else if (((TextBox)sender).Name == "StopFlowExpoValueTextBox") ((TextBox)sender).Text = kineticSizingAssay.StopFlowExPoValue;
         }
 
         /// <summary>
