@@ -45,13 +45,21 @@ namespace Build.Pages.Properties.KineticSizing
                 return;
             }
 
+            // When the previous selection was a preset, the current parameters are preset numbers,
+            // so the saved custom set is kept as it is.
+            bool previousWasPreset = _oldValue != null && _oldValue.StartsWith("Kd =", StringComparison.Ordinal);
+            var kdCustomKept = kineticSizingAssay.SecondaryKineticAssay.KdCustom;
+            var konCustomKept = kineticSizingAssay.SecondaryKineticAssay.KonCustom;
+            var koffCustomKept = kineticSizingAssay.SecondaryKineticAssay.KoffCustom;
+
             // These labels must match SelectedProtein exactly, including the padding spaces and
             // the en dash used in some entries.
             switch (kineticSizingAssay.SecondaryKineticAssay.SelectedProtein)
             {
             // Each preset first copies the current Kd, on-rate and off-rate into the custom
             // fields, then overwrites Kd and on-rate. Reversing that order would store the preset
-            // values as the custom ones. The off-rate is never overwritten here.
+            // values as the custom ones. The off-rate is never overwritten here. When the previous
+            // pick was a preset, the earlier custom set is put back after the switch.
             case "Kd =  50 fM | Biotin <-> Streptavidin":
                 kineticSizingAssay.SecondaryKineticAssay.KdCustom = kineticSizingAssay.SecondaryKineticAssay.AssayKineticsParameters.DissociationConstant;
                 kineticSizingAssay.SecondaryKineticAssay.KonCustom = kineticSizingAssay.SecondaryKineticAssay.AssayKineticsParameters.OnRate;
@@ -125,6 +133,13 @@ namespace Build.Pages.Properties.KineticSizing
                 kineticSizingAssay.SecondaryKineticAssay.AssayKineticsParameters.OnRate = kineticSizingAssay.SecondaryKineticAssay.KonCustom;
                 RecalculatePlotsFillVialsAndSerialDilution(kineticSizingAssay.SecondaryKineticAssay);
                 break;
+            }
+
+            if (previousWasPreset)
+            {
+                kineticSizingAssay.SecondaryKineticAssay.KdCustom = kdCustomKept;
+                kineticSizingAssay.SecondaryKineticAssay.KonCustom = konCustomKept;
+                kineticSizingAssay.SecondaryKineticAssay.KoffCustom = koffCustomKept;
             }
             // The undo entry is recorded on every close that gets this far. That includes closing
             // without a new pick and a label no case matches, which gets no recalculation.
