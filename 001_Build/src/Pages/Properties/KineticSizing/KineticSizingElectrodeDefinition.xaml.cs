@@ -134,7 +134,7 @@ namespace Build.Pages.Properties.KineticSizing
                         if (selectedKineticSizingAssay.ElectrodeNr[i][0] == 2)
                             selectedKineticSizingAssay.ElectrodeNr.RemoveAt(i);
 
-                        if (selectedKineticSizingAssay.ElectrodeNr.All(x => x[0] != 0 && x[1] != 2))
+                        if (selectedKineticSizingAssay.ElectrodeNr.Any(x => x[0] != 0 && x[1] == 2))
                             continue;
                         if (!selectedKineticSizingAssay.ElectrodeNr.Any(x => x[0] == 0 && x[1] == 2))
                             continue;
@@ -180,7 +180,7 @@ namespace Build.Pages.Properties.KineticSizing
                         if (selectedKineticSizingAssay.ElectrodeNr[i][0] == 3)
                             selectedKineticSizingAssay.ElectrodeNr.RemoveAt(i);
 
-                        if (selectedKineticSizingAssay.ElectrodeNr.All(x => x[0] != 0 && x[1] != 3))
+                        if (selectedKineticSizingAssay.ElectrodeNr.Any(x => x[0] != 0 && x[1] == 3))
                             continue;
                         if (!selectedKineticSizingAssay.ElectrodeNr.Any(x => x[0] == 0 && x[1] == 3))
                             continue;
@@ -226,7 +226,7 @@ namespace Build.Pages.Properties.KineticSizing
                         if (selectedKineticSizingAssay.ElectrodeNr[i][0] == 4)
                             selectedKineticSizingAssay.ElectrodeNr.RemoveAt(i);
 
-                        if (selectedKineticSizingAssay.ElectrodeNr.All(x => x[0] != 0 && x[1] != 4))
+                        if (selectedKineticSizingAssay.ElectrodeNr.Any(x => x[0] != 0 && x[1] == 4))
                             continue;
                         if (!selectedKineticSizingAssay.ElectrodeNr.Any(x => x[0] == 0 && x[1] == 4))
                             continue;
@@ -272,7 +272,7 @@ namespace Build.Pages.Properties.KineticSizing
                         if (selectedKineticSizingAssay.ElectrodeNr[i][0] == 5)
                             selectedKineticSizingAssay.ElectrodeNr.RemoveAt(i);
 
-                        if (selectedKineticSizingAssay.ElectrodeNr.All(x => x[0] != 0 && x[1] != 5))
+                        if (selectedKineticSizingAssay.ElectrodeNr.Any(x => x[0] != 0 && x[1] == 5))
                             continue;
                         if (!selectedKineticSizingAssay.ElectrodeNr.Any(x => x[0] == 0 && x[1] == 5))
                             continue;
@@ -317,7 +317,7 @@ namespace Build.Pages.Properties.KineticSizing
                     {
                         if (selectedKineticSizingAssay.ElectrodeNr[i][0] == 6)
                             selectedKineticSizingAssay.ElectrodeNr.RemoveAt(i);
-                        if (selectedKineticSizingAssay.ElectrodeNr.All(x => x[0] != 0 && x[1] != 6))
+                        if (selectedKineticSizingAssay.ElectrodeNr.Any(x => x[0] != 0 && x[1] == 6))
                             continue;
                         if (!selectedKineticSizingAssay.ElectrodeNr.Any(x => x[0] == 0 && x[1] == 6))
                             continue;
@@ -464,7 +464,7 @@ namespace Build.Pages.Properties.KineticSizing
                     if (selectedKineticSizingAssay.ElectrodeNrDiss[i][0] == 2)
                         selectedKineticSizingAssay.ElectrodeNrDiss.RemoveAt(i);
 
-                    if (selectedKineticSizingAssay.ElectrodeNrDiss.All(x => x[0] != 0 && x[1] != 2))
+                    if (selectedKineticSizingAssay.ElectrodeNrDiss.Any(x => x[0] != 0 && x[1] == 2))
                         continue;
 
                     if (!selectedKineticSizingAssay.ElectrodeNrDiss.Any(x => x[0] == 0 && x[1] == 2))
@@ -507,7 +507,7 @@ namespace Build.Pages.Properties.KineticSizing
                     if (selectedKineticSizingAssay.ElectrodeNrDiss[i][0] == 3)
                         selectedKineticSizingAssay.ElectrodeNrDiss.RemoveAt(i);
 
-                    if (selectedKineticSizingAssay.ElectrodeNrDiss.All(x => x[0] != 0 && x[1] != 3))
+                    if (selectedKineticSizingAssay.ElectrodeNrDiss.Any(x => x[0] != 0 && x[1] == 3))
                         continue;
                     if (!selectedKineticSizingAssay.ElectrodeNrDiss.Any(x => x[0] == 0 && x[1] == 3))
                         continue;
@@ -549,7 +549,7 @@ namespace Build.Pages.Properties.KineticSizing
                     if (selectedKineticSizingAssay.ElectrodeNrDiss[i][0] == 4)
                         selectedKineticSizingAssay.ElectrodeNrDiss.RemoveAt(i);
 
-                    if (selectedKineticSizingAssay.ElectrodeNrDiss.All(x => x[0] != 0 && x[1] != 4))
+                    if (selectedKineticSizingAssay.ElectrodeNrDiss.Any(x => x[0] != 0 && x[1] == 4))
                         continue;
                     if (!selectedKineticSizingAssay.ElectrodeNrDiss.Any(x => x[0] == 0 && x[1] == 4))
                         continue;
@@ -590,7 +590,7 @@ namespace Build.Pages.Properties.KineticSizing
                 {
                     if (selectedKineticSizingAssay.ElectrodeNrDiss[i][0] == 5)
                         selectedKineticSizingAssay.ElectrodeNrDiss.RemoveAt(i);
-                    if (selectedKineticSizingAssay.ElectrodeNrDiss.All(x => x[0] != 0 && x[1] != 5))
+                    if (selectedKineticSizingAssay.ElectrodeNrDiss.Any(x => x[0] != 0 && x[1] == 5))
                         continue;
                     if (!selectedKineticSizingAssay.ElectrodeNrDiss.Any(x => x[0] == 0 && x[1] == 5))
                         continue;
@@ -631,7 +631,7 @@ namespace Build.Pages.Properties.KineticSizing
                 {
                     if (selectedKineticSizingAssay.ElectrodeNrDiss[i][0] == 6)
                         selectedKineticSizingAssay.ElectrodeNrDiss.RemoveAt(i);
-                    if (selectedKineticSizingAssay.ElectrodeNrDiss.All(x => x[0] != 0 && x[1] != 6))
+                    if (selectedKineticSizingAssay.ElectrodeNrDiss.Any(x => x[0] != 0 && x[1] == 6))
                         continue;
                     if (!selectedKineticSizingAssay.ElectrodeNrDiss.Any(x => x[0] == 0 && x[1] == 6))
                         continue;
@@ -981,7 +981,7 @@ namespace Build.Pages.Properties.KineticSizing
                     if (selectedKineticSizingAssay.ElectrodeNrSize[i][0] == 2)
                         selectedKineticSizingAssay.ElectrodeNrSize.RemoveAt(i);
 
-                    if (selectedKineticSizingAssay.ElectrodeNrSize.All(x => x[0] != 0 && x[1] != 2))
+                    if (selectedKineticSizingAssay.ElectrodeNrSize.Any(x => x[0] != 0 && x[1] == 2))
                         continue;
                     if (!selectedKineticSizingAssay.ElectrodeNrSize.Any(x => x[0] == 0 && x[1] == 2))
                         continue;
@@ -1027,7 +1027,7 @@ namespace Build.Pages.Properties.KineticSizing
                     if (selectedKineticSizingAssay.ElectrodeNrSize[i][0] == 3)
                         selectedKineticSizingAssay.ElectrodeNrSize.RemoveAt(i);
 
-                    if (selectedKineticSizingAssay.ElectrodeNrSize.All(x => x[0] != 0 && x[1] != 3))
+                    if (selectedKineticSizingAssay.ElectrodeNrSize.Any(x => x[0] != 0 && x[1] == 3))
                         continue;
                     if (!selectedKineticSizingAssay.ElectrodeNrSize.Any(x => x[0] == 0 && x[1] == 3))
                         continue;
@@ -1073,7 +1073,7 @@ namespace Build.Pages.Properties.KineticSizing
                     if (selectedKineticSizingAssay.ElectrodeNrSize[i][0] == 4)
                         selectedKineticSizingAssay.ElectrodeNrSize.RemoveAt(i);
 
-                    if (selectedKineticSizingAssay.ElectrodeNrSize.All(x => x[0] != 0 && x[1] != 4))
+                    if (selectedKineticSizingAssay.ElectrodeNrSize.Any(x => x[0] != 0 && x[1] == 4))
                         continue;
                     if (!selectedKineticSizingAssay.ElectrodeNrSize.Any(x => x[0] == 0 && x[1] == 4))
                         continue;
@@ -1119,7 +1119,7 @@ namespace Build.Pages.Properties.KineticSizing
                     if (selectedKineticSizingAssay.ElectrodeNrSize[i][0] == 5)
                         selectedKineticSizingAssay.ElectrodeNrSize.RemoveAt(i);
 
-                    if (selectedKineticSizingAssay.ElectrodeNrSize.All(x => x[0] != 0 && x[1] != 5))
+                    if (selectedKineticSizingAssay.ElectrodeNrSize.Any(x => x[0] != 0 && x[1] == 5))
                         continue;
                     if (!selectedKineticSizingAssay.ElectrodeNrSize.Any(x => x[0] == 0 && x[1] == 5))
                         continue;
@@ -1164,7 +1164,7 @@ namespace Build.Pages.Properties.KineticSizing
                 {
                     if (selectedKineticSizingAssay.ElectrodeNrSize[i][0] == 6)
                         selectedKineticSizingAssay.ElectrodeNrSize.RemoveAt(i);
-                    if (selectedKineticSizingAssay.ElectrodeNrSize.All(x => x[0] != 0 && x[1] != 6))
+                    if (selectedKineticSizingAssay.ElectrodeNrSize.Any(x => x[0] != 0 && x[1] == 6))
                         continue;
                     if (!selectedKineticSizingAssay.ElectrodeNrSize.Any(x => x[0] == 0 && x[1] == 6))
                         continue;

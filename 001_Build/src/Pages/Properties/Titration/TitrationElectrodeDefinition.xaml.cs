@@ -118,9 +118,9 @@ namespace Build.Pages.Properties.Titration
                         if (selected.ElectrodeNrSize[i][0] == 2)
                             selected.ElectrodeNrSize.RemoveAt(i);
 
-                        // This test is All(...) negated, unlike the Any(...) negated test in the
-                        // electrode 1 handler, so the two handlers do not remove the same entries.
-                        if (!selected.ElectrodeNrSize.All(x => x[0] != 0 && x[1] != 2))
+                        // As in the electrode 1 handler, the marker {0, 2} is removed only when no
+                        // measured electrode still uses 2 as its reference.
+                        if (!selected.ElectrodeNrSize.Any(x => x[0] != 0 && x[1] == 2))
                         {
                             if (selected.ElectrodeNrSize.Any(x => x[0] == 0 && x[1] == 2))
                             {
@@ -168,7 +168,7 @@ namespace Build.Pages.Properties.Titration
                         if (selected.ElectrodeNrSize[i][0] == 3)
                             selected.ElectrodeNrSize.RemoveAt(i);
 
-                        if (!selected.ElectrodeNrSize.All(x => x[0] != 0 && x[1] != 3))
+                        if (!selected.ElectrodeNrSize.Any(x => x[0] != 0 && x[1] == 3))
                         {
                             if (selected.ElectrodeNrSize.Any(x => x[0] == 0 && x[1] == 3))
                             {
@@ -214,7 +214,7 @@ namespace Build.Pages.Properties.Titration
                         if (selected.ElectrodeNrSize[i][0] == 4)
                             selected.ElectrodeNrSize.RemoveAt(i);
 
-                        if (!selected.ElectrodeNrSize.All(x => x[0] != 0 && x[1] != 4))
+                        if (!selected.ElectrodeNrSize.Any(x => x[0] != 0 && x[1] == 4))
                         {
                             if (selected.ElectrodeNrSize.Any(x => x[0] == 0 && x[1] == 4))
                             {
@@ -260,7 +260,7 @@ namespace Build.Pages.Properties.Titration
                         if (selected.ElectrodeNrSize[i][0] == 5)
                             selected.ElectrodeNrSize.RemoveAt(i);
 
-                        if (!selected.ElectrodeNrSize.All(x => x[0] != 0 && x[1] != 5))
+                        if (!selected.ElectrodeNrSize.Any(x => x[0] != 0 && x[1] == 5))
                         {
                             if (selected.ElectrodeNrSize.Any(x => x[0] == 0 && x[1] == 5))
                             {
@@ -306,7 +306,7 @@ namespace Build.Pages.Properties.Titration
                         if (selected.ElectrodeNrSize[i][0] == 6)
                             selected.ElectrodeNrSize.RemoveAt(i);
 
-                        if (!selected.ElectrodeNrSize.All(x => x[0] != 0 && x[1] != 6))
+                        if (!selected.ElectrodeNrSize.Any(x => x[0] != 0 && x[1] == 6))
                         {
                             if (selected.ElectrodeNrSize.Any(x => x[0] == 0 && x[1] == 6))
                             {
