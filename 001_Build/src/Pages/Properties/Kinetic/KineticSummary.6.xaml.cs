@@ -460,6 +460,9 @@ namespace Build.Pages.Properties.Kinetic
         "",
       };
       }
+      // With neither kit condition met, no undo entry is recorded, since the old snapshot would
+      // still hold whatever an earlier click left.
+      if (newManualValues.Count == 0) return;
       // Secondary changes use their own undo entry so that redo targets the secondary assay.
       if (secondary)
         MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeToAutoValueSecondary(MainViewModel.VMProject.ProjectSelection,
