@@ -223,6 +223,10 @@ namespace Build.Pages.Properties.Titration
             if (!IsVisible)
                 return;
 
+            var oldValue = _oldValues.TryGetValue(((TextBox) sender).Name, out var capturedValue)
+                ? capturedValue
+                : MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.StockConcentration;
+
             if (String.IsNullOrEmpty(((TextBox)e.Source).Text))
                 ((TextBox)e.Source).Text = MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.StockConcentration;
 
@@ -231,7 +235,7 @@ namespace Build.Pages.Properties.Titration
             {
                 if (tempValue < Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.AssayConcentrationParameters.ConcentrationHighest))
                 {
-                    ((TextBox)e.Source).Text = _oldValues[((TextBox)sender).Name];
+                    ((TextBox)e.Source).Text = oldValue;
                     // M to mg/ml: mg/ml = MW * 1000 * M. For example, 1E-07 M with a molecular
                     // weight of 50000 gives 5 mg/ml. Unlike StockConcentration, this value is not
                     // rounded.
@@ -271,7 +275,7 @@ namespace Build.Pages.Properties.Titration
                 MainViewModel.VMProject.ProjectSelection,
                 MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay,
                 "StockConcentration", ((TextBox)e.Source).Text, "string",
-                _oldValues[((TextBox)sender).Name]);
+                oldValue);
         }
 
         private void StockConcentration_OnKeyDown(object sender, KeyEventArgs e)
