@@ -1103,7 +1103,7 @@ namespace Build.Pages.Properties.Titration
                     ((TextBox)e.Source).Text = MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.ConcentrationMgMl;
                 }
                 ((TextBox)e.Source).Text = ((TextBox)e.Source).Text.Replace(",", @".");
-                if (double.TryParse(((TextBox)e.Source).Text, out var value))
+                if (double.TryParse(((TextBox)e.Source).Text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var value))
                 {
                     MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.StockConcentration = (value / (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.MolecularWeightAnalyte) * 1000)).ToString(@"0E+00");
                 }
