@@ -773,7 +773,8 @@ namespace Build.Pages.Properties.ThermalMelting
                 }
                 else if (((RadMaskedTextInput)e.Source).Name == "EndTemperatureRadMaskedTextInput")
                 {
-                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay, "HighTemperature", tempWithUnit.TemperatureWithUnit, "string", _oldValues[((RadMaskedTextInput)e.Source).Name]);
+                    if (_oldValues.ContainsKey(((RadMaskedTextInput)e.Source).Name))
+                        MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay, "HighTemperature", tempWithUnit.TemperatureWithUnit, "string", _oldValues[((RadMaskedTextInput)e.Source).Name]);
                 }
                 MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
             }
@@ -786,13 +787,15 @@ namespace Build.Pages.Properties.ThermalMelting
                 {
                     ((RadMaskedTextInput)e.Source).Text = "25 °C";
                     currentAssay.LowTemperature = 25;
-                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay, "LowTemperature", currentAssay.LowTemperature.ToString(), "string", _oldValues[((RadMaskedTextInput)e.Source).Name]);
+                    if (_oldValues.ContainsKey(((RadMaskedTextInput)e.Source).Name))
+                        MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay, "LowTemperature", currentAssay.LowTemperature.ToString(), "string", _oldValues[((RadMaskedTextInput)e.Source).Name]);
                 }
                 else if (((RadMaskedTextInput)e.Source).Name == "EndTemperatureRadMaskedTextInput")
                 {
                     ((RadMaskedTextInput)e.Source).Text = "70 °C";
                     currentAssay.HighTemperature = 70;
-                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay, "HighTemperature", currentAssay.HighTemperature.ToString(), "string", _oldValues[((RadMaskedTextInput)e.Source).Name]);
+                    if (_oldValues.ContainsKey(((RadMaskedTextInput)e.Source).Name))
+                        MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay, "HighTemperature", currentAssay.HighTemperature.ToString(), "string", _oldValues[((RadMaskedTextInput)e.Source).Name]);
                 }
             }
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
