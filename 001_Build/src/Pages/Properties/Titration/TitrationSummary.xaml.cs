@@ -829,7 +829,10 @@ namespace Build.Pages.Properties.Titration
                 samples.Name = MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.AnalyteSampleName;
             }
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
-            MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay, "AnalyteSampleName", ((Telerik.Windows.Controls.RadMaskedTextInput)sender).Text, "string", _oldValues[((Telerik.Windows.Controls.RadMaskedTextInput)sender).Name]);
+            if (_oldValues.ContainsKey(((Telerik.Windows.Controls.RadMaskedTextInput)sender).Name))
+            {
+                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay, "AnalyteSampleName", ((Telerik.Windows.Controls.RadMaskedTextInput)sender).Text, "string", _oldValues[((Telerik.Windows.Controls.RadMaskedTextInput)sender).Name]);
+            }
         }
 
         private void AnalyteKeyDown(object sender, KeyEventArgs e)
