@@ -1211,8 +1211,9 @@ namespace Build.Common.PropertyClasses.Project.Kinetic
 
             var copyList = relevantSamples;
 
-            // Each sample is paired with the simulation at the same index, so the totals stay "0"
-            // if there are more samples than simulations.
+            // Each sample is paired with a simulation from the end of the list, as a leading zero
+            // simulation may have no sample, so the totals stay "0" if there are more samples than
+            // simulations.
             if (copyList.Count > kineticAssay.KineticSimulationList.Count)
             {
                 return;
@@ -1226,7 +1227,7 @@ namespace Build.Common.PropertyClasses.Project.Kinetic
                 {
                     CalculateAosMassForAnalytes(kineticAssay, isSandwich, isPrimaryKinetic,
                         kineticAssay.AssociationFluidicParameters.Volume, isAutosampler48, samplesCount,
-                        out volume, out mass, kineticAssay.KineticSimulationList[i].Concentration);
+                        out volume, out mass, kineticAssay.KineticSimulationList[i + kineticAssay.KineticSimulationList.Count - copyList.Count].Concentration);
                     kineticAssay.AosTotal = (Convert.ToDouble(kineticAssay.AosTotal, CultureInfo.InvariantCulture) + Convert.ToDouble(volume, CultureInfo.InvariantCulture)).ToString("0.0E+00", CultureInfo.InvariantCulture);
                     kineticAssay.MassTotal = (Convert.ToDouble(kineticAssay.MassTotal, CultureInfo.InvariantCulture) + Convert.ToDouble(mass, CultureInfo.InvariantCulture)).ToString("0.0E+00", CultureInfo.InvariantCulture);
                 }
