@@ -507,8 +507,8 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
 
                         }
 
-                        selectedAssay.AosTotal = (Convert.ToDouble(selectedAssay.AosTotal) + Convert.ToDouble(vialList[i].Aos)).ToString("0.0E+00", CultureInfo.InvariantCulture);
-                        selectedAssay.MassTotal = (Convert.ToDouble(selectedAssay.MassTotal) + Convert.ToDouble(vialList[i].Mass)).ToString("0.0E+00", CultureInfo.InvariantCulture);
+                        selectedAssay.AosTotal = (Convert.ToDouble(selectedAssay.AosTotal, CultureInfo.InvariantCulture) + Convert.ToDouble(vialList[i].Aos, CultureInfo.InvariantCulture)).ToString("0.0E+00", CultureInfo.InvariantCulture);
+                        selectedAssay.MassTotal = (Convert.ToDouble(selectedAssay.MassTotal, CultureInfo.InvariantCulture) + Convert.ToDouble(vialList[i].Mass, CultureInfo.InvariantCulture)).ToString("0.0E+00", CultureInfo.InvariantCulture);
                     }
                 }
 
