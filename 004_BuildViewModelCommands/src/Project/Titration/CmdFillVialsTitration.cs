@@ -280,8 +280,8 @@ namespace Build.ViewModel.Commands.Project.Titration
           // Totals are kept as strings and re-parsed each pass; Time was formatted with the
           // invariant culture and is parsed back with the current one.
           selectedAssay.TimeTotal = (Convert.ToDouble(selectedAssay.TimeTotal) + Convert.ToDouble(vialParameters[counter].Time)).ToString("0", CultureInfo.InvariantCulture);
-          selectedAssay.AosTotal = (Convert.ToDouble(selectedAssay.AosTotal) + Convert.ToDouble(vialParameters[counter].Aos)).ToString("0.0E+00", CultureInfo.InvariantCulture);
-          selectedAssay.MassTotal = (Convert.ToDouble(selectedAssay.MassTotal) + Convert.ToDouble(vialParameters[counter].Mass)).ToString("0.0E+00", CultureInfo.InvariantCulture);
+          selectedAssay.AosTotal = (Convert.ToDouble(selectedAssay.AosTotal, CultureInfo.InvariantCulture) + Convert.ToDouble(vialParameters[counter].Aos, CultureInfo.InvariantCulture)).ToString("0.0E+00", CultureInfo.InvariantCulture);
+          selectedAssay.MassTotal = (Convert.ToDouble(selectedAssay.MassTotal, CultureInfo.InvariantCulture) + Convert.ToDouble(vialParameters[counter].Mass, CultureInfo.InvariantCulture)).ToString("0.0E+00", CultureInfo.InvariantCulture);
         }
       }
 
