@@ -780,8 +780,8 @@ namespace Build.Common.PropertyClasses.Project.Kinetic
 
             kineticScript.TrmParametersForRegenerationNta.SetExcitationPowerValue(Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, 1, 1);
             kineticScript.TrmParametersForFunctionalization.SetExcitationPowerValue(Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, 1, 1);
-            kineticScript.TrmParametersForKinetics.SetExcitationPowerValue(Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, Convert.ToDouble(currentTrm.LedGreen), Convert.ToDouble(currentTrm.LedRed));
-            kineticScript.TrmParametersForAssociation.SetExcitationPowerValue(Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, Convert.ToDouble(currentTrm.LedGreen), Convert.ToDouble(currentTrm.LedRed));
+            kineticScript.TrmParametersForKinetics.SetExcitationPowerValue(Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, Convert.ToDouble(currentTrm.LedGreen.Replace(',', '.'), CultureInfo.InvariantCulture), Convert.ToDouble(currentTrm.LedRed.Replace(',', '.'), CultureInfo.InvariantCulture));
+            kineticScript.TrmParametersForAssociation.SetExcitationPowerValue(Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, Convert.ToDouble(currentTrm.LedGreen.Replace(',', '.'), CultureInfo.InvariantCulture), Convert.ToDouble(currentTrm.LedRed.Replace(',', '.'), CultureInfo.InvariantCulture));
             // The script builds its sample instances from the lists set above, so all assignments
             // must precede this call.
             kineticScript.Samples.Clear();
