@@ -2970,17 +2970,17 @@ namespace Build.Common.PropertyClasses.Project.KineticSizing
 
 			kinetics.TrmParametersForSizing.SetExcitationPowerValue( Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, 1.0, 1.0 );
 
-			kinetics.TrmStatusParametersForSizing.SetExcitationPowerValue( Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, Convert.ToDouble( trmParamStopFlow.LedGreen ), Convert.ToDouble( trmParamStopFlow.LedRed ) );
+			kinetics.TrmStatusParametersForSizing.SetExcitationPowerValue( Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, Convert.ToDouble( trmParamStopFlow.LedGreen.Replace( ',', '.' ), CultureInfo.InvariantCulture ), Convert.ToDouble( trmParamStopFlow.LedRed.Replace( ',', '.' ), CultureInfo.InvariantCulture ) );
 
 			kinetics.TrmParametersForRegenerationNta.SetExcitationPowerValue( Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, 1.0, 1.0 );
 
 			kinetics.TrmParametersForFunctionalization.SetExcitationPowerValue( Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, 1.0, 1.0 );
 
-			kinetics.TrmStatusParametersForAnalyte.SetExcitationPowerValue( Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, Convert.ToDouble( trmParamStopFlow.LedGreen ), Convert.ToDouble( trmParamStopFlow.LedRed ) );
+			kinetics.TrmStatusParametersForAnalyte.SetExcitationPowerValue( Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, Convert.ToDouble( trmParamStopFlow.LedGreen.Replace( ',', '.' ), CultureInfo.InvariantCulture ), Convert.ToDouble( trmParamStopFlow.LedRed.Replace( ',', '.' ), CultureInfo.InvariantCulture ) );
 
-			kinetics.TrmParametersForAssociation.SetExcitationPowerValue( Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, Convert.ToDouble( trmParamAssociation.LedGreen ), Convert.ToDouble( trmParamAssociation.LedRed ) );
+			kinetics.TrmParametersForAssociation.SetExcitationPowerValue( Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, Convert.ToDouble( trmParamAssociation.LedGreen.Replace( ',', '.' ), CultureInfo.InvariantCulture ), Convert.ToDouble( trmParamAssociation.LedRed.Replace( ',', '.' ), CultureInfo.InvariantCulture ) );
 
-			kinetics.TrmParametersForDissociation.SetExcitationPowerValue( Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, Convert.ToDouble( trmParamDissociation.LedGreen ), Convert.ToDouble( trmParamDissociation.LedRed ) );
+			kinetics.TrmParametersForDissociation.SetExcitationPowerValue( Project.SelectedDevice.IsDualColor(), MyProjectSettings.SelectGreenLedMode, MyProjectSettings.SelectRedLedMode, Convert.ToDouble( trmParamDissociation.LedGreen.Replace( ',', '.' ), CultureInfo.InvariantCulture ), Convert.ToDouble( trmParamDissociation.LedRed.Replace( ',', '.' ), CultureInfo.InvariantCulture ) );
 
 			// The script class rebuilds its samples from the lists set above. It then computes
 			// consumption on those samples.
