@@ -932,11 +932,11 @@ namespace Build.Pages.Properties.KineticSizing
                 {
                     // The value is parsed before the new unit applies, so an MCPS value of 1.5
                     // becomes LED 1 and an MCPS value of 2 becomes LED 2.
-                    kineticSizingAssay.AssocExPoValue = Convert.ToDouble(kineticSizingAssay.AssocExPoValue) < 2 ? 1.ToString() : Math.Max(2, 1).ToString();
+                    kineticSizingAssay.AssocExPoValue = Convert.ToDouble(kineticSizingAssay.AssocExPoValue.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) < 2 ? 1.ToString() : Math.Max(2, 1).ToString();
                 }
                 else
                 {
-                    if (Convert.ToDouble(kineticSizingAssay.AssocExPoValue) > 2)
+                    if (Convert.ToDouble(kineticSizingAssay.AssocExPoValue.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) > 2)
                     {
                         kineticSizingAssay.AssocExPoValue = "2";
                     }
@@ -956,11 +956,11 @@ namespace Build.Pages.Properties.KineticSizing
             {
                 if (kineticSizingAssay.DissocExPoUnit == "LED")
                 {
-                    kineticSizingAssay.DissocExPoValue = Convert.ToDouble(kineticSizingAssay.DissocExPoValue) < 2 ? 1.ToString() : Math.Max(2, 1).ToString();
+                    kineticSizingAssay.DissocExPoValue = Convert.ToDouble(kineticSizingAssay.DissocExPoValue.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) < 2 ? 1.ToString() : Math.Max(2, 1).ToString();
                 }
                 else
                 {
-                    if (Convert.ToDouble(kineticSizingAssay.DissocExPoValue) > 2)
+                    if (Convert.ToDouble(kineticSizingAssay.DissocExPoValue.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) > 2)
                     {
                         kineticSizingAssay.DissocExPoValue = "2";
                     }
@@ -979,11 +979,11 @@ namespace Build.Pages.Properties.KineticSizing
             {
                 if (kineticSizingAssay.StopFlowExPoUnit == "LED")
                 {
-                    kineticSizingAssay.StopFlowExPoValue = Convert.ToDouble(kineticSizingAssay.StopFlowExPoValue) < 2 ? 1.ToString() : Math.Max(2, 1).ToString();
+                    kineticSizingAssay.StopFlowExPoValue = Convert.ToDouble(kineticSizingAssay.StopFlowExPoValue.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) < 2 ? 1.ToString() : Math.Max(2, 1).ToString();
                 }
                 else
                 {
-                    if (Convert.ToDouble(kineticSizingAssay.StopFlowExPoValue) > 2)
+                    if (Convert.ToDouble(kineticSizingAssay.StopFlowExPoValue.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) > 2)
                     {
                         kineticSizingAssay.StopFlowExPoValue = "2";
                     }
