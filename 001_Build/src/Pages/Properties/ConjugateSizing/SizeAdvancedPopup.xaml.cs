@@ -176,10 +176,10 @@ namespace Build.Pages.Properties.ConjugateSizing
                     // For the LED unit the value snaps to whole steps: anything below 2 becomes
                     // "1", and 2 or more becomes "2". For other units only values above 2 are
                     // capped at "2".
-                    sizeAssay.StopFlowExPoValue = (Convert.ToDouble(sizeAssay.StopFlowExPoValue) < 2) ? (1).ToString() : (Math.Max(2, 1)).ToString();
+                    sizeAssay.StopFlowExPoValue = (Convert.ToDouble(sizeAssay.StopFlowExPoValue.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) < 2) ? (1).ToString() : (Math.Max(2, 1)).ToString();
                 }
                 else
-                    if (Convert.ToDouble(sizeAssay.StopFlowExPoValue) > 2)
+                    if (Convert.ToDouble(sizeAssay.StopFlowExPoValue.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) > 2)
                         sizeAssay.StopFlowExPoValue = (2).ToString();
 
                 if (_oldValues.ContainsKey(((RadComboBox) sender).Name))
