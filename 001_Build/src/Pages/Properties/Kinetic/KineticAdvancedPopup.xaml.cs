@@ -685,8 +685,8 @@ namespace Build.Pages.Properties.Kinetic
             if (kineticAssay == null) return;
             if (((RadComboBox)sender).Name == "AssocExpoUnitComboBox")
             {
-                if (kineticAssay.AssocExPoUnit == "LED") kineticAssay.AssocExPoValue = Convert.ToDouble(kineticAssay.AssocExPoValue) < 2 ? (1).ToString() : (Math.Max(2, 1)).ToString();
-                else if (Convert.ToDouble(kineticAssay.AssocExPoValue) > 2) kineticAssay.AssocExPoValue = (2).ToString();
+                if (kineticAssay.AssocExPoUnit == "LED") kineticAssay.AssocExPoValue = Convert.ToDouble(kineticAssay.AssocExPoValue.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) < 2 ? (1).ToString() : (Math.Max(2, 1)).ToString();
+                else if (Convert.ToDouble(kineticAssay.AssocExPoValue.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) > 2) kineticAssay.AssocExPoValue = (2).ToString();
                 if (kineticAssay.AssocDissocLocked)
                 {
                     kineticAssay.DissocExPoValue = kineticAssay.AssocExPoValue;
@@ -697,8 +697,8 @@ namespace Build.Pages.Properties.Kinetic
             }
             else if (((RadComboBox)sender).Name == "DissocExpoUnitComboBox")
             {
-                if (kineticAssay.DissocExPoUnit == "LED") kineticAssay.DissocExPoValue = Convert.ToDouble(kineticAssay.DissocExPoValue) < 2 ? (1).ToString() : (Math.Max(2, 1)).ToString();
-                else if (Convert.ToDouble(kineticAssay.DissocExPoValue) > 2) kineticAssay.DissocExPoValue = (2).ToString();
+                if (kineticAssay.DissocExPoUnit == "LED") kineticAssay.DissocExPoValue = Convert.ToDouble(kineticAssay.DissocExPoValue.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) < 2 ? (1).ToString() : (Math.Max(2, 1)).ToString();
+                else if (Convert.ToDouble(kineticAssay.DissocExPoValue.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) > 2) kineticAssay.DissocExPoValue = (2).ToString();
                 if (kineticAssay.AssocDissocLocked)
                 {
                     kineticAssay.AssocExPoValue = kineticAssay.DissocExPoValue;
@@ -708,8 +708,8 @@ namespace Build.Pages.Properties.Kinetic
             }
             else if (((RadComboBox)sender).Name == "StopFlowExpoUnitComboBox")
             {
-                if (kineticAssay.StopFlowExPoUnit == "LED") kineticAssay.StopFlowExPoValue = Convert.ToDouble(kineticAssay.StopFlowExPoValue) < 2 ? (1).ToString() : (Math.Max(2, 1)).ToString();
-                else if (Convert.ToDouble(kineticAssay.StopFlowExPoValue) > 2) kineticAssay.StopFlowExPoValue = (2).ToString();
+                if (kineticAssay.StopFlowExPoUnit == "LED") kineticAssay.StopFlowExPoValue = Convert.ToDouble(kineticAssay.StopFlowExPoValue.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) < 2 ? (1).ToString() : (Math.Max(2, 1)).ToString();
+                else if (Convert.ToDouble(kineticAssay.StopFlowExPoValue.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) > 2) kineticAssay.StopFlowExPoValue = (2).ToString();
                 if (_oldValues.ContainsKey(((RadComboBox)sender).Name)) MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, kineticAssay, "StopFlowExPoUnit", ((RadComboBox)sender).Text, "string", _oldValues[((RadComboBox)sender).Name]);
             }
         }
