@@ -208,11 +208,11 @@ namespace Build.Pages.Properties.ThermalMelting
                 {
                     // When the unit is switched to LED, values below 2 become "1" and all others
                     // become "2". Math.Max(2, 1) is always 2.
-                    assay.StopFlowExPoValue = Convert.ToDouble(assay.StopFlowExPoValue) < 2 ? "1" : Math.Max(2, 1).ToString();
+                    assay.StopFlowExPoValue = Convert.ToDouble(assay.StopFlowExPoValue.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) < 2 ? "1" : Math.Max(2, 1).ToString();
                 }
                 else
                 {
-                    if (Convert.ToDouble(assay.StopFlowExPoValue) > 2)
+                    if (Convert.ToDouble(assay.StopFlowExPoValue.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) > 2)
                     {
                         assay.StopFlowExPoValue = "2";
                     }
@@ -226,11 +226,11 @@ namespace Build.Pages.Properties.ThermalMelting
             {
                 if (assay.MeltingExPoUnit == "LED")
                 {
-                    assay.MeltingExPoValue = Convert.ToDouble(assay.MeltingExPoValue) < 2 ? "1" : Math.Max(2, 1).ToString();
+                    assay.MeltingExPoValue = Convert.ToDouble(assay.MeltingExPoValue.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) < 2 ? "1" : Math.Max(2, 1).ToString();
                 }
                 else
                 {
-                    if (Convert.ToDouble(assay.MeltingExPoValue) > 2)
+                    if (Convert.ToDouble(assay.MeltingExPoValue.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) > 2)
                     {
                         assay.MeltingExPoValue = "2";
                     }
