@@ -478,7 +478,7 @@ namespace Build.Pages.Properties.Titration
                     // When the unit is LED, values below 2 become "1" and everything else becomes
                     // "2", since Math.Max(2, 1) is 2. This keeps the value within the LED choices
                     // of 1 and 2.
-                    assay.StopFlowExPoValue = Convert.ToDouble(assay.StopFlowExPoValue) < 2
+                    assay.StopFlowExPoValue = Convert.ToDouble(assay.StopFlowExPoValue.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) < 2
                         ? 1.ToString()
                         : Math.Max(2, 1).ToString();
                 }
@@ -486,7 +486,7 @@ namespace Build.Pages.Properties.Titration
                 {
                     // For Mcps, values above 2 are capped at 2, which matches the 0.1 to 2 clamp
                     // in ExpoMcpsTextBox_LostFocus.
-                    if (Convert.ToDouble(assay.StopFlowExPoValue) > 2)
+                    if (Convert.ToDouble(assay.StopFlowExPoValue.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) > 2)
                         assay.StopFlowExPoValue = "2";
                 }
 
