@@ -65,6 +65,12 @@ namespace Build.Tests
             Assert.Equal(4, ConcentrationParameters.CalculateCount(1e-9, 10, 1e-6));
         }
 
+        [Fact]
+        public void ZeroConcentrationIsShownWithoutAPrefix()
+        {
+            Assert.Equal("0 M", new ConcentrationData { Concentration = 0 }.ConcentrationWithUnit);
+        }
+
         private class DoubleComparer : System.Collections.Generic.IEqualityComparer<double>
         {
             private readonly double _tolerance;
