@@ -71,6 +71,21 @@ namespace Build.Tests
             Assert.Equal("0 M", new ConcentrationData { Concentration = 0 }.ConcentrationWithUnit);
         }
 
+        [Fact]
+        public void TrimmingTheExtremesAtTheMaximumCountKeepsTheCount()
+        {
+            var concentrations = new ConcentrationParameters { ConcentrationsCount = 3 };
+            concentrations.ConcentrationLowest = 1;
+            concentrations.ConcentrationSplittingFactor = 2;
+            concentrations.SetLimitsConcentrationsCount(1, 3);
+
+            concentrations.TrimExtremes();
+
+            Assert.Equal(3, concentrations.ConcentrationsCount);
+            Assert.Equal(2, concentrations.ConcentrationLowest, 9);
+            Assert.Equal(8, concentrations.ConcentrationHighest, 9);
+        }
+
         private class DoubleComparer : System.Collections.Generic.IEqualityComparer<double>
         {
             private readonly double _tolerance;
