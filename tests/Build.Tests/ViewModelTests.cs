@@ -50,5 +50,32 @@ namespace Build.Tests
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", oldDataHome);
             }
         }
+
+        [Fact]
+        public void TheDataGridChoiceIsSavedAfterItWasReadFromSettingsWithoutIt()
+        {
+            var oldDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", TestFolders.NewEmptyFolder());
+            try
+            {
+                // The settings file holds other parameters, but no DataVisualization yet.
+                HelperForConfigFile.SaveParamInConfigFile("Theme", "dark");
+
+                // As the settings page does: read when shown, then save the ticked box.
+                var visualSettings = new VisualSettings();
+                new CmdGetVisualSettings(visualSettings).Execute(null);
+                Assert.False(visualSettings.IsDataGridActive);
+                visualSettings.IsDataGridActive = true;
+                new CmdSaveVisualSettings(visualSettings).Execute(null);
+
+                var readBack = new VisualSettings();
+                new CmdGetVisualSettings(readBack).Execute(null);
+                Assert.True(readBack.IsDataGridActive);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", oldDataHome);
+            }
+        }
     }
 }
