@@ -113,10 +113,12 @@ namespace Build.ViewModel.Commands.Project.Kinetics
 				//czyszczenie listy
 				ConcentrationList.Clear();
 				double concLow, concHigh, concFactor;
-				// All three settings must parse with the current culture, or the list stays empty.
+				// All three settings must parse, or the list stays empty. Chigh is read in invariant
+				// format first, then in the current culture; the others use the current culture.
 				// ConcNumber is the vial count, and Chigh is the highest value.
 				if (double.TryParse(selectedKineticAssay.ConcNumber, out concLow)
-					 && double.TryParse(selectedKineticAssay.Chigh, out concHigh)
+					 && (double.TryParse(selectedKineticAssay.Chigh, NumberStyles.Float, CultureInfo.InvariantCulture, out concHigh)
+						 || double.TryParse(selectedKineticAssay.Chigh, out concHigh))
 					 && double.TryParse(selectedKineticAssay.ConcFactor, out concFactor))
 				{
 					for (int i = 1; i <= concLow; i++)
