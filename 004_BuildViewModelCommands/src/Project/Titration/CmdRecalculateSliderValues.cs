@@ -202,6 +202,8 @@ namespace Build.ViewModel.Commands.Project.Titration
             }
           }
         }
+
+        titrationAssay.CheckRecalculateAffinity = true;
       }
     }
 
