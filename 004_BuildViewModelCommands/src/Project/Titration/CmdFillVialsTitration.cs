@@ -151,16 +151,19 @@ namespace Build.ViewModel.Commands.Project.Titration
         int concCount;
         double concHigh;
         double concFactor;
+        double stockConcentration;
         // Only when the top of the series exceeds the stock concentration is the series rebuilt
-        // downward from the stock value with the same factor and count.
+        // downward from the stock value with the same factor and count. Chigh was just written in
+        // invariant culture and is read back the same way.
         if (Int32.TryParse(titrationAssay.ConcNumber, out concCount) &&
-            Double.TryParse(titrationAssay.Chigh, out concHigh) &&
+            Double.TryParse(titrationAssay.Chigh, NumberStyles.Float, CultureInfo.InvariantCulture, out concHigh) &&
             Double.TryParse(titrationAssay.ConcFactor, out concFactor) &&
-            concHigh > Convert.ToDouble(titrationAssay.StockConcentration))
+            Double.TryParse(titrationAssay.StockConcentration, out stockConcentration) &&
+            concHigh > stockConcentration)
         {
           //filter unwanted concentration range in Normal mode and overwrite chigh
           concentrationsList.Clear();
-          concHigh = Convert.ToDouble(titrationAssay.StockConcentration);
+          concHigh = stockConcentration;
           titrationAssay.Chigh = titrationAssay.StockConcentration;
 
           for (int i = 1; i <= concCount; i++)
@@ -183,7 +186,9 @@ namespace Build.ViewModel.Commands.Project.Titration
 
               if (concCount > 1)
               {
-                //refill the concentration list with new values of concCount                    
+                //refill the concentration list with new values of concCount, ending at the
+                //highest one below 10
+                concHigh = concentrationsList[concCount];
                 concentrationsList.Clear();
                 for (int i = 1; i <= concCount; i++)
                 {
