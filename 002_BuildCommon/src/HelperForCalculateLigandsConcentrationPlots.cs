@@ -34,8 +34,9 @@ namespace Build.Common
 
                 double numberOfPoints, highestConcentratoin, factor;
                 // All three fields must parse and Chigh must be non-zero, otherwise nothing,
-                // including the sample list, is touched.
-                if ((double.TryParse(titrationAssay.ConcNumber, out numberOfPoints) && double.TryParse(titrationAssay.Chigh, out highestConcentratoin) && double.TryParse(titrationAssay.ConcFactor, out factor)) && highestConcentratoin != 0)
+                // including the sample list, is touched. Chigh is read in invariant format first,
+                // as the auto series writes it, then in the current culture.
+                if ((double.TryParse(titrationAssay.ConcNumber, out numberOfPoints) && (double.TryParse(titrationAssay.Chigh, NumberStyles.Float, CultureInfo.InvariantCulture, out highestConcentratoin) || double.TryParse(titrationAssay.Chigh, out highestConcentratoin)) && double.TryParse(titrationAssay.ConcFactor, out factor)) && highestConcentratoin != 0)
                 {
                     // A factor of 1 or less builds no series; the warnings are then left as they
                     // were.
