@@ -43,6 +43,24 @@ namespace Build.Tests
         }
 
         [Fact]
+        public void OpeningAProjectLeavesItsDbbFreeForTheNextSave()
+        {
+            var folder = TestFolders.NewEmptyFolder();
+            var projectPath = Path.Combine(folder, "open.dbb");
+            var project = ProjectWithoutCollections();
+            project.ProjectName = "open";
+            var bytes = Encoding.UTF8.GetBytes("<Project><ProjectName>open</ProjectName></Project>");
+            DbsWorker.CreateNew(projectPath, new MemoryStream(bytes), project);
+
+            DbsWorker.Open(projectPath);
+
+            // Nothing may still hold the archive once the project is read.
+            using (new FileStream(projectPath, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+            }
+        }
+
+        [Fact]
         public void RecentProjectsDropMissingPathsAndListAtMostTen()
         {
             var dataFolder = TestFolders.NewEmptyFolder();
