@@ -111,7 +111,7 @@ namespace Build.Pages.Properties.ConjugateSizing
                     if (_oldValues.ContainsKey(((TextBox)sender).Name))
                     {
                         MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(
-                            MainViewModel.VMProject.ProjectSelection, sizeAssay, "StopFlowExPoValue", ((TextBox)sender).Text,
+                            MainViewModel.VMProject.ProjectSelection, sizeAssay, "StopFlowExPoValue", sizeAssay.StopFlowExPoValue,
                             "string", _oldValues[((TextBox)sender).Name]);
                     }
                 }
@@ -230,6 +230,8 @@ namespace Build.Pages.Properties.ConjugateSizing
 
             // The unit is stripped, with a comma read as a decimal point, so the remaining text can
             // be parsed as a number. Empty text is then replaced by the hovered value, or by "25°C".
+            if (((RadComboBox) sender).Text == null)
+                return;
             var selectedTemp = new string(((RadComboBox) sender).Text.Where(c => char.IsDigit(c) || c == '.' || c == ',').ToArray()).Replace(",", ".");
             ((RadComboBox) sender).Text = selectedTemp;
             if (((RadComboBox) sender).Text != null)
@@ -246,7 +248,7 @@ namespace Build.Pages.Properties.ConjugateSizing
                     }
                 }
                 ((RadComboBox) e.Source).Text = ((RadComboBox) e.Source).Text.Replace(",", ".");
-                if (Double.TryParse(((RadComboBox) sender).Text, out double result))
+                if (Double.TryParse(((RadComboBox) sender).Text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double result))
                 {
                     // The parsed temperature is clamped to the chip's limits. For example, with a
                     // minimum of 20 an entry of 15 becomes "20°C".
@@ -279,7 +281,7 @@ namespace Build.Pages.Properties.ConjugateSizing
                 // This warning appears only while IsFuncTempVisible is set. The "Don't show again"
                 // choice is written to the config file, so it carries over to later sessions.
                 if (MainViewModel.VMProject.ProjectSelection.IsFuncTempVisible &&
-                    Convert.ToDouble(((RadComboBox) sender).Text.Replace("°C", "")) > 37)
+                    Convert.ToDouble(((RadComboBox) sender).Text.Replace("°C", ""), System.Globalization.CultureInfo.InvariantCulture) > 37)
                 {
                     // No warning is shown when the value equals the one captured on hover. This
                     // avoids repeating the message when the user leaves the field without changing
@@ -302,7 +304,7 @@ namespace Build.Pages.Properties.ConjugateSizing
                 }
                 // Temperatures below 25°C always warn, unless the value is unchanged from the
                 // hovered one. This warning has no opt-out.
-                if (Convert.ToDouble(((RadComboBox)sender).Text.Replace("°C", "")) < 25)
+                if (Convert.ToDouble(((RadComboBox)sender).Text.Replace("°C", ""), System.Globalization.CultureInfo.InvariantCulture) < 25)
                 {
                     if (_oldValues.ContainsKey(((RadComboBox)sender).Name) &&
                         ((RadComboBox)sender).Text == _oldValues[((RadComboBox)sender).Name])

@@ -600,9 +600,8 @@ namespace Build.Pages.Properties.Kinetic
                         kineticAssay.DissocExPoValue = kineticAssay.AssocExPoValue;
                         kineticAssay.DissocExPoUnit = kineticAssay.AssocExPoUnit;
                     }
-                    // The undo entry records the raw text the user typed, not the clamped value
-                    // written to the model.
-                    if (_oldValues.ContainsKey(((TextBox)sender).Name)) MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, kineticAssay, "AssocExPoValue", ((TextBox)sender).Text, "string", _oldValues[((TextBox)sender).Name]);
+                    // The undo entry records the clamped value written to the model.
+                    if (_oldValues.ContainsKey(((TextBox)sender).Name)) MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, kineticAssay, "AssocExPoValue", kineticAssay.AssocExPoValue, "string", _oldValues[((TextBox)sender).Name]);
                 }
                 else if (((TextBox)sender).Name == "DissocExpoValueTextBox")
                 {
@@ -612,12 +611,12 @@ namespace Build.Pages.Properties.Kinetic
                         kineticAssay.AssocExPoValue = kineticAssay.DissocExPoValue;
                         kineticAssay.AssocExPoUnit = kineticAssay.DissocExPoUnit;
                     }
-                    if (_oldValues.ContainsKey(((TextBox)sender).Name)) MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, kineticAssay, "DissocExPoValue", ((TextBox)sender).Text, "string", _oldValues[((TextBox)sender).Name]);
+                    if (_oldValues.ContainsKey(((TextBox)sender).Name)) MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, kineticAssay, "DissocExPoValue", kineticAssay.DissocExPoValue, "string", _oldValues[((TextBox)sender).Name]);
                 }
                 else if (((TextBox)sender).Name == "StopFlowExpoValueTextBox")
                 {
                     kineticAssay.StopFlowExPoValue = temp.ToString("0.#");
-                    if (_oldValues.ContainsKey(((TextBox)sender).Name)) MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, kineticAssay, "StopFlowExPoValue", ((TextBox)sender).Text, "string", _oldValues[((TextBox)sender).Name]);
+                    if (_oldValues.ContainsKey(((TextBox)sender).Name)) MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, kineticAssay, "StopFlowExPoValue", kineticAssay.StopFlowExPoValue, "string", _oldValues[((TextBox)sender).Name]);
                 }
             }
             else if (_oldValues.ContainsKey(((TextBox)sender).Name))
@@ -753,7 +752,8 @@ namespace Build.Pages.Properties.Kinetic
         private void RadComboBox_OnLostFocus(object sender, RoutedEventArgs e)
         {
             if (!IsVisible) return;
-            // Stripping runs before the null check, so a null Text would already fail here.
+            // A null Text leaves the box as it is.
+            if (((RadComboBox) sender).Text == null) return;
             var removedText = new string(((RadComboBox) sender).Text.Where(c => char.IsDigit(c) || c == '.' || c == ',').ToArray()).Replace(",", ".");
             ((RadComboBox) sender).Text = removedText;
             if (((RadComboBox)sender).Text != null)
@@ -768,7 +768,7 @@ namespace Build.Pages.Properties.Kinetic
                 double temp;
                 // The parse runs on the stripped text, or on the fallback text when the box was
                 // empty.
-                if (double.TryParse(((RadComboBox)sender).Text, out temp))
+                if (double.TryParse(((RadComboBox)sender).Text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out temp))
                 {
                     // The clamp replaces the digits with the limit's string form. The text is then
                     // rebuilt from it, so the model never holds a value outside the chip range.
@@ -787,7 +787,7 @@ namespace Build.Pages.Properties.Kinetic
                 }
                 // Only the above-37 warning can be silenced. Its choice is saved as
                 // IsFuncTempVisible.
-                if (MainViewModel.VMProject.ProjectSelection.IsFuncTempVisible && Convert.ToDouble(((RadComboBox) sender).Text.Replace("°C", "")) > 37)
+                if (MainViewModel.VMProject.ProjectSelection.IsFuncTempVisible && Convert.ToDouble(((RadComboBox) sender).Text.Replace("°C", ""), System.Globalization.CultureInfo.InvariantCulture) > 37)
                 {
                     // The warning is skipped when the value equals the hovered value, so leaving
                     // an unchanged field does not repeat it.
@@ -805,7 +805,7 @@ namespace Build.Pages.Properties.Kinetic
 
                 // The below-25 warning has no opt-out and shows whenever a changed value is under
                 // 25.
-                if (Convert.ToDouble(((RadComboBox) sender).Text.Replace("°C", "")) < 25)
+                if (Convert.ToDouble(((RadComboBox) sender).Text.Replace("°C", ""), System.Globalization.CultureInfo.InvariantCulture) < 25)
                 {
                     if (!_oldValues.ContainsKey(((RadComboBox) sender).Name) || ((RadComboBox) sender).Text != _oldValues[((RadComboBox) sender).Name])
                     {

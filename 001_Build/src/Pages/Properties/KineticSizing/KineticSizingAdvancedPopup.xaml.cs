@@ -1044,6 +1044,7 @@ namespace Build.Pages.Properties.KineticSizing
         private void RadComboBox_OnLostFocus(object sender, System.Windows.RoutedEventArgs e)
         {
             if (!IsVisible) return;
+            if (((RadComboBox)sender).Text == null) return;
             string sTemp = new string(((RadComboBox)sender).Text.Where(c => char.IsDigit(c) || c == '.' || c == ',').ToArray()).Replace(",", ".");
             ((RadComboBox)sender).Text = sTemp;
 
@@ -1066,7 +1067,7 @@ namespace Build.Pages.Properties.KineticSizing
 
                 double dInput;
 
-                if (double.TryParse(((RadComboBox)sender).Text, out dInput))
+                if (double.TryParse(((RadComboBox)sender).Text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out dInput))
                 {
                     // The clamp replaces the digits with the limit's own text, so a chip limit of
                     // 20 turns an input of 5 into "20°C".
@@ -1095,7 +1096,7 @@ namespace Build.Pages.Properties.KineticSizing
 
                 // The above-37 warning can be suppressed through the config file. The below-25
                 // warning has no opt-out.
-                if (MainViewModel.VMProject.ProjectSelection.IsFuncTempVisible && (Convert.ToDouble(((RadComboBox)sender).Text.Replace("°C", "")) > 37))
+                if (MainViewModel.VMProject.ProjectSelection.IsFuncTempVisible && (Convert.ToDouble(((RadComboBox)sender).Text.Replace("°C", ""), System.Globalization.CultureInfo.InvariantCulture) > 37))
                 {
                     // A warning shows only when the value differs from the one captured on mouse
                     // enter. Leaving an unchanged field does not repeat the warning.
@@ -1113,7 +1114,7 @@ namespace Build.Pages.Properties.KineticSizing
                 }
                 // The text is parsed after "°C" is removed, so it must hold only a number at this
                 // point.
-                if (Convert.ToDouble(((RadComboBox)sender).Text.Replace("°C", "")) < 25)
+                if (Convert.ToDouble(((RadComboBox)sender).Text.Replace("°C", ""), System.Globalization.CultureInfo.InvariantCulture) < 25)
                 {
                     if (!_oldValues.ContainsKey(((RadComboBox)sender).Name) || ((RadComboBox)sender).Text != _oldValues[((RadComboBox)sender).Name])
                     {

@@ -296,7 +296,7 @@ namespace Build.Pages.Properties.ThermalMelting
                 }
                 ((RadComboBox)e.Source).Text = ((RadComboBox)e.Source).Text.Replace(",", ".");
                 double functionTemperature;
-                if (double.TryParse(((RadComboBox)sender).Text, out functionTemperature))
+                if (double.TryParse(((RadComboBox)sender).Text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out functionTemperature))
                 {
                     // Only the chip limits of the selected assay are enforced here. Values outside
                     // 25 to 37 °C are kept and only trigger warnings. For example, with a minimum
@@ -332,7 +332,7 @@ namespace Build.Pages.Properties.ThermalMelting
                 // show again" checkbox writes the flag back and saves it to the config file, so
                 // the user's choice outlasts this dialog.
                 if (MainViewModel.VMProject.ProjectSelection.IsFuncTempVisible &&
-                    Convert.ToDouble(((RadComboBox)sender).Text.Replace("°C", "")) > 37)
+                    Convert.ToDouble(((RadComboBox)sender).Text.Replace("°C", ""), System.Globalization.CultureInfo.InvariantCulture) > 37)
                 {
                     // A warning is skipped when the value equals the one captured on mouse enter.
                     // Leaving the box without a change therefore does not repeat the message.
@@ -352,7 +352,7 @@ namespace Build.Pages.Properties.ThermalMelting
 
                 // The below-25 °C warning has no opt-out and shows on every changed entry under
                 // 25.
-                if (Convert.ToDouble(((RadComboBox)sender).Text.Replace("°C", "")) < 25)
+                if (Convert.ToDouble(((RadComboBox)sender).Text.Replace("°C", ""), System.Globalization.CultureInfo.InvariantCulture) < 25)
                 {
                     if (!_oldValues.ContainsKey(((RadComboBox)sender).Name) ||
                         ((RadComboBox)sender).Text != _oldValues[((RadComboBox)sender).Name])

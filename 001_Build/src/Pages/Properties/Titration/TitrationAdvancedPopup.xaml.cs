@@ -413,17 +413,18 @@ namespace Build.Pages.Properties.Titration
                 vResult = Math.Round(vResult, 1);
                 if (((TextBox)sender).Name == "StopFlowExpoValueTextBox")
                 {
-                    // The assay gets the clamped value, but the undo entry records the raw text
-                    // box text, so the two can differ when clamping took place.
+                    // The assay gets the clamped value, and the undo entry records it, when the
+                    // mouse entered the box before and so recorded the old value.
                     assay.StopFlowExPoValue = vResult.ToString("0.#");
-                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(
-                        MainViewModel.VMProject.ProjectSelection, assay,
-                        "StopFlowExPoValue", ((TextBox)sender).Text, "string", _oldValues[((TextBox)sender).Name]);
+                    if (_oldValues.ContainsKey(((TextBox)sender).Name))
+                        MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(
+                            MainViewModel.VMProject.ProjectSelection, assay,
+                            "StopFlowExPoValue", assay.StopFlowExPoValue, "string", _oldValues[((TextBox)sender).Name]);
                 }
             }
             else
             {
-                ((TextBox)sender).Text = _oldValues[((TextBox)sender).Name];
+                ((TextBox)sender).Text = _oldValues.ContainsKey(((TextBox)sender).Name) ? _oldValues[((TextBox)sender).Name] : assay.StopFlowExPoValue;
             }
         }
 
@@ -546,6 +547,8 @@ namespace Build.Pages.Properties.Titration
             // Every non-digit but the decimal point is stripped before parsing, including "°C" and
             // the minus sign, and a comma is read as a decimal point. For example, "12,5°C"
             // becomes "12.5", and negative values cannot be entered.
+            if (((RadComboBox) sender).Text == null)
+                return;
             var temp = new string(((RadComboBox) sender).Text.Where(c => char.IsDigit(c) || c == '.' || c == ',').ToArray()).Replace(",", ".");
             ((RadComboBox) sender).Text = temp;
                 if (((RadComboBox) sender).Text != null)
@@ -563,7 +566,7 @@ namespace Build.Pages.Properties.Titration
                 }
 
                 ((RadComboBox) e.Source).Text = ((RadComboBox) e.Source).Text.Replace(",", ".");
-                if (double.TryParse(((RadComboBox) sender).Text, out var tempValue))
+                if (double.TryParse(((RadComboBox) sender).Text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var tempValue))
                 {
                     // Out-of-range input is replaced by the chip minimum or maximum, while
                     // in-range input keeps its stripped text.
@@ -601,7 +604,7 @@ namespace Build.Pages.Properties.Titration
                     // This warning can be turned off with "Don't show again", and that choice is
                     // persisted in the config file. The below-25°C warning further down has no
                     // opt-out.
-                    if (Convert.ToDouble(((RadComboBox) sender).Text.Replace("°C", "")) > 37)
+                    if (Convert.ToDouble(((RadComboBox) sender).Text.Replace("°C", ""), System.Globalization.CultureInfo.InvariantCulture) > 37)
                     {
                         // A warning is shown only when the value differs from the value captured
                         // on mouse enter, so re-confirming an unchanged temperature does not warn
@@ -622,7 +625,7 @@ namespace Build.Pages.Properties.Titration
                     }
                 }
 
-                if (Convert.ToDouble(((RadComboBox)sender).Text.Replace("°C", "")) < 25)
+                if (Convert.ToDouble(((RadComboBox)sender).Text.Replace("°C", ""), System.Globalization.CultureInfo.InvariantCulture) < 25)
                 {
                     if (!_oldValues.ContainsKey(((RadComboBox)sender).Name) ||
                         ((RadComboBox)sender).Text != _oldValues[((RadComboBox)sender).Name])

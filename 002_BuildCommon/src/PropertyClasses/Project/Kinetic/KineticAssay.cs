@@ -738,7 +738,7 @@ namespace Build.Common.PropertyClasses.Project.Kinetic
             kineticScript.Temperature = (int)SelectedTemperature.Temperature;
             kineticScript.PrimaryTemperature = (int)SelectedPrimaryTemperature.Temperature;
             // "25°C" becomes 25.
-            kineticScript.FuncTemperature = Convert.ToDouble(SelectedTemperatureFunctionalization.Replace("°C", ""));
+            kineticScript.FuncTemperature = Convert.ToDouble(SelectedTemperatureFunctionalization.Replace("°C", ""), CultureInfo.InvariantCulture);
             kineticScript.SelectedConcentrationLigand = SelectedConcentrationLigand;
             kineticScript.SelectedKit = SelectedKit;
             kineticScript.Mode = SelectedMeasurement == MeasurementMode.StaticMode ? "static" : "dynamic";

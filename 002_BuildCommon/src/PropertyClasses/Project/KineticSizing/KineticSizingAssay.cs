@@ -2844,7 +2844,7 @@ namespace Build.Common.PropertyClasses.Project.KineticSizing
 			kinetics.WithCalibrationForAnalyte = false;
 			kinetics.Temperature = (int)SelectedTemperature.Temperature;
 			kinetics.PrimaryTemperature = (int)SelectedPrimaryTemperature.Temperature;
-			kinetics.FuncTemperature = Convert.ToDouble( SelectedTemperatureFunctionalization.Replace( "°C", "" ) );
+			kinetics.FuncTemperature = Convert.ToDouble( SelectedTemperatureFunctionalization.Replace( "°C", "" ), CultureInfo.InvariantCulture );
 			kinetics.SelectedConcentrationLigand = SelectedConcentrationLigand;
 			kinetics.SelectedKit = SelectedKit;
 			kinetics.Mode = SelectedMeasurement == MeasurementMode.StaticMode ? "static" : "dynamic";

@@ -281,7 +281,7 @@ namespace Build.Common.PropertyClasses.Project.Size
             // Both conversions throw on text that is not numeric; the functionalization value
             // needs its "°C" removed first.
             script.Temperature = Convert.ToInt32(SelectedTemperature);
-            script.FuncTemperature = Convert.ToDouble(SelectedTemperatureFunctionalization.Replace("°C", ""));
+            script.FuncTemperature = Convert.ToDouble(SelectedTemperatureFunctionalization.Replace("°C", ""), System.Globalization.CultureInfo.InvariantCulture);
             script.WithSizing = IsSizing;
             script.WithCalibrationForSizing = false;
             script.WithCalibrationForLigands = false;

@@ -277,7 +277,7 @@ namespace Build.Common.PropertyClasses.Project.Temperature
             scriptClass.TemperatureRate = SelectedRampSpeed;
             // Strips the unit from the selected item, so "37°C" becomes 37.0. Any new entry in the
             // functionalization list must be a number followed by "°C" for this to parse.
-            scriptClass.FuncTemperature = Convert.ToDouble(SelectedTemperatureFunctionalization.Replace("°C", ""));
+            scriptClass.FuncTemperature = Convert.ToDouble(SelectedTemperatureFunctionalization.Replace("°C", ""), CultureInfo.InvariantCulture);
             scriptClass.WithSizing = IsSizing;
             // Stopped flow is switched on as soon as any ElectrodeNrSizing entry has either value
             // non-zero.

@@ -806,7 +806,7 @@ namespace Build.Common.PropertyClasses.Project.Titration
             scriptClass.Temperature = (int)SelectedTemperature.Temperature;
             // The functionalization temperature is parsed from text such as "25°C" with the unit
             // stripped, using the current culture.
-            scriptClass.FuncTemperature = Convert.ToDouble(SelectedTemperatureFunctionalization.Replace("°C", ""));
+            scriptClass.FuncTemperature = Convert.ToDouble(SelectedTemperatureFunctionalization.Replace("°C", ""), CultureInfo.InvariantCulture);
             scriptClass.WaitTimesList = waitTimesList;
             scriptClass.SelectedConcentrationLigand = SelectedConcentrationLigand;
             scriptClass.Mode = SelectedMeasurement == MeasurementMode.StaticMode ? "static" : "dynamic";
