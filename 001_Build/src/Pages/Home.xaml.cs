@@ -61,7 +61,7 @@ namespace Build.Pages
         /// Double-clicking a recent entry opens whatever path is currently selected in the view
         /// model.
         /// </summary>
-        private void ButtonBase2_OnClick(object sender, RoutedEventArgs e)
+        private void RecentProjectsListBox_OnMouseDoubleClick(object sender, RoutedEventArgs e)
         {
             if (MainViewModel.VMProject.CmdOpenProject.CanExecute(MainViewModel.VMProject.SelectedRecentProject))
             {
