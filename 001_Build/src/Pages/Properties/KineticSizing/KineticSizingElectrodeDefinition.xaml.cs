@@ -660,14 +660,14 @@ namespace Build.Pages.Properties.KineticSizing
             if (!IsVisible) return;
             if (e.RightButton != MouseButtonState.Pressed) return;
 
-            var rxx = sender as Button;
-            if (rxx == null)
+            var button = sender as Button;
+            if (button == null)
                 return;
 
             // The payload is the button Content. The drop handlers read it back as a string and
             // parse its first character.
-            var data = new DataObject(rxx.Content);
-            DragDrop.DoDragDrop(rxx, data, DragDropEffects.Move);
+            var data = new DataObject(button.Content);
+            DragDrop.DoDragDrop(button, data, DragDropEffects.Move);
         }
 
         /// <summary>
