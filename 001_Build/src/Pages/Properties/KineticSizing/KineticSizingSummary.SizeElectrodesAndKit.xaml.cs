@@ -25,8 +25,8 @@ namespace Build.Pages.Properties.KineticSizing
             {
                 return;
             }
-            var sdr = sender as CheckBox;
-            if (sdr == null)
+            var checkBox = sender as CheckBox;
+            if (checkBox == null)
             {
                 return;
             }
@@ -48,33 +48,33 @@ namespace Build.Pages.Properties.KineticSizing
             // Matching is by substring in the checkbox name and is tried from 1 to 6, so a name
             // holding more than one digit resolves to the lowest match. A name with none keeps the
             // default of 1.
-            if (sdr.Name.Contains("1"))
+            if (checkBox.Name.Contains("1"))
             {
                 electrodeNr = 1;
             }
-            else if (sdr.Name.Contains("2"))
+            else if (checkBox.Name.Contains("2"))
             {
                 electrodeNr = 2;
             }
-            else if (sdr.Name.Contains("3"))
+            else if (checkBox.Name.Contains("3"))
             {
                 electrodeNr = 3;
             }
-            else if (sdr.Name.Contains("4"))
+            else if (checkBox.Name.Contains("4"))
             {
                 electrodeNr = 4;
             }
-            else if (sdr.Name.Contains("5"))
+            else if (checkBox.Name.Contains("5"))
             {
                 electrodeNr = 5;
             }
-            else if (sdr.Name.Contains("6"))
+            else if (checkBox.Name.Contains("6"))
             {
                 electrodeNr = 6;
             }
             // Ticking appends { electrodeNr, 0 } and stores the same pair on the matching
             // ElectrodeNSize property. Unticking stores { 0, 0 } there instead.
-            if (sdr.IsChecked.Value)
+            if (checkBox.IsChecked.Value)
             {
                 viewModelSa.ElectrodeNrSize.Add(new[] { electrodeNr, 0 });
                     tmpArrayInt = new[]{electrodeNr,0};
@@ -107,27 +107,27 @@ namespace Build.Pages.Properties.KineticSizing
                     tmpArrayInt = new[] { 0, 0 };
 
             }
-            if (sdr.Name.Contains("1"))
+            if (checkBox.Name.Contains("1"))
             {
                 viewModelSa.Electrode1Size = tmpArrayInt;
             }
-            else if (sdr.Name.Contains("2"))
+            else if (checkBox.Name.Contains("2"))
             {
                 viewModelSa.Electrode2Size = tmpArrayInt;
             }
-            else if (sdr.Name.Contains("3"))
+            else if (checkBox.Name.Contains("3"))
             {
                 viewModelSa.Electrode3Size = tmpArrayInt;
             }
-            else if (sdr.Name.Contains("4"))
+            else if (checkBox.Name.Contains("4"))
             {
                 viewModelSa.Electrode4Size = tmpArrayInt;
             }
-            else if (sdr.Name.Contains("5"))
+            else if (checkBox.Name.Contains("5"))
             {
                 viewModelSa.Electrode5Size = tmpArrayInt;
             }
-            else if (sdr.Name.Contains("6"))
+            else if (checkBox.Name.Contains("6"))
             {
                 viewModelSa.Electrode6Size = tmpArrayInt;
             }
