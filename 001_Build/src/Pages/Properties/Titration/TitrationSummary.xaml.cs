@@ -545,9 +545,9 @@ namespace Build.Pages.Properties.Titration
                     {
                         if (selectedAssay.ElectrodeNrSize.Any(x => x[0] == 0 && x[1] == electrodeNr))
                         {
-                            foreach (var xX in selectedAssay.ElectrodeNrSize.Where(xX => xX[0] == 0 && xX[1] == electrodeNr))
+                            foreach (var electrodePair in selectedAssay.ElectrodeNrSize.Where(electrodePair => electrodePair[0] == 0 && electrodePair[1] == electrodeNr))
                             {
-                                selectedAssay.ElectrodeNrSize.Remove(xX);
+                                selectedAssay.ElectrodeNrSize.Remove(electrodePair);
                                 break;
                             }
                         }
@@ -1320,13 +1320,13 @@ namespace Build.Pages.Properties.Titration
                         assay.ElectrodeNrSize.Add(assay.Electrode1Size);
                     }
                     // Dont add refEl to measurement sizing
-                    foreach (int[] xX in assay.ElectrodeNrSize)
+                    foreach (int[] electrodePair in assay.ElectrodeNrSize)
                     {
                         // Only the first matching entry is removed. The break is required because
                         // removing an item while a foreach runs over the list would throw.
-                        if (xX[0] == 1)
+                        if (electrodePair[0] == 1)
                         {
-                            assay.ElectrodeNrSize.Remove(xX);
+                            assay.ElectrodeNrSize.Remove(electrodePair);
                             break;
                         }
                     }
@@ -1339,11 +1339,11 @@ namespace Build.Pages.Properties.Titration
                         assay.ElectrodeNrSize.Add(assay.Electrode2Size);
                     }
                     // Dont add refEl to measurement sizing
-                    foreach (int[] xX in assay.ElectrodeNrSize)
+                    foreach (int[] electrodePair in assay.ElectrodeNrSize)
                     {
-                        if (xX[0] == 2)
+                        if (electrodePair[0] == 2)
                         {
-                            assay.ElectrodeNrSize.Remove(xX);
+                            assay.ElectrodeNrSize.Remove(electrodePair);
                             break;
                         }
                     }
@@ -1356,11 +1356,11 @@ namespace Build.Pages.Properties.Titration
                         assay.ElectrodeNrSize.Add(assay.Electrode3Size);
                     }
                     // Dont add refEl to measurement sizing
-                    foreach (int[] xX in assay.ElectrodeNrSize)
+                    foreach (int[] electrodePair in assay.ElectrodeNrSize)
                     {
-                        if (xX[0] == 3)
+                        if (electrodePair[0] == 3)
                         {
-                            assay.ElectrodeNrSize.Remove(xX);
+                            assay.ElectrodeNrSize.Remove(electrodePair);
                             break;
                         }
                     }
@@ -1373,11 +1373,11 @@ namespace Build.Pages.Properties.Titration
                         assay.ElectrodeNrSize.Add(assay.Electrode4Size);
                     }
                     // Dont add refEl to measurement sizing
-                    foreach (int[] xX in assay.ElectrodeNrSize)
+                    foreach (int[] electrodePair in assay.ElectrodeNrSize)
                     {
-                        if (xX[0] == 4)
+                        if (electrodePair[0] == 4)
                         {
-                            assay.ElectrodeNrSize.Remove(xX);
+                            assay.ElectrodeNrSize.Remove(electrodePair);
                             break;
                         }
                     }
@@ -1390,11 +1390,11 @@ namespace Build.Pages.Properties.Titration
                         assay.ElectrodeNrSize.Add(assay.Electrode5Size);
                     }
                     // Dont add refEl to measurement sizing
-                    foreach (int[] xX in assay.ElectrodeNrSize)
+                    foreach (int[] electrodePair in assay.ElectrodeNrSize)
                     {
-                        if (xX[0] == 5)
+                        if (electrodePair[0] == 5)
                         {
-                            assay.ElectrodeNrSize.Remove(xX);
+                            assay.ElectrodeNrSize.Remove(electrodePair);
                             break;
                         }
                     }
@@ -1407,11 +1407,11 @@ namespace Build.Pages.Properties.Titration
                         assay.ElectrodeNrSize.Add(assay.Electrode6Size);
                     }
                     // Dont add refEl to measurement sizing
-                    foreach (int[] xX in assay.ElectrodeNrSize)
+                    foreach (int[] electrodePair in assay.ElectrodeNrSize)
                     {
-                        if (xX[0] == 6)
+                        if (electrodePair[0] == 6)
                         {
-                            assay.ElectrodeNrSize.Remove(xX);
+                            assay.ElectrodeNrSize.Remove(electrodePair);
                             break;
                         }
                     }
