@@ -71,11 +71,11 @@ namespace Build.Pages.Properties.KineticSizing
                 // decimal. For example, highest 1e-9 with 4 concentrations gives (1e6)^(1/3) =
                 // 100.0. With a count of 1 the exponent divides by zero and becomes infinity, so
                 // no upper clamp applies.
-                var x = Math.Round(Math.Pow(kineticAssay.AssayConcentrationParameters.ConcentrationHighest / 1e-15,
+                var maxSplittingFactor = Math.Round(Math.Pow(kineticAssay.AssayConcentrationParameters.ConcentrationHighest / 1e-15,
                     1.0 / (kineticAssay.AssayConcentrationParameters.ConcentrationsCount - 1)), 1);
-                if (kineticAssay.AssayConcentrationParameters.ConcentrationSplittingFactor > x)
+                if (kineticAssay.AssayConcentrationParameters.ConcentrationSplittingFactor > maxSplittingFactor)
                 {
-                    kineticAssay.AssayConcentrationParameters.ConcentrationSplittingFactor = x;
+                    kineticAssay.AssayConcentrationParameters.ConcentrationSplittingFactor = maxSplittingFactor;
                 }
 
                 // Applied after the upper clamp, so a factor of 1 wins even when the computed
