@@ -242,8 +242,8 @@ namespace Build.Pages.Properties.KineticSizing
 
         private void MolecularWeightLigand_OnLostFocus(object sender, RoutedEventArgs e)
         {
-            var o = MainViewModel.VMProject.ProjectSelection.SelectedAssay;
-            if (o?.Type != FileType.KineticSizingFile)
+            var selectedAssay = MainViewModel.VMProject.ProjectSelection.SelectedAssay;
+            if (selectedAssay?.Type != FileType.KineticSizingFile)
             {
                 return;
             }
@@ -257,7 +257,7 @@ namespace Build.Pages.Properties.KineticSizing
             {
                 ((RadMaskedTextInput)e.Source).Text = new MolecularWeightData
                 {
-                    MolecularWeight = o.MolecularWeightLigand
+                    MolecularWeight = selectedAssay.MolecularWeightLigand
                 }.MolecularWeightWithUnit;
             }
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
