@@ -328,18 +328,18 @@ namespace Build.Pages.Properties.KineticSizing
         private void ShowInfoConcentrationLigand(object sender, RoutedEventArgs e)
         {
 
-            var c = $"The concentration of your Ligand determines how fast the sensor surface can be fully functionalized with your Ligand. Recommended concentrations of your ligand depend on the chip type you have selected. The recommended concentration for your Ligand is {MainViewModel.VMProject.ProjectSelection.SelectedChip.ConcentrationList.OrderBy(x => Convert.ToDouble(x)).Last()}nM. If you select a lower concentration the hybridization time for the surface functionalization is automatically adjusted down to a concentration of {MainViewModel.VMProject.ProjectSelection.SelectedChip.ConcentrationList.OrderBy(x => Convert.ToDouble(x)).First()}nM.\nYou can also enter any other concentration, however the automatic time adjustment will choose the next lowest recommended concentration to determine the time neccessary for full functionalization.\nBe aware, that if you choose to functionalize the surface with a Ligand concentration below {MainViewModel.VMProject.ProjectSelection.SelectedChip.ConcentrationList.OrderBy(x => Convert.ToDouble(x)).First()}nM it can not be guaranteed that the surface will be fully functionalized which can lead to artifacts in your experiment. For further information please contact {MainViewModel.VMProject.ProjectSelection.EmailSupport}.";
+            var text = $"The concentration of your Ligand determines how fast the sensor surface can be fully functionalized with your Ligand. Recommended concentrations of your ligand depend on the chip type you have selected. The recommended concentration for your Ligand is {MainViewModel.VMProject.ProjectSelection.SelectedChip.ConcentrationList.OrderBy(x => Convert.ToDouble(x)).Last()}nM. If you select a lower concentration the hybridization time for the surface functionalization is automatically adjusted down to a concentration of {MainViewModel.VMProject.ProjectSelection.SelectedChip.ConcentrationList.OrderBy(x => Convert.ToDouble(x)).First()}nM.\nYou can also enter any other concentration, however the automatic time adjustment will choose the next lowest recommended concentration to determine the time neccessary for full functionalization.\nBe aware, that if you choose to functionalize the surface with a Ligand concentration below {MainViewModel.VMProject.ProjectSelection.SelectedChip.ConcentrationList.OrderBy(x => Convert.ToDouble(x)).First()}nM it can not be guaranteed that the surface will be fully functionalized which can lead to artifacts in your experiment. For further information please contact {MainViewModel.VMProject.ProjectSelection.EmailSupport}.";
             string caption = "Info";
             string buttons = "OK";
-            ModernDialog.ShowMessage(c, caption, buttons);
+            ModernDialog.ShowMessage(text, caption, buttons);
         }
         private void ShowInfoConcentrationCapture(object sender, RoutedEventArgs e)
         {
 
-            var c = $"Concentration of molecule to be captured during capture process.";
+            var text = $"Concentration of molecule to be captured during capture process.";
             string caption = "Info";
             string buttons = "OK";
-            ModernDialog.ShowMessage(c, caption, buttons);
+            ModernDialog.ShowMessage(text, caption, buttons);
         }
 
 
@@ -549,10 +549,10 @@ namespace Build.Pages.Properties.KineticSizing
                 // autosampler positions were insufficient for the samples.
                 if (!MainViewModel.VMProject.ProjectSelection.ShouldSaveScript)
                 {
-                    string c = "Not enough available autosampler positions. Please reduce number of samples.";
+                    string text = "Not enough available autosampler positions. Please reduce number of samples.";
                     string caption = "Info";
                     string buttons = "OK";
-                    ModernDialog.ShowMessage(c, caption, buttons);
+                    ModernDialog.ShowMessage(text, caption, buttons);
                 }
             }
         }
