@@ -38,11 +38,11 @@ namespace Build.Pages.Properties
                 // then.
                 if (!ViewModel.MainViewModel.VMProject.ProjectSelection.ShouldSaveScript)
                 {
-                    string m = "Not enough available autosampler positions. Please reduce number of samples.";
-                    string t = "Info";
-                    string b = "OK";
+                    string text = "Not enough available autosampler positions. Please reduce number of samples.";
+                    string caption = "Info";
+                    string buttons = "OK";
 
-                    FirstFloor.ModernUI.Windows.Controls.ModernDialog.ShowMessage(m, t, b);
+                    FirstFloor.ModernUI.Windows.Controls.ModernDialog.ShowMessage(text, caption, buttons);
                 }
             }
         }
