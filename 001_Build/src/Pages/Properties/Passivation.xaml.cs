@@ -39,8 +39,8 @@ namespace Build.Pages.Properties
                 {
                     string message = "Not enough available autosampler positions. Please reduce number of samples.";
                     string caption = "Info";
-                    string sM = "OK";
-                    ModernDialog.ShowMessage(message, caption, sM);
+                    string buttons = "OK";
+                    ModernDialog.ShowMessage(message, caption, buttons);
                 }
             }
         }
