@@ -87,8 +87,8 @@ namespace Build.Pages.Properties.Kinetic
             }
             // The assay is looked up again because kin may now point at the secondary assay. The
             // plot is refreshed from the primary entry.
-            var k = MainViewModel.VMProject.ProjectSelection.KineticAssayCollection.FirstOrDefault(x => x.Name == MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name);
-            UpdatePlotAndAutosampler(k);
+            var kineticAssay = MainViewModel.VMProject.ProjectSelection.KineticAssayCollection.FirstOrDefault(x => x.Name == MainViewModel.VMProject.ProjectSelection.SelectedAssay.Name);
+            UpdatePlotAndAutosampler(kineticAssay);
         }
         /// <summary>
         /// Change the kind of buffer that should run with the sample.
