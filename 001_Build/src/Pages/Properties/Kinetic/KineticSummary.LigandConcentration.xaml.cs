@@ -225,13 +225,13 @@ namespace Build.Pages.Properties.Kinetic
                 bool hasToChange = true;
                 // The typed text is parsed in nM only to test for zero. Empty or zero input is not
                 // applied.
-                var s = new ConcentrationData {SelectedStandardUnit = "nM", ConcentrationWithUnit = ((RadComboBox) sender).Text};
+                var typedConcentration = new ConcentrationData {SelectedStandardUnit = "nM", ConcentrationWithUnit = ((RadComboBox) sender).Text};
 
                 // For empty or zero input, the box falls back to the previous value, or to the
                 // stored concentration if the previous value was empty (an opened assay's list is
                 // not filled). hasToChange is then false, so the update below is told the value
                 // was not really changed.
-                if (String.IsNullOrEmpty(((RadComboBox)sender).Text) || s.Concentration == 0)
+                if (String.IsNullOrEmpty(((RadComboBox)sender).Text) || typedConcentration.Concentration == 0)
                 {
                     ((RadComboBox)sender).Text = !String.IsNullOrEmpty(_oldValues[((RadComboBox)sender).Name]) ? _oldValues[((RadComboBox)sender).Name] : MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SelectedConcentrationLigandEdit.ConcentrationWithUnit;
                     hasToChange = false;
@@ -240,12 +240,12 @@ namespace Build.Pages.Properties.Kinetic
                 // Focus moves off the box so the edited text is committed before the model is
                 // updated.
                 Ligandinfo.Focus();
-                s = new ConcentrationData() { SelectedStandardUnit = "nM", ConcentrationWithUnit = ((RadComboBox)sender).Text };
+                typedConcentration = new ConcentrationData() { SelectedStandardUnit = "nM", ConcentrationWithUnit = ((RadComboBox)sender).Text };
                 // The entered value is appended to the drop-down list so it can be chosen again.
                 // Nothing here checks for duplicates.
-                MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.ConcentrationLigandCollection.Add(s);
+                MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.ConcentrationLigandCollection.Add(typedConcentration);
                 MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.ConcentrationLigandCollection = new ObservableCollection<ConcentrationData>(MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.ConcentrationLigandCollection);
-                MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SelectedConcentrationLigandEdit.ConcentrationWithUnit = s.ConcentrationWithUnit;
+                MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SelectedConcentrationLigandEdit.ConcentrationWithUnit = typedConcentration.ConcentrationWithUnit;
                 // Dependent concentrations are recalculated from the new value before total time
                 // and undo are updated, so both see the recalculated state.
                 HelperForConcentrationCollections.UpdateConcentrationForKinetics( MainViewModel.VMProject.ProjectSelection,  MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay.SelectedConcentrationLigandEdit.Concentration, hasToChange);
