@@ -36,8 +36,8 @@ namespace Build.Common.Converter
             return value.ToString();
         }
 
-        private static bool IsMeasurementFile(string g) => g.EndsWith(".trm") || g.EndsWith(".vrm") || g.EndsWith(".vrr") || g.EndsWith(".lfm");
-        private static bool IsTskFile(string g) => g.EndsWith(".tsk");
+        private static bool IsMeasurementFile(string path) => path.EndsWith(".trm") || path.EndsWith(".vrm") || path.EndsWith(".vrr") || path.EndsWith(".lfm");
+        private static bool IsTskFile(string path) => path.EndsWith(".tsk");
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
