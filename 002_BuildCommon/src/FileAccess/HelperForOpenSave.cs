@@ -23,12 +23,12 @@ namespace Build.Common.FileAccess
             return newProjectName;
         }
 
-        private static int ConvertToInt(string x, IFileSystem fileSystem)
+        private static int ConvertToInt(string filePath, IFileSystem fileSystem)
         {
             int index;
 
             // A name whose last word is not a number parses to 0.
-            Int32.TryParse(fileSystem.GetFileNameWithoutExtension(x).Split(' ').Last(), out index);
+            Int32.TryParse(fileSystem.GetFileNameWithoutExtension(filePath).Split(' ').Last(), out index);
 
             return index;
         }
