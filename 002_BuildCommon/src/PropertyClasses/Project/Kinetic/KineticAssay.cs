@@ -466,7 +466,7 @@ namespace Build.Common.PropertyClasses.Project.Kinetic
             var consumptionValues = new List<string> { "0", "0", "0", "0", "0", "0" };
             var observeElectrodes = new List<bool> { false, false, false, false, false, false };
             int val = 10;
-            double dal = 0;
+            double complexMolecularWeight = 0;
             var copyAssay = this;
 
             // A capture kit without a secondary assay produces no script data.
@@ -577,18 +577,18 @@ namespace Build.Common.PropertyClasses.Project.Kinetic
             val = 10;
             // Frequency depends on chip family and on the summed molecular weight: below 150 it is
             // 20 (first family) or 10 (second), otherwise 10 or 5. Other chips keep 10.
-            dal = MolecularWeightAnalyte + MolecularWeightLigand;
+            complexMolecularWeight = MolecularWeightAnalyte + MolecularWeightLigand;
 
             if (MyProjectSettings.SelectedChip.SelectedChipName == ChipName.MPC481 ||
                 MyProjectSettings.SelectedChip.SelectedChipName == ChipName.MPC482 ||
                 MyProjectSettings.SelectedChip.SelectedChipName == ChipName.MPC2482 ||
                 MyProjectSettings.SelectedChip.SelectedChipName == ChipName.ENZ541)
             {
-                if (dal < 150)
+                if (complexMolecularWeight < 150)
                 {
                     val = 20;
                 }
-                else if (dal >= 150)
+                else if (complexMolecularWeight >= 150)
                 {
                     val = 10;
                 }
@@ -598,11 +598,11 @@ namespace Build.Common.PropertyClasses.Project.Kinetic
                      MyProjectSettings.SelectedChip.SelectedChipName == ChipName.MPC2962 ||
                      MyProjectSettings.SelectedChip.SelectedChipName == ChipName.ENZ801)
             {
-                if (dal < 150)
+                if (complexMolecularWeight < 150)
                 {
                     val = 10;
                 }
-                else if (dal >= 150)
+                else if (complexMolecularWeight >= 150)
                 {
                     val = 5;
                 }
