@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using D = Delimon.Win32.IO;
+using LongPath = Delimon.Win32.IO;
 
 namespace Build.Common.FileAccess
 {
@@ -43,9 +43,9 @@ namespace Build.Common.FileAccess
         public void GetFilesAllDirectories(string path, string searchPattern, ref List<string> listOfFiles)
         {
             var correctedPath = path.Replace('/', '\\');
-            listOfFiles.AddRange(D.Directory.GetFiles(correctedPath, searchPattern));
+            listOfFiles.AddRange(LongPath.Directory.GetFiles(correctedPath, searchPattern));
 
-            var subDirectories = D.Directory.GetDirectories(correctedPath);
+            var subDirectories = LongPath.Directory.GetDirectories(correctedPath);
             foreach (var directoryInfo in subDirectories)
             {
                 GetFilesAllDirectories(directoryInfo, searchPattern, ref listOfFiles);
@@ -59,7 +59,7 @@ namespace Build.Common.FileAccess
 
         public string[] DirectoryGetFilesLongPaths(string path)
         {
-            return D.Directory.GetFiles(path.Replace('/', '\\'));
+            return LongPath.Directory.GetFiles(path.Replace('/', '\\'));
         }
 
         public string GetFileNameWithoutExtension(string path)
@@ -80,7 +80,7 @@ namespace Build.Common.FileAccess
                 return null;
             }
 
-            return D.Path.GetFileName(path.Replace('/', '\\'));
+            return LongPath.Path.GetFileName(path.Replace('/', '\\'));
         }
 
         public bool HasExtension(string name)
