@@ -124,10 +124,10 @@ namespace Build.Pages.Properties.ConjugateSizing
             HelperForFillVialsSize.UpdateSampleList(vSizeAssay);
 
             // An undo entry is recorded only if mouse enter captured an old value for this input.
-            if (_oldValues.ContainsKey(((FrameworkElement)(sender as RadMaskedTextInput)).Name))
+            if (_oldValues.ContainsKey((sender as RadMaskedTextInput).Name))
                 MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInCollection(MainViewModel.VMProject.ProjectSelection,
                     MainViewModel.VMProject.ProjectSelection.SelectedAssay, "Sample", ((RadMaskedInputBase)(sender as RadMaskedTextInput)).Text,
-                    "string", _oldValues[((FrameworkElement)(sender as RadMaskedTextInput)).Name], MainViewModel.VMProject.ProjectSelection.SelectedSizeAssay.SamplesInSize
+                    "string", _oldValues[(sender as RadMaskedTextInput).Name], MainViewModel.VMProject.ProjectSelection.SelectedSizeAssay.SamplesInSize
                     .IndexOf(sampleSize));
         }
         #endregion
@@ -229,7 +229,7 @@ namespace Build.Pages.Properties.ConjugateSizing
         private void ConcentrationLigandComboBox_OnLostFocus(object sender, RoutedEventArgs e)
         {
             if (((RadComboBox)sender).DataContext is SampleSize vSizeInSize)
-                if (_oldValues.ContainsKey(((FrameworkElement)(sender as RadComboBox)).Name) && ((RadComboBox)sender).Text != _oldValues[((FrameworkElement)(sender as RadComboBox)).Name])
+                if (_oldValues.ContainsKey((sender as RadComboBox).Name) && ((RadComboBox)sender).Text != _oldValues[(sender as RadComboBox).Name])
                 {
                     var vSizeAssay = MainViewModel.VMProject.ProjectSelection.SelectedSizeAssay;
                     var oldConcentrationLigandWithUnit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = ((RadComboBox)sender).Text };
@@ -271,7 +271,7 @@ namespace Build.Pages.Properties.ConjugateSizing
                     // mouse enter as the old value.
                     MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInCollection(MainViewModel.VMProject.ProjectSelection,
                         MainViewModel.VMProject.ProjectSelection.SelectedAssay, "ConcentrationEdit", ((RadComboBox)sender).Text,
-                        "string", _oldValues[((FrameworkElement)(sender as RadComboBox)).Name], MainViewModel.VMProject.ProjectSelection.SelectedSizeAssay.SamplesInSize
+                        "string", _oldValues[(sender as RadComboBox).Name], MainViewModel.VMProject.ProjectSelection.SelectedSizeAssay.SamplesInSize
                         .IndexOf(vSizeInSize));
                 }
             // The total run time is recalculated on every lost focus, even when the value did not
@@ -333,10 +333,10 @@ namespace Build.Pages.Properties.ConjugateSizing
                     MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
                     // An undo entry is recorded only when an old value was captured on mouse enter
                     // for this field.
-                    if (_oldValues.ContainsKey(((FrameworkElement)(sender as RadMaskedTextInput)).Name))
+                    if (_oldValues.ContainsKey((sender as RadMaskedTextInput).Name))
                         MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInCollection(MainViewModel.VMProject.ProjectSelection,
                             MainViewModel.VMProject.ProjectSelection.SelectedAssay, "MolecularWeightSample", ((RadMaskedTextInput)(e.Source)).Text, "string",
-                            _oldValues[((FrameworkElement)(sender as RadMaskedTextInput)).Name], MainViewModel.VMProject.ProjectSelection.SelectedSizeAssay.SamplesInSize
+                            _oldValues[(sender as RadMaskedTextInput).Name], MainViewModel.VMProject.ProjectSelection.SelectedSizeAssay.SamplesInSize
                             .IndexOf((SampleSize)((FrameworkElement)sender).DataContext));
                 }
             }
