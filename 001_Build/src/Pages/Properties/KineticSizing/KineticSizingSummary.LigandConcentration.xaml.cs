@@ -14,7 +14,7 @@ namespace Build.Pages.Properties.KineticSizing {
         private void AnalyteLostFocus(object sender, RoutedEventArgs e) {
             // A name containing "Secondary" only counts as the secondary field when a secondary
             // assay exists. Otherwise the edit applies to the selected assay.
-            if (((FrameworkElement)(sender as RadMaskedTextInput)).Name.Contains("Secondary") && MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay != null)
+            if ((sender as RadMaskedTextInput).Name.Contains("Secondary") && MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay != null)
             {
                 // Secondary analyte samples (type 7) take the typed name. Otherwise samples of
                 // type 5 and 6 do.
@@ -35,7 +35,7 @@ namespace Build.Pages.Properties.KineticSizing {
             // assay the field belongs to.
             if (string.IsNullOrEmpty(MainViewModel.VMProject.ProjectSelection.SelectedAssay.AnalyteSampleName))
             {
-                if (((FrameworkElement)(sender as RadMaskedTextInput)).Name.Contains("Secondary") && MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay != null)
+                if ((sender as RadMaskedTextInput).Name.Contains("Secondary") && MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay != null)
                     MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay.AnalyteSampleName = "Analyte";
                 else
                     MainViewModel.VMProject.ProjectSelection.SelectedAssay.AnalyteSampleName = "Analyte";
@@ -43,7 +43,7 @@ namespace Build.Pages.Properties.KineticSizing {
 
             // An undo entry is recorded only when an old value was stored for this field's name.
             if (_oldValues.ContainsKey(((RadMaskedTextInput)sender).Name)) {
-                if (((FrameworkElement)(sender as RadMaskedTextInput)).Name.Contains("Secondary") && MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay != null)
+                if ((sender as RadMaskedTextInput).Name.Contains("Secondary") && MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay != null)
                     MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValueInSecondary(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SecondaryKineticAssay, "AnalyteSampleName", (sender as RadMaskedTextInput).Text, "string", _oldValues[((RadMaskedTextInput)sender).Name]);
                 else 
                     MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay, "AnalyteSampleName", (sender as RadMaskedTextInput).Text, "string", _oldValues[((RadMaskedTextInput)sender).Name]);
