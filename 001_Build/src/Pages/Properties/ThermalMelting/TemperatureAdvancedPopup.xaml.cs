@@ -120,9 +120,9 @@ namespace Build.Pages.Properties.ThermalMelting
             // becomes "0.1", "3" becomes "2" and "1.26" becomes "1.3", which is stored as "1.3".
             if (double.TryParse(((TextBox)sender).Text, out value))
             {
-                if (value < (double)0.1)
+                if (value < 0.1)
                 {
-                    value = (double)0.1;
+                    value = 0.1;
                 }
                 if (value > 2)
                 {
