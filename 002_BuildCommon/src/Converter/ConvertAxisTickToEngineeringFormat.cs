@@ -50,7 +50,7 @@ namespace Build.Common.Converter
                     case 3:
                     case 4:
                     case 5:
-                        return Math.Round(d / (double)1000, 2).ToString("0.##", CultureInfo.InvariantCulture) + " kM";
+                        return Math.Round(d / 1000, 2).ToString("0.##", CultureInfo.InvariantCulture) + " kM";
                     case 6:
                     case 7:
                     case 8:
@@ -70,14 +70,14 @@ namespace Build.Common.Converter
                     case 18:
                     case 19:
                     case 20:
-                        return Math.Round(d / (double)1000000000000000000, 2).ToString("0.##", CultureInfo.InvariantCulture) + " EM";
+                        return Math.Round(d / 1000000000000000000, 2).ToString("0.##", CultureInfo.InvariantCulture) + " EM";
                     case 21:
                     case 22:
                     case 23:
                         return Math.Round(d / 1E+21, 2).ToString("0.##", CultureInfo.InvariantCulture) + " ZM";
                     default:
                         // Everything at 1E+24 and above, including infinity, falls here.
-                        return Math.Round(d / (double)1E+24, 2).ToString("0.##", CultureInfo.InvariantCulture) + " YM";
+                        return Math.Round(d / 1E+24, 2).ToString("0.##", CultureInfo.InvariantCulture) + " YM";
                 }
             }
             else
