@@ -386,7 +386,7 @@ namespace Build.Pages.Properties.KineticSizing
             if (string.IsNullOrEmpty(MainViewModel.VMProject.ProjectSelection.SelectedAssay.LigandSampleName))
             {
                 //Null values are not allowed -> if null -> use default values                
-                if (!(MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay).SelectedKit.ToLower().Contains("capture"))
+                if (!MainViewModel.VMProject.ProjectSelection.SelectedKineticSizingAssay.SelectedKit.ToLower().Contains("capture"))
                 {
                     MainViewModel.VMProject.ProjectSelection.SelectedAssay.LigandSampleName = MainViewModel.VMProject.ProjectSelection.SelectedChip.DefaultLigand;
                 }
