@@ -177,8 +177,7 @@ namespace Build.UserControls
             // UNC root.
             if (Convert.ToUInt32(mo["DriveType"]) == 4) // Drive is mapped to UNC path
             {
-                string uncPath = Convert.ToString(mo["ProviderName"]);
-                return uncPath;
+                return Convert.ToString(mo["ProviderName"]);
             }
             else
             {
