@@ -62,8 +62,7 @@ namespace Build.ViewModel.Commands.Assays
 
             var nameArray = name.Split(' ');
             // Drops only the last word, so "My Assay 12" gives "My Assay".
-            var nameText = string.Join(" ", nameArray, 0, nameArray.Count() - 1);
-            return nameText;
+            return string.Join(" ", nameArray, 0, nameArray.Count() - 1);
         }
     }
 }
