@@ -198,8 +198,7 @@ namespace Build.Common.Converter
                 color = TypeToColor(vial, "F10");
             }
             // A new brush is created on every conversion, so nothing is shared between positions.
-            var colorBrush = new SolidColorBrush(color);
-            return colorBrush;
+            return new SolidColorBrush(color);
         }
 
 
