@@ -48,7 +48,7 @@ namespace Build.Common.PropertyClasses.Project.ConcentrationRangeGeneration
             }
         }
 
-        private double _concentrationMaximum = 1;
+        private double _concentrationMaximum = BioPhysics.CONCENTRATION_MAXIMUM;
         public double ConcentrationMaximum
         {
             get => _concentrationMaximum;
@@ -59,7 +59,7 @@ namespace Build.Common.PropertyClasses.Project.ConcentrationRangeGeneration
             }
         }
 
-        private double _concentrationMinimum = 1e-15;
+        private double _concentrationMinimum = BioPhysics.CONCENTRATION_MINIMUM;
         public double ConcentrationMinimum
         {
             get => _concentrationMinimum;
