@@ -10,6 +10,7 @@ using Build.Common.PropertyClasses.Project.Kinetic;
 using Build.Common;
 using Build.Common.PropertyClasses.Project;
 using Build.Common.PropertyClasses.Project.ValueWithUnitData;
+using Build.Common.PropertyClasses.Project.Simulations;
 
 namespace Build.Pages.Properties.Kinetic
 {
@@ -226,7 +227,7 @@ namespace Build.Pages.Properties.Kinetic
                 // 1e-6 and count 4 give (1e9)^(1/3) = 1000. With count 1 the exponent is 1/0, the
                 // power is infinite and no upper clamp applies; with count 0 the exponent is -1.
                 double maxSplittingFactor = Math.Round(
-                    Math.Pow(selectedKineticAssay.AssayConcentrationParameters.ConcentrationHighest / 0.000000000000001, 1.0 / (selectedKineticAssay.AssayConcentrationParameters.ConcentrationsCount - 1)),
+                    Math.Pow(selectedKineticAssay.AssayConcentrationParameters.ConcentrationHighest / BioPhysics.CONCENTRATION_MINIMUM, 1.0 / (selectedKineticAssay.AssayConcentrationParameters.ConcentrationsCount - 1)),
                     1);
                 if (selectedKineticAssay.AssayConcentrationParameters.ConcentrationSplittingFactor > maxSplittingFactor)
                     selectedKineticAssay.AssayConcentrationParameters.ConcentrationSplittingFactor = maxSplittingFactor;
@@ -294,7 +295,7 @@ namespace Build.Pages.Properties.Kinetic
             // Same bound as for the primary series: (highest / 1e-15)^(1 / (count - 1)), rounded
             // to one decimal. Count has just been clamped to at least 1, so count 1 gives an
             // infinite bound and only the lower clamp to 1 has an effect.
-            double maxSplittingFactor = Math.Round(Math.Pow(selectedKineticAssay.SecondaryKineticAssay.AssayConcentrationParameters.ConcentrationHighest / 0.000000000000001, 1.0 / (selectedKineticAssay.SecondaryKineticAssay.AssayConcentrationParameters.ConcentrationsCount - 1)), 1);
+            double maxSplittingFactor = Math.Round(Math.Pow(selectedKineticAssay.SecondaryKineticAssay.AssayConcentrationParameters.ConcentrationHighest / BioPhysics.CONCENTRATION_MINIMUM, 1.0 / (selectedKineticAssay.SecondaryKineticAssay.AssayConcentrationParameters.ConcentrationsCount - 1)), 1);
             if (selectedKineticAssay.SecondaryKineticAssay.AssayConcentrationParameters.ConcentrationSplittingFactor > maxSplittingFactor)
                 selectedKineticAssay.SecondaryKineticAssay.AssayConcentrationParameters.ConcentrationSplittingFactor = maxSplittingFactor;
             if (selectedKineticAssay.SecondaryKineticAssay.AssayConcentrationParameters.ConcentrationSplittingFactor < 1d)
