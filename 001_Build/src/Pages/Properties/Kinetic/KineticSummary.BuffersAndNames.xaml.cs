@@ -7,6 +7,7 @@ using Build.Common;
 using Build.Common.Enums;
 using Build.Common.PropertyClasses.Project;
 using Build.Common.PropertyClasses.Project.Kinetic;
+using Build.Common.PropertyClasses.Project.Simulations;
 using Build.Common.PropertyClasses.Project.ValueWithUnitData;
 using Build.ViewModel;
 using FirstFloor.ModernUI.Windows.Controls;
@@ -273,7 +274,7 @@ namespace Build.Pages.Properties.Kinetic
                 // 1e-15. Example: highest 1e-6 with 4 concentrations gives (1e9)^(1/3) = 1000. A
                 // count of 1 makes the exponent 1/0, which is infinity, so no upper cap is
                 // applied.
-                var maxSplittingFactor = Math.Round( Math.Pow(Convert.ToDouble(kin.AssayConcentrationParameters.ConcentrationHighest)/1e-15,
+                var maxSplittingFactor = Math.Round( Math.Pow(Convert.ToDouble(kin.AssayConcentrationParameters.ConcentrationHighest)/BioPhysics.CONCENTRATION_MINIMUM,
                                                   (1d/(kin.AssayConcentrationParameters.ConcentrationsCount - 1))),1);
                 if (kin.AssayConcentrationParameters.ConcentrationSplittingFactor > maxSplittingFactor)
                     kin.AssayConcentrationParameters.ConcentrationSplittingFactor = maxSplittingFactor;
