@@ -1,5 +1,6 @@
 using Build.Common.PropertyClasses.Project.KineticSizing;
 using Build.Common.PropertyClasses.Project.SampleClasses;
+using Build.Common.PropertyClasses.Project.Simulations;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -71,7 +72,7 @@ namespace Build.Pages.Properties.KineticSizing
                 // decimal. For example, highest 1e-9 with 4 concentrations gives (1e6)^(1/3) =
                 // 100.0. With a count of 1 the exponent divides by zero and becomes infinity, so
                 // no upper clamp applies.
-                var maxSplittingFactor = Math.Round(Math.Pow(kineticAssay.AssayConcentrationParameters.ConcentrationHighest / 1e-15,
+                var maxSplittingFactor = Math.Round(Math.Pow(kineticAssay.AssayConcentrationParameters.ConcentrationHighest / BioPhysics.CONCENTRATION_MINIMUM,
                     1.0 / (kineticAssay.AssayConcentrationParameters.ConcentrationsCount - 1)), 1);
                 if (kineticAssay.AssayConcentrationParameters.ConcentrationSplittingFactor > maxSplittingFactor)
                 {
