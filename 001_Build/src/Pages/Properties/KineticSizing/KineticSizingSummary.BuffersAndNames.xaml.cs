@@ -10,6 +10,7 @@ using Build.Common.Enums;
 using Build.Common.PropertyClasses.Project;
 using Build.Common.PropertyClasses.Project.KineticSizing;
 using Build.Common.PropertyClasses.Project.SampleClasses;
+using Build.Common.PropertyClasses.Project.Simulations;
 using Build.Common.PropertyClasses.Project.ValueWithUnitData;
 using Build.ViewModel;
 using FirstFloor.ModernUI.Windows.Controls;
@@ -312,7 +313,7 @@ namespace Build.Pages.Properties.KineticSizing
             // Example: highest 1e-9 with 7 concentrations gives (1e6)^(1/6) = 10.0. With
             // ConcentrationsCount of 1 the exponent divides by zero and becomes infinite, so the
             // cap below has no effect.
-            var concentrationIncrement = Math.Round(Math.Pow(firstOrDefault.AssayConcentrationParameters.ConcentrationHighest / 1e-15, (1.0 / (firstOrDefault.AssayConcentrationParameters.ConcentrationsCount - 1))),1);
+            var concentrationIncrement = Math.Round(Math.Pow(firstOrDefault.AssayConcentrationParameters.ConcentrationHighest / BioPhysics.CONCENTRATION_MINIMUM, (1.0 / (firstOrDefault.AssayConcentrationParameters.ConcentrationsCount - 1))),1);
 
             // Caps the splitting factor so the lowest concentration of the series does not fall
             // below 1e-15. After the cap the factor is also raised to at least 1.0, so the series
