@@ -10,6 +10,7 @@ using System.Windows.Input;
 using Build.Common;
 using Build.Common.Converter;
 using Build.Common.PropertyClasses.Project.SampleClasses;
+using Build.Common.PropertyClasses.Project.Simulations;
 using Build.Common.PropertyClasses.Project.Titration;
 using Build.Common.PropertyClasses.Project.ValueWithUnitData;
 using Build.ViewModel;
@@ -433,7 +434,7 @@ namespace Build.Pages.Properties.Titration
                 // This is the largest dilution factor that keeps the lowest concentration at or
                 // above 1e-15: (highest / 1e-15)^(1/(count-1)), rounded to one decimal. Example:
                 // highest = 1e-6 and count = 4 give (1e9)^(1/3) = 1000.
-                var max = Math.Round(Math.Pow(titrationAssay.AssayConcentrationParameters.ConcentrationHighest / 0.000000000000001, 1 / ((double)(titrationAssay.AssayConcentrationParameters.ConcentrationsCount - 1))), 1);
+                var max = Math.Round(Math.Pow(titrationAssay.AssayConcentrationParameters.ConcentrationHighest / BioPhysics.CONCENTRATION_MINIMUM, 1 / ((double)(titrationAssay.AssayConcentrationParameters.ConcentrationsCount - 1))), 1);
 
                 if (titrationAssay.AssayConcentrationParameters.ConcentrationSplittingFactor > max)
                 {
