@@ -51,8 +51,8 @@ namespace Build.ViewModel.Commands.Project.Kinetics
 
                 double timeAssociationStep2 = 0;
 
-                System.Windows.Forms.Screen scr = System.Windows.Forms.Screen.PrimaryScreen;
-                int isx = scr.Bounds.Width;
+                System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.PrimaryScreen;
+                int screenWidth = screen.Bounds.Width;
 
 
                 // If ConcLow is at or above Kd, the association time is fixed at 300 s. Otherwise
@@ -260,7 +260,7 @@ namespace Build.ViewModel.Commands.Project.Kinetics
                     // The step is 2*T/screen width, which gives about half as many points as the
                     // primary screen has pixels. For example, a width of 1920 and 300 s give a
                     // step of 0.3125 s and 960 points.
-                    double incrementStepCount = 2 * (timeAssociationStep2 / isx);
+                    double incrementStepCount = 2 * (timeAssociationStep2 / screenWidth);
 
                     for (double currentIncrementedTime = 0; currentIncrementedTime < timeAssociationStep2;)
                     {
@@ -295,12 +295,12 @@ namespace Build.ViewModel.Commands.Project.Kinetics
                     if ((4.0 / (1 + Math.Pow(1500 * (MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay).Koff, -0.75)) * (1 / (MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay).Koff)) < 6 * 3600)
                     {
                         timeDissociationStep2 = 4.0 / (1 + Math.Pow(1500 * (MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay).Koff, -0.75)) * (1 / (MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay).Koff);
-                        incrementStepCount = 2 * (timeDissociationStep2 / isx);
+                        incrementStepCount = 2 * (timeDissociationStep2 / screenWidth);
                     }
                     else if (Math.Exp(-6 * 3600 * (MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay).Koff) < 0.9)
                     {
                         timeDissociationStep2 = 6 * 3600;
-                        incrementStepCount = 2 * (timeDissociationStep2 / isx);
+                        incrementStepCount = 2 * (timeDissociationStep2 / screenWidth);
                     }
                     else
                     {
@@ -312,12 +312,12 @@ namespace Build.ViewModel.Commands.Project.Kinetics
                         if (markerSpatz < 10 * 3600)
                         {
                             timeDissociationStep2 = 0.105 / (MainViewModel.VMProject.ProjectSelection.SelectedKineticAssay).Koff;
-                            incrementStepCount = 2 * (timeDissociationStep2 / isx);
+                            incrementStepCount = 2 * (timeDissociationStep2 / screenWidth);
                         }
                         else
                         {
                             timeDissociationStep2 = 10 * 3600;
-                            incrementStepCount = 2 * (timeDissociationStep2 / isx);
+                            incrementStepCount = 2 * (timeDissociationStep2 / screenWidth);
 
                             // 0.051/Koff is roughly the time for a 5 % decay. If even that exceeds
                             // 10 h, the "!" mark and the warning are set.
