@@ -189,8 +189,8 @@ namespace Build.ViewModel.Commands.Assays
 													   "Choose Directory",
 													   defaultFileName);
 				if (folder == string.Empty) return;
-				XDocument doc = File.Exists(System.Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\EvteVik\switchBUILD" + @"\ConfigurationFileBuilder.xml")
-					? XDocument.Load(System.Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\EvteVik\switchBUILD" + @"\ConfigurationFileBuilder.xml")
+				XDocument doc = File.Exists(HelperForConfigFile.GetConfigFilePath())
+					? XDocument.Load(HelperForConfigFile.GetConfigFilePath())
 					: new XDocument(new XElement("ConfigurationParameters"));
 				List<XElement> root = doc.Elements().ToList();
 				// Stores the chosen directory as AssayPath, updating the element if present or
