@@ -42,18 +42,22 @@ namespace Build.Pages.Properties.KineticSizing
             // Each case must match the list text exactly, including the spacing after "Kd =" and
             // the dash character used. Any other text matches no case and leaves the kinetics
             // unchanged, but still records an undo entry.
+            // When the previous pick was a preset, the current parameters are preset numbers, so
+            // the saved custom set is put back after the switch.
+            bool previousWasPreset = _oldValue != null && _oldValue.StartsWith("Kd =", StringComparison.Ordinal);
+            var kdCustomKept = kineticSizingAssay.KdCustom;
+            var konCustomKept = kineticSizingAssay.KonCustom;
+            var koffCustomKept = kineticSizingAssay.KoffCustom;
+
             switch (kineticSizingAssay.SelectedProtein)
             {
                 case "Kd =  50 fM | Biotin <-> Streptavidin":
                     //store custom kinetics (kd, kon, koff)
-                    if (_oldValue == null || !_oldValue.StartsWith("Kd =", StringComparison.Ordinal))
-                    {
-                        kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
-                        // Unless coming from a preset, the current values are saved as the custom set
-                        // before the preset overwrites them, so "Custom..." can restore them later.
-                        kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
-                        kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
-                    }
+                    kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
+                    // The current values are saved as the custom set before the preset overwrites
+                    // them, so "Custom..." can restore them later.
+                    kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
+                    kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
                     //set new kinetics
                     kineticSizingAssay.AssayKineticsParameters.DissociationConstant = 7.14e-14;
                     // Only the dissociation constant and on-rate are set here. The off-rate keeps
@@ -64,12 +68,9 @@ namespace Build.Pages.Properties.KineticSizing
 
                 case "Kd =   1 pM | Adalimumab <–> Human TNF alpha":
                     //store custom kinetics (kd, kon, koff)
-                    if (_oldValue == null || !_oldValue.StartsWith("Kd =", StringComparison.Ordinal))
-                    {
-                        kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
-                        kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
-                        kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
-                    }
+                    kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
+                    kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
+                    kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
                     //set new kinetics
                     kineticSizingAssay.AssayKineticsParameters.DissociationConstant = 1.33e-12;
                     kineticSizingAssay.AssayKineticsParameters.OnRate = 30000000;
@@ -78,12 +79,9 @@ namespace Build.Pages.Properties.KineticSizing
 
                 case "Kd = 500 pM | Human carbonic anhydrase 1 <-> Anti-human carbonic anhydrase 1":
                     //store custom kinetics (kd, kon, koff)
-                    if (_oldValue == null || !_oldValue.StartsWith("Kd =", StringComparison.Ordinal))
-                    {
-                        kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
-                        kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
-                        kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
-                    }
+                    kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
+                    kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
+                    kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
                     //set new kinetics
                     kineticSizingAssay.AssayKineticsParameters.DissociationConstant = 5.00e-10;
                     kineticSizingAssay.AssayKineticsParameters.OnRate = 6000000;
@@ -92,12 +90,9 @@ namespace Build.Pages.Properties.KineticSizing
 
                 case "Kd =   1 nM | Monoclonal antibody <–> Prostate specific antigen":
                     //store custom kinetics (kd, kon, koff)
-                    if (_oldValue == null || !_oldValue.StartsWith("Kd =", StringComparison.Ordinal))
-                    {
-                        kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
-                        kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
-                        kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
-                    }
+                    kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
+                    kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
+                    kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
                     //set new kinetics
                     kineticSizingAssay.AssayKineticsParameters.DissociationConstant = 1.25e-9;
                     kineticSizingAssay.AssayKineticsParameters.OnRate = 40000;
@@ -106,12 +101,9 @@ namespace Build.Pages.Properties.KineticSizing
 
                 case "Kd =   5 nM | Polymerase 1 <–> DNA":
                     //store custom kinetics (kd, kon, koff)
-                    if (_oldValue == null || !_oldValue.StartsWith("Kd =", StringComparison.Ordinal))
-                    {
-                        kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
-                        kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
-                        kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
-                    }
+                    kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
+                    kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
+                    kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
                     //set new kinetics
                     kineticSizingAssay.AssayKineticsParameters.DissociationConstant = 5.08e-9;
                     kineticSizingAssay.AssayKineticsParameters.OnRate = 12000000;
@@ -120,12 +112,9 @@ namespace Build.Pages.Properties.KineticSizing
 
                 case "Kd =  25 nM | Acetazolamide <–> Human carbonic anhydrase 2":
                     //store custom kinetics (kd, kon, koff)
-                    if (_oldValue == null || !_oldValue.StartsWith("Kd =", StringComparison.Ordinal))
-                    {
-                        kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
-                        kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
-                        kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
-                    }
+                    kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
+                    kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
+                    kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
                     //set new kinetics
                     kineticSizingAssay.AssayKineticsParameters.DissociationConstant = 2.63e-8;
                     kineticSizingAssay.AssayKineticsParameters.OnRate = 3000000;
@@ -134,12 +123,9 @@ namespace Build.Pages.Properties.KineticSizing
 
                 case "Kd =   1 µM | Furosemide <–> Human carbonic anhydrase 2":
                     //store custom kinetics (kd, kon, koff)
-                    if (_oldValue == null || !_oldValue.StartsWith("Kd =", StringComparison.Ordinal))
-                    {
-                        kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
-                        kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
-                        kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
-                    }
+                    kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
+                    kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
+                    kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
                     //set new kinetics
                     kineticSizingAssay.AssayKineticsParameters.DissociationConstant = 9.68e-7;
                     kineticSizingAssay.AssayKineticsParameters.OnRate = 63000;
@@ -148,12 +134,9 @@ namespace Build.Pages.Properties.KineticSizing
 
                 case "Kd =  50 µM | Sulpiride <–> Human carbonic anhydrase 2":
                     //store custom kinetics (kd, kon, koff)
-                    if (_oldValue == null || !_oldValue.StartsWith("Kd =", StringComparison.Ordinal))
-                    {
-                        kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
-                        kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
-                        kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
-                    }
+                    kineticSizingAssay.KdCustom = kineticSizingAssay.AssayKineticsParameters.DissociationConstant;
+                    kineticSizingAssay.KonCustom = kineticSizingAssay.AssayKineticsParameters.OnRate;
+                    kineticSizingAssay.KoffCustom = kineticSizingAssay.AssayKineticsParameters.OffRate;
                     //set new kinetics
                     kineticSizingAssay.AssayKineticsParameters.DissociationConstant = 4.75e-5;
                     kineticSizingAssay.AssayKineticsParameters.OnRate = 8000;
@@ -166,6 +149,13 @@ namespace Build.Pages.Properties.KineticSizing
                     kineticSizingAssay.AssayKineticsParameters.OnRate = kineticSizingAssay.KonCustom;
                     RecalculatePlotsFillVialsAndSerialDilution(kineticSizingAssay);
                     break;
+            }
+
+            if (previousWasPreset)
+            {
+                kineticSizingAssay.KdCustom = kdCustomKept;
+                kineticSizingAssay.KonCustom = konCustomKept;
+                kineticSizingAssay.KoffCustom = koffCustomKept;
             }
 
             // _oldValue is set on MouseEnter by GetOldValue, before the list opens, so the undo
