@@ -23,8 +23,8 @@ namespace Build.ViewModel.Commands
         private Stack<ICommandRedoUndo> _Redocommands = new Stack<ICommandRedoUndo>();
 
         /// <summary>
-        /// Last recorded command, kept to merge repeated identical edits. Undo and Redo leave it
-        /// unchanged.
+        /// Last recorded command, kept to merge repeated identical edits. Undo clears it, so the
+        /// same edit made again after an undo is recorded; Redo leaves it unchanged.
         /// </summary>
         private ICommandRedoUndo _Currentcommand = null;
 
@@ -74,6 +74,7 @@ namespace Build.ViewModel.Commands
                     // throws, it is lost from history.
                     Cmd.UnExecute(null);
                     _Redocommands.Push(Cmd);
+                    _Currentcommand = null;
                 }
             }
             // The total time beside the new-assay button is computed for the list as it now is.
