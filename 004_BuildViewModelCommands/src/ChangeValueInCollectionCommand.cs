@@ -80,8 +80,9 @@ namespace Build.ViewModel.Commands
         /// </summary>
         public List<String> GetValues(Object parameter)
         {
-            // Gives the assay name, or null, with the property name and the new value text.
-            return new List<string>() { _assay != null ? _assay.Name :null, this._property, this._value };
+            // Gives the assay name, or null, with the property name, the new value text and the
+            // row index.
+            return new List<string>() { _assay != null ? _assay.Name :null, this._property, this._value, this._index.ToString() };
         }
 
 

@@ -247,7 +247,7 @@ namespace Build.ViewModel.Commands
             {
                 return;
             }
-            if (_Currentcommand != null && _Currentcommand.GetValues(null) != null && (_Currentcommand != null && _Currentcommand.GetValues(null).Count == 3) && (((assay != null) && (_Currentcommand.GetValues(null)[0] == assay.Name)) && ((_Currentcommand.GetValues(null)[1] == property) && (_Currentcommand.GetValues(null)[2] == value))))
+            if (_Currentcommand != null && _Currentcommand.GetValues(null) != null && (_Currentcommand != null && _Currentcommand.GetValues(null).Count == 4) && (((assay != null) && (_Currentcommand.GetValues(null)[0] == assay.Name)) && ((_Currentcommand.GetValues(null)[1] == property) && (_Currentcommand.GetValues(null)[2] == value) && (_Currentcommand.GetValues(null)[3] == index.ToString()))))
             {
                 return;
             }

@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using Build.Common;
+using Build.Common.Enums;
+using Build.Common.PropertyClasses.Project.Wash;
 using Build.Common.PropertyClasses.Settings;
+using Build.ViewModel.Commands;
 using Build.ViewModel.Commands.Settings;
 using Build.ViewModel.ViewModels;
 using Xunit;
@@ -76,6 +79,22 @@ namespace Build.Tests
             {
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", oldDataHome);
             }
+        }
+
+        [Fact]
+        public void TheSameValueTypedInTwoRowsOfOneAssayIsRecordedForEachRow()
+        {
+            var undo = new UnDoRedo();
+            var recorded = 0;
+            undo.EnableDisableUndoRedoFeature += (s, e) => recorded++;
+            var assay = new WashAssay { Name = "Wash 1", Type = FileType.WashFile };
+
+            undo.InsertInUnDoRedoForChangeValueInCollection(null, assay, "Sample", "Lysozyme", "string", "", 0);
+            undo.InsertInUnDoRedoForChangeValueInCollection(null, assay, "Sample", "Lysozyme", "string", "", 1);
+            // A repeated notification of the same row's edit still adds no step.
+            undo.InsertInUnDoRedoForChangeValueInCollection(null, assay, "Sample", "Lysozyme", "string", "", 1);
+
+            Assert.Equal(2, recorded);
         }
     }
 }
