@@ -71,11 +71,10 @@ namespace Build.ViewModel.Commands
                         selectedKineticAssay.Kon = value[1];
                         selectedKineticAssay.Koff = value[2];
                         Build.Common.HelperForUndoRedo.CheckIfDefinedProteinForKinetics(selectedKineticAssay);
-                        MainViewModel.VMProject.CmdUpdatePlotAndAutosamplerKinetics.Execute(selectedKineticAssay);
-                        // This flag is set only after the plot and schedule refresh, so that
-                        // refresh runs before the assay is marked as showing its primary
+                        // Set before the refresh so the plot is drawn for the primary
                         // interaction.
                         selectedKineticAssay.IsPrimaryInteraction = true;
+                        MainViewModel.VMProject.CmdUpdatePlotAndAutosamplerKinetics.Execute(selectedKineticAssay);
                     }
                     else if (_assay.GetType() == typeof(TitrationAssay))
                     {
