@@ -267,7 +267,7 @@ namespace Build.ViewModel.Commands
                                             kinAssay.IsAuto = true;
                                             kinAssay.IsAssociationOnly = true;
                                             kinAssay.AssociationDissociation = 0;
-                                            kinAssay.IsRegenerate = true;
+                                            kinAssay.IsRegenerate = kinAssay.SelectedKit != "Sandwich Format";
                                             // Only the first element of each slot is zeroed; the
                                             // arrays themselves are kept.
                                             kinAssay.Electrode1Diss[0] = 0;
