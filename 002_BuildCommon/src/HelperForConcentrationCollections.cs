@@ -1470,7 +1470,7 @@ public static class HelperForConcentrationCollections
 
                     if (assay.SelectedConcentrationLigandEdit == null)
                     {
-                        assay.SelectedConcentrationLigandEdit.ConcentrationWithUnit = assay.ConcentrationLigandCollection.First().ConcentrationWithUnit;
+                        assay.SelectedConcentrationLigandEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = assay.ConcentrationLigandCollection.First().ConcentrationWithUnit };
                         assay.SelectedConcentrationLigand = assay.SelectedConcentrationLigandEdit.Concentration;
                     }
 
