@@ -2193,7 +2193,7 @@ public static class HelperForConcentrationCollections
 
                 if (myAssay.SelectedConcentrationLigandEdit == null)
                 {
-                    myAssay.SelectedConcentrationLigandEdit.ConcentrationWithUnit = myAssay.ConcentrationLigandCollection.First().ConcentrationWithUnit;
+                    myAssay.SelectedConcentrationLigandEdit = new ConcentrationData { SelectedStandardUnit = "nM", ConcentrationWithUnit = myAssay.ConcentrationLigandCollection.First().ConcentrationWithUnit };
                     myAssay.SelectedConcentrationLigand = myAssay.SelectedConcentrationLigandEdit.Concentration;
                 }
 
