@@ -213,8 +213,8 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
             double chighDouble;
             double concFactorDouble;
             // If any of the three strings fails to parse, the cap below is skipped and the series
-            // stays as computed.
-            if (int.TryParse(kineticSizingAssay.ConcNumber, out conNumberInt) && double.TryParse(kineticSizingAssay.Chigh, out chighDouble) && double.TryParse(kineticSizingAssay.ConcFactor, out concFactorDouble))
+            // stays as computed. Chigh is read in invariant culture, as it was written above.
+            if (int.TryParse(kineticSizingAssay.ConcNumber, out conNumberInt) && double.TryParse(kineticSizingAssay.Chigh, NumberStyles.Float, CultureInfo.InvariantCulture, out chighDouble) && double.TryParse(kineticSizingAssay.ConcFactor, out concFactorDouble))
             {
                 var isManual = false;
                 //if max conc is greater then cut off conc
