@@ -153,10 +153,10 @@ namespace Build.ViewModel.Commands.Project.Titration
         double concFactor;
         double stockConcentration;
         // Only when the top of the series exceeds the stock concentration is the series rebuilt
-        // downward from the stock value with the same factor and count. Chigh was just written in
-        // invariant culture and is read back the same way.
+        // downward from the stock value with the same factor and count. The assay shows Chigh in
+        // the current culture, so it is read back in the current culture.
         if (Int32.TryParse(titrationAssay.ConcNumber, out concCount) &&
-            Double.TryParse(titrationAssay.Chigh, NumberStyles.Float, CultureInfo.InvariantCulture, out concHigh) &&
+            Double.TryParse(titrationAssay.Chigh, out concHigh) &&
             Double.TryParse(titrationAssay.ConcFactor, out concFactor) &&
             Double.TryParse(titrationAssay.StockConcentration, out stockConcentration) &&
             concHigh > stockConcentration)
