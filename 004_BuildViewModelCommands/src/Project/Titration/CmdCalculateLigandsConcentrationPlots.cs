@@ -132,9 +132,9 @@ namespace Build.ViewModel.Commands.Project.Titration
                 double concCHigh;
                 double concFactor;
                 double stockConcentration;
-                // Chigh is written in invariant culture and is read back the same way. The other
-                // values are parsed with the current culture.
-                if (Double.TryParse(titrationAssay.ConcNumber, out concNumber) && Double.TryParse(titrationAssay.Chigh, NumberStyles.Float, CultureInfo.InvariantCulture, out concCHigh) && Double.TryParse(titrationAssay.ConcFactor, out concFactor))
+                // The assay shows Chigh, like the other values, in the current culture, so all are
+                // parsed with the current culture.
+                if (Double.TryParse(titrationAssay.ConcNumber, out concNumber) && Double.TryParse(titrationAssay.Chigh, out concCHigh) && Double.TryParse(titrationAssay.ConcFactor, out concFactor))
                 {
                     // The series is rebuilt only when the highest value is above the stock
                     // concentration. The top point is pinned to the stock and the rest step down
