@@ -177,26 +177,26 @@ namespace Build.ViewModel.Commands.Project.Titration
           {
             if (concentrationsList.Max() > 10)
             {
-              // Keeps only the entries below 10; with none below 10 FindIndex gives 0 and pos
-              // becomes -1, and a count of 1 or less leaves the list unchanged but is still
-              // written to ConcNumber.
+              // Keeps only the entries below 10: pos is the last of them, and concCount their
+              // number. A count of 1 or less leaves the list unchanged, and ConcNumber keeps its
+              // length.
               var pos = concentrationsList.FindIndex(x => x >= 10) - 1;
-              concCount = pos;
+              concCount = pos + 1;
 
 
               if (concCount > 1)
               {
                 //refill the concentration list with new values of concCount, ending at the
                 //highest one below 10
-                concHigh = concentrationsList[concCount];
+                concHigh = concentrationsList[pos];
                 concentrationsList.Clear();
                 for (int i = 1; i <= concCount; i++)
                 {
                   concentrationsList.Add(concHigh * Math.Pow(concFactor, (-concCount + i)));
                 }
               }
-              //overwrite the concentration number with new concCount
-              titrationAssay.ConcNumber = concCount.ToString("0", CultureInfo.InvariantCulture);
+              //overwrite the concentration number with the length of the list
+              titrationAssay.ConcNumber = concentrationsList.Count.ToString("0", CultureInfo.InvariantCulture);
             }
             else
             {
