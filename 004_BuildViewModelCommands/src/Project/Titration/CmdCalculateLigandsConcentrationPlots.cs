@@ -184,10 +184,10 @@ namespace Build.ViewModel.Commands.Project.Titration
                                 // The series is ascending, so this finds the first point of 10 M
                                 // or more. The points below it become the new count, and the list
                                 // is kept only if more than one remains.
-                                concNumber = concentrations.FindIndex(x => x >= 10.0) - 1;
+                                concNumber = concentrations.FindIndex(x => x >= 10.0);
                                 if (concNumber > 1)
                                 {
-                                    concCHigh = concentrations[(int)concNumber];
+                                    concCHigh = concentrations[(int)concNumber - 1];
                                     concentrations.Clear();
                                     for (int i = 1; i <= concNumber; i++)
                                     {
@@ -198,7 +198,7 @@ namespace Build.ViewModel.Commands.Project.Titration
                                 }
                                 titrationAssay.CHighWarning = "The concentration cannot be larger 10M.";  
                                 titrationAssay.WarningMessage3 = "";  
-                                titrationAssay.ConcNumber = concNumber.ToString();
+                                titrationAssay.ConcNumber = concentrations.Count.ToString();
                             }
                             else
                             {
