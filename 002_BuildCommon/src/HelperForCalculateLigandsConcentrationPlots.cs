@@ -91,14 +91,14 @@ namespace Build.Common
 
                         if (concentrationList.Max() > 10)
                         {
-                            // Keeps points up to two before the first at or above 10, so 6 points
-                            // with the fifth at 10 gives 3.
-                            numberOfPoints = concentrationList.FindIndex(x => x >= 10) - 1;
+                            // Keeps the points below the first at or above 10, so 6 points with
+                            // the fifth at 10 gives 4.
+                            numberOfPoints = concentrationList.FindIndex(x => x >= 10);
 
 
 
-                            // With 1 or fewer points left the original series stays, though
-                            // ConcNumber still shows the reduced count.
+                            // With 1 or fewer points left the original series stays, and
+                            // ConcNumber keeps its length.
                             if (numberOfPoints > 1)
                             {
                                 highestConcentratoin = concentrationList[(int)numberOfPoints - 1];
@@ -115,7 +115,7 @@ namespace Build.Common
                             // survives.
                             titrationAssay.CHighWarning = "The concentration cannot be larger 10M.";
                             titrationAssay.WarningMessage3 = "";
-                            titrationAssay.ConcNumber = numberOfPoints.ToString();
+                            titrationAssay.ConcNumber = concentrationList.Count.ToString();
                         }
                         else
                         {
