@@ -325,13 +325,15 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                     if (concentrationsList.Count > 0)
                     {
                         // Steps are dropped so that the top stays below 10. FindIndex gives the
-                        // first entry at or above 10. When that index minus one is 1 or less, the
-                        // list is left as it is but ConcNumber still takes the reduced count.
+                        // first entry at or above 10, which is the number of entries below it, and
+                        // the series is rebuilt from the last of them. When that number is 1 or
+                        // less, the list is left as it is and ConcNumber keeps its length.
                         if (concentrationsList.Max() > 10)
                         {
-                            iConcenationSteps = concentrationsList.FindIndex(x => x >= 10) - 1;
+                            iConcenationSteps = concentrationsList.FindIndex(x => x >= 10);
                             if (iConcenationSteps > 1)
                             {
+                                dClow = concentrationsList[iConcenationSteps - 1];
                                 concentrationsList.Clear();
                                 for (int i = 1; i <= iConcenationSteps; i++)
                                 {
@@ -341,7 +343,7 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
 
                             kineticAssay.CHighWarning = "The concentration cannot be larger 10M.";
                             kineticAssay.WarningMessage = "";
-                            kineticAssay.ConcNumber = iConcenationSteps.ToString(CultureInfo.InvariantCulture);
+                            kineticAssay.ConcNumber = concentrationsList.Count.ToString(CultureInfo.InvariantCulture);
                         }
                         else
                         {
