@@ -248,17 +248,20 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                     {
                         if (c.Max() > 10)
                         {
-                            // When a value reaches 10, the count becomes the index of the first
-                            // such value minus one. The series is rebuilt only if that count stays
-                            // above 1; otherwise the uncapped list is kept. Clow is refreshed in
+                            // When a value reaches 10, the count becomes the number of values
+                            // below it. The series is rebuilt from the last of them only if that
+                            // count stays above 1; otherwise the uncapped list is kept. ConcNumber
+                            // takes the length of the list, as in the plot. Clow is refreshed in
                             // both cases, but Chigh is not touched here.
-                            conNumberInt = c.FindIndex(x => x >= 10) - 1;
+                            conNumberInt = c.FindIndex(x => x >= 10);
                             if (conNumberInt > 1)
                             {
+                                chighDouble = c[conNumberInt - 1];
                                 c.Clear();
                                 for (var i = 1; i <= conNumberInt; i++)
                                     c.Add(chighDouble * Math.Pow(concFactorDouble, (-conNumberInt + i)));
                             }
+                            kineticSizingAssay.ConcNumber = c.Count.ToString();
                         }
                         kineticSizingAssay.Clow = c.Min().ToString("0.0E+00", CultureInfo.InvariantCulture);
 
