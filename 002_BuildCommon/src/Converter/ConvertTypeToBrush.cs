@@ -37,9 +37,9 @@ namespace Build.Common.Converter
              // including a null parameter or a non-string one, because the "as string" cast then
              // yields null.
              var color = Color.FromRgb(255, 255, 255);
-            // Each listed position passes its own name to TypeToColor, and the result currently
-            // does not depend on that name. Positions A5, B5, C5 and rows D to F below column 6
-            // are not listed, so they always stay white.
+            // Each listed position passes its own name to TypeToColor, which colours it by the
+            // vials placed there. Positions A5, B5, C5 and rows D to F below column 6 are not
+            // listed, so they always stay white.
             if (parameter as string == "A2")
             {
                 color = TypeToColor(vial, "A2");
@@ -211,9 +211,9 @@ namespace Build.Common.Converter
         }
 
         /// <summary>
-        /// Returns the colour for the last entry in the list whose type is one of the eight known
-        /// VialTypes, because each match overwrites the one before. The item argument is not read.
-        /// An empty list, or a list with no known types, gives white.
+        /// Returns the colour for the last entry in the list placed at the position named by item
+        /// (its VialName) whose type is one of the eight known VialTypes, because each match
+        /// overwrites the one before. A position with no such entry gives white.
         /// </summary>
         public Color TypeToColor(ObservableCollection<VialParametersItem> vialParameters,string item)
         {
@@ -223,6 +223,10 @@ namespace Build.Common.Converter
             // the colour shown.
             for (var i = 0; i < vialParameters.Count; i++)
             {
+                if (vialParameters[i].VialName != item)
+                {
+                    continue;
+                }
                 var type = vialParameters[i].SelectedType;
                 switch (type)
                 {
