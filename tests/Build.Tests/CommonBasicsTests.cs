@@ -105,5 +105,13 @@ namespace Build.Tests
                 return 0;
             }
         }
+
+        [Fact]
+        public void TheAddAssayFileTypeIsReadBackFromItsName()
+        {
+            Assert.Equal(Build.Common.Enums.FileType.AddAssayFile,
+                Build.Common.Enums.FileTypeMethods.ConvertStringToFileType("AddAssayFile"));
+        }
+
     }
 }

@@ -30,6 +30,8 @@ namespace Build.Common.Enums
                     return FileType.VentFile;
                 case "WashFile":
                     return FileType.WashFile;
+                case "AddAssayFile":
+                    return FileType.AddAssayFile;
                 case "RegenerationFile":
                     return FileType.RegenerationFile;
                 case "Common":
