@@ -113,5 +113,17 @@ namespace Build.Tests
                 Build.Common.Enums.FileTypeMethods.ConvertStringToFileType("AddAssayFile"));
         }
 
+        [Fact]
+        public void SettingTheNumberRefreshesViewsOfTheTextWithUnit()
+        {
+            var temperature = new TemperatureData();
+            var raised = new System.Collections.Generic.List<string>();
+            temperature.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+
+            temperature.Temperature = 30;
+
+            // WPF refreshes a binding for its own property name or for an empty one.
+            Assert.Contains(raised, name => string.IsNullOrEmpty(name) || name == "TemperatureWithUnit");
+        }
     }
 }

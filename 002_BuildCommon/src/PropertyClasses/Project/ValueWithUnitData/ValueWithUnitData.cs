@@ -96,7 +96,9 @@ namespace Build.Common.PropertyClasses.Project.ValueWithUnitData
                 if(value != _valueWithoutUnit)
                 {
                     _valueWithoutUnit = value;
-                    OnPropertyChanged();
+                    // An empty name refreshes every binding, so views of the derived classes'
+                    // number and text-with-unit properties both show the new value.
+                    OnPropertyChanged(string.Empty);
                 }
             }
         }
