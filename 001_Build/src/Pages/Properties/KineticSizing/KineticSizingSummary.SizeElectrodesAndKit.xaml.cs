@@ -522,6 +522,7 @@ namespace Build.Pages.Properties.KineticSizing
                 
                 viewModelSa.AssociationDissociation = 1;
                 viewModelSa.Electrode3Diss =new int[]{3,0};
+                viewModelSa.ElectrodeNrDiss.RemoveAll(x => x[0] == 3);
                 viewModelSa.ElectrodeNrDiss.Add(viewModelSa.Electrode3Diss);  
                 viewModelSa.ElectrodeNrDiss = new List<int[]>(viewModelSa.ElectrodeNrDiss);
                 MainViewModel.VMProject.CmdCalculateLigandsTimePlotsSizing.Execute(viewModelSa);
