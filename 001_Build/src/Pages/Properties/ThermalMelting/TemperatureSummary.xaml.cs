@@ -919,9 +919,9 @@ namespace Build.Pages.Properties.ThermalMelting
 
             assay.SetExPoParametersForMelting();
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
-            // Undo is recorded against SelectedTitrationAssay with type "bool", while the edit
-            // above targets the temperature assay.
-            MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay, "SelectedMeasurement", ((RadComboBox)sender).Text, "bool", _oldValues[((RadComboBox)sender).Name]);
+            // Undo is recorded against the temperature assay with type "bool", which the undo
+            // command reads as the measurement mode's name.
+            MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay, "SelectedMeasurement", ((RadComboBox)sender).Text, "bool", _oldValues[((RadComboBox)sender).Name]);
         }
 
         /// <summary>
