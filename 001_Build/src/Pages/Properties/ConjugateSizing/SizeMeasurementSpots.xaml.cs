@@ -474,11 +474,14 @@ namespace Build.Pages.Properties.ConjugateSizing
         private void E1_OnDrop(object sender, DragEventArgs e)
         {
 
-            // This takes the first character of the drag text. A payload that is not a string, or
-            // is empty, fails here before any change is made.
-            char c = e.Data.GetData(typeof(string)).ToString()[0];
-            // A non-digit character throws here. Digits parse to their face value, for example '3'
-            // gives 3.
+            // This takes the first character of the drag text. A payload that is not a string, is
+            // empty or does not start with a digit, such as a file or text dropped from another
+            // application, is ignored before any change is made.
+            string dragText = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(dragText) || dragText[0] < '0' || dragText[0] > '9')
+                return;
+            char c = dragText[0];
+            // Digits parse to their face value, for example '3' gives 3.
             short refElectrode = Convert.ToInt16(char.ToString(c));
             bool custom = false;
 
@@ -534,7 +537,10 @@ namespace Build.Pages.Properties.ConjugateSizing
         {
 
             // The first character of the drag text is the dragged electrode's number.
-            char c = e.Data.GetData(typeof(string)).ToString()[0];
+            string dragText = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(dragText) || dragText[0] < '0' || dragText[0] > '9')
+                return;
+            char c = dragText[0];
             short refElectrode = Convert.ToInt16(char.ToString(c));
             bool custom = false;
 
@@ -574,7 +580,10 @@ namespace Build.Pages.Properties.ConjugateSizing
         private void E3_OnDrop(object sender, DragEventArgs e)
         {
 
-            char c = e.Data.GetData(typeof(string)).ToString()[0];
+            string dragText = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(dragText) || dragText[0] < '0' || dragText[0] > '9')
+                return;
+            char c = dragText[0];
             short refElectrode = Convert.ToInt16(char.ToString(c));
 
             bool custom = false;
@@ -618,7 +627,10 @@ namespace Build.Pages.Properties.ConjugateSizing
         private void E4_OnDrop(object sender, DragEventArgs e)
         {
 
-            char c = e.Data.GetData(typeof(string)).ToString()[0];
+            string dragText = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(dragText) || dragText[0] < '0' || dragText[0] > '9')
+                return;
+            char c = dragText[0];
             short refElectrode = Convert.ToInt16(char.ToString(c));
             bool custom = false;
 
@@ -660,7 +672,10 @@ namespace Build.Pages.Properties.ConjugateSizing
         private void E5_OnDrop(object sender, DragEventArgs e)
         {
 
-            char c = e.Data.GetData(typeof(string)).ToString()[0];
+            string dragText = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(dragText) || dragText[0] < '0' || dragText[0] > '9')
+                return;
+            char c = dragText[0];
             short refElectrode = Convert.ToInt16(char.ToString(c));
             bool custom = false;
 
@@ -701,7 +716,10 @@ namespace Build.Pages.Properties.ConjugateSizing
         private void E6_OnDrop(object sender, DragEventArgs e)
         {
 
-            char c = e.Data.GetData(typeof(string)).ToString()[0];
+            string dragText = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(dragText) || dragText[0] < '0' || dragText[0] > '9')
+                return;
+            char c = dragText[0];
             short refElectrode = Convert.ToInt16(char.ToString(c));
             bool custom = false;
 
