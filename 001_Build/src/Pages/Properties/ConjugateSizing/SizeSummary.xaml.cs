@@ -261,8 +261,12 @@ namespace Build.Pages.Properties.ConjugateSizing
         private void E1_OnDrop(object sender, DragEventArgs e)
         {
             // Only the first character of the payload is used. Content "3" gives '3', which
-            // Convert.ToInt16 turns into 3.
-            var number = e.Data.GetData(typeof(string)).ToString()[0];
+            // Convert.ToInt16 turns into 3. A payload that is no string or does not start with a
+            // digit, such as a file or text dropped from another application, is ignored.
+            var dragText = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(dragText) || dragText[0] < '0' || dragText[0] > '9')
+                return;
+            var number = dragText[0];
             var refElectrode = Convert.ToInt16(number.ToString());
             var icancel = false;
 
@@ -307,7 +311,10 @@ namespace Build.Pages.Properties.ConjugateSizing
 
         private void E2_OnDrop(object sender, DragEventArgs e)
         {
-            var number = e.Data.GetData(typeof(string)).ToString()[0];
+            var dragText = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(dragText) || dragText[0] < '0' || dragText[0] > '9')
+                return;
+            var number = dragText[0];
             var refElectrode = Convert.ToInt16(number.ToString());
             var icancel = false;
 
@@ -343,7 +350,10 @@ namespace Build.Pages.Properties.ConjugateSizing
 
         private void E3_OnDrop(object sender, DragEventArgs e)
         {
-            var number = e.Data.GetData(typeof(string)).ToString()[0];
+            var dragText = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(dragText) || dragText[0] < '0' || dragText[0] > '9')
+                return;
+            var number = dragText[0];
             var refElectrode = Convert.ToInt16(number.ToString());
             var icancel = false;
 
@@ -379,7 +389,10 @@ namespace Build.Pages.Properties.ConjugateSizing
 
         private void E4_OnDrop(object sender, DragEventArgs e)
         {
-            var number = e.Data.GetData(typeof(string)).ToString()[0];
+            var dragText = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(dragText) || dragText[0] < '0' || dragText[0] > '9')
+                return;
+            var number = dragText[0];
             var refElectrode = Convert.ToInt16(number.ToString());
             var icancel = false;
 
@@ -415,7 +428,10 @@ namespace Build.Pages.Properties.ConjugateSizing
 
         private void E5_OnDrop(object sender, DragEventArgs e)
         {
-            var number = e.Data.GetData(typeof(string)).ToString()[0];
+            var dragText = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(dragText) || dragText[0] < '0' || dragText[0] > '9')
+                return;
+            var number = dragText[0];
             var refElectrode = Convert.ToInt16(number.ToString());
             var icancel = false;
 
@@ -450,7 +466,10 @@ namespace Build.Pages.Properties.ConjugateSizing
 
         private void E6_OnDrop(object sender, DragEventArgs e)
         {
-            var number = e.Data.GetData(typeof(string)).ToString()[0];
+            var dragText = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(dragText) || dragText[0] < '0' || dragText[0] > '9')
+                return;
+            var number = dragText[0];
             var refElectrode = Convert.ToInt16(number.ToString());
             var icancel = false;
 
