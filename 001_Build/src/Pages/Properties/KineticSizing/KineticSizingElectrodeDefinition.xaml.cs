@@ -678,7 +678,11 @@ namespace Build.Pages.Properties.KineticSizing
         {
             if (!IsVisible) return;
             // Only the first character is parsed, which is enough while spot numbers run 1 to 6.
-            var s = e.Data.GetData(typeof(string)).ToString()[0];
+            // A payload that is no string or does not start with a digit, such as a file or text
+            // dropped from another application, is ignored.
+            var dragText = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(dragText) || dragText[0] < '0' || dragText[0] > '9') return;
+            var s = dragText[0];
             var refElectrode = Convert.ToInt16(s.ToString());
             var entryFound = false;
 
@@ -725,7 +729,9 @@ namespace Build.Pages.Properties.KineticSizing
         private void E2Diss_OnDrop(object sender, DragEventArgs e)
         {
             if (!IsVisible) return;
-            var s = e.Data.GetData(typeof(string)).ToString()[0];
+            var dragText = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(dragText) || dragText[0] < '0' || dragText[0] > '9') return;
+            var s = dragText[0];
             var refElectrode = Convert.ToInt16(s.ToString());
             var entryFound = false;
 
@@ -763,7 +769,9 @@ namespace Build.Pages.Properties.KineticSizing
         private void E3Diss_OnDrop(object sender, DragEventArgs e)
         {
             if (!IsVisible) return;
-            var s = e.Data.GetData(typeof(string)).ToString()[0];
+            var dragText = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(dragText) || dragText[0] < '0' || dragText[0] > '9') return;
+            var s = dragText[0];
             var refElectrode = Convert.ToInt16(s.ToString());
             var entryFound = false;
 
@@ -801,7 +809,9 @@ namespace Build.Pages.Properties.KineticSizing
         private void E4Diss_OnDrop(object sender, DragEventArgs e)
         {
             if (!IsVisible) return;
-            var s = e.Data.GetData(typeof(string)).ToString()[0];
+            var dragText = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(dragText) || dragText[0] < '0' || dragText[0] > '9') return;
+            var s = dragText[0];
             var refElectrode = Convert.ToInt16(s.ToString());
             var entryFound = false;
 
@@ -838,7 +848,9 @@ namespace Build.Pages.Properties.KineticSizing
         private void E5Diss_OnDrop(object sender, DragEventArgs e)
         {
             if (!IsVisible) return;
-            var s = e.Data.GetData(typeof(string)).ToString()[0];
+            var dragText = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(dragText) || dragText[0] < '0' || dragText[0] > '9') return;
+            var s = dragText[0];
             var refElectrode = Convert.ToInt16(s.ToString());
             var entryFound = false;
 
@@ -876,7 +888,9 @@ namespace Build.Pages.Properties.KineticSizing
         private void E6Diss_OnDrop(object sender, DragEventArgs e)
         {
             if (!IsVisible) return;
-            var s = e.Data.GetData(typeof(string)).ToString()[0];
+            var dragText = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(dragText) || dragText[0] < '0' || dragText[0] > '9') return;
+            var s = dragText[0];
             var refElectrode = Convert.ToInt16(s.ToString());
             var entryFound = false;
 
