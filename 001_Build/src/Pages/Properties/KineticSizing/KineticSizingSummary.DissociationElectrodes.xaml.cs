@@ -435,8 +435,12 @@ namespace Build.Pages.Properties.KineticSizing
                 return;
 
             // The dropped electrode becomes the reference. Only the first character of the text is
-            // parsed as a digit.
-            var refElectrodeChar = e.Data.GetData(typeof(String)).ToString()[0];
+            // parsed as a digit; a payload that is no string or does not start with a digit, such
+            // as a file or text dropped from another application, is ignored.
+            var dragText = e.Data.GetData(typeof(String)) as String;
+            if (String.IsNullOrEmpty(dragText) || dragText[0] < '0' || dragText[0] > '9')
+                return;
+            var refElectrodeChar = dragText[0];
             var refElectrode = Convert.ToInt16(Char.ToString(refElectrodeChar));
             var exist = false;
             var checkBox = sender as CheckBox;
@@ -519,7 +523,10 @@ namespace Build.Pages.Properties.KineticSizing
             if (!this.IsVisible)
                 return;
 
-            var refElectrodeChar = e.Data.GetData(typeof(String)).ToString()[0];
+            var dragText = e.Data.GetData(typeof(String)) as String;
+            if (String.IsNullOrEmpty(dragText) || dragText[0] < '0' || dragText[0] > '9')
+                return;
+            var refElectrodeChar = dragText[0];
             var refElectrode = Convert.ToInt16(Char.ToString(refElectrodeChar));
             var exist = false;
             var checkBox = sender as CheckBox;
