@@ -1211,8 +1211,15 @@ namespace Build.Pages.Properties.Titration
                 return;
             }
             // The drag payload is the checkbox Content. Its first character is read as the
-            // electrode number, so the Content must start with a single digit.
-            var electNr = e.Data.GetData(typeof(string)).ToString()[0];
+            // electrode number, so the Content must start with a single digit; a payload that is
+            // no string or does not start with a digit, such as a file or text dropped from
+            // another application, is ignored.
+            var dragText = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(dragText) || dragText[0] < '0' || dragText[0] > '9')
+            {
+                return;
+            }
+            var electNr = dragText[0];
             var refElectrode = Convert.ToInt16(electNr.ToString());
             var selected = false;
             var send = sender as CheckBox;
