@@ -405,9 +405,11 @@ namespace Build.Pages.Properties.ThermalMelting
         /// </summary>
         private void E1Sizing_OnDrop(object sender, DragEventArgs e)
         {
-            // Only the first character of the dragged text is parsed. Content "3" gives 3, and a
-            // non-digit makes ToInt16 throw.
-            var electrodeNr = e.Data.GetData(typeof(string)).ToString();
+            // Only the first character of the dragged text is parsed. Content "3" gives 3. A
+            // payload that is no string or does not start with a digit, such as a file or text
+            // dropped from another application, is ignored.
+            var electrodeNr = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(electrodeNr) || electrodeNr[0] < '0' || electrodeNr[0] > '9') return;
 
             var refElectrode = Convert.ToInt16(electrodeNr[0].ToString());
             var addElectrode = false;
@@ -453,7 +455,8 @@ namespace Build.Pages.Properties.ThermalMelting
         /// </summary>
         private void E2Sizing_OnDrop(object sender, DragEventArgs e)
         {
-            var electrodeNr = e.Data.GetData(typeof(string)).ToString();
+            var electrodeNr = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(electrodeNr) || electrodeNr[0] < '0' || electrodeNr[0] > '9') return;
 
             var refElectrode = Convert.ToInt16(electrodeNr[0].ToString());
             var addElectrode = false;
@@ -488,7 +491,8 @@ namespace Build.Pages.Properties.ThermalMelting
         /// </summary>
         private void E3Sizing_OnDrop(object sender, DragEventArgs e)
         {
-            var electrodeNr = e.Data.GetData(typeof(string)).ToString();
+            var electrodeNr = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(electrodeNr) || electrodeNr[0] < '0' || electrodeNr[0] > '9') return;
             var refElectrode = Convert.ToInt16(electrodeNr[0].ToString());
             var addElectrode = false;
             if (refElectrode == 3) return;
@@ -520,7 +524,8 @@ namespace Build.Pages.Properties.ThermalMelting
         /// </summary>
         private void E4Sizing_OnDrop(object sender, DragEventArgs e)
         {
-            var electrodeNr = e.Data.GetData(typeof(string)).ToString();
+            var electrodeNr = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(electrodeNr) || electrodeNr[0] < '0' || electrodeNr[0] > '9') return;
             var refElectrode = Convert.ToInt16(electrodeNr[0].ToString());
             var addElectrode = false;
             if (refElectrode == 4) return;
@@ -551,7 +556,8 @@ namespace Build.Pages.Properties.ThermalMelting
         /// </summary>
         private void E5Sizing_OnDrop(object sender, DragEventArgs e)
         {
-            var electrodeNr = e.Data.GetData(typeof(string)).ToString();
+            var electrodeNr = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(electrodeNr) || electrodeNr[0] < '0' || electrodeNr[0] > '9') return;
             var refElectrode = Convert.ToInt16(electrodeNr[0].ToString());
             var addElectrode = false;
             if (refElectrode == 5) return;
@@ -582,7 +588,8 @@ namespace Build.Pages.Properties.ThermalMelting
         /// </summary>
         private void E6Sizing_OnDrop(object sender, DragEventArgs e)
         {
-            var electrodeNr = e.Data.GetData(typeof(string)).ToString();
+            var electrodeNr = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(electrodeNr) || electrodeNr[0] < '0' || electrodeNr[0] > '9') return;
             var refElectrode = Convert.ToInt16(electrodeNr[0].ToString());
             var addElectrode = false;
             if (refElectrode == 6) return;
