@@ -452,8 +452,11 @@ namespace Build.Pages.Properties.ThermalMelting
         private void E1Sizing_OnDrop(object sender, DragEventArgs e)
         {
             // Only the first character is used, which is enough because the button contents are
-            // the single digits "1" to "6".
-            var data = e.Data.GetData(typeof(string)).ToString();
+            // the single digits "1" to "6". A payload that is no string or does not start with a
+            // digit, such as a file or text dropped from another application, is ignored.
+            var data = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(data) || data[0] < '0' || data[0] > '9')
+                return;
             char c = data[0];
             var refElectrode = Convert.ToInt16(@"" + c);
             bool skip = false;
@@ -691,7 +694,9 @@ namespace Build.Pages.Properties.ThermalMelting
         /// </summary>
         private void E2Sizing_OnDrop(object sender, DragEventArgs e)
         {
-            var data = e.Data.GetData(typeof(string)).ToString();
+            var data = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(data) || data[0] < '0' || data[0] > '9')
+                return;
             char c = data[0];
             var refElectrode = Convert.ToInt16(@"" + c);
             bool skip = false;
@@ -731,7 +736,9 @@ namespace Build.Pages.Properties.ThermalMelting
         /// </summary>
         private void E3Sizing_OnDrop(object sender, DragEventArgs e)
         {
-            var data = e.Data.GetData(typeof(string)).ToString();
+            var data = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(data) || data[0] < '0' || data[0] > '9')
+                return;
             char c = data[0];
             var refElectrode = Convert.ToInt16(@"" + c);
             bool skip = false;
@@ -765,7 +772,9 @@ namespace Build.Pages.Properties.ThermalMelting
         /// </summary>
         private void E4Sizing_OnDrop(object sender, DragEventArgs e)
         {
-            var data = e.Data.GetData(typeof(string)).ToString();
+            var data = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(data) || data[0] < '0' || data[0] > '9')
+                return;
             char c = data[0];
             var refElectrode = Convert.ToInt16(@"" + c);
             bool skip = false;
@@ -799,7 +808,9 @@ namespace Build.Pages.Properties.ThermalMelting
         /// </summary>
         private void E5Sizing_OnDrop(object sender, DragEventArgs e)
         {
-            var data = e.Data.GetData(typeof(string)).ToString();
+            var data = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(data) || data[0] < '0' || data[0] > '9')
+                return;
             char c = data[0];
             var refElectrode = Convert.ToInt16(@"" + c);
             bool skip = false;
@@ -832,7 +843,9 @@ namespace Build.Pages.Properties.ThermalMelting
         /// </summary>
         private void E6Sizing_OnDrop(object sender, DragEventArgs e)
         {
-            var data = e.Data.GetData(typeof(string)).ToString();
+            var data = e.Data.GetData(typeof(string)) as string;
+            if (string.IsNullOrEmpty(data) || data[0] < '0' || data[0] > '9')
+                return;
             char c = data[0];
             var refElectrode = Convert.ToInt16(@"" + c);
             bool skip = false;
