@@ -124,10 +124,15 @@ namespace Build.Pages.Properties
             // of flags.
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
 
-            MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(
-                MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay,
-                "WithNeedle", MainViewModel.VMProject.ProjectSelection.SelectedWashAssay.WithNeedle.ToString(), "bool",
-                _oldValues[((CheckBox) sender).Name]);
+            // The clicked box's own entry is written only after the mouse has entered it and
+            // stored its old value; a box toggled by keyboard alone is not recorded.
+            if (_oldValues.ContainsKey(((CheckBox) sender).Name))
+            {
+                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(
+                    MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay,
+                    "WithNeedle", MainViewModel.VMProject.ProjectSelection.SelectedWashAssay.WithNeedle.ToString(), "bool",
+                    _oldValues[((CheckBox) sender).Name]);
+            }
         }
 
         /// <summary>
@@ -150,10 +155,13 @@ namespace Build.Pages.Properties
 
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
 
-            MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(
-                MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay,
-                "WithChannel", MainViewModel.VMProject.ProjectSelection.SelectedWashAssay.WithChannel.ToString(),
-                "bool", _oldValues[((CheckBox) sender).Name]);
+            if (_oldValues.ContainsKey(((CheckBox) sender).Name))
+            {
+                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(
+                    MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay,
+                    "WithChannel", MainViewModel.VMProject.ProjectSelection.SelectedWashAssay.WithChannel.ToString(),
+                    "bool", _oldValues[((CheckBox) sender).Name]);
+            }
         }
 
         /// <summary>
