@@ -839,9 +839,10 @@ namespace Build.Pages.Properties.ThermalMelting
                 if (bufferName != null)
                     bufferName.Name = assay.MeltingBuffer;
 
-                // The undo key comes from the sender's name, so the MouseEnter snapshot must exist
-                // for MeltingBufferTextBox.
-                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay, "MeltingBuffer", ((RadMaskedTextInput)e.Source).Text, "string", _oldValues[((RadMaskedTextInput)e.Source).Name]);
+                // The undo key comes from the sender's name, so the entry is written only when the
+                // MouseEnter snapshot exists for MeltingBufferTextBox.
+                if (_oldValues.ContainsKey(((RadMaskedTextInput)e.Source).Name))
+                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedAssay, "MeltingBuffer", ((RadMaskedTextInput)e.Source).Text, "string", _oldValues[((RadMaskedTextInput)e.Source).Name]);
                 MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
             }
         }
@@ -927,8 +928,9 @@ namespace Build.Pages.Properties.ThermalMelting
             assay.SetExPoParametersForMelting();
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
             // Undo is recorded against the temperature assay with type "bool", which the undo
-            // command reads as the measurement mode's name.
-            MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay, "SelectedMeasurement", ((RadComboBox)sender).Text, "bool", _oldValues[((RadComboBox)sender).Name]);
+            // command reads as the measurement mode's name, when the old value was captured.
+            if (_oldValues.ContainsKey(((RadComboBox)sender).Name))
+                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedTemperatureAssay, "SelectedMeasurement", ((RadComboBox)sender).Text, "bool", _oldValues[((RadComboBox)sender).Name]);
         }
 
         /// <summary>
