@@ -133,16 +133,18 @@ namespace Build.Pages.Properties.ThermalMelting
                 if (((TextBox)sender).Name == "StopFlowExpoValueTextBox")
                 {
                     assay.StopFlowExPoValue = value.ToString("0.#");
-                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, assay, "StopFlowExPoValue", assay.StopFlowExPoValue, "string", _oldValues[((TextBox)sender).Name]);
+                    if (_oldValues.ContainsKey(((TextBox)sender).Name))
+                        MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, assay, "StopFlowExPoValue", assay.StopFlowExPoValue, "string", _oldValues[((TextBox)sender).Name]);
 
                 }
                 else if (((TextBox)sender).Name == "MeltingExpoValueTextBox")
                 {
                     assay.MeltingExPoValue = value.ToString("0.#");
-                    MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, assay, "MeltingExPoValue", assay.MeltingExPoValue, "string", _oldValues[((TextBox)sender).Name]);
+                    if (_oldValues.ContainsKey(((TextBox)sender).Name))
+                        MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, assay, "MeltingExPoValue", assay.MeltingExPoValue, "string", _oldValues[((TextBox)sender).Name]);
                 }
             }
-            else
+            else if (_oldValues.ContainsKey(((TextBox)sender).Name))
             {
                 ((TextBox)sender).Text = _oldValues[((TextBox)sender).Name];
             }
