@@ -177,6 +177,10 @@ namespace Build.Pages.Properties.Titration
 
             if (e.Key == Key.Return)
             {
+                var oldValue = _oldValues.TryGetValue(((TextBox) sender).Name, out var capturedValue)
+                    ? capturedValue
+                    : MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.ConcentrationMgMl;
+
                 if (String.IsNullOrEmpty(((TextBox)e.Source).Text))
                     ((TextBox)e.Source).Text = MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.ConcentrationMgMl;
 
@@ -188,7 +192,7 @@ namespace Build.Pages.Properties.Titration
 
                     if (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.StockConcentration) < Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.AssayConcentrationParameters.ConcentrationHighest))
                     {
-                        ((TextBox)e.Source).Text = _oldValues[((TextBox)sender).Name];
+                        ((TextBox)e.Source).Text = oldValue;
                         MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.StockConcentration = (Convert.ToDouble(((TextBox)e.Source).Text) / (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.MolecularWeightAnalyte) * 1000)).ToString("0E+00");
 
                         if (MainViewModel.VMProject.ProjectSelection.IsHighConcVisible)
@@ -214,7 +218,7 @@ namespace Build.Pages.Properties.Titration
                     MainViewModel.VMProject.ProjectSelection,
                     MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay,
                     "ConcentrationMgMl", ((TextBox)e.Source).Text, "string",
-                    _oldValues[((TextBox)sender).Name]);
+                    oldValue);
             }
         }
 
@@ -287,6 +291,10 @@ namespace Build.Pages.Properties.Titration
 
             if (e.Key == Key.Return)
             {
+                var oldValue = _oldValues.TryGetValue(((TextBox) sender).Name, out var capturedValue)
+                    ? capturedValue
+                    : MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.StockConcentration;
+
                 if (String.IsNullOrEmpty(((TextBox)e.Source).Text))
                     ((TextBox)e.Source).Text = MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.StockConcentration;
 
@@ -296,7 +304,7 @@ namespace Build.Pages.Properties.Titration
                 
                     if (tempValue < Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.AssayConcentrationParameters.ConcentrationHighest))
                     {
-                        ((TextBox)e.Source).Text = _oldValues[((TextBox)sender).Name];
+                        ((TextBox)e.Source).Text = oldValue;
                         MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.ConcentrationMgMl = (Convert.ToDouble(MainViewModel.VMProject.ProjectSelection.SelectedAssay.MolecularWeightAnalyte) * 1000 * Convert.ToDouble(((TextBox)e.Source).Text)).ToString();
                         MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay.StockConcentration = ((TextBox)e.Source).Text;
 
@@ -329,7 +337,7 @@ namespace Build.Pages.Properties.Titration
                     MainViewModel.VMProject.ProjectSelection,
                     MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay,
                     "StockConcentration", ((TextBox)e.Source).Text, "string",
-                    _oldValues[((TextBox)sender).Name]);
+                    oldValue);
             }
         }
 
