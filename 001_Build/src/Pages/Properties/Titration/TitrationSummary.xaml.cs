@@ -1516,8 +1516,9 @@ namespace Build.Pages.Properties.Titration
             }
             selectedAssay.SetExPoParametersForTitration();
             MainViewModel.VMProject.CmdGetTotalTime.Execute(null);
-            MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay, "SelectedMeasurement",
-                ((Telerik.Windows.Controls.RadComboBox)sender).Text, "bool", _oldValues[((Telerik.Windows.Controls.RadComboBox)sender).Name]);
+            if (_oldValues.ContainsKey(((Telerik.Windows.Controls.RadComboBox)sender).Name))
+                MainViewModel.VMProject.UnDoObject.InsertInUnDoRedoForChangeValue(MainViewModel.VMProject.ProjectSelection, MainViewModel.VMProject.ProjectSelection.SelectedTitrationAssay, "SelectedMeasurement",
+                    ((Telerik.Windows.Controls.RadComboBox)sender).Text, "bool", _oldValues[((Telerik.Windows.Controls.RadComboBox)sender).Name]);
         }
 
         private void MeasurementComboBox_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
