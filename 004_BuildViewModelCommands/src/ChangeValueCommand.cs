@@ -211,10 +211,10 @@ namespace Build.ViewModel.Commands
                                             kinAssay.ConcentrationLigandCollection.Add(concentration);
                                         }
                                         // For capture kits Chigh is the ligand concentration in nM
-                                        // turned into M; for example "500" gives "5.00E-07".
+                                        // turned into M; for example "500 nM" gives "5.00E-07".
                                         // SelectedKit must not be null.
                                         if (kinAssay.SelectedKit.ToLower().Contains("capture"))
-                                            kinAssay.Chigh = (Convert.ToDouble(value) * 1e-9).ToString("0.00E+00");
+                                            kinAssay.Chigh = (concentration.Concentration * 1e-9).ToString("0.00E+00");
                                          
                                     }
                                     else if (_property == "SelectedTemperature")
