@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Build.Common.PropertyClasses.Project.ValueWithUnitData;
 using Build.Common.Enums;
@@ -214,7 +215,7 @@ namespace Build.ViewModel.Commands
                                         // turned into M; for example "500 nM" gives "5.00E-07".
                                         // SelectedKit must not be null.
                                         if (kinAssay.SelectedKit.ToLower().Contains("capture"))
-                                            kinAssay.Chigh = (concentration.Concentration * 1e-9).ToString("0.00E+00");
+                                            kinAssay.Chigh = (concentration.Concentration * 1e-9).ToString("0.00E+00", CultureInfo.InvariantCulture);
                                          
                                     }
                                     else if (_property == "SelectedTemperature")
@@ -319,7 +320,7 @@ namespace Build.ViewModel.Commands
                                                 kinAssay.IsAuto = false;//set Ligandconcentration to manual
                                                 // Chigh in M from the nM value; for example "200"
                                                 // gives "2.00E-07".
-                                                kinAssay.Chigh = (kinAssay.SelectedConcentrationLigandEdit.Concentration * 1e-9).ToString("0.00E+00");
+                                                kinAssay.Chigh = (kinAssay.SelectedConcentrationLigandEdit.Concentration * 1e-9).ToString("0.00E+00", CultureInfo.InvariantCulture);
                                                 HelperForCalculateLigandsTimePlots.CalculateLigandsTimePlots(kinAssay, _project.IsAutosampler48, GlobalParameters.RunningBuffer);
                                             }
                                             else
