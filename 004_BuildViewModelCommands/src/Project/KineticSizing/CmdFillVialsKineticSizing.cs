@@ -354,8 +354,8 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                                 vialList[i].TimeDissociation = ((Math.Round(kineticSizingAssay.LigantsTimePlotList[i].LigantsTimeListDis.Max(x => x.Time) / 60) - Math.Round(kineticSizingAssay.LigantsTimePlotList[i].LigantsTimeListAss.Max(x => x.Time) / 60)).ToString("0", CultureInfo.InvariantCulture));
                             else
                                 vialList[i].TimeDissociation = "0";
-                            vialList[i].Time = (Convert.ToDouble(vialList[i].TimeAssociation) + Convert.ToDouble(vialList[i].TimeDissociation)).ToString("0", CultureInfo.InvariantCulture);
-                            vialList[i].Volume = (Convert.ToDouble(vialList[i].TimeAssociation) * Convert.ToDouble(selectedAssay.SelectedPumpRate)).ToString("0", CultureInfo.InvariantCulture);
+                            vialList[i].Time = (Convert.ToDouble(vialList[i].TimeAssociation, CultureInfo.InvariantCulture) + Convert.ToDouble(vialList[i].TimeDissociation, CultureInfo.InvariantCulture)).ToString("0", CultureInfo.InvariantCulture);
+                            vialList[i].Volume = (Convert.ToDouble(vialList[i].TimeAssociation, CultureInfo.InvariantCulture) * Convert.ToDouble(selectedAssay.SelectedPumpRate)).ToString("0", CultureInfo.InvariantCulture);
                         }
                         else
                         {
@@ -367,8 +367,8 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                                     vialList[i].TimeDissociation = ((Math.Round(kineticSizingAssay.LigantsTimePlotList[i].LigantsTimeListDis.Max(x => x.Time) / 60) - Math.Round(kineticSizingAssay.LigantsTimePlotList[i].LigantsTimeListAss.Max(x => x.Time) / 60)).ToString("0", CultureInfo.InvariantCulture));
                                 else
                                     vialList[i].TimeDissociation = "0";
-                                vialList[i].Time = (Convert.ToDouble(vialList[i].TimeAssociation) + Convert.ToDouble(vialList[i].TimeDissociation)).ToString("0", CultureInfo.InvariantCulture);
-                                vialList[i].Volume = (Convert.ToDouble(vialList[i].TimeAssociation) * Convert.ToDouble(selectedAssay.SelectedPumpRate)).ToString("0", CultureInfo.InvariantCulture);
+                                vialList[i].Time = (Convert.ToDouble(vialList[i].TimeAssociation, CultureInfo.InvariantCulture) + Convert.ToDouble(vialList[i].TimeDissociation, CultureInfo.InvariantCulture)).ToString("0", CultureInfo.InvariantCulture);
+                                vialList[i].Volume = (Convert.ToDouble(vialList[i].TimeAssociation, CultureInfo.InvariantCulture) * Convert.ToDouble(selectedAssay.SelectedPumpRate)).ToString("0", CultureInfo.InvariantCulture);
                             }
                             else
                             {
@@ -379,12 +379,12 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                                 if (kineticSizingAssay.LigantsTimePlotList[i].LigantsTimeListDis.Any())
                                 {
                                     vialList[i].TimeDissociation = ((Math.Round((kineticSizingAssay.LigantsTimePlotList[i].LigantsTimeListDis.Max(x => x.Time) / 60), 5) - Math.Round((kineticSizingAssay.LigantsTimePlotList[i].LigantsTimeListAss.Max(x => x.Time) / 60), 5)).ToString("0.#####", CultureInfo.InvariantCulture));
-                                    vialList[i].TimeDissociation = Math.Round(Convert.ToDouble(vialList[i].TimeDissociation), ControlDecimalNumber(vialList[i].TimeDissociation)).ToString("0.#####", CultureInfo.InvariantCulture);
+                                    vialList[i].TimeDissociation = Math.Round(Convert.ToDouble(vialList[i].TimeDissociation, CultureInfo.InvariantCulture), ControlDecimalNumber(vialList[i].TimeDissociation)).ToString("0.#####", CultureInfo.InvariantCulture);
                                 }
                                 else
                                     vialList[i].TimeDissociation = "0";
-                                vialList[i].Time = (Convert.ToDouble(vialList[i].TimeAssociation) + Convert.ToDouble(vialList[i].TimeDissociation)).ToString("0.#####", CultureInfo.InvariantCulture);
-                                vialList[i].Volume = (Convert.ToDouble(vialList[i].TimeAssociation) * Convert.ToDouble(selectedAssay.SelectedPumpRate)).ToString("0.#####", CultureInfo.InvariantCulture);
+                                vialList[i].Time = (Convert.ToDouble(vialList[i].TimeAssociation, CultureInfo.InvariantCulture) + Convert.ToDouble(vialList[i].TimeDissociation, CultureInfo.InvariantCulture)).ToString("0.#####", CultureInfo.InvariantCulture);
+                                vialList[i].Volume = (Convert.ToDouble(vialList[i].TimeAssociation, CultureInfo.InvariantCulture) * Convert.ToDouble(selectedAssay.SelectedPumpRate)).ToString("0.#####", CultureInfo.InvariantCulture);
                                 vialList[i].Volume = Math.Round(Convert.ToDouble(vialList[i].Volume), ControlDecimalNumber(vialList[i].Volume)).ToString("0", CultureInfo.InvariantCulture);
                             }
                         }
@@ -400,14 +400,14 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                             newPumpRate = vialPumpRateList[vialPumpRateCount];
                             // Pump-rate volumes use the default ToString, not the invariant format
                             // used elsewhere.
-                            vialList[i].Volume = (Convert.ToDouble(vialList[i].TimeAssociation) * Convert.ToDouble(newPumpRate)).ToString();
+                            vialList[i].Volume = (Convert.ToDouble(vialList[i].TimeAssociation, CultureInfo.InvariantCulture) * Convert.ToDouble(newPumpRate)).ToString();
                             while (Convert.ToDouble(vialList[i].Volume) > 4155)
                             {
                                 vialPumpRateCount = vialPumpRateCount + 1;
                                 if (vialPumpRateCount <= 12)
                                 {
                                     newPumpRate = vialPumpRateList[vialPumpRateCount];
-                                    vialList[i].Volume = (Convert.ToDouble(vialList[i].TimeAssociation) * Convert.ToDouble(newPumpRate)).ToString();
+                                    vialList[i].Volume = (Convert.ToDouble(vialList[i].TimeAssociation, CultureInfo.InvariantCulture) * Convert.ToDouble(newPumpRate)).ToString();
                                 }
                                 if (vialPumpRateCount > 12)
                                 {
@@ -486,23 +486,23 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                         // trimmed by ControlDecimalNumber.
                         if ((kineticSizingAssay.TimeString.Contains("min")) || (!kineticSizingAssay.TimeString.Contains("min") && kineticSizingAssay.LigantsTimePlotList[i].LigantsTimeListAss.Max(x => x.Time) / 60 > 1))
                         {
-                            selectedAssay.TimeTotalAssociation = (Convert.ToDouble(selectedAssay.TimeTotalAssociation) + Convert.ToDouble(vialList[i].TimeAssociation)).ToString("0", CultureInfo.InvariantCulture);
+                            selectedAssay.TimeTotalAssociation = (Convert.ToDouble(selectedAssay.TimeTotalAssociation) + Convert.ToDouble(vialList[i].TimeAssociation, CultureInfo.InvariantCulture)).ToString("0", CultureInfo.InvariantCulture);
 
                             // Dissociation time is only summed when the assay has dissociation
                             // electrodes; otherwise the total is forced to "0".
                             if (((KineticSizingAssay)selectedAssay).ElectrodeNrDiss.Any())
-                                selectedAssay.TimeTotalDissociation = (Convert.ToDouble(selectedAssay.TimeTotalDissociation) + Convert.ToDouble(vialList[i].TimeDissociation)).ToString("0", CultureInfo.InvariantCulture);
+                                selectedAssay.TimeTotalDissociation = (Convert.ToDouble(selectedAssay.TimeTotalDissociation) + Convert.ToDouble(vialList[i].TimeDissociation, CultureInfo.InvariantCulture)).ToString("0", CultureInfo.InvariantCulture);
                             else
                                 selectedAssay.TimeTotalDissociation = "0";
                         }
                         else
                         {
-                            selectedAssay.TimeTotalAssociation = (Convert.ToDouble(selectedAssay.TimeTotalAssociation) + Convert.ToDouble(vialList[i].TimeAssociation)).ToString("0.#####", CultureInfo.InvariantCulture);
+                            selectedAssay.TimeTotalAssociation = (Convert.ToDouble(selectedAssay.TimeTotalAssociation) + Convert.ToDouble(vialList[i].TimeAssociation, CultureInfo.InvariantCulture)).ToString("0.#####", CultureInfo.InvariantCulture);
                             selectedAssay.TimeTotalAssociation = Math.Round(Convert.ToDouble(selectedAssay.TimeTotalAssociation), ControlDecimalNumber(selectedAssay.TimeTotalAssociation)).ToString("0.#####", CultureInfo.InvariantCulture);
 
                             if (((KineticSizingAssay)selectedAssay).ElectrodeNrDiss.Any())
                             {
-                                selectedAssay.TimeTotalDissociation = (Convert.ToDouble(selectedAssay.TimeTotalDissociation) + Convert.ToDouble(vialList[i].TimeDissociation)).ToString("0.#####", CultureInfo.InvariantCulture);
+                                selectedAssay.TimeTotalDissociation = (Convert.ToDouble(selectedAssay.TimeTotalDissociation) + Convert.ToDouble(vialList[i].TimeDissociation, CultureInfo.InvariantCulture)).ToString("0.#####", CultureInfo.InvariantCulture);
                                 selectedAssay.TimeTotalDissociation = Math.Round(Convert.ToDouble(selectedAssay.TimeTotalDissociation), ControlDecimalNumber(selectedAssay.TimeTotalDissociation)).ToString("0.#####", CultureInfo.InvariantCulture);
                             }
                             else
@@ -654,7 +654,7 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
             if (vialList.Count > (kineticSizingAssay.IsSizing ? 2 : 1) && ((Assay)kineticSizingAssay).DeadVolume != "0")
             {
                 double timeAssociationDouble;
-                if (double.TryParse(vialList.Where(x => x.SelectedType == VialType.Analyte).Last().TimeAssociation, out timeAssociationDouble))
+                if (double.TryParse(vialList.Where(x => x.SelectedType == VialType.Analyte).Last().TimeAssociation, NumberStyles.Float, CultureInfo.InvariantCulture, out timeAssociationDouble))
                 {
                     kineticSizingAssay.TimeAssociation = Math.Round(timeAssociationDouble, 2).ToString("0.##", CultureInfo.InvariantCulture);
                 }
