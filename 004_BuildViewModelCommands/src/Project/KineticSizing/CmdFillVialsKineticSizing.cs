@@ -486,24 +486,24 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                         // trimmed by ControlDecimalNumber.
                         if ((kineticSizingAssay.TimeString.Contains("min")) || (!kineticSizingAssay.TimeString.Contains("min") && kineticSizingAssay.LigantsTimePlotList[i].LigantsTimeListAss.Max(x => x.Time) / 60 > 1))
                         {
-                            selectedAssay.TimeTotalAssociation = (Convert.ToDouble(selectedAssay.TimeTotalAssociation) + Convert.ToDouble(vialList[i].TimeAssociation, CultureInfo.InvariantCulture)).ToString("0", CultureInfo.InvariantCulture);
+                            selectedAssay.TimeTotalAssociation = (Convert.ToDouble(selectedAssay.TimeTotalAssociation, CultureInfo.InvariantCulture) + Convert.ToDouble(vialList[i].TimeAssociation, CultureInfo.InvariantCulture)).ToString("0", CultureInfo.InvariantCulture);
 
                             // Dissociation time is only summed when the assay has dissociation
                             // electrodes; otherwise the total is forced to "0".
                             if (((KineticSizingAssay)selectedAssay).ElectrodeNrDiss.Any())
-                                selectedAssay.TimeTotalDissociation = (Convert.ToDouble(selectedAssay.TimeTotalDissociation) + Convert.ToDouble(vialList[i].TimeDissociation, CultureInfo.InvariantCulture)).ToString("0", CultureInfo.InvariantCulture);
+                                selectedAssay.TimeTotalDissociation = (Convert.ToDouble(selectedAssay.TimeTotalDissociation, CultureInfo.InvariantCulture) + Convert.ToDouble(vialList[i].TimeDissociation, CultureInfo.InvariantCulture)).ToString("0", CultureInfo.InvariantCulture);
                             else
                                 selectedAssay.TimeTotalDissociation = "0";
                         }
                         else
                         {
-                            selectedAssay.TimeTotalAssociation = (Convert.ToDouble(selectedAssay.TimeTotalAssociation) + Convert.ToDouble(vialList[i].TimeAssociation, CultureInfo.InvariantCulture)).ToString("0.#####", CultureInfo.InvariantCulture);
-                            selectedAssay.TimeTotalAssociation = Math.Round(Convert.ToDouble(selectedAssay.TimeTotalAssociation), ControlDecimalNumber(selectedAssay.TimeTotalAssociation)).ToString("0.#####", CultureInfo.InvariantCulture);
+                            selectedAssay.TimeTotalAssociation = (Convert.ToDouble(selectedAssay.TimeTotalAssociation, CultureInfo.InvariantCulture) + Convert.ToDouble(vialList[i].TimeAssociation, CultureInfo.InvariantCulture)).ToString("0.#####", CultureInfo.InvariantCulture);
+                            selectedAssay.TimeTotalAssociation = Math.Round(Convert.ToDouble(selectedAssay.TimeTotalAssociation, CultureInfo.InvariantCulture), ControlDecimalNumber(selectedAssay.TimeTotalAssociation)).ToString("0.#####", CultureInfo.InvariantCulture);
 
                             if (((KineticSizingAssay)selectedAssay).ElectrodeNrDiss.Any())
                             {
-                                selectedAssay.TimeTotalDissociation = (Convert.ToDouble(selectedAssay.TimeTotalDissociation) + Convert.ToDouble(vialList[i].TimeDissociation, CultureInfo.InvariantCulture)).ToString("0.#####", CultureInfo.InvariantCulture);
-                                selectedAssay.TimeTotalDissociation = Math.Round(Convert.ToDouble(selectedAssay.TimeTotalDissociation), ControlDecimalNumber(selectedAssay.TimeTotalDissociation)).ToString("0.#####", CultureInfo.InvariantCulture);
+                                selectedAssay.TimeTotalDissociation = (Convert.ToDouble(selectedAssay.TimeTotalDissociation, CultureInfo.InvariantCulture) + Convert.ToDouble(vialList[i].TimeDissociation, CultureInfo.InvariantCulture)).ToString("0.#####", CultureInfo.InvariantCulture);
+                                selectedAssay.TimeTotalDissociation = Math.Round(Convert.ToDouble(selectedAssay.TimeTotalDissociation, CultureInfo.InvariantCulture), ControlDecimalNumber(selectedAssay.TimeTotalDissociation)).ToString("0.#####", CultureInfo.InvariantCulture);
                             }
                             else
                                 selectedAssay.TimeTotalDissociation = "0";
@@ -525,7 +525,7 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                     // over a minute.
                     if ((kineticSizingAssay.TimeString.Contains("min")) || (!kineticSizingAssay.TimeString.Contains("min") && kineticSizingAssay.LigantsTimePlotList.Any(y => y.LigantsTimeListAss.Max(x => x.Time) / 60 > 1)))
                     {
-                        selectedAssay.TimeTotal = (Convert.ToDouble(selectedAssay.TimeTotalAssociation) + Convert.ToDouble(selectedAssay.TimeTotalDissociation)).ToString("0", CultureInfo.InvariantCulture);
+                        selectedAssay.TimeTotal = (Convert.ToDouble(selectedAssay.TimeTotalAssociation, CultureInfo.InvariantCulture) + Convert.ToDouble(selectedAssay.TimeTotalDissociation, CultureInfo.InvariantCulture)).ToString("0", CultureInfo.InvariantCulture);
                         var maxConc = vialList.Max(x => Convert.ToDouble(x.Concentration));
 
                         selectedAssay.VolumeTotal = Convert.ToDouble(vialList.Where(y => Convert.ToDouble(y.Concentration) == maxConc).Select(x => x.Volume).First()).ToString("0", CultureInfo.InvariantCulture);
@@ -534,7 +534,7 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                     }
                     else
                     {
-                        selectedAssay.TimeTotal = (Convert.ToDouble(selectedAssay.TimeTotalAssociation) + Convert.ToDouble(selectedAssay.TimeTotalDissociation)).ToString("0.#####", CultureInfo.InvariantCulture);
+                        selectedAssay.TimeTotal = (Convert.ToDouble(selectedAssay.TimeTotalAssociation, CultureInfo.InvariantCulture) + Convert.ToDouble(selectedAssay.TimeTotalDissociation, CultureInfo.InvariantCulture)).ToString("0.#####", CultureInfo.InvariantCulture);
                         var maxConc = vialList.Max(x => Convert.ToDouble(x.Concentration));
 
                         selectedAssay.VolumeTotal = Convert.ToDouble(vialList.Where(y => Convert.ToDouble(y.Concentration) == maxConc).Select(x => x.Volume).First()).ToString("0.#####", CultureInfo.InvariantCulture);
