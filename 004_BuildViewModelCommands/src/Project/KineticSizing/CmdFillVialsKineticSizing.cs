@@ -385,7 +385,7 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                                     vialList[i].TimeDissociation = "0";
                                 vialList[i].Time = (Convert.ToDouble(vialList[i].TimeAssociation, CultureInfo.InvariantCulture) + Convert.ToDouble(vialList[i].TimeDissociation, CultureInfo.InvariantCulture)).ToString("0.#####", CultureInfo.InvariantCulture);
                                 vialList[i].Volume = (Convert.ToDouble(vialList[i].TimeAssociation, CultureInfo.InvariantCulture) * Convert.ToDouble(selectedAssay.SelectedPumpRate)).ToString("0.#####", CultureInfo.InvariantCulture);
-                                vialList[i].Volume = Math.Round(Convert.ToDouble(vialList[i].Volume), ControlDecimalNumber(vialList[i].Volume)).ToString("0", CultureInfo.InvariantCulture);
+                                vialList[i].Volume = Math.Round(Convert.ToDouble(vialList[i].Volume, CultureInfo.InvariantCulture), ControlDecimalNumber(vialList[i].Volume)).ToString("0", CultureInfo.InvariantCulture);
                             }
                         }
 
