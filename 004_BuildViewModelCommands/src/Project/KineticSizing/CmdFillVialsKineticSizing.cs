@@ -474,9 +474,9 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                         // Aos = Volume / 1e6 * concentration. Mass multiplies that by 1000 *
                         // molecular weight. For example, 240 at 1e-7 gives 2.4e-11. A buffer vial
                         // has concentration 0, so it adds nothing to either total.
-                        vialList[i].Aos = (Convert.ToDouble(vialList[i].Volume) / 1000000 * Convert.ToDouble(vialList[i].Concentration)).ToString("0.0E+00", CultureInfo.InvariantCulture);
+                        vialList[i].Aos = (Convert.ToDouble(vialList[i].Volume) / 1000000 * Convert.ToDouble(vialList[i].Concentration, CultureInfo.InvariantCulture)).ToString("0.0E+00", CultureInfo.InvariantCulture);
                         //mol -> ng/ml =/1e-9 =>*1000000000;  - mass
-                        vialList[i].Mass = (Convert.ToDouble(vialList[i].Volume) / 1000000 * Convert.ToDouble(vialList[i].Concentration) * 1000 * Convert.ToDouble(selectedAssay.MolecularWeight)).ToString("0.0E+00", CultureInfo.InvariantCulture);
+                        vialList[i].Mass = (Convert.ToDouble(vialList[i].Volume) / 1000000 * Convert.ToDouble(vialList[i].Concentration, CultureInfo.InvariantCulture) * 1000 * Convert.ToDouble(selectedAssay.MolecularWeight)).ToString("0.0E+00", CultureInfo.InvariantCulture);
 
 
 
