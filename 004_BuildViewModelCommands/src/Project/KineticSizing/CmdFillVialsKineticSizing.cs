@@ -659,7 +659,7 @@ namespace Build.ViewModel.Commands.Project.KineticSizing
                     kineticSizingAssay.TimeAssociation = Math.Round(timeAssociationDouble, 2).ToString("0.##", CultureInfo.InvariantCulture);
                 }
                 kineticSizingAssay.TimeDissociation = vialList.Where(x => x.SelectedType == VialType.Analyte).Last().TimeDissociation;
-                kineticSizingAssay.DissociationVolume = (Convert.ToDouble(kineticSizingAssay.TimeDissociation) * Convert.ToDouble(kineticSizingAssay.DissociationFlow)).ToString();
+                kineticSizingAssay.DissociationVolume = (Convert.ToDouble(kineticSizingAssay.TimeDissociation, CultureInfo.InvariantCulture) * Convert.ToDouble(kineticSizingAssay.DissociationFlow)).ToString();
 
                 kineticSizingAssay.ManualVolume = ((Assay)kineticSizingAssay).VolumeTotal;
                 kineticSizingAssay.ManualVolumeWithoutDeadVolume = ((Assay)kineticSizingAssay).VolumeTotalWithoutDeadVolume;
