@@ -271,7 +271,7 @@ namespace Build.ViewModel.Commands.Project.Titration
         double concentration;
         double molecularWeight;
 
-        if ((Double.TryParse(vialParameters[counter].Concentration, out concentration)) && Double.TryParse(selectedAssay.MolecularWeight, out molecularWeight))
+        if ((Double.TryParse(vialParameters[counter].Concentration, NumberStyles.Float, CultureInfo.InvariantCulture, out concentration)) && Double.TryParse(selectedAssay.MolecularWeight, out molecularWeight))
         {
           // Time is 0.05 of the relaxation time 1/(c*Kon + Koff), rounded up to whole units; with
           // c = 1E-08, Kon = 1E+06 and Koff = 0.01 this gives 0.05/0.02 = 2.5, stored as 3.
