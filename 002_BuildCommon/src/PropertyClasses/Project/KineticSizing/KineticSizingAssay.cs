@@ -2915,8 +2915,8 @@ namespace Build.Common.PropertyClasses.Project.KineticSizing
 			kinetics.TrmStatusParametersForSizing.AutoExcitationPower = trmParamStopFlow.AutoExcPo;
 			kinetics.TrmStatusParametersForSizing.ParametersFromVr = (bool)trmParamStopFlow.ParametersVr;
 			kinetics.TrmStatusParametersForSizing.ObserveElectrodeList = observeElectrodesStopFlow;
-			kinetics.TrmStatusParametersForSizing.RepulsivePotential = Convert.ToDouble( trmParamStopFlow.Vr );
-			kinetics.TrmStatusParametersForSizing.AttractivePotential = Convert.ToDouble( trmParamStopFlow.Va );
+			kinetics.TrmStatusParametersForSizing.RepulsivePotential = Convert.ToDouble( trmParamStopFlow.Vr, CultureInfo.InvariantCulture );
+			kinetics.TrmStatusParametersForSizing.AttractivePotential = Convert.ToDouble( trmParamStopFlow.Va, CultureInfo.InvariantCulture );
 			// Sizing uses a fixed 5 Hz, 20 cycles and 0.7 duty cycle. Kinetics uses the
 			// chip-dependent frequency with 10 cycles and a 0.5 duty cycle.
 			kinetics.TrmStatusParametersForSizing.Frequency = IsSizing ? 5 : pre;
@@ -2927,14 +2927,14 @@ namespace Build.Common.PropertyClasses.Project.KineticSizing
 			kinetics.TrmParametersForAssociation.AutoExcitationPower = trmParamAssociation.AutoExcPo;
 			kinetics.TrmParametersForAssociation.ParametersFromVr = (bool)trmParamAssociation.ParametersVr;
 			kinetics.TrmParametersForAssociation.ObserveElectrodeList = observeElectrodesAssociation;
-			kinetics.TrmParametersForAssociation.RepulsivePotential = Convert.ToDouble( trmParamAssociation.Vr );
-			kinetics.TrmParametersForAssociation.AttractivePotential = Convert.ToDouble( trmParamAssociation.Va );
+			kinetics.TrmParametersForAssociation.RepulsivePotential = Convert.ToDouble( trmParamAssociation.Vr, CultureInfo.InvariantCulture );
+			kinetics.TrmParametersForAssociation.AttractivePotential = Convert.ToDouble( trmParamAssociation.Va, CultureInfo.InvariantCulture );
 			kinetics.TrmParametersForAssociation.Frequency = pre;
 			kinetics.TrmParametersForDissociation.AutoExcitationPower = trmParamDissociation.AutoExcPo;
 			kinetics.TrmParametersForDissociation.ParametersFromVr = (bool)trmParamDissociation.ParametersVr;
 			kinetics.TrmParametersForDissociation.ObserveElectrodeList = observeElectrodesDissociation;
-			kinetics.TrmParametersForDissociation.RepulsivePotential = Convert.ToDouble( trmParamDissociation.Vr );
-			kinetics.TrmParametersForDissociation.AttractivePotential = Convert.ToDouble( trmParamDissociation.Va );
+			kinetics.TrmParametersForDissociation.RepulsivePotential = Convert.ToDouble( trmParamDissociation.Vr, CultureInfo.InvariantCulture );
+			kinetics.TrmParametersForDissociation.AttractivePotential = Convert.ToDouble( trmParamDissociation.Va, CultureInfo.InvariantCulture );
 			kinetics.TrmParametersForDissociation.Frequency = pre;
 
 			// With sizing, the analyte status parameters are a copy of the sizing status
@@ -2953,8 +2953,8 @@ namespace Build.Common.PropertyClasses.Project.KineticSizing
 				kinetics.TrmStatusParametersForAnalyte.AutoExcitationPower = trmParamStopFlow.AutoExcPo;
 				kinetics.TrmStatusParametersForAnalyte.ParametersFromVr = (bool)trmParamStopFlow.ParametersVr;
 				kinetics.TrmStatusParametersForAnalyte.ObserveElectrodeList = observeElectrodesStopFlow;
-				kinetics.TrmStatusParametersForAnalyte.RepulsivePotential = Convert.ToDouble( trmParamStopFlow.Vr );
-				kinetics.TrmStatusParametersForAnalyte.AttractivePotential = Convert.ToDouble( trmParamStopFlow.Va );
+				kinetics.TrmStatusParametersForAnalyte.RepulsivePotential = Convert.ToDouble( trmParamStopFlow.Vr, CultureInfo.InvariantCulture );
+				kinetics.TrmStatusParametersForAnalyte.AttractivePotential = Convert.ToDouble( trmParamStopFlow.Va, CultureInfo.InvariantCulture );
 			}
 
 			if( IsRegenerate )
