@@ -754,8 +754,8 @@ namespace Build.Common.PropertyClasses.Project.Kinetic
             kineticScript.TrmParametersForKinetics.AutoExcitationPower = currentTrm.AutoExcPo;
             kineticScript.TrmParametersForKinetics.ParametersFromVr = currentTrm.ParametersVr;
             kineticScript.TrmParametersForKinetics.ObserveElectrodeList = observeElectrodes;
-            kineticScript.TrmParametersForKinetics.RepulsivePotential = Convert.ToDouble(currentTrm.Vr);
-            kineticScript.TrmParametersForKinetics.AttractivePotential = Convert.ToDouble(currentTrm.Va);
+            kineticScript.TrmParametersForKinetics.RepulsivePotential = Convert.ToDouble(currentTrm.Vr, CultureInfo.InvariantCulture);
+            kineticScript.TrmParametersForKinetics.AttractivePotential = Convert.ToDouble(currentTrm.Va, CultureInfo.InvariantCulture);
             kineticScript.TrmParametersForKinetics.Frequency = val;
             // For example, a sampling rate of 2 gives 0.5.
             kineticScript.TrmParametersForKinetics.IntegrationTime = 1.0 / SamplingRate;
@@ -764,8 +764,8 @@ namespace Build.Common.PropertyClasses.Project.Kinetic
             kineticScript.TrmParametersForAssociation.AutoExcitationPower = currentTrm.AutoExcPo;
             kineticScript.TrmParametersForAssociation.ParametersFromVr = currentTrm.ParametersVr;
             kineticScript.TrmParametersForAssociation.ObserveElectrodeList = observeElectrodes;
-            kineticScript.TrmParametersForAssociation.RepulsivePotential = Convert.ToDouble(currentTrm.Vr);
-            kineticScript.TrmParametersForAssociation.AttractivePotential = Convert.ToDouble(currentTrm.Va);
+            kineticScript.TrmParametersForAssociation.RepulsivePotential = Convert.ToDouble(currentTrm.Vr, CultureInfo.InvariantCulture);
+            kineticScript.TrmParametersForAssociation.AttractivePotential = Convert.ToDouble(currentTrm.Va, CultureInfo.InvariantCulture);
             kineticScript.TrmParametersForAssociation.Frequency = val;
 
             // Without regeneration, only the lowest-concentration sample is functionalized.
