@@ -177,18 +177,16 @@ namespace Build.ViewModel.Commands.Project.Titration
           {
             if (concentrationsList.Max() > 10)
             {
-              // Keeps only the entries below 10: pos is the last of them, and concCount their
-              // number. A count of 1 or less leaves the list unchanged, and ConcNumber keeps its
-              // length.
-              var pos = concentrationsList.FindIndex(x => x >= 10) - 1;
-              concCount = pos + 1;
+              // Keeps only the entries below 10: concCount is their number. A count of 1 or less
+              // leaves the list unchanged, and ConcNumber keeps its length.
+              concCount = concentrationsList.FindIndex(x => x >= 10);
 
 
               if (concCount > 1)
               {
                 //refill the concentration list with new values of concCount, ending at the
                 //highest one below 10
-                concHigh = concentrationsList[pos];
+                concHigh = concentrationsList[concCount - 1];
                 concentrationsList.Clear();
                 for (int i = 1; i <= concCount; i++)
                 {
