@@ -257,7 +257,7 @@ public static class HelperForConcentrationCollections
             }
             else
             {
-                sampleSize.Concentration = 200;
+                sampleSize.Concentration = 500;
             }
         }
     }
