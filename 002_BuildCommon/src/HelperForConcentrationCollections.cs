@@ -579,7 +579,7 @@ public static class HelperForConcentrationCollections
                 }
                 else
                 {
-                    assay.SelectedConcentrationLigand = 200;
+                    assay.SelectedConcentrationLigand = 500;
                 }
             }
         }
