@@ -788,7 +788,7 @@ public static class HelperForConcentrationCollections
             }
             else
             {
-                assay.SelectedConcentrationLigand = 200;
+                assay.SelectedConcentrationLigand = 500;
             }
         }
     }
