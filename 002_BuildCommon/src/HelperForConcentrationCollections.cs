@@ -2000,7 +2000,7 @@ public static class HelperForConcentrationCollections
                         HelperForFillVialsSize.SetSampleVialConcentration(myAssay, sampleSize);
                     }
 
-                    assay.SampleList[i].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
+                    assay.SampleList[i + 1].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
                 }
             }
         }
