@@ -2257,7 +2257,7 @@ public static class HelperForConcentrationCollections
                         HelperForFillVialsSize.SetSampleVialConcentration(myAssay, sampleSize);
                     }
 
-                    myAssay.SampleList[i].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
+                    myAssay.SampleList[i + 1].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
                 }
             }
 
