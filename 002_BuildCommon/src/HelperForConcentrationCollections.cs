@@ -1931,12 +1931,10 @@ public static class HelperForConcentrationCollections
                             sampleSize.ConcentrationEdit.ConcentrationWithUnit = "100nM";
                         }
 
-                        //hardcoded to 100 nM
-                        if (sampleSize.ConcentrationEdit.Concentration < 100)
-                        {
-                            myAssay.SampleList[i].Sample.First().Concentration =
-                                sampleSize.ConcentrationEdit.Concentration * 1E-9;
-                        }
+                        // The raised or kept value goes to the sample's entry; the samples are the
+                        // last entries of SampleList.
+                        myAssay.SampleList[myAssay.SampleList.Count - myAssay.SamplesInSize.Count + i].Sample.First().Concentration =
+                            sampleSize.ConcentrationEdit.Concentration * 1E-9;
                     }
                 }
             }
