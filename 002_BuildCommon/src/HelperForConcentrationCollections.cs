@@ -1929,6 +1929,7 @@ public static class HelperForConcentrationCollections
                         if (sampleSize.ConcentrationEdit.Concentration < 100)
                         {
                             sampleSize.ConcentrationEdit.ConcentrationWithUnit = "100nM";
+                            HelperForFillVialsSize.SetSampleVialConcentration(myAssay, sampleSize);
                         }
 
                         // The raised or kept value goes to the sample's entry; the samples are the
