@@ -1184,12 +1184,10 @@ public static class HelperForConcentrationCollections
                             HelperForFillVialsSize.SetSampleVialConcentration(sizeAssay, sampleSize);
                         }
 
-                        //hardcoded to 100 nM
-                        if (sampleSize.ConcentrationEdit.Concentration < 100)
-                        {
-                            sizeAssay.SampleList[sizeAssay.SampleList.Count - sizeAssay.SamplesInSize.Count + i].Sample.First().Concentration =
-                                sampleSize.ConcentrationEdit.Concentration * 1E-9;
-                        }
+                        // The raised or kept value goes to the sample's entry, as in the branch
+                        // above.
+                        sizeAssay.SampleList[sizeAssay.SampleList.Count - sizeAssay.SamplesInSize.Count + i].Sample.First().Concentration =
+                            sampleSize.ConcentrationEdit.Concentration * 1E-9;
                     }
                 }
             }
