@@ -1673,9 +1673,9 @@ public static class HelperForConcentrationCollections
                         HelperForFillVialsSize.SetSampleVialConcentration(myAssay, sampleSize);
                     }
 
-                    // The entry is written in place, so SampleList must hold an entry with a
-                    // non-empty Sample at each sample index.
-                    myAssay.SampleList[i].Sample.First().Concentration =
+                    // The entry is written in place; the samples are the last entries of
+                    // SampleList, and each entry's Sample must be non-empty.
+                    myAssay.SampleList[myAssay.SampleList.Count - myAssay.SamplesInSize.Count + i].Sample.First().Concentration =
                         sampleSize.ConcentrationEdit.Concentration * 1E-9;
                 }
             }
