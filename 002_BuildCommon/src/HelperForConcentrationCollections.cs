@@ -1897,7 +1897,7 @@ public static class HelperForConcentrationCollections
                             HelperForFillVialsSize.SetSampleVialConcentration(myAssay, sampleSize);
                         }
 
-                        myAssay.SampleList[i].Sample.First().Concentration =
+                        myAssay.SampleList[myAssay.SampleList.Count - myAssay.SamplesInSize.Count + i].Sample.First().Concentration =
                             sampleSize.ConcentrationEdit.Concentration * 1E-9;
                     }
                     else
