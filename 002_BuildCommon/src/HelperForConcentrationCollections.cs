@@ -2144,7 +2144,7 @@ public static class HelperForConcentrationCollections
 
 
                     // The value is converted from nM to molar, so 200 nM is written as 2E-7.
-                    myAssay.SampleList[i].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
+                    myAssay.SampleList[myAssay.SampleList.Count - myAssay.SamplesInSize.Count + i].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
                 }
             }
         }
