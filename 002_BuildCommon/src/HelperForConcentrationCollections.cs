@@ -2291,7 +2291,7 @@ public static class HelperForConcentrationCollections
 
 
                     // The value is converted from nM to molar, so 100 nM is written as 1E-7.
-                    myAssay.SampleList[i].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
+                    myAssay.SampleList[myAssay.SampleList.Count - myAssay.SamplesInSize.Count + i].Sample.First().Concentration = sampleSize.ConcentrationEdit.Concentration * 1E-9;
                 }
             }
         }
